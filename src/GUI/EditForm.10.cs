@@ -1,0 +1,25 @@
+using System.Collections.Generic;
+using System.Drawing;
+using ZensaLix.GUI.Controls;
+
+namespace ZensaLix.GUI
+{
+    internal sealed partial class EditForm : SavedWindow
+    {
+        private sealed class CompareNodes : IComparer<TreebarNode>
+        {
+            public int Compare(TreebarNode left, TreebarNode right)
+            {
+                if (left.Index <= right.Index) return 1;
+                return 0;
+            }
+        }
+
+        /// <summary>
+        /// The script editor's default font is Verdana at 9 points in regular style.
+        /// </summary>
+        internal static string EditFormFont = "Verdana";
+        internal static int EditFormFontSize = 9;
+        internal static FontStyle EditFormFontStyle = FontStyle.Regular;
+    }
+}

@@ -1,0 +1,22 @@
+using ZensaLix.Options;
+
+namespace ZensaLix.Plugins.InterfacesV2
+{
+    /// <summary>
+    /// Keeps no per-window state. Both properties read and write the static General options.
+    /// </summary>
+    public class EditboxOptionsWrapper : AdiIRCAPIv2.Interfaces.IEditboxOptions
+    {
+        public string TabCompleteSuffix
+        {
+            get => General.TabCompleteSuffix;
+            set => General.TabCompleteSuffix = value;
+        }
+
+        public string TabCompleteSuffixFirstWord
+        {
+            get => General.FirstWordSuffix;
+            set => General.FirstWordSuffix = value;
+        }
+    }
+}
