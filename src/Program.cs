@@ -353,7 +353,7 @@ namespace ZensaLix
             // check if an old api file exists to ensure it is updated
             try
             {
-                string apiFile = Path.Combine(ConfDir, "AdiIRCAPI.dll");
+                string apiFile = Path.Combine(ConfDir, "ZensaLix.Plugins.Api.dll");
                 if (File.Exists(apiFile) && FileVersionInfo.GetVersionInfo(apiFile).FileVersion != "1.8.0.0")
                 {
                     try
@@ -376,7 +376,7 @@ namespace ZensaLix
             try
             {
                 // Same rule for the v2 interface file, whose expected version is 2.0.1.7.
-                string apiFile = Path.Combine(ConfDir, "AdiIRCAPIv2.dll");
+                string apiFile = Path.Combine(ConfDir, "ZensaLix.Plugins.ApiV2.dll");
                 if (File.Exists(apiFile) && FileVersionInfo.GetVersionInfo(apiFile).FileVersion !=
                     "2.0.1.7")
                 {
@@ -520,7 +520,7 @@ namespace ZensaLix
             {
                 // The interface assemblies are extracted into ConfDir only when absent and loaded
                 // from disk by path. A stale copy stays in use unless Main removed it.
-                string tempFile1 = Path.Combine(confDir, "AdiIRCAPI.dll");
+                string tempFile1 = Path.Combine(confDir, "ZensaLix.Plugins.Api.dll");
                 if (!File.Exists(tempFile1))
                 {
                     using (var resource = Assembly.GetExecutingAssembly().GetManifestResourceStream(resourceName))
@@ -544,7 +544,7 @@ namespace ZensaLix
 
             if (resourceName.Compare("AdiIRC.DLL.ADIIRCAPIv2.dll", true))
             {
-                string tempFile2 = Path.Combine(confDir, "AdiIRCAPIv2.dll");
+                string tempFile2 = Path.Combine(confDir, "ZensaLix.Plugins.ApiV2.dll");
                 if (!File.Exists(tempFile2))
                 {
                     using (var resource = Assembly.GetExecutingAssembly().GetManifestResourceStream(resourceName))

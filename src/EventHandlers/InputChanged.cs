@@ -5,7 +5,7 @@ using ZensaLix.GUI.Controls;
 using ZensaLix.IRC.Client;
 using ZensaLix.Options;
 using ZensaLix.Utils;
-using ZensaLix.Utils.Enums;
+using static ZensaLix.Utils.Enums;
 
 namespace ZensaLix.EventHandlers
 {

@@ -6,7 +6,7 @@ using ZensaLix.GUI;
 using ZensaLix.IRC;
 using ZensaLix.IRC.Client;
 using ZensaLix.IRC.Core.Channel;
-using ZensaLix.IRC.Core.ModeParser;
+using static ZensaLix.IRC.Core.ModeParser;
 using ZensaLix.IRC.Scripting;
 using ZensaLix.IRC.Scripting.Classes;
 using ZensaLix.Utils; using ZensaLix.Utils.Enums;

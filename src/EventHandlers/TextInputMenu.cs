@@ -8,8 +8,8 @@ using ZensaLix.GUI.Controls;
 using ZensaLix.IRC.Client;
 using ZensaLix.Options;
 using ZensaLix.Plugins;
-using ZensaLix.Plugins.PluginControl;
-using AdiIRC.Properties;
+using static ZensaLix.Plugins.PluginControl;
+using ZensaLix.Properties;
 using SpellCheck = ZensaLix.Utils.SpellCheck;
 
 namespace ZensaLix.EventHandlers
@@ -437,8 +437,8 @@ namespace ZensaLix.EventHandlers
             {
                 // Plugins see the finished item collection. Any result other than EatNone empties
                 // the menu. fw may be null here.
-                var eat = PluginHostv2.SendMenu(fw?.WindowWrapperv2, AdiIRCAPIv2.Enumerators.MenuType.Editbox, 
-                    AdiIRCAPIv2.Enumerators.MenuContext.Window, string.Empty, con.ContextMenuStrip.Items, Enums.EatData.EatNone);
+                var eat = PluginHostv2.SendMenu(fw?.WindowWrapperv2, ZensaLix.Plugins.ApiV2.Enumerators.MenuType.Editbox, 
+                    ZensaLix.Plugins.ApiV2.Enumerators.MenuContext.Window, string.Empty, con.ContextMenuStrip.Items, Enums.EatData.EatNone);
                 //Check for plugins that want to clear the menu
                 if (eat != Enums.EatData.EatNone)
                     con.ContextMenuStrip.Items.Clear();

@@ -8,7 +8,7 @@ using ZensaLix.IRC.Client;
 using ZensaLix.IRC.Scripting;
 using ZensaLix.Options;
 using ZensaLix.Utils;
-using ZensaLix.Utils.Enums;
+using static ZensaLix.Utils.Enums;
 
 namespace ZensaLix.GUI
 {

@@ -8,9 +8,9 @@ using ZensaLix.GUI.Controls;
 using ZensaLix.GUI.OptionPanels.NickcolorsTabs;
 using ZensaLix.IRC.Client;
 using ZensaLix.IRC.Scripting;
-using AdiIRC.Properties;
+using ZensaLix.Properties;
 using ZensaLix.Utils;
-using ZensaLix.Utils.Enums;
+using static ZensaLix.Utils.Enums;
 
 namespace ZensaLix.GUI
 {

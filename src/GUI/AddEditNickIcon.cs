@@ -11,9 +11,9 @@ using ZensaLix.IRC;
 using ZensaLix.IRC.Client;
 using ZensaLix.IRC.Scripting;
 using ZensaLix.Options;
-using AdiIRC.Properties;
+using ZensaLix.Properties;
 using ZensaLix.Utils;
-using ZensaLix.Utils.Enums;
+using static ZensaLix.Utils.Enums;
 
 namespace ZensaLix.GUI
 {

@@ -10,9 +10,9 @@ using ZensaLix.IRC.Core;
 using ZensaLix.IRC.Scripting;
 using ZensaLix.IRC.Scripting.Classes;
 using ZensaLix.Options;
-using AdiIRC.Properties;
+using ZensaLix.Properties;
 using ZensaLix.Utils;
-using ZensaLix.Utils.Enums;
+using static ZensaLix.Utils.Enums;
 using Ini = ZensaLix.IRC.Scripting.Classes.Ini;
 
 namespace ZensaLix.GUI

@@ -12,7 +12,7 @@ using AdiIRC.Extras;
 using ZensaLix.GUI.Controls;
 using ZensaLix.IRC.Client;
 using ZensaLix.IRC.Scripting;
-using ZensaLix.Utils.Enums;
+using static ZensaLix.Utils.Enums;
 using ZensaLix.IRC.Scripting.Classes;
 
 namespace ZensaLix.GUI

@@ -9,11 +9,11 @@ using ZensaLix.IRC.Scripting;
 using ZensaLix.Options;
 using ZensaLix.Plugins;
 using ZensaLix.Utils;
-using ZensaLix.Utils.Enums;
+using static ZensaLix.Utils.Enums;
 using NHunspell;
-using AdiIRCAPIv2.Utils;
+using ZensaLix.Plugins.ApiV2.Utils;
 using AdiIRC.Dialogs;
-using AdiIRC.Properties;
+using ZensaLix.Properties;
 
 namespace ZensaLix.GUI
 {

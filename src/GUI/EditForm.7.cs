@@ -8,9 +8,9 @@ using ZensaLix.GUI.Controls;
 using ZensaLix.IRC.Client;
 using ZensaLix.IRC.Scripting;
 using ZensaLix.IRC.Scripting.Classes;
-using AdiIRC.Properties;
+using ZensaLix.Properties;
 using ZensaLix.Utils;
-using ZensaLix.Utils.Enums;
+using static ZensaLix.Utils.Enums;
 
 namespace ZensaLix.GUI {
     internal sealed partial class EditForm : SavedWindow {

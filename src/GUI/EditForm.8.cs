@@ -9,7 +9,7 @@ using ZensaLix.IRC.Client;
 using ZensaLix.IRC.Scripting.Classes;
 using ZensaLix.Options;
 using ZensaLix.Utils;
-using ZensaLix.Utils.Enums;
+using static ZensaLix.Utils.Enums;
 using Scripting = ZensaLix.IRC.Scripting;
 
 namespace ZensaLix.GUI

@@ -11,7 +11,7 @@ using ZensaLix.IRC.Scripting;
 using ZensaLix.IRC.Scripting.Classes;
 using ZensaLix.Options;
 using static ZensaLix.Options.Networks;
-using AdiIRC.Properties;
+using ZensaLix.Properties;
 using ZensaLix.Utils;
 using ZensaLix.Utils.Language;
 using Constants = ZensaLix.Options.Constants;

@@ -16,7 +16,7 @@ using ZensaLix.Options.Networks;
 using ZensaLix.Plugins;
 using ZensaLix.Properties;
 using ZensaLix.Utils;
-using ZensaLix.Utils.Enums;
+using static ZensaLix.Utils.Enums;
 
 namespace ZensaLix.GUI
 {

@@ -11,7 +11,7 @@ using ZensaLix.IRC.Client;
 using ZensaLix.IRC.Commands;
 using ZensaLix.IRC.Core;
 using ZensaLix.IRC.Core.Channel;
-using ZensaLix.IRC.Core.ModeParser;
+using static ZensaLix.IRC.Core.ModeParser;
 using ZensaLix.IRC.Scripting.Classes;
 using ZensaLix.MediaPlayers;
 using ZensaLix.Options;

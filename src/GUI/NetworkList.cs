@@ -12,7 +12,7 @@ using ZensaLix.IRC.Scripting.Classes;
 using ZensaLix.Options;
 using ZensaLix.Options.Shortcuts;
 using ZensaLix.Utils;
-using ZensaLix.Utils.Enums;
+using static ZensaLix.Utils.Enums;
 using Label = System.Windows.Forms.Label;
 using Timer = System.Windows.Forms.Timer;
 using Network = ZensaLix.Options.Networks.Network;

@@ -4,7 +4,7 @@ using ZensaLix.IRC.Client;
 using ZensaLix.IRC.Scripting.Classes.PlayFiles;
 using ZensaLix.Options;
 using ZensaLix.Utils;
-using ZensaLix.Utils.Enums;
+using static ZensaLix.Utils.Enums;
 using System;
 using System.ComponentModel;
 using System.Drawing;

@@ -19,7 +19,7 @@ using ZensaLix.IRC.Scripting.Classes;
 using ZensaLix.Options;
 using ZensaLix.Options.Shortcuts;
 using ZensaLix.Utils;
-using ZensaLix.Utils.Enums;
+using static ZensaLix.Utils.Enums;
 #endregion
 
 namespace ZensaLix.GUI

@@ -7,7 +7,7 @@ using ZensaLix.IRC.Scripting.Classes;
 using ZensaLix.Plugins.Interfaces;
 using ZensaLix.Plugins.InterfacesV2;
 using ZensaLix.Utils;
-using ZensaLix.Utils.Enums;
+using static ZensaLix.Utils.Enums;
 
 namespace ZensaLix.IRC
 {

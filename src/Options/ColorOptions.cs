@@ -1,5 +1,5 @@
 using System.Collections;
-using ZensaLix.Utils.Enums;
+using static ZensaLix.Utils.Enums;
 using System.Collections.Generic;
 using System;
 using System.Drawing;

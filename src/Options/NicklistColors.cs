@@ -9,7 +9,7 @@ using ZensaLix.IRC.Core;
 using ZensaLix.IRC.Scripting;
 using ZensaLix.IRC.Scripting.Classes;
 using ZensaLix.Utils;
-using ZensaLix.Utils.Enums;
+using static ZensaLix.Utils.Enums;
 using Abook = ZensaLix.IRC.Scripting.Classes.Abook;
 
 namespace ZensaLix.Options

@@ -14,7 +14,7 @@ using ZensaLix.IRC.Core.IRCv3;
 using ZensaLix.IRC.Away;
 using ZensaLix.IRC.Scripting;
 using ZensaLix.IRC.Scripting.Classes;
-using ZensaLix.Plugins.PluginControl;
+using static ZensaLix.Plugins.PluginControl;
 using ZensaLix.GUI;
 using ZensaLix.GUI.Docking;
 using ZensaLix.GUI.Toasts;

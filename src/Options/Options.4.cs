@@ -16,9 +16,9 @@ using ZensaLix.IRC.Events;
 using ZensaLix.IRC.ProtocolHandlers;
 using ZensaLix.IRC.Scripting;
 using ZensaLix.IRC.Server;
-using AdiIRC.Properties;
+using ZensaLix.Properties;
 using ZensaLix.Utils;
-using ZensaLix.Utils.Enums;
+using static ZensaLix.Utils.Enums;
 #if (SpellCheck)
 using AdiIRC.Media.SpellChecking;
 #endif

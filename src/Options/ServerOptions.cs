@@ -9,7 +9,7 @@ using System.Text.RegularExpressions;
 using System.Windows.Forms;
 using ZensaLix.IRC.Core;
 using ZensaLix.IRC.Scripting.Classes;
-using AdiIRC.Properties;
+using ZensaLix.Properties;
 using ZensaLix.Utils;
 using ZensaLix.Utils.RegexExt;
 

@@ -1,7 +1,7 @@
 using ZensaLix.GUI;
 using ZensaLix.GUI.Controls;
 using ZensaLix.Utils;
-using ZensaLix.Utils.Enums;
+using static ZensaLix.Utils.Enums;
 using ZensaLix.IRC.Scripting;
 using ZensaLix.IRC.Core;
 using System;

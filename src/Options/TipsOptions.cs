@@ -1,5 +1,5 @@
 using ZensaLix.Utils;
-using ZensaLix.Utils.Enums;
+using static ZensaLix.Utils.Enums;
 using System.Collections.Generic;
 using System.Drawing;
 using System.Windows.Forms;

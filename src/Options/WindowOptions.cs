@@ -9,7 +9,7 @@ using ZensaLix.IRC.Client;
 using ZensaLix.IRC.Scripting.Classes;
 using ZensaLix.Properties;
 using ZensaLix.Utils;
-using ZensaLix.Utils.Enums;
+using static ZensaLix.Utils.Enums;
 using static ZensaLix.Utils.Strings;
 
 namespace ZensaLix.Options

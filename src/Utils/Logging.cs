@@ -9,7 +9,7 @@ using ZensaLix.IRC.Client;
 using ZensaLix.IRC.Client.Buffers;
 using ZensaLix.IRC.Client.Structures;
 using ZensaLix.IRC.Scripting.Classes;
-using AdiIRC.Properties;
+using ZensaLix.Properties;
 
 namespace ZensaLix.Utils
 {

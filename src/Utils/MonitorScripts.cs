@@ -5,7 +5,7 @@ using ZensaLix.GUI.Controls;
 using ZensaLix.IRC.Scripting;
 using ZensaLix.IRC.Scripting.Classes;
 using ZensaLix.Options;
-using ZensaLix.Plugins.PluginControl;
+using static ZensaLix.Plugins.PluginControl;
 
 namespace ZensaLix.Utils
 {

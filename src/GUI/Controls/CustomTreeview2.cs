@@ -6,7 +6,7 @@ using System.Windows.Forms;
 using ZensaLix.GUI.Accessibility;
 using ZensaLix.Options;
 using ZensaLix.Utils;
-using ZensaLix.Utils.Enums;
+using static ZensaLix.Utils.Enums;
 
 namespace ZensaLix.GUI.Controls
 {

@@ -8,9 +8,9 @@ namespace ZensaLix.GUI.Controls
     using System.Windows.Forms;
 
     using ZensaLix.Options;
-    using AdiIRC.Properties;
+    using ZensaLix.Properties;
     using ZensaLix.Utils;
-    using ZensaLix.Utils.Enums;
+    using static ZensaLix.Utils.Enums;
     using ZensaLix.IRC.Client;
     using ZensaLix.IRC.Controls;
     using ZensaLix.IRC.Controls.Events;

@@ -13,7 +13,7 @@ using ZensaLix.Options;
 using ZensaLix.Plugins;
 using ZensaLix.Properties;
 using ZensaLix.Utils;
-using ZensaLix.Utils.Enums;
+using static ZensaLix.Utils.Enums;
 
 namespace ZensaLix.GUI.Controls
 {

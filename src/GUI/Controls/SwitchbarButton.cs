@@ -5,7 +5,7 @@ using System.Windows.Forms;
 using ZensaLix.IRC.Client;
 using ZensaLix.Options;
 using ZensaLix.Utils;
-using ZensaLix.Utils.Enums;
+using static ZensaLix.Utils.Enums;
 using ZensaLix.Utils.Extensions;
 
 namespace ZensaLix.GUI.Controls

@@ -4,7 +4,7 @@ using System.Drawing;
 using System.Windows.Forms;
 using ZensaLix.IRC.Scripting.Dialogs;
 using ZensaLix.Options;
-using AdiIRC.Properties;
+using ZensaLix.Properties;
 using ZensaLix.Utils;
 
 namespace ZensaLix.GUI.Controls {

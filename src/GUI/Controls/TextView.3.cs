@@ -7,9 +7,9 @@ using ZensaLix.GUI.Windows;
 using ZensaLix.IRC;
 using ZensaLix.IRC.Scripting;
 using ZensaLix.Options;
-using AdiIRC.Properties;
+using ZensaLix.Properties;
 using ZensaLix.Utils;
-using ZensaLix.Utils.Enums;
+using static ZensaLix.Utils.Enums;
 using ZensaLix.Utils.RegexExt;
 
 namespace ZensaLix.GUI.Controls

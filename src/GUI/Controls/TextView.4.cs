@@ -10,7 +10,7 @@ using ZensaLix.IRC.Scripting;
 using ZensaLix.Options;
 using ZensaLix.Properties;
 using ZensaLix.Utils;
-using ZensaLix.Utils.Enums;
+using static ZensaLix.Utils.Enums;
 using ZensaLix.Utils.Network;
 using System;
 using System.Drawing;

@@ -13,7 +13,7 @@ using ZensaLix.IRC.Scripting;
 using ZensaLix.Options;
 using ZensaLix.Utils;
 using ZensaLix.Utils.DataObjects;
-using ZensaLix.Utils.Enums;
+using static ZensaLix.Utils.Enums;
 using ZensaLix.Utils.RegexExt;
 using Microsoft.Win32;
 using Strings = ZensaLix.Utils.Strings;

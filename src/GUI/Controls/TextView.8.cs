@@ -6,7 +6,7 @@ using System.Globalization;
 using System.Windows.Forms;
 using ZensaLix.IRC.Client;
 using ZensaLix.IRC.Core;
-using ZensaLix.IRC.Core.ModeParser;
+using static ZensaLix.IRC.Core.ModeParser;
 using ZensaLix.IRC.Scripting;
 using ZensaLix.Options;
 using ZensaLix.IRC.Core.Channel;

@@ -11,7 +11,7 @@ using ZensaLix.IRC;
 using ZensaLix.IRC.Client;
 using ZensaLix.Options;
 using ZensaLix.Utils;
-using ZensaLix.Utils.Enums;
+using static ZensaLix.Utils.Enums;
 using ZensaLix.Utils.RegexExt;
 
 namespace ZensaLix.GUI.Controls

@@ -13,7 +13,7 @@ using ZensaLix.IRC.Scripting.Dialogs;
 using ZensaLix.Utils;
 using ZensaLix.Options;
 using ZensaLix.Properties;
-using ZensaLix.Utils.Enums;
+using static ZensaLix.Utils.Enums;
 using StringUtils = ZensaLix.Utils.Strings;
 using DrawingUtils = ZensaLix.Utils.Drawing;
 using MenuUtils = ZensaLix.IRC.Scripting.Menus;

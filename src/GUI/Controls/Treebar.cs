@@ -16,7 +16,7 @@ using ZensaLix.IRC.Scripting;
 using ZensaLix.Options;
 using ZensaLix.Properties;
 using ZensaLix.Utils;
-using ZensaLix.Utils.Enums;
+using static ZensaLix.Utils.Enums;
 using Server = ZensaLix.IRC.Core.Server;
 
 namespace ZensaLix.GUI.Controls

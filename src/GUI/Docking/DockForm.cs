@@ -7,7 +7,7 @@ using ZensaLix.IRC.Client;
 using ZensaLix.Options;
 using ZensaLix.Plugins;
 using ZensaLix.Utils;
-using ZensaLix.Utils.Enums;
+using static ZensaLix.Utils.Enums;
 
 namespace ZensaLix.GUI.Docking
 {

@@ -5,7 +5,7 @@ using ZensaLix.GUI.Controls;
 using ZensaLix.IRC.Client;
 using ZensaLix.IRC.Scripting;
 using ZensaLix.Utils;
-using ZensaLix.Utils.Enums;
+using static ZensaLix.Utils.Enums;
 using System;
 using System.Collections.Generic;
 using System.ComponentModel;

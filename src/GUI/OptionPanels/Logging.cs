@@ -6,7 +6,7 @@ using ZensaLix.Options;
 using ZensaLix.Properties;
 using ZensaLix.Utils;
 using ZensaLix.GUI.OptionPanels.LoggingTabs;
-using ZensaLix.Utils.Enums;
+using static ZensaLix.Utils.Enums;
 
 namespace ZensaLix.GUI.OptionPanels {
 	/// <summary>

@@ -2,7 +2,7 @@
 
 using ZensaLix.GUI.OptionPanels.MessagesPanels;
 using ZensaLix.IRC.Client;
-using AdiIRC.Properties;
+using ZensaLix.Properties;
 using ZensaLix.Utils;
 using System;
 using System.Text;

@@ -5,8 +5,8 @@ using ZensaLix.GUI.Controls;
 using ZensaLix.GUI.Controls.NewTabControl;
 using ZensaLix.GUI.Docking;
 using ZensaLix.GUI.OptionPanels.MonitorPanelsTabs;
-using AdiIRC.Properties;
-using ZensaLix.Utils.Enums;
+using ZensaLix.Properties;
+using static ZensaLix.Utils.Enums;
 
 namespace ZensaLix.GUI.OptionPanels
 {

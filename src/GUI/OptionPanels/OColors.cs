@@ -6,7 +6,7 @@ using System.Text;
 using System.Windows.Forms;
 
 using ZensaLix.Utils;
-using ZensaLix.Utils.Enums;
+using static ZensaLix.Utils.Enums;
 
 using ZensaLix.EventHandlers;
 

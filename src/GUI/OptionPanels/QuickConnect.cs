@@ -4,7 +4,7 @@ using System.ComponentModel;
 using System.Text;
 using System.Windows.Forms;
 using ZensaLix.GUI.OptionPanels.QuickConnectTabs;
-using AdiIRC.Properties;
+using ZensaLix.Properties;
 
 namespace ZensaLix.GUI.OptionPanels
 {

@@ -4,7 +4,7 @@ using System.Text;
 using System.Windows.Forms;
 using ZensaLix.GUI.OptionPanels.ServerTabs;
 using ZensaLix.Options;
-using AdiIRC.Properties;
+using ZensaLix.Properties;
 using ZensaLix.Utils;
 using ZensaLix.IRC.Core;
 using ZensaLix.IRC.Identd;

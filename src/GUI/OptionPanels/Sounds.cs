@@ -3,7 +3,7 @@ using System.Text;
 using System.Windows.Forms;
 using System.ComponentModel;
 
-using ZensaLix.Utils.Enums;
+using static ZensaLix.Utils.Enums;
 using ZensaLix.IRC.Client;
 using ZensaLix.GUI.Controls;
 

@@ -3,7 +3,7 @@ using ZensaLix.IRC.Client;
 using ZensaLix.IRC.Scripting;
 using ZensaLix.Options;
 using ZensaLix.Utils;
-using ZensaLix.Utils.Enums;
+using static ZensaLix.Utils.Enums;
 using System;
 using System.Collections.Generic;
 using System.ComponentModel;

@@ -6,7 +6,7 @@ using System.Windows.Forms;
 using ZensaLix.GUI.Controls;
 using ZensaLix.GUI.OptionPanels.WindowsTabs;
 using ZensaLix.Options;
-using AdiIRC.Properties;
+using ZensaLix.Properties;
 
 namespace ZensaLix.GUI.OptionPanels
 {

@@ -5,10 +5,10 @@ using System.Collections.Generic;
 using System.IO;
 using ZensaLix.IRC.Client;
 using ZensaLix.IRC.Core;
-using ZensaLix.IRC.Core.ModeParser;
+using static ZensaLix.IRC.Core.ModeParser;
 using ZensaLix.IRC.Scripting;
 using ZensaLix.Options;
-using AdiIRC.Properties;
+using ZensaLix.Properties;
 using ZensaLix.Utils;
 
 #endregion

@@ -12,10 +12,10 @@ using ZensaLix.IRC.Scripting;
 using ZensaLix.IRC.Scripting.Classes;
 using ZensaLix.Options;
 using static ZensaLix.Options.Networks;
-using ZensaLix.Plugins.PluginControl;
-using AdiIRC.Properties;
+using static ZensaLix.Plugins.PluginControl;
+using ZensaLix.Properties;
 using ZensaLix.Utils;
-using ZensaLix.Utils.Enums;
+using static ZensaLix.Utils.Enums;
 using ZensaLix.Utils.RegexExt;
 
 namespace ZensaLix.IRC.Client

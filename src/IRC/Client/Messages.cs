@@ -11,7 +11,7 @@ using ZensaLix.IRC.Core.Channel;
 using ZensaLix.IRC.Scripting;
 using ZensaLix.Options;
 using ZensaLix.Utils;
-using ZensaLix.Utils.Enums;
+using static ZensaLix.Utils.Enums;
 
 namespace ZensaLix.IRC.Client
 {

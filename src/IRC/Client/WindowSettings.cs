@@ -1,5 +1,5 @@
 using ZensaLix.Options;
-using ZensaLix.Utils.Enums;
+using static ZensaLix.Utils.Enums;
 using System;
 using System.Collections.Generic;
 using System.Drawing;

@@ -3,7 +3,7 @@ using ZensaLix.IRC.Client;
 using ZensaLix.IRC.Core;
 using ZensaLix.IRC.Scripting;
 using ZensaLix.Utils;
-using ZensaLix.Utils.Enums;
+using static ZensaLix.Utils.Enums;
 
 namespace ZensaLix.IRC.Commands {
 	internal static partial class Commands {

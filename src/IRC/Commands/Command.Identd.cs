@@ -7,7 +7,7 @@ using ZensaLix.IRC.Scripting;
 using ZensaLix.IRC.Scripting.Classes;
 using ZensaLix.Options;
 using ZensaLix.Utils;
-using ZensaLix.Utils.Enums;
+using static ZensaLix.Utils.Enums;
 
 namespace ZensaLix.IRC.Commands {
 	internal static partial class Commands {
@@ -519,7 +519,7 @@ namespace ZensaLix.IRC.Commands {
 			slap = Scripting.Scripting.ExecuteIdentifiersWrapper(script2, 1, tokenizedIdentifiers);
 
             // Send as action
-            EatData returnValue = SendMessages.PreSendMsg(fw.Server, fw.WindowName, slap, "/slap", AdiIRCAPIv2.Enumerators.MessageType.PRIVMSG, out slap);
+            EatData returnValue = SendMessages.PreSendMsg(fw.Server, fw.WindowName, slap, "/slap", ZensaLix.Plugins.ApiV2.Enumerators.MessageType.PRIVMSG, out slap);
             SendMessages.SendMsg(slap, fw.WindowName, server.Nick, server, fw.Name, MessageType.MsgEmote, quiet, false, true, returnValue, null);
 
         }

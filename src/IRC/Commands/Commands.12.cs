@@ -12,7 +12,7 @@ using ZensaLix.IRC.Scripting;
 using ZensaLix.IRC.Scripting.Classes;
 using ZensaLix.Options;
 using ZensaLix.Utils;
-using AdiIRCAPIv2.Enumerators;
+using ZensaLix.Plugins.ApiV2.Enumerators;
 using Microsoft.Win32;
 using Timer = ZensaLix.Utils.Timer;
 

@@ -18,7 +18,7 @@ using ZensaLix.IRC.Scripting.Classes;
 using ZensaLix.IRC.Scripting.Dialogs;
 using ZensaLix.Options;
 using ZensaLix.Utils;
-using ZensaLix.Utils.Enums;
+using static ZensaLix.Utils.Enums;
 using Microsoft.Win32;
 
 namespace ZensaLix.IRC.Commands

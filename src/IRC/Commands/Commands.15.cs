@@ -11,7 +11,7 @@ using ZensaLix.IRC.Scripting;
 using ZensaLix.IRC.Core;
 using ZensaLix.IRC.Scripting.Classes;
 using ZensaLix.Options;
-using ZensaLix.Utils.Enums;
+using static ZensaLix.Utils.Enums;
 
 namespace ZensaLix.IRC.Commands
 {

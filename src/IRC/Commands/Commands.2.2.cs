@@ -3,8 +3,8 @@ using ZensaLix.IRC.Core;
 using ZensaLix.IRC.Scripting;
 using ZensaLix.Utils;
 using System;
-using AdiIRCAPIv2.Enumerators;
-using ZensaLix.Utils.Enums;
+using ZensaLix.Plugins.ApiV2.Enumerators;
+using static ZensaLix.Utils.Enums;
 using ZensaLix.IRC.Scripting.Classes;
 using ZensaLix.GUI;
 using ZensaLix.Options;
@@ -210,7 +210,7 @@ namespace ZensaLix.IRC.Commands {
             //Returns the users system time
             if (param.Length > 1) {
                 var ctcpMsg = "TIME";
-                var eat = SendMessages.PreSendMsg(server, param[1], ctcpMsg, "/ctcp", AdiIRCAPIv2.Enumerators.MessageType.PRIVMSG, out ctcpMsg);
+                var eat = SendMessages.PreSendMsg(server, param[1], ctcpMsg, "/ctcp", ZensaLix.Plugins.ApiV2.Enumerators.MessageType.PRIVMSG, out ctcpMsg);
                 SendMessages.SendMsg(ctcpMsg, param[1], server.Nick, server, window, Utils.Enums.MessageType.MsgCtcp, quiet, false, false, eat);
             } else {
                 server.SendRaw("TIME", false, true);

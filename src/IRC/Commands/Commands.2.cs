@@ -9,7 +9,7 @@ using ZensaLix.IRC.Scripting.Event;
 using ZensaLix.IRC.Scripting.Group.Menu;
 using ZensaLix.Options;
 using ZensaLix.Utils;
-using ZensaLix.Utils.Enums;
+using static ZensaLix.Utils.Enums;
 using ZensaLix.Utils.RegexExt;
 using System;
 using System.Collections.Generic;

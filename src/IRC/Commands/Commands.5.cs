@@ -10,7 +10,7 @@ using ZensaLix.IRC.Scripting.Classes;
 using ZensaLix.Options;
 using ZensaLix.Plugins;
 using ZensaLix.Utils;
-using ZensaLix.Utils.Enums;
+using static ZensaLix.Utils.Enums;
 using Strings = ZensaLix.Utils.Strings;
 
 namespace ZensaLix.IRC.Commands

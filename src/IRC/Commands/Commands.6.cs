@@ -6,7 +6,7 @@ using ZensaLix.IRC.Core;
 using ZensaLix.IRC.Scripting;
 using ZensaLix.Options;
 using ZensaLix.Utils;
-using ZensaLix.Utils.Enums;
+using static ZensaLix.Utils.Enums;
 using Color = System.Drawing.Color;
 
 namespace ZensaLix.IRC.Commands

@@ -14,9 +14,9 @@ using ZensaLix.IRC.Scripting;
 using ZensaLix.IRC.Sound;
 using ZensaLix.Options;
 using ZensaLix.Utils;
-using ZensaLix.Utils.Enums;
-using AdiIRCAPIv2;
-using AdiIRCAPIv2.Enumerators;
+using static ZensaLix.Utils.Enums;
+using ZensaLix.Plugins.ApiV2;
+using ZensaLix.Plugins.ApiV2.Enumerators;
 
 namespace ZensaLix.IRC.Commands
 {
@@ -397,7 +397,7 @@ namespace ZensaLix.IRC.Commands
 
             // PreSendMsg can rewrite the text through its out parameter; the rewritten text and
             // the returned EatData go to SendMsg.
-            EatData eat = SendMessages.PreSendMsg(formWindow.Server, formWindow.WindowName, text, "/bin2txt", AdiIRCAPIv2.Enumerators.MessageType.PRIVMSG, out text);
+            EatData eat = SendMessages.PreSendMsg(formWindow.Server, formWindow.WindowName, text, "/bin2txt", ZensaLix.Plugins.ApiV2.Enumerators.MessageType.PRIVMSG, out text);
 
             SendMessages.SendMsg(text, formWindow.WindowName, (formWindow.Server != null) ? formWindow.Server.Nick : string.Empty,
                 formWindow.Server, formWindow.Name, Utils.Enums.MessageType.MsgUser, quiet, false, true, eat);
@@ -433,7 +433,7 @@ namespace ZensaLix.IRC.Commands
                 text.Append(Convert.ToString(bytes[i], 2).PadLeft(8, '0'));
 
             message = text.ToString();
-            EatData eat = SendMessages.PreSendMsg(formWindow.Server, formWindow.WindowName, message, "/txt2bin", AdiIRCAPIv2.Enumerators.MessageType.PRIVMSG, out message);
+            EatData eat = SendMessages.PreSendMsg(formWindow.Server, formWindow.WindowName, message, "/txt2bin", ZensaLix.Plugins.ApiV2.Enumerators.MessageType.PRIVMSG, out message);
 
             SendMessages.SendMsg(message, formWindow.WindowName, (formWindow.Server != null) ? formWindow.Server.Nick : string.Empty,
                 formWindow.Server, formWindow.Name, Utils.Enums.MessageType.MsgUser, quiet, false, true, eat);
@@ -721,7 +721,7 @@ namespace ZensaLix.IRC.Commands
 
             string message = "is using AdiIRC v" + Constants.FullVersion + ". Download latest at https://www.chatclient.example";
 
-            EatData eat = SendMessages.PreSendMsg(formWindow.Server, formWindow.WindowName, message, "/advertise", AdiIRCAPIv2.Enumerators.MessageType.PRIVMSG, out message);
+            EatData eat = SendMessages.PreSendMsg(formWindow.Server, formWindow.WindowName, message, "/advertise", ZensaLix.Plugins.ApiV2.Enumerators.MessageType.PRIVMSG, out message);
             // Sent as an emote, so the text reads as an action by the user's nick.
             SendMessages.SendMsg(message, formWindow.WindowName, (formWindow.Server != null) ? formWindow.Server.Nick : string.Empty,
                 formWindow.Server, formWindow.Name, Utils.Enums.MessageType.MsgEmote, quiet, false, true, eat);
@@ -749,7 +749,7 @@ namespace ZensaLix.IRC.Commands
             // as 12.
             string message = Options.Options.BoldiFyText(Language.Lag) + ": " + Convert.ToInt32(server.Lag.TotalMilliseconds).ToString() + " ms";
 
-            EatData eat = SendMessages.PreSendMsg(formWindow.Server, formWindow.WindowName, message, "/lag", AdiIRCAPIv2.Enumerators.MessageType.PRIVMSG, out message);
+            EatData eat = SendMessages.PreSendMsg(formWindow.Server, formWindow.WindowName, message, "/lag", ZensaLix.Plugins.ApiV2.Enumerators.MessageType.PRIVMSG, out message);
             SendMessages.SendMsg(message, formWindow.WindowName, (formWindow.Server != null) ? formWindow.Server.Nick : string.Empty,
                 formWindow.Server, formWindow.Name, Utils.Enums.MessageType.MsgUser, quiet, false, true, eat);
         }

@@ -12,7 +12,7 @@ using ZensaLix.MediaPlayers;
 using ZensaLix.Options;
 using System.Collections.Generic;
 using System.Linq;
-using ZensaLix.Utils.Enums;
+using static ZensaLix.Utils.Enums;
 using EventName = ZensaLix.Utils.Enums.EventName;
 
 namespace ZensaLix.IRC.Commands
@@ -392,7 +392,7 @@ namespace ZensaLix.IRC.Commands
             }
 
             var channels = builder.ToString().TrimEnd(',');
-            var data = SendMessages.PreSendMsg(server, channels, msg, "/ame", AdiIRCAPIv2.Enumerators.MessageType.PRIVMSG, out msg);
+            var data = SendMessages.PreSendMsg(server, channels, msg, "/ame", ZensaLix.Plugins.ApiV2.Enumerators.MessageType.PRIVMSG, out msg);
             SendMessages.SendMsg(msg, channels, server.Nick, server, window, MessageType.MsgEmote, true, false, true, data, null);
         }
 
@@ -430,7 +430,7 @@ namespace ZensaLix.IRC.Commands
             }
 
             var channels = builder.ToString().TrimEnd(',');
-            var data = SendMessages.PreSendMsg(server, channels, msg, "/amsg", AdiIRCAPIv2.Enumerators.MessageType.PRIVMSG, out msg);
+            var data = SendMessages.PreSendMsg(server, channels, msg, "/amsg", ZensaLix.Plugins.ApiV2.Enumerators.MessageType.PRIVMSG, out msg);
             SendMessages.SendMsg(msg, channels, server.Nick, server, window, MessageType.MsgUser, true, false, true, data, null);
         }
 
@@ -503,7 +503,7 @@ namespace ZensaLix.IRC.Commands
             if (!server.StatusMsg.Contains("@"))
                 nick = String.Join(",", ops.ToArray());
 
-            var data = SendMessages.PreSendMsg(server, nick, msg, "/onotice", AdiIRCAPIv2.Enumerators.MessageType.NOTICE, out msg);
+            var data = SendMessages.PreSendMsg(server, nick, msg, "/onotice", ZensaLix.Plugins.ApiV2.Enumerators.MessageType.NOTICE, out msg);
             SendMessages.SendMsg(msg, nick, server.Nick, server, window, MessageType.MsgNotice, true, true, true, data, null);
             if (!quiet)
                 Messages.Insert(string.Empty, string.Empty, "-> Ops " + tmpchan.Name + ":", msg, window, MessageType.MsgNotice, -1, DateTime.UtcNow, EventName.Normal, false);
@@ -571,7 +571,7 @@ namespace ZensaLix.IRC.Commands
             if (!server.StatusMsg.Contains("@"))
                 nick = String.Join(",", ops.ToArray());
 
-            var data = SendMessages.PreSendMsg(server, nick, msg, "/omsg", AdiIRCAPIv2.Enumerators.MessageType.PRIVMSG, out msg);
+            var data = SendMessages.PreSendMsg(server, nick, msg, "/omsg", ZensaLix.Plugins.ApiV2.Enumerators.MessageType.PRIVMSG, out msg);
             SendMessages.SendMsg(msg, nick, server.Nick, server, window, MessageType.MsgUser, true, false, true, data, null);
             if (!quiet)
                 Messages.Insert(string.Empty, string.Empty, String.Format("-> Ops {0}:", tmpchan.Name), msg, window, MessageType.MsgNotice, -1, DateTime.UtcNow, EventName.Normal, false);
@@ -640,7 +640,7 @@ namespace ZensaLix.IRC.Commands
             if (!server.StatusMsg.Contains("+"))
                 nick = String.Join(",", voice.ToArray());
 
-            var data = SendMessages.PreSendMsg(server, nick, msg, "/vnotice", AdiIRCAPIv2.Enumerators.MessageType.NOTICE, out msg);
+            var data = SendMessages.PreSendMsg(server, nick, msg, "/vnotice", ZensaLix.Plugins.ApiV2.Enumerators.MessageType.NOTICE, out msg);
             SendMessages.SendMsg(msg, nick, server.Nick, server, window, MessageType.MsgNotice, true, true, true, data, null);
             if (!quiet)
                 Messages.Insert(string.Empty, string.Empty, "-> Voice " + tmpchan.Name + ":", msg, window, MessageType.MsgNotice, -1, DateTime.UtcNow, EventName.Normal, false);
@@ -705,7 +705,7 @@ namespace ZensaLix.IRC.Commands
             var nick = "+" + tmpchan.Name;
             if (!server.StatusMsg.Contains("+"))
                 nick = String.Join(",", voice.ToArray());
-            var data = SendMessages.PreSendMsg(server, nick, msg, "/vmsg", AdiIRCAPIv2.Enumerators.MessageType.PRIVMSG, out msg);
+            var data = SendMessages.PreSendMsg(server, nick, msg, "/vmsg", ZensaLix.Plugins.ApiV2.Enumerators.MessageType.PRIVMSG, out msg);
             SendMessages.SendMsg(msg, nick, server.Nick, server, window, MessageType.MsgUser, true, false, true, data, null);
             if (!quiet)
                 Messages.Insert(string.Empty, string.Empty, string.Format("-> Voice {0}:", tmpchan.Name), msg, window, MessageType.MsgNotice, -1, DateTime.UtcNow, EventName.Normal, false);

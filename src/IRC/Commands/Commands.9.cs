@@ -6,8 +6,8 @@ using ZensaLix.IRC.Scripting;
 using ZensaLix.MediaPlayers;
 using ZensaLix.Options;
 using ZensaLix.Utils;
-using ZensaLix.Utils.Enums;
-using AdiIRCAPIv2.Enumerators;
+using static ZensaLix.Utils.Enums;
+using ZensaLix.Plugins.ApiV2.Enumerators;
 
 namespace ZensaLix.IRC.Commands {
     internal static partial class Commands {
@@ -41,7 +41,7 @@ namespace ZensaLix.IRC.Commands {
 
             // PreSendMsg can rewrite the text through its out parameter. Its result is passed on
             // to SendMsg as the eat flag.
-            var eat = SendMessages.PreSendMsg(server, param[1], ctcpMsg, "/ctcp", AdiIRCAPIv2.Enumerators.MessageType.NOTICE, out ctcpMsg);
+            var eat = SendMessages.PreSendMsg(server, param[1], ctcpMsg, "/ctcp", ZensaLix.Plugins.ApiV2.Enumerators.MessageType.NOTICE, out ctcpMsg);
 
             SendMessages.SendMsg(ctcpMsg, param[1], param[1], server, window, Utils.Enums.MessageType.MsgCtcp, quiet, false, true, eat);
         }
@@ -99,7 +99,7 @@ namespace ZensaLix.IRC.Commands {
             var inputTokens = MetaIdentifiers.ParseIdentifiers(nowPlaying, false, false, null, 1);
             nowPlaying = Scripting.Scripting.ExecuteIdentifiersWrapper(s, 1, inputTokens);
 
-            var eat = SendMessages.PreSendMsg(win.Server, win.WindowName, nowPlaying, "/np", AdiIRCAPIv2.Enumerators.MessageType.PRIVMSG, out nowPlaying);
+            var eat = SendMessages.PreSendMsg(win.Server, win.WindowName, nowPlaying, "/np", ZensaLix.Plugins.ApiV2.Enumerators.MessageType.PRIVMSG, out nowPlaying);
             // WinampStyle1 sends the line as an action, otherwise it goes as a plain message.
             if (NowPlaying.WinampStyle1) {
                 SendMessages.SendMsg(nowPlaying, win.WindowName, win.Server != null ? win.Server.Nick : string.Empty, win.Server, win.Name, Utils.Enums.MessageType.MsgEmote, quiet, false, true, eat);

@@ -3,7 +3,7 @@ using System.IO;
 using ZensaLix.IRC.Scripting;
 using ZensaLix.Options;
 using ZensaLix.Plugins;
-using ZensaLix.Plugins.PluginControl;
+using static ZensaLix.Plugins.PluginControl;
 using ZensaLix.Utils;
 
 namespace ZensaLix.IRC.Commands

@@ -5,14 +5,14 @@ using ZensaLix.GUI;
 using ZensaLix.IRC.Client;
 using ZensaLix.IRC.Core;
 using ZensaLix.IRC.Core.Channel;
-using ZensaLix.IRC.Core.ModeParser;
+using static ZensaLix.IRC.Core.ModeParser;
 using ZensaLix.IRC.DCC;
 using ZensaLix.IRC.DCC.Emerald;
 using ZensaLix.IRC.Scripting;
 using ZensaLix.IRC.Scripting.Classes;
-using AdiIRCAPIv2.Enumerators;
+using ZensaLix.Plugins.ApiV2.Enumerators;
 using ZensaLix.Utils;
-using ZensaLix.Utils.Enums;
+using static ZensaLix.Utils.Enums;
 using ZensaLix.Options;
 
 namespace ZensaLix.IRC.Commands
@@ -45,7 +45,7 @@ namespace ZensaLix.IRC.Commands
                 }
                 // PreSendMsg may rewrite the text through the out parameter, so it must run before
                 // SendMsg. Its result is passed on as eatMessage.
-                var eatMessage = SendMessages.PreSendMsg(formWindow.Server, formWindow.WindowName, text, "/say", AdiIRCAPIv2.Enumerators.MessageType.PRIVMSG, out text);
+                var eatMessage = SendMessages.PreSendMsg(formWindow.Server, formWindow.WindowName, text, "/say", ZensaLix.Plugins.ApiV2.Enumerators.MessageType.PRIVMSG, out text);
                 // A DCC chat window may have no server, so the nick falls back to an empty string.
                 // The chat object is passed as the last argument so the text goes over DCC.
                 SendMessages.SendMsg(text, formWindow.WindowName, formWindow.Server != null ? formWindow.Server.Nick : string.Empty, formWindow.Server, formWindow.Name, Utils.Enums.MessageType.MsgUser, false, false, true, eatMessage, Dcc.Chats[formWindow.DccId]);
@@ -72,7 +72,7 @@ namespace ZensaLix.IRC.Commands
             }
             // Server is known to be non-null here because of the check above, so Nick is read
             // directly and no DCC chat is passed.
-            var eatMessage1 = SendMessages.PreSendMsg(formWindow.Server, formWindow.WindowName, text, "/say", AdiIRCAPIv2.Enumerators.MessageType.PRIVMSG, out text);
+            var eatMessage1 = SendMessages.PreSendMsg(formWindow.Server, formWindow.WindowName, text, "/say", ZensaLix.Plugins.ApiV2.Enumerators.MessageType.PRIVMSG, out text);
             SendMessages.SendMsg(text, formWindow.WindowName, formWindow.Server.Nick, formWindow.Server, formWindow.Name, Utils.Enums.MessageType.MsgUser, false, false, true, eatMessage1, null);
         }
 

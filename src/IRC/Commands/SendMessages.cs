@@ -11,7 +11,7 @@ using ZensaLix.IRC.DCC;
 using ZensaLix.IRC.Scripting;
 using ZensaLix.Options;
 using ZensaLix.Utils;
-using ZensaLix.Utils.Enums;
+using static ZensaLix.Utils.Enums;
 
 #endregion
 
@@ -28,7 +28,7 @@ namespace ZensaLix.IRC.Commands
         /// produced in text2, and the eat result of v2 is passed into v1. Callers must send text2,
         /// not the original text.
         /// </summary>
-        internal static EatData PreSendMsg(Server server, string target, string text, string command, AdiIRCAPIv2.Enumerators.MessageType messageType, out string text2)
+        internal static EatData PreSendMsg(Server server, string target, string text, string command, ZensaLix.Plugins.ApiV2.Enumerators.MessageType messageType, out string text2)
         {
             var eatData = EatData.EatNone;
             // The target object stays the server for a channel we have no entry for. Non-channel
@@ -273,7 +273,7 @@ namespace ZensaLix.IRC.Commands
 
             if (multi || isUser)
             {
-                var eatData = PreSendMsg(server, target, text, "/msg", AdiIRCAPIv2.Enumerators.MessageType.PRIVMSG, out text);
+                var eatData = PreSendMsg(server, target, text, "/msg", ZensaLix.Plugins.ApiV2.Enumerators.MessageType.PRIVMSG, out text);
                 SendMsg(text, target, "-> *" + target + "*", server, window, MessageType.MsgNotice, quiet, false, true, eatData, null);
                 return;
             }
@@ -282,12 +282,12 @@ namespace ZensaLix.IRC.Commands
             {
                 if (WindowControl.CheckWindow(target + WindowControl.Seperator + server.Name))
                 {                    
-                    var eatData = PreSendMsg(server, target, text, "/msg", AdiIRCAPIv2.Enumerators.MessageType.PRIVMSG, out text);
+                    var eatData = PreSendMsg(server, target, text, "/msg", ZensaLix.Plugins.ApiV2.Enumerators.MessageType.PRIVMSG, out text);
                     SendMsg(text, target, server.Nick, server, target + WindowControl.Seperator + server.Name, MessageType.MsgUser, quiet, false, true, eatData, null);
                     return;
                 }
 
-                var eatData2 = PreSendMsg(server, target, text, "/msg", AdiIRCAPIv2.Enumerators.MessageType.PRIVMSG, out text);
+                var eatData2 = PreSendMsg(server, target, text, "/msg", ZensaLix.Plugins.ApiV2.Enumerators.MessageType.PRIVMSG, out text);
                 SendMsg(text, target, "-> *" + target + "*", server, window, MessageType.MsgNotice, quiet, false, true, eatData2, null);
                 return;
             }
@@ -315,7 +315,7 @@ namespace ZensaLix.IRC.Commands
 
             if (WindowControl.CheckWindow("\u0002" + target + WindowControl.Seperator + server.Name))
             {
-                var eatData = PreSendMsg(server, target, text, "/msg", AdiIRCAPIv2.Enumerators.MessageType.PRIVMSG, out text);
+                var eatData = PreSendMsg(server, target, text, "/msg", ZensaLix.Plugins.ApiV2.Enumerators.MessageType.PRIVMSG, out text);
                 SendMsg(text, target, server.Nick, server,
                         "\u0002" + target + WindowControl.Seperator + server.Name,
                         MessageType.MsgUser, quiet, false, true, eatData, null);
@@ -326,7 +326,7 @@ namespace ZensaLix.IRC.Commands
             if (WindowOptions.OpenWindowOnMsg && !quiet)
             {
                 WindowControl.AddWindow("\u0002" + target, server.Name, string.Empty, true, WindowType.Private, string.Empty);
-                var eatData = PreSendMsg(server, target, text, "/msg", AdiIRCAPIv2.Enumerators.MessageType.PRIVMSG, out text);
+                var eatData = PreSendMsg(server, target, text, "/msg", ZensaLix.Plugins.ApiV2.Enumerators.MessageType.PRIVMSG, out text);
                 SendMsg(text, target, server.Nick, server,
                         "\u0002" + target + WindowControl.Seperator + server.Name,
                         MessageType.MsgUser, false, false, true, eatData, null);
@@ -334,7 +334,7 @@ namespace ZensaLix.IRC.Commands
                 WindowControl.SetSelectedWindow("\u0002" + param[1] + WindowControl.Seperator + server.Name);
                 return;
             }
-            var eatData3 = PreSendMsg(server, target, text, "/msg", AdiIRCAPIv2.Enumerators.MessageType.PRIVMSG, out text);
+            var eatData3 = PreSendMsg(server, target, text, "/msg", ZensaLix.Plugins.ApiV2.Enumerators.MessageType.PRIVMSG, out text);
             SendMsg(text, target, "-> *" + target + "*", server, window, MessageType.MsgNotice, quiet, false, true, eatData3, null);
         }
 
@@ -459,7 +459,7 @@ namespace ZensaLix.IRC.Commands
                     Scripting.Scripting.ShowScriptError(script, param[1] + ": " + Language.NotConnectedToAServer, line);
                     return;
                 }
-                var eatData = PreSendMsg(server, target, text, "/msg", AdiIRCAPIv2.Enumerators.MessageType.PRIVMSG, out text);
+                var eatData = PreSendMsg(server, target, text, "/msg", ZensaLix.Plugins.ApiV2.Enumerators.MessageType.PRIVMSG, out text);
                 // Multi-target text is shown in the current window instead of opening one window
                 // per target.
                 SendMsg(text, target, server.Nick, server, multi ? window : windowTarget, multi ? MessageType.MsgNotice : MessageType.MsgUser, quiet, false, true, eatData, null);
@@ -491,14 +491,14 @@ namespace ZensaLix.IRC.Commands
             {
                 case WindowType.Channel:
                     {
-                        var eatData = PreSendMsg(server, fwindow.WindowName, text, "/say", AdiIRCAPIv2.Enumerators.MessageType.PRIVMSG, out text);
+                        var eatData = PreSendMsg(server, fwindow.WindowName, text, "/say", ZensaLix.Plugins.ApiV2.Enumerators.MessageType.PRIVMSG, out text);
                         SendMsg(text, fwindow.WindowName, server.Nick, server, window,
                             MessageType.MsgUser, quiet, false, true, eatData, null);
                         break;
                     }
                 case WindowType.Private:
                     {
-                        var eatData = PreSendMsg(server, fwindow.WindowName, text, "/say", AdiIRCAPIv2.Enumerators.MessageType.PRIVMSG, out text);
+                        var eatData = PreSendMsg(server, fwindow.WindowName, text, "/say", ZensaLix.Plugins.ApiV2.Enumerators.MessageType.PRIVMSG, out text);
                         SendMsg(text, fwindow.WindowName, server.Nick, server, window,
                             MessageType.MsgUser, quiet, false, true, eatData, null);
                         break;
@@ -509,7 +509,7 @@ namespace ZensaLix.IRC.Commands
                         {
                             // The DCC path uses the window's own server, which may differ from the
                             // server argument.
-                            var eatData = PreSendMsg(fwindow.Server, fwindow.WindowName, text, "/say", AdiIRCAPIv2.Enumerators.MessageType.PRIVMSG, out text);
+                            var eatData = PreSendMsg(fwindow.Server, fwindow.WindowName, text, "/say", ZensaLix.Plugins.ApiV2.Enumerators.MessageType.PRIVMSG, out text);
                             SendMsg(text, fwindow.WindowName,
                                     fwindow.Server != null ? fwindow.Server.Nick : string.Empty,
                                     fwindow.Server, fwindow.Name,
@@ -553,7 +553,7 @@ namespace ZensaLix.IRC.Commands
             {
                 if (Dcc.Chats.ContainsKey(fwindow.DccId) && Dcc.Chats[fwindow.DccId].IsConnected)
                 {
-                    var eatData = PreSendMsg(fwindow.Server, fwindow.WindowName, text, "/me", AdiIRCAPIv2.Enumerators.MessageType.PRIVMSG, out text);
+                    var eatData = PreSendMsg(fwindow.Server, fwindow.WindowName, text, "/me", ZensaLix.Plugins.ApiV2.Enumerators.MessageType.PRIVMSG, out text);
                     SendMsg(text, fwindow.WindowName,
                             fwindow.Server != null ? fwindow.Server.Nick : string.Empty,
                             fwindow.Server, fwindow.Name,
@@ -567,7 +567,7 @@ namespace ZensaLix.IRC.Commands
             }
             {
                 // The plugin hook gets the window's server, but the send uses the server argument.
-                var eatData = PreSendMsg(fwindow.Server, fwindow.WindowName, text, "/me", AdiIRCAPIv2.Enumerators.MessageType.PRIVMSG, out text);
+                var eatData = PreSendMsg(fwindow.Server, fwindow.WindowName, text, "/me", ZensaLix.Plugins.ApiV2.Enumerators.MessageType.PRIVMSG, out text);
                 SendMsg(text, fwindow.WindowName, server.Nick, server, fwindow.Name, MessageType.MsgEmote,
                     quiet, false, true, eatData, null);
             }
@@ -607,7 +607,7 @@ namespace ZensaLix.IRC.Commands
             // window.
             if (multi || isUser)
             {
-                var eatData = PreSendMsg(server, target, text, "/describe", AdiIRCAPIv2.Enumerators.MessageType.PRIVMSG, out text);
+                var eatData = PreSendMsg(server, target, text, "/describe", ZensaLix.Plugins.ApiV2.Enumerators.MessageType.PRIVMSG, out text);
                 SendMsg(text, target, target, server, window, MessageType.MsgEmote, quiet, false, false, eatData, null);
                 return;
             }
@@ -624,7 +624,7 @@ namespace ZensaLix.IRC.Commands
                 {
                     if (Dcc.Chats.ContainsKey(fwindow.DccId) && Dcc.Chats[fwindow.DccId].IsConnected)
                     {
-                        var eatData = PreSendMsg(fwindow.Server, fwindow.WindowName, text, "/describe", AdiIRCAPIv2.Enumerators.MessageType.PRIVMSG, out text);
+                        var eatData = PreSendMsg(fwindow.Server, fwindow.WindowName, text, "/describe", ZensaLix.Plugins.ApiV2.Enumerators.MessageType.PRIVMSG, out text);
                         SendMsg(text, fwindow.WindowName,
                                 fwindow.Server != null ? fwindow.Server.Nick : string.Empty,
                                 fwindow.Server, fwindow.Name,
@@ -666,7 +666,7 @@ namespace ZensaLix.IRC.Commands
                     openWin = false;
                 }
             }
-            var eatData2 = PreSendMsg(server, target, text, "/describe", AdiIRCAPIv2.Enumerators.MessageType.PRIVMSG, out text);
+            var eatData2 = PreSendMsg(server, target, text, "/describe", ZensaLix.Plugins.ApiV2.Enumerators.MessageType.PRIVMSG, out text);
             SendMsg(text, target, nick, server, shown, MessageType.MsgEmote, quiet, false, openWin, eatData2, null);
         }
 
@@ -691,7 +691,7 @@ namespace ZensaLix.IRC.Commands
             }
             // notice is true, so SendMsg adds one to the prefix length and sends NOTICE instead of
             // PRIVMSG.
-            var eatData = PreSendMsg(server, target, text, "/notice", AdiIRCAPIv2.Enumerators.MessageType.NOTICE, out text);
+            var eatData = PreSendMsg(server, target, text, "/notice", ZensaLix.Plugins.ApiV2.Enumerators.MessageType.NOTICE, out text);
             // Shown as "-> -target-" in the current window, whatever the target type.
             SendMsg(text, target, string.Format("-> -{0}-", param[1]), server, window, MessageType.MsgNotice,
                 quiet, true, true, eatData, null);

@@ -5,7 +5,7 @@ using ZensaLix.IRC.Core.IRCv3.Sasl;
 using ZensaLix.IRC.Scripting.Classes;
 using ZensaLix.Options;
 using ZensaLix.Utils;
-using ZensaLix.Utils.Enums;
+using static ZensaLix.Utils.Enums;
 using System;
 using System.Net;
 using System.Text;

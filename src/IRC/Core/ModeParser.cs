@@ -2,10 +2,10 @@ using System;
 using System.Collections.Generic;
 using ZensaLix.IRC.Client.Events;
 using ZensaLix.IRC.Core.Channel;
-using ZensaLix.Plugins.PluginControl;
+using static ZensaLix.Plugins.PluginControl;
 using ZensaLix.Plugins.InterfacesV2;
 using ZensaLix.Utils;
-using ZensaLix.Utils.Enums;
+using static ZensaLix.Utils.Enums;
 using System.Linq;
 using ZensaLix.IRC.Core.IRCv3;
 

@@ -6,7 +6,7 @@ using ZensaLix.Options;
 using ZensaLix.Options.Networks;
 using ZensaLix.Utils;
 using System.Windows.Forms;
-using ZensaLix.Utils.Enums;
+using static ZensaLix.Utils.Enums;
 using ZensaLix.GUI;
 using ZensaLix.IRC.Scripting;
 using ZensaLix.IRC.Core.Channel;
@@ -57,12 +57,12 @@ namespace ZensaLix.IRC.Core
         /// Looked up by window name on every read. Null when there is no window or it is not an
         /// IServer.
         /// </summary>
-        internal AdiIRCAPIv2.Interfaces.IServer ServerWrapperv2
+        internal ZensaLix.Plugins.ApiV2.Interfaces.IServer ServerWrapperv2
         {
             get
             {
                 FormWindow oFormWindow = WindowControl.GetFormWindow(name);
-                return oFormWindow != null ? oFormWindow.WindowWrapperv2 as AdiIRCAPIv2.Interfaces.IServer : null;
+                return oFormWindow != null ? oFormWindow.WindowWrapperv2 as ZensaLix.Plugins.ApiV2.Interfaces.IServer : null;
             }
         }
 

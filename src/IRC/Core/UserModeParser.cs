@@ -1,4 +1,4 @@
-using ZensaLix.Plugins.PluginControl;
+using static ZensaLix.Plugins.PluginControl;
 using ZensaLix.Plugins.InterfacesV2;
 using ZensaLix.IRC.Core.Channel;
 

@@ -18,7 +18,7 @@ using AdiIRC.MainWindow.Forms.Addressbook;
 using AdiIRC.MainWindow.Forms.Channellist;
 using ZensaLix.Options;
 using ZensaLix.Utils;
-using ZensaLix.Utils.Enums;
+using static ZensaLix.Utils.Enums;
 
 #endregion
 

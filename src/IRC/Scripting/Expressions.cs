@@ -7,7 +7,7 @@ using ZensaLix.IRC.Core.Channel;
 using ZensaLix.IRC.Scripting.Internal;
 using ZensaLix.Options;
 using ZensaLix.Utils;
-using ZensaLix.Utils.Enums;
+using static ZensaLix.Utils.Enums;
 using ZensaLix.Utils.RegexExt;
 
 namespace ZensaLix.IRC.Scripting

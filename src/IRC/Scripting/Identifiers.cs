@@ -13,7 +13,7 @@ using ZensaLix.IRC.Scripting.Classes;
 using ZensaLix.MediaPlayers;
 using ZensaLix.Options;
 using ZensaLix.Utils;
-using ZensaLix.Utils.Enums;
+using static ZensaLix.Utils.Enums;
 using Sysinfo = ZensaLix.Utils.Sysinfo;
 
 namespace ZensaLix.IRC.Scripting {

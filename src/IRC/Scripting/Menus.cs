@@ -8,7 +8,7 @@ using System.Text.RegularExpressions;
 using System.Windows.Forms;
 using ZensaLix.Options;
 using ZensaLix.Utils;
-using AdiIRCAPIv2;
+using ZensaLix.Plugins.ApiV2;
 using ZensaLix.GUI;
 using ZensaLix.GUI.Controls;
 using ZensaLix.GUI.Docking;
@@ -17,8 +17,8 @@ using ZensaLix.IRC.Core;
 using ZensaLix.IRC.Core.Channel;
 using ZensaLix.IRC.Core.Client;
 using ZensaLix.Plugins;
-using AdiIRC.Properties;
-using ZensaLix.Utils.Enums;
+using ZensaLix.Properties;
+using static ZensaLix.Utils.Enums;
 using ZensaLix.Utils.RegexExt;
 
 namespace ZensaLix.IRC.Scripting
@@ -736,7 +736,7 @@ namespace ZensaLix.IRC.Scripting
                 items.AddRange(menus);
                 // The reply is checked after the items are added, so a nonzero reply clears the
                 // whole collection, including entries it held before.
-                if ((int)PluginControl.PluginHostv2.SendMenu(formWindow.WindowWrapperv2, AdiIRCAPIv2.Enumerators.MenuType.System, AdiIRCAPIv2.Enumerators.MenuContext.Window, string.Empty, items, EatData.EatNone) != 0)
+                if ((int)PluginControl.PluginHostv2.SendMenu(formWindow.WindowWrapperv2, ZensaLix.Plugins.ApiV2.Enumerators.MenuType.System, ZensaLix.Plugins.ApiV2.Enumerators.MenuContext.Window, string.Empty, items, EatData.EatNone) != 0)
                 {
                     items.Clear();
                 }
@@ -2190,7 +2190,7 @@ namespace ZensaLix.IRC.Scripting
             rcloseItem.Click += WindowControl.ParseDockMenu;
             menuItems.Add(rcloseItem);
             items.AddRange(menuItems.ToArray());
-            if ((int)PluginControl.PluginHostv2.SendMenu(formWindow.WindowWrapperv2, AdiIRCAPIv2.Enumerators.MenuType.System, AdiIRCAPIv2.Enumerators.MenuContext.Window, string.Empty, items, EatData.EatNone) != 0)
+            if ((int)PluginControl.PluginHostv2.SendMenu(formWindow.WindowWrapperv2, ZensaLix.Plugins.ApiV2.Enumerators.MenuType.System, ZensaLix.Plugins.ApiV2.Enumerators.MenuContext.Window, string.Empty, items, EatData.EatNone) != 0)
             {
                 items.Clear();
             }

@@ -11,13 +11,13 @@ using ZensaLix.IRC.Client;
 using ZensaLix.IRC.Commands;
 using ZensaLix.IRC.Core;
 using ZensaLix.IRC.Core.Channel;
-using ZensaLix.IRC.Core.ModeParser;
+using static ZensaLix.IRC.Core.ModeParser;
 using ZensaLix.Options;
-using ZensaLix.Plugins.PluginControl;
+using static ZensaLix.Plugins.PluginControl;
 using ZensaLix.Utils;
-using ZensaLix.Utils.Enums;
+using static ZensaLix.Utils.Enums;
 using ZensaLix.Utils.RegexExt;
-using AdiIRCAPIv2.Enumerators;
+using ZensaLix.Plugins.ApiV2.Enumerators;
 
 namespace ZensaLix.IRC.Scripting
 {
@@ -1268,7 +1268,7 @@ namespace ZensaLix.IRC.Scripting
 
             // The casts rely on OnMenuType and OnMenuContext sharing values with the v2 MenuType
             // and MenuContext enums.
-            return PluginHostv2.SendMenu(f != null ? f.WindowWrapperv2 : null, (AdiIRCAPIv2.Enumerators.MenuType)menuType,
+            return PluginHostv2.SendMenu(f != null ? f.WindowWrapperv2 : null, (ZensaLix.Plugins.ApiV2.Enumerators.MenuType)menuType,
                 (MenuContext)menuContext, message.Length != 0 ? message[0] : string.Empty,
                 orgToolStripItemCollection, EatData.EatNone) == EatData.EatNone;
         }

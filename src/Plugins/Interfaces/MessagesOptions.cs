@@ -1,5 +1,5 @@
 using ZensaLix.IRC.Client;
-using AdiIRCAPI;
+using ZensaLix.Plugins.Api;
 
 namespace ZensaLix.Plugins.Interfaces
 {

@@ -12,14 +12,14 @@ using ZensaLix.IRC.Scripting;
 using ZensaLix.IRC.Scripting.Classes;
 using ZensaLix.Options;
 using ZensaLix.Utils;
-using ZensaLix.Utils.Enums;
-using AdiIRCAPI;
+using static ZensaLix.Utils.Enums;
+using ZensaLix.Plugins.Api;
 using EatData = ZensaLix.Utils.Enums.EatData;
 
 namespace ZensaLix.Plugins.Interfaces
 {
     /// <summary>
-    /// Implements the AdiIRCAPI.IPluginHost that is passed to AdiIRCAPI plugins
+    /// Implements the ZensaLix.Plugins.Api.IPluginHost that is passed to AdiIRCAPI plugins
     /// </summary>
     internal sealed class PluginHost : IPluginHost
     {
@@ -54,7 +54,7 @@ namespace ZensaLix.Plugins.Interfaces
         private delegate T Func<T>();
 
         ///<inheritdoc/>
-        public event AdiIRCAPI.Menu OnMenu;
+        public event ZensaLix.Plugins.Api.Menu OnMenu;
 
         ///<inheritdoc/>
         public event Connect OnConnect;
@@ -90,7 +90,7 @@ namespace ZensaLix.Plugins.Interfaces
         public event UserPart OnUserPart;
 
         ///<inheritdoc/>
-        public event AdiIRCAPI.Message OnMessage;
+        public event ZensaLix.Plugins.Api.Message OnMessage;
 
         ///<inheritdoc/>
         public event PrivateMessage OnPrivateMessage;
@@ -655,13 +655,13 @@ namespace ZensaLix.Plugins.Interfaces
         /// value across handlers is kept, so a handler can raise the state but never lower it, and
         /// each handler sees the state accumulated so far. If a handler throws, the remaining
         /// handlers are skipped and the value reached up to that point is still returned. The casts
-        /// between the internal EatData and AdiIRCAPI.EatData rely on both enums having the same
+        /// between the internal EatData and ZensaLix.Plugins.Api.EatData rely on both enums having the same
         /// numeric values.
         /// </summary>
         internal EatData SendUserNotice(IServer server, IUser user, string notice, EatData eatData)
         {
             if (this.OnUserNotice == null) return eatData;
-            var eatState = (AdiIRCAPI.EatData)eatData;
+            var eatState = (ZensaLix.Plugins.Api.EatData)eatData;
             try
             {
                 var delList = this.OnUserNotice.GetInvocationList();
@@ -669,7 +669,7 @@ namespace ZensaLix.Plugins.Interfaces
                 {
                     var args = new object[] { server, user, notice, eatState };
                     del.DynamicInvoke(args);
-                    var newEatState = (AdiIRCAPI.EatData)args[3];
+                    var newEatState = (ZensaLix.Plugins.Api.EatData)args[3];
                     if (eatState < newEatState)
                         eatState = newEatState;
                 }
@@ -684,7 +684,7 @@ namespace ZensaLix.Plugins.Interfaces
         internal EatData SendChannelNotice(IServer server, IChannel channel, IUser user, string notice, EatData eatData)
         {
             if (this.OnChannelNotice == null) return eatData;
-            var eatState = (AdiIRCAPI.EatData)eatData;
+            var eatState = (ZensaLix.Plugins.Api.EatData)eatData;
             try
             {
                 var delList = this.OnChannelNotice.GetInvocationList();
@@ -692,7 +692,7 @@ namespace ZensaLix.Plugins.Interfaces
                 {
                     var args = new object[] { server, channel, user, notice, eatState };
                     del.DynamicInvoke(args);
-                    var newEatState = (AdiIRCAPI.EatData)args[4];
+                    var newEatState = (ZensaLix.Plugins.Api.EatData)args[4];
                     if (eatState < newEatState)
                         eatState = newEatState;
                 }
@@ -707,7 +707,7 @@ namespace ZensaLix.Plugins.Interfaces
         internal EatData SendServerNotice(IServer server, string notice, EatData eatData)
         {
             if (this.OnServerNotice == null) return eatData;
-            var eatState = (AdiIRCAPI.EatData)eatData;
+            var eatState = (ZensaLix.Plugins.Api.EatData)eatData;
             try
             {
                 var delList = this.OnServerNotice.GetInvocationList();
@@ -715,7 +715,7 @@ namespace ZensaLix.Plugins.Interfaces
                 {
                     var args = new object[] { server, notice, eatState };
                     del.DynamicInvoke(args);
-                    var newEatState = (AdiIRCAPI.EatData)args[2];
+                    var newEatState = (ZensaLix.Plugins.Api.EatData)args[2];
                     if (eatState < newEatState)
                         eatState = newEatState;
                 }
@@ -730,7 +730,7 @@ namespace ZensaLix.Plugins.Interfaces
         internal EatData SendPart(IServer server, IChannel channel, IUser user, string partMessage, EatData eatData)
         {
             if (this.OnPart == null) return eatData;
-            var eatState = (AdiIRCAPI.EatData)eatData;
+            var eatState = (ZensaLix.Plugins.Api.EatData)eatData;
             try
             {
                 var delList = this.OnPart.GetInvocationList();
@@ -738,7 +738,7 @@ namespace ZensaLix.Plugins.Interfaces
                 {
                     var args = new object[] { server, channel, user, partMessage, eatState };
                     del.DynamicInvoke(args);
-                    var newEatState = (AdiIRCAPI.EatData)args[4];
+                    var newEatState = (ZensaLix.Plugins.Api.EatData)args[4];
                     if (eatState < newEatState)
                         eatState = newEatState;
                 }
@@ -753,7 +753,7 @@ namespace ZensaLix.Plugins.Interfaces
         internal EatData SendUserPart(IServer server, IChannel channel, string partMessage, EatData eatData)
         {
             if (this.OnUserPart == null) return eatData;
-            var eatState = (AdiIRCAPI.EatData)eatData;
+            var eatState = (ZensaLix.Plugins.Api.EatData)eatData;
             try
             {
                 var delList = this.OnUserPart.GetInvocationList();
@@ -761,7 +761,7 @@ namespace ZensaLix.Plugins.Interfaces
                 {
                     var args = new object[] { server, channel, partMessage, eatState };
                     del.DynamicInvoke(args);
-                    var newEatState = (AdiIRCAPI.EatData)args[3];
+                    var newEatState = (ZensaLix.Plugins.Api.EatData)args[3];
                     if (eatState < newEatState)
                         eatState = newEatState;
                 }
@@ -776,7 +776,7 @@ namespace ZensaLix.Plugins.Interfaces
         internal EatData SendMessage(IServer server, IChannel channel, IUser user, string message, EatData eatData)
         {
             if (this.OnMessage == null) return eatData;
-            var eatState = (AdiIRCAPI.EatData)eatData;
+            var eatState = (ZensaLix.Plugins.Api.EatData)eatData;
             try
             {
                 var delList = this.OnMessage.GetInvocationList();
@@ -784,7 +784,7 @@ namespace ZensaLix.Plugins.Interfaces
                 {
                     var args = new object[] { server, channel, user, message, eatState };
                     del.DynamicInvoke(args);
-                    var newEatState = (AdiIRCAPI.EatData)args[4];
+                    var newEatState = (ZensaLix.Plugins.Api.EatData)args[4];
                     if (eatState < newEatState)
                         eatState = newEatState;
                 }
@@ -799,7 +799,7 @@ namespace ZensaLix.Plugins.Interfaces
         internal EatData SendPrivMessage(IServer server, IUser user, string message, EatData eatData)
         {
             if (this.OnPrivateMessage == null) return eatData;
-            var eatState = (AdiIRCAPI.EatData)eatData;
+            var eatState = (ZensaLix.Plugins.Api.EatData)eatData;
             try
             {
                 var delList = this.OnPrivateMessage.GetInvocationList();
@@ -807,7 +807,7 @@ namespace ZensaLix.Plugins.Interfaces
                 {
                     var args = new object[] { server, user, message, eatState };
                     del.DynamicInvoke(args);
-                    var newEatState = (AdiIRCAPI.EatData)args[3];
+                    var newEatState = (ZensaLix.Plugins.Api.EatData)args[3];
                     if (eatState < newEatState)
                         eatState = newEatState;
                 }
@@ -822,7 +822,7 @@ namespace ZensaLix.Plugins.Interfaces
         internal EatData SendUserMessage(IServer server, object window, string message, EatData eatData)
         {
             if (this.OnUserMessage == null) return eatData;
-            var eatState = (AdiIRCAPI.EatData)eatData;
+            var eatState = (ZensaLix.Plugins.Api.EatData)eatData;
             try
             {
                 var delList = this.OnUserMessage.GetInvocationList();
@@ -830,7 +830,7 @@ namespace ZensaLix.Plugins.Interfaces
                 {
                     var args = new object[] { server, window, message, eatState };
                     del.DynamicInvoke(args);
-                    var newEatState = (AdiIRCAPI.EatData)args[3];
+                    var newEatState = (ZensaLix.Plugins.Api.EatData)args[3];
                     if (eatState < newEatState)
                         eatState = newEatState;
                 }
@@ -845,7 +845,7 @@ namespace ZensaLix.Plugins.Interfaces
         internal EatData SendMode(IServer server, IChannel channel, IUser user, string mode, EatData eatData)
         {
             if (this.OnMode == null) return eatData;
-            var eatState = (AdiIRCAPI.EatData)eatData;
+            var eatState = (ZensaLix.Plugins.Api.EatData)eatData;
             try
             {
                 var delList = this.OnMode.GetInvocationList();
@@ -853,7 +853,7 @@ namespace ZensaLix.Plugins.Interfaces
                 {
                     var args = new object[] { server, channel, user, mode, eatState };
                     del.DynamicInvoke(args);
-                    var newEatState = (AdiIRCAPI.EatData)args[4];
+                    var newEatState = (ZensaLix.Plugins.Api.EatData)args[4];
                     if (eatState < newEatState)
                         eatState = newEatState;
                 }
@@ -868,7 +868,7 @@ namespace ZensaLix.Plugins.Interfaces
         internal EatData SendUserMode(IServer server, string mode, EatData eatData)
         {
             if (this.OnUserMode == null) return eatData;
-            var eatState = (AdiIRCAPI.EatData)eatData;
+            var eatState = (ZensaLix.Plugins.Api.EatData)eatData;
             try
             {
                 var delList = this.OnUserMode.GetInvocationList();
@@ -876,7 +876,7 @@ namespace ZensaLix.Plugins.Interfaces
                 {
                     var args = new object[] { server, mode, eatState };
                     del.DynamicInvoke(args);
-                    var newEatState = (AdiIRCAPI.EatData)args[2];
+                    var newEatState = (ZensaLix.Plugins.Api.EatData)args[2];
                     if (eatState < newEatState)
                         eatState = newEatState;
                 }
@@ -891,7 +891,7 @@ namespace ZensaLix.Plugins.Interfaces
         internal EatData SendInvite(IServer server, IChannel channel, IUser user, EatData eatData)
         {
             if (this.OnInvite == null) return eatData;
-            var eatState = (AdiIRCAPI.EatData)eatData;
+            var eatState = (ZensaLix.Plugins.Api.EatData)eatData;
             try
             {
                 var delList = this.OnInvite.GetInvocationList();
@@ -899,7 +899,7 @@ namespace ZensaLix.Plugins.Interfaces
                 {
                     var args = new object[] { server, channel, user, eatState };
                     del.DynamicInvoke(args);
-                    var newEatState = (AdiIRCAPI.EatData)args[3];
+                    var newEatState = (ZensaLix.Plugins.Api.EatData)args[3];
                     if (eatState < newEatState)
                         eatState = newEatState;
                 }
@@ -914,7 +914,7 @@ namespace ZensaLix.Plugins.Interfaces
         internal EatData SendUserInvite(IServer server, IChannel channel, IUser user, EatData eatData)
         {
             if (this.OnUserInvite == null) return eatData;
-            var eatState = (AdiIRCAPI.EatData)eatData;
+            var eatState = (ZensaLix.Plugins.Api.EatData)eatData;
             try
             {
                 var delList = this.OnUserInvite.GetInvocationList();
@@ -922,7 +922,7 @@ namespace ZensaLix.Plugins.Interfaces
                 {
                     var args = new object[] { server, channel, user, eatState };
                     del.DynamicInvoke(args);
-                    var newEatState = (AdiIRCAPI.EatData)args[3];
+                    var newEatState = (ZensaLix.Plugins.Api.EatData)args[3];
                     if (eatState < newEatState)
                         eatState = newEatState;
                 }
@@ -937,7 +937,7 @@ namespace ZensaLix.Plugins.Interfaces
         internal EatData SendQuit(IServer server, IUser user, string quitMessage, EatData eatData)
         {
             if (this.OnQuit == null) return eatData;
-            var eatState = (AdiIRCAPI.EatData)eatData;
+            var eatState = (ZensaLix.Plugins.Api.EatData)eatData;
             try
             {
                 var delList = this.OnQuit.GetInvocationList();
@@ -945,7 +945,7 @@ namespace ZensaLix.Plugins.Interfaces
                 {
                     var args = new object[] { server, user, quitMessage, eatState };
                     del.DynamicInvoke(args);
-                    var newEatState = (AdiIRCAPI.EatData)args[3];
+                    var newEatState = (ZensaLix.Plugins.Api.EatData)args[3];
                     if (eatState < newEatState)
                         eatState = newEatState;
                 }
@@ -960,7 +960,7 @@ namespace ZensaLix.Plugins.Interfaces
         internal EatData SendUserQuit(IServer server, string quitMessage, EatData eatData)
         {
             if (this.OnUserQuit == null) return eatData;
-            var eatState = (AdiIRCAPI.EatData)eatData;
+            var eatState = (ZensaLix.Plugins.Api.EatData)eatData;
             try
             {
                 var delList = this.OnUserQuit.GetInvocationList();
@@ -968,7 +968,7 @@ namespace ZensaLix.Plugins.Interfaces
                 {
                     var args = new object[] { server, quitMessage, eatState };
                     del.DynamicInvoke(args);
-                    var newEatState = (AdiIRCAPI.EatData)args[2];
+                    var newEatState = (ZensaLix.Plugins.Api.EatData)args[2];
                     if (eatState < newEatState)
                         eatState = newEatState;
                 }
@@ -983,7 +983,7 @@ namespace ZensaLix.Plugins.Interfaces
         internal EatData SendNick(IServer server, IUser user, string newNick, EatData eatData)
         {
             if (this.OnNick == null) return eatData;
-            var eatState = (AdiIRCAPI.EatData)eatData;
+            var eatState = (ZensaLix.Plugins.Api.EatData)eatData;
             try
             {
                 var delList = this.OnNick.GetInvocationList();
@@ -991,7 +991,7 @@ namespace ZensaLix.Plugins.Interfaces
                 {
                     var args = new object[] { server, user, newNick, eatState };
                     del.DynamicInvoke(args);
-                    var newEatState = (AdiIRCAPI.EatData)args[3];
+                    var newEatState = (ZensaLix.Plugins.Api.EatData)args[3];
                     if (eatState < newEatState)
                         eatState = newEatState;
                 }
@@ -1006,7 +1006,7 @@ namespace ZensaLix.Plugins.Interfaces
         internal EatData SendUserNick(IServer server, string newNick, EatData eatData)
         {
             if (this.OnUserNick == null) return eatData;
-            var eatState = (AdiIRCAPI.EatData)eatData;
+            var eatState = (ZensaLix.Plugins.Api.EatData)eatData;
             try
             {
                 var delList = this.OnUserNick.GetInvocationList();
@@ -1014,7 +1014,7 @@ namespace ZensaLix.Plugins.Interfaces
                 {
                     var args = new object[] { server, newNick, eatState };
                     del.DynamicInvoke(args);
-                    var newEatState = (AdiIRCAPI.EatData)args[2];
+                    var newEatState = (ZensaLix.Plugins.Api.EatData)args[2];
                     if (eatState < newEatState)
                         eatState = newEatState;
                 }
@@ -1029,7 +1029,7 @@ namespace ZensaLix.Plugins.Interfaces
         internal EatData SendTopic(IServer server, IChannel channel, IUser user, string newTopic, EatData eatData)
         {
             if (this.OnTopic == null) return eatData;
-            var eatState = (AdiIRCAPI.EatData)eatData;
+            var eatState = (ZensaLix.Plugins.Api.EatData)eatData;
             try
             {
                 var delList = this.OnTopic.GetInvocationList();
@@ -1037,7 +1037,7 @@ namespace ZensaLix.Plugins.Interfaces
                 {
                     var args = new object[] {server, channel, user, newTopic, eatState};
                     del.DynamicInvoke(args);
-                    var newEatState = (AdiIRCAPI.EatData) args[4];
+                    var newEatState = (ZensaLix.Plugins.Api.EatData) args[4];
                     if (eatState < newEatState)
                         eatState = newEatState;
                 }
@@ -1052,7 +1052,7 @@ namespace ZensaLix.Plugins.Interfaces
         internal EatData SendKick(IServer server, IChannel channel, IUser user, IUser fromUser, string kickReason, EatData eatData)
         {
             if (this.OnKick == null) return eatData;
-            var eatState = (AdiIRCAPI.EatData)eatData;
+            var eatState = (ZensaLix.Plugins.Api.EatData)eatData;
             try
             {
                 var delList = this.OnKick.GetInvocationList();
@@ -1060,7 +1060,7 @@ namespace ZensaLix.Plugins.Interfaces
                 {
                     var args = new object[] { server, channel, user,fromUser, kickReason, eatState };
                     del.DynamicInvoke(args);
-                    var newEatState = (AdiIRCAPI.EatData)args[5];
+                    var newEatState = (ZensaLix.Plugins.Api.EatData)args[5];
                     if (eatState < newEatState)
                         eatState = newEatState;
                 }
@@ -1075,7 +1075,7 @@ namespace ZensaLix.Plugins.Interfaces
         internal EatData SendUserKick(IServer server, IChannel channel, IUser fromUser, string kickReason, EatData eatData)
         {
             if (this.OnUserKick == null) return eatData;
-            var eatState = (AdiIRCAPI.EatData)eatData;
+            var eatState = (ZensaLix.Plugins.Api.EatData)eatData;
             try
             {
                 var delList = this.OnUserKick.GetInvocationList();
@@ -1083,7 +1083,7 @@ namespace ZensaLix.Plugins.Interfaces
                 {
                     var args = new object[] { server, channel, fromUser, kickReason, eatState };
                     del.DynamicInvoke(args);
-                    var newEatState = (AdiIRCAPI.EatData)args[4];
+                    var newEatState = (ZensaLix.Plugins.Api.EatData)args[4];
                     if (eatState < newEatState)
                         eatState = newEatState;
                 }
@@ -1098,7 +1098,7 @@ namespace ZensaLix.Plugins.Interfaces
         internal EatData SendJoin(IServer server, IChannel channel, IUser user, EatData eatData)
         {
             if (this.OnJoin == null) return eatData;
-            var eatState = (AdiIRCAPI.EatData)eatData;
+            var eatState = (ZensaLix.Plugins.Api.EatData)eatData;
             try
             {
                 var delList = this.OnJoin.GetInvocationList();
@@ -1106,7 +1106,7 @@ namespace ZensaLix.Plugins.Interfaces
                 {
                     var args = new object[] { server, channel, user, eatState };
                     del.DynamicInvoke(args);
-                    var newEatState = (AdiIRCAPI.EatData)args[3];
+                    var newEatState = (ZensaLix.Plugins.Api.EatData)args[3];
                     if (eatState < newEatState)
                         eatState = newEatState;
                 }
@@ -1121,7 +1121,7 @@ namespace ZensaLix.Plugins.Interfaces
         internal EatData SendUserJoin(IServer server, IChannel channel, EatData eatData)
         {
             if (this.OnUserJoin == null) return eatData;
-            var eatState = (AdiIRCAPI.EatData)eatData;
+            var eatState = (ZensaLix.Plugins.Api.EatData)eatData;
             try
             {
                 var delList = this.OnUserJoin.GetInvocationList();
@@ -1129,7 +1129,7 @@ namespace ZensaLix.Plugins.Interfaces
                 {
                     var args = new object[] { server, channel, eatState };
                     del.DynamicInvoke(args);
-                    var newEatState = (AdiIRCAPI.EatData)args[2];
+                    var newEatState = (ZensaLix.Plugins.Api.EatData)args[2];
                     if (eatState < newEatState)
                         eatState = newEatState;
                 }
@@ -1144,7 +1144,7 @@ namespace ZensaLix.Plugins.Interfaces
         internal EatData GetData(IServer server, string data, EatData eatData)
         {
             if (this.OnGetData == null) return eatData;
-            var eatState = (AdiIRCAPI.EatData)eatData;
+            var eatState = (ZensaLix.Plugins.Api.EatData)eatData;
             try
             {
                 var delList = this.OnGetData.GetInvocationList();
@@ -1152,7 +1152,7 @@ namespace ZensaLix.Plugins.Interfaces
                 {
                     var args = new object[] { server, data, eatState };
                     del.DynamicInvoke(args);
-                    var newEatState = (AdiIRCAPI.EatData)args[2];
+                    var newEatState = (ZensaLix.Plugins.Api.EatData)args[2];
                     if (eatState < newEatState)
                         eatState = newEatState;
                 }
@@ -1167,7 +1167,7 @@ namespace ZensaLix.Plugins.Interfaces
         internal EatData SendData(IServer server, string data, EatData eatData)
         {
             if (this.OnSendData == null) return eatData;
-            var eatState = (AdiIRCAPI.EatData)eatData;
+            var eatState = (ZensaLix.Plugins.Api.EatData)eatData;
             try
             {
                 var delList = this.OnSendData.GetInvocationList();
@@ -1175,7 +1175,7 @@ namespace ZensaLix.Plugins.Interfaces
                 {
                     var args = new object[] { server, data, eatState };
                     del.DynamicInvoke(args);
-                    var newEatState = (AdiIRCAPI.EatData)args[2];
+                    var newEatState = (ZensaLix.Plugins.Api.EatData)args[2];
                     if (eatState < newEatState)
                         eatState = newEatState;
                 }

@@ -7,7 +7,7 @@ using ZensaLix.GUI;
 using ZensaLix.IRC.Client;
 using ZensaLix.IRC.Core;
 using ZensaLix.IRC.Core.Channel;
-using AdiIRCAPI;
+using ZensaLix.Plugins.Api;
 
 namespace ZensaLix.Plugins.Interfaces
 {

@@ -1,6 +1,6 @@
 using System.Collections;
 using ZensaLix.GUI.Controls;
-using AdiIRCAPI;
+using ZensaLix.Plugins.Api;
 
 namespace ZensaLix.Plugins.Interfaces
 {

@@ -1,6 +1,6 @@
 using System;
 using ZensaLix.Options;
-using AdiIRCAPI;
+using ZensaLix.Plugins.Api;
 
 namespace ZensaLix.Plugins.Interfaces
 {

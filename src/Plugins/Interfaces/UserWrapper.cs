@@ -4,7 +4,7 @@ using System.Collections.Generic;
 using ZensaLix.GUI;
 using ZensaLix.IRC.Client;
 using ZensaLix.IRC.Core.Channel;
-using AdiIRCAPI;
+using ZensaLix.Plugins.Api;
 
 namespace ZensaLix.Plugins.Interfaces
 {

@@ -1,7 +1,7 @@
 using ZensaLix.GUI;
 using ZensaLix.IRC.Client;
 using ZensaLix.IRC.Core.Channel;
-using AdiIRCAPI;
+using ZensaLix.Plugins.Api;
 using System;
 using System.Windows.Forms;
 

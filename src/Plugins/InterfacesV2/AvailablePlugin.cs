@@ -2,7 +2,7 @@ namespace ZensaLix.Plugins.InterfacesV2
 {
     internal sealed class AvailablePlugin
     {
-        internal AdiIRCAPIv2.Interfaces.IPlugin Instance { get; set; }
+        internal ZensaLix.Plugins.ApiV2.Interfaces.IPlugin Instance { get; set; }
 
         internal string AssemblyPath
         {

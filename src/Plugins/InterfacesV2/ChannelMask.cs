@@ -1,4 +1,4 @@
-using AdiIRCAPIv2.Interfaces;
+using ZensaLix.Plugins.ApiV2.Interfaces;
 using System;
 
 namespace ZensaLix.Plugins.InterfacesV2

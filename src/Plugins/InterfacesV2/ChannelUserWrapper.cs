@@ -9,7 +9,7 @@ namespace ZensaLix.Plugins.InterfacesV2
     /// Holds the ChannelUser object directly instead of resolving it by name on each access, so it
     /// has no missing-item defaults.
     /// </summary>
-    public class ChannelUserWrapper : AdiIRCAPIv2.Interfaces.IChannelUser
+    public class ChannelUserWrapper : ZensaLix.Plugins.ApiV2.Interfaces.IChannelUser
     {
         private readonly ChannelUser channelUser;
 
@@ -52,7 +52,7 @@ namespace ZensaLix.Plugins.InterfacesV2
         {
             get
             {
-                var m_return = new List<AdiIRCAPIv2.Interfaces.IChannel>();
+                var m_return = new List<ZensaLix.Plugins.ApiV2.Interfaces.IChannel>();
                 // The user's channel table is locked only while copying. The returned list is a
                 // snapshot that callers can walk without the lock.
                 lock (channelUser.User.Channels.SyncRoot)

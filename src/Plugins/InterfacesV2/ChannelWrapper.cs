@@ -11,7 +11,7 @@ namespace ZensaLix.Plugins.InterfacesV2
     /// Keeps only server and window names. The live channel is looked up again on every member
     /// access.
     /// </summary>
-    public class ChannelWrapper : WindowWrapper, AdiIRCAPIv2.Interfaces.IChannel 
+    public class ChannelWrapper : WindowWrapper, ZensaLix.Plugins.ApiV2.Interfaces.IChannel 
     {
         public ChannelWrapper(string serverName, string windowName, string fullName) : base(serverName, windowName, fullName)
         {
@@ -52,7 +52,7 @@ namespace ZensaLix.Plugins.InterfacesV2
         {
             get
             {
-                var m_return = new List<AdiIRCAPIv2.Interfaces.IUser>();
+                var m_return = new List<ZensaLix.Plugins.ApiV2.Interfaces.IUser>();
                 if (Channel == null)
                     return m_return;
                 // The users table is locked only for the copy. The list handed back is not tied to
@@ -68,11 +68,11 @@ namespace ZensaLix.Plugins.InterfacesV2
             }
         }
 
-        public List<AdiIRCAPIv2.Interfaces.IChannelUser> Users
+        public List<ZensaLix.Plugins.ApiV2.Interfaces.IChannelUser> Users
         {
             get
             {
-                var m_return = new List<AdiIRCAPIv2.Interfaces.IChannelUser>();
+                var m_return = new List<ZensaLix.Plugins.ApiV2.Interfaces.IChannelUser>();
                 if (Channel == null)
                     return m_return;
                 lock (Channel.Users.SyncRoot)
@@ -90,11 +90,11 @@ namespace ZensaLix.Plugins.InterfacesV2
         /// Each read builds new ChannelMask objects in a new collection, with SetAt converted from
         /// Unix time. Editing the result leaves the channel's list unchanged.
         /// </summary>
-        public System.Collections.ObjectModel.Collection<AdiIRCAPIv2.Interfaces.IChannelMask> BanList
+        public System.Collections.ObjectModel.Collection<ZensaLix.Plugins.ApiV2.Interfaces.IChannelMask> BanList
         {
             get
             {
-                System.Collections.ObjectModel.Collection<AdiIRCAPIv2.Interfaces.IChannelMask> m_return = new System.Collections.ObjectModel.Collection<AdiIRCAPIv2.Interfaces.IChannelMask>();
+                System.Collections.ObjectModel.Collection<ZensaLix.Plugins.ApiV2.Interfaces.IChannelMask> m_return = new System.Collections.ObjectModel.Collection<ZensaLix.Plugins.ApiV2.Interfaces.IChannelMask>();
                 if (Channel == null)
                     return m_return;
                 for (int m_i = 0; m_i < Channel.BanList.Count; m_i++)
@@ -111,11 +111,11 @@ namespace ZensaLix.Plugins.InterfacesV2
         /// <summary>
         /// Built the same way as BanList, from the channel's except list.
         /// </summary>
-        public System.Collections.ObjectModel.Collection<AdiIRCAPIv2.Interfaces.IChannelMask> ExceptList
+        public System.Collections.ObjectModel.Collection<ZensaLix.Plugins.ApiV2.Interfaces.IChannelMask> ExceptList
         {
             get
             {
-                System.Collections.ObjectModel.Collection<AdiIRCAPIv2.Interfaces.IChannelMask> m_return = new System.Collections.ObjectModel.Collection<AdiIRCAPIv2.Interfaces.IChannelMask>();
+                System.Collections.ObjectModel.Collection<ZensaLix.Plugins.ApiV2.Interfaces.IChannelMask> m_return = new System.Collections.ObjectModel.Collection<ZensaLix.Plugins.ApiV2.Interfaces.IChannelMask>();
                 if (Channel == null)
                     return m_return;
                 for (int m_i = 0; m_i < Channel.ExceptList.Count; m_i++)
@@ -133,11 +133,11 @@ namespace ZensaLix.Plugins.InterfacesV2
         /// <summary>
         /// Built the same way as BanList, from the channel's invite list.
         /// </summary>
-        public System.Collections.ObjectModel.Collection<AdiIRCAPIv2.Interfaces.IChannelMask> InviteList
+        public System.Collections.ObjectModel.Collection<ZensaLix.Plugins.ApiV2.Interfaces.IChannelMask> InviteList
         {
             get
             {
-                System.Collections.ObjectModel.Collection<AdiIRCAPIv2.Interfaces.IChannelMask> m_return = new System.Collections.ObjectModel.Collection<AdiIRCAPIv2.Interfaces.IChannelMask>();
+                System.Collections.ObjectModel.Collection<ZensaLix.Plugins.ApiV2.Interfaces.IChannelMask> m_return = new System.Collections.ObjectModel.Collection<ZensaLix.Plugins.ApiV2.Interfaces.IChannelMask>();
                 if (Channel == null)
                     return m_return;
                 for (int m_i = 0; m_i < Channel.InviteList.Count; m_i++)
@@ -154,11 +154,11 @@ namespace ZensaLix.Plugins.InterfacesV2
         /// <summary>
         /// Built the same way as BanList, from the channel's quiet list.
         /// </summary>
-        public System.Collections.ObjectModel.Collection<AdiIRCAPIv2.Interfaces.IChannelMask> QuietList
+        public System.Collections.ObjectModel.Collection<ZensaLix.Plugins.ApiV2.Interfaces.IChannelMask> QuietList
         {
             get
             {
-                System.Collections.ObjectModel.Collection<AdiIRCAPIv2.Interfaces.IChannelMask> m_return = new System.Collections.ObjectModel.Collection<AdiIRCAPIv2.Interfaces.IChannelMask>();
+                System.Collections.ObjectModel.Collection<ZensaLix.Plugins.ApiV2.Interfaces.IChannelMask> m_return = new System.Collections.ObjectModel.Collection<ZensaLix.Plugins.ApiV2.Interfaces.IChannelMask>();
                 if (Channel == null)
                     return m_return;
                 for (int m_i = 0; m_i < Channel.QuietList.Count; m_i++)

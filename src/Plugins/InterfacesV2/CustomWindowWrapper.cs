@@ -3,7 +3,7 @@ namespace ZensaLix.Plugins.InterfacesV2
     /// <summary>
     /// Adds no members. All behaviour comes from WindowWrapper, keyed by server and window name.
     /// </summary>
-    public class CustomWindowWrapper : WindowWrapper, AdiIRCAPIv2.Interfaces.ICustomWindow
+    public class CustomWindowWrapper : WindowWrapper, ZensaLix.Plugins.ApiV2.Interfaces.ICustomWindow
     {
         public CustomWindowWrapper(string serverName, string windowName, string fullName) : base(serverName, windowName, fullName)
         {

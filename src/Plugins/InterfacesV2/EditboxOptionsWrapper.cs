@@ -5,7 +5,7 @@ namespace ZensaLix.Plugins.InterfacesV2
     /// <summary>
     /// Keeps no per-window state. Both properties read and write the static General options.
     /// </summary>
-    public class EditboxOptionsWrapper : AdiIRCAPIv2.Interfaces.IEditboxOptions
+    public class EditboxOptionsWrapper : ZensaLix.Plugins.ApiV2.Interfaces.IEditboxOptions
     {
         public string TabCompleteSuffix
         {

@@ -1,7 +1,7 @@
 using ZensaLix.GUI;
 using ZensaLix.GUI.Controls;
 using ZensaLix.IRC.Client;
-using AdiIRCAPIv2.Interfaces;
+using ZensaLix.Plugins.ApiV2.Interfaces;
 
 namespace ZensaLix.Plugins.InterfacesV2
 {

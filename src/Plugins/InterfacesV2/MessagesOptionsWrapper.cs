@@ -6,7 +6,7 @@ namespace ZensaLix.Plugins.InterfacesV2
     /// Holds no state. Every property passes straight through to the static Messages settings, so a
     /// set is seen by all callers.
     /// </summary>
-    public class MessagesOptionsWrapper : AdiIRCAPIv2.Interfaces.IMessagesOptions
+    public class MessagesOptionsWrapper : ZensaLix.Plugins.ApiV2.Interfaces.IMessagesOptions
     {
         public string PrefixUser
         {

@@ -2,7 +2,7 @@ using System.Collections.Generic;
 
 namespace ZensaLix.Plugins.InterfacesV2
 {
-    public class NicklistWrapper : AdiIRCAPIv2.Interfaces.INicklist
+    public class NicklistWrapper : ZensaLix.Plugins.ApiV2.Interfaces.INicklist
     {
         /// <summary>
         /// Only the window name is kept, so every read resolves the window afresh.

@@ -11,23 +11,23 @@ using ZensaLix.IRC.Scripting;
 using ZensaLix.IRC.Scripting.Classes;
 using ZensaLix.Options;
 using ZensaLix.Utils;
-using AdiIRCAPIv2.Arguments.Application;
-using AdiIRCAPIv2.Arguments.Aliasing;
-using AdiIRCAPIv2.Arguments.Channel;
-using AdiIRCAPIv2.Arguments.ChannelMessages;
-using AdiIRCAPIv2.Arguments.ChannelModes;
-using AdiIRCAPIv2.Arguments.ChannelServerModes;
-using AdiIRCAPIv2.Arguments.Connection;
-using AdiIRCAPIv2.Arguments.Contextless;
-using AdiIRCAPIv2.Arguments.Dns;
-using AdiIRCAPIv2.Arguments.MediaPlayback;
-using AdiIRCAPIv2.Arguments.PrivateMessages;
-using AdiIRCAPIv2.Arguments.ScriptEngine;
-using AdiIRCAPIv2.Arguments.ScriptHttpDownload;
-using AdiIRCAPIv2.Arguments.WindowInteraction;
-using AdiIRCAPIv2.Arguments.ZipCompression;
-using AdiIRCAPIv2.Delegates;
-using AdiIRCAPIv2.Interfaces;
+using ZensaLix.Plugins.ApiV2.Arguments.Application;
+using ZensaLix.Plugins.ApiV2.Arguments.Aliasing;
+using ZensaLix.Plugins.ApiV2.Arguments.Channel;
+using ZensaLix.Plugins.ApiV2.Arguments.ChannelMessages;
+using ZensaLix.Plugins.ApiV2.Arguments.ChannelModes;
+using ZensaLix.Plugins.ApiV2.Arguments.ChannelServerModes;
+using ZensaLix.Plugins.ApiV2.Arguments.Connection;
+using ZensaLix.Plugins.ApiV2.Arguments.Contextless;
+using ZensaLix.Plugins.ApiV2.Arguments.Dns;
+using ZensaLix.Plugins.ApiV2.Arguments.MediaPlayback;
+using ZensaLix.Plugins.ApiV2.Arguments.PrivateMessages;
+using ZensaLix.Plugins.ApiV2.Arguments.ScriptEngine;
+using ZensaLix.Plugins.ApiV2.Arguments.ScriptHttpDownload;
+using ZensaLix.Plugins.ApiV2.Arguments.WindowInteraction;
+using ZensaLix.Plugins.ApiV2.Arguments.ZipCompression;
+using ZensaLix.Plugins.ApiV2.Delegates;
+using ZensaLix.Plugins.ApiV2.Interfaces;
 using Channel = ZensaLix.IRC.Client.Channel;
 using Server = ZensaLix.IRC.Core.Server;
 
@@ -248,7 +248,7 @@ namespace ZensaLix.Plugins.InterfacesV2
             }
         }
 
-        public event AdiIRCAPIv2.Delegates.Menu OnMenu;
+        public event ZensaLix.Plugins.ApiV2.Delegates.Menu OnMenu;
         public event WindowFocusChanged OnWindowFocusChanged;
         public event WindowOpened OnWindowOpened;
         public event WindowClosed OnWindowClosed;
@@ -537,9 +537,9 @@ namespace ZensaLix.Plugins.InterfacesV2
             if (OnChannelRawMode == null) return eatData;
 
             // The cast goes by underlying number, not by name, so Enums.EatData and
-            // AdiIRCAPIv2.Enumerators.EatData must keep identical numeric values in the same
+            // ZensaLix.Plugins.ApiV2.Enumerators.EatData must keep identical numeric values in the same
             // order, or the merge and the returned value shift meaning.
-            AdiIRCAPIv2.Enumerators.EatData _ed = (AdiIRCAPIv2.Enumerators.EatData)eatData;
+            ZensaLix.Plugins.ApiV2.Enumerators.EatData _ed = (ZensaLix.Plugins.ApiV2.Enumerators.EatData)eatData;
 
             try
             {
@@ -570,7 +570,7 @@ namespace ZensaLix.Plugins.InterfacesV2
         {
             if (OnChannelMode == null) return eatData;
 
-            AdiIRCAPIv2.Enumerators.EatData _ed = (AdiIRCAPIv2.Enumerators.EatData)eatData;
+            ZensaLix.Plugins.ApiV2.Enumerators.EatData _ed = (ZensaLix.Plugins.ApiV2.Enumerators.EatData)eatData;
 
             try
             {
@@ -595,7 +595,7 @@ namespace ZensaLix.Plugins.InterfacesV2
         {
             if (OnChannelModeUserVoiced == null) return eatData;
 
-            AdiIRCAPIv2.Enumerators.EatData _ed = (AdiIRCAPIv2.Enumerators.EatData)eatData;
+            ZensaLix.Plugins.ApiV2.Enumerators.EatData _ed = (ZensaLix.Plugins.ApiV2.Enumerators.EatData)eatData;
 
             try
             {
@@ -620,7 +620,7 @@ namespace ZensaLix.Plugins.InterfacesV2
         {
             if (OnChannelModeUserDevoiced == null) return eatData;
 
-            AdiIRCAPIv2.Enumerators.EatData _ed = (AdiIRCAPIv2.Enumerators.EatData)eatData;
+            ZensaLix.Plugins.ApiV2.Enumerators.EatData _ed = (ZensaLix.Plugins.ApiV2.Enumerators.EatData)eatData;
 
             try
             {
@@ -645,7 +645,7 @@ namespace ZensaLix.Plugins.InterfacesV2
         {
             if (OnChannelModeUserOpped == null) return eatData;
 
-            AdiIRCAPIv2.Enumerators.EatData _ed = (AdiIRCAPIv2.Enumerators.EatData)eatData;
+            ZensaLix.Plugins.ApiV2.Enumerators.EatData _ed = (ZensaLix.Plugins.ApiV2.Enumerators.EatData)eatData;
 
             try
             {
@@ -670,7 +670,7 @@ namespace ZensaLix.Plugins.InterfacesV2
         {
             if (OnChannelModeUserDeopped == null) return eatData;
 
-            AdiIRCAPIv2.Enumerators.EatData _ed = (AdiIRCAPIv2.Enumerators.EatData)eatData;
+            ZensaLix.Plugins.ApiV2.Enumerators.EatData _ed = (ZensaLix.Plugins.ApiV2.Enumerators.EatData)eatData;
 
             try
             {
@@ -695,7 +695,7 @@ namespace ZensaLix.Plugins.InterfacesV2
         {
             if (OnChannelModeUserHalfOpped == null) return eatData;
 
-            AdiIRCAPIv2.Enumerators.EatData _ed = (AdiIRCAPIv2.Enumerators.EatData)eatData;
+            ZensaLix.Plugins.ApiV2.Enumerators.EatData _ed = (ZensaLix.Plugins.ApiV2.Enumerators.EatData)eatData;
 
             try
             {
@@ -720,7 +720,7 @@ namespace ZensaLix.Plugins.InterfacesV2
         {
             if (OnChannelModeUserDehalfOpped == null) return eatData;
 
-            AdiIRCAPIv2.Enumerators.EatData _ed = (AdiIRCAPIv2.Enumerators.EatData)eatData;
+            ZensaLix.Plugins.ApiV2.Enumerators.EatData _ed = (ZensaLix.Plugins.ApiV2.Enumerators.EatData)eatData;
 
             try
             {
@@ -745,7 +745,7 @@ namespace ZensaLix.Plugins.InterfacesV2
         {
             if (OnChannelModeUserAdmined == null) return eatData;
 
-            AdiIRCAPIv2.Enumerators.EatData _ed = (AdiIRCAPIv2.Enumerators.EatData)eatData;
+            ZensaLix.Plugins.ApiV2.Enumerators.EatData _ed = (ZensaLix.Plugins.ApiV2.Enumerators.EatData)eatData;
 
             try
             {
@@ -770,7 +770,7 @@ namespace ZensaLix.Plugins.InterfacesV2
         {
             if (OnChannelModeUserDeadmined == null) return eatData;
 
-            AdiIRCAPIv2.Enumerators.EatData _ed = (AdiIRCAPIv2.Enumerators.EatData)eatData;
+            ZensaLix.Plugins.ApiV2.Enumerators.EatData _ed = (ZensaLix.Plugins.ApiV2.Enumerators.EatData)eatData;
 
             try
             {
@@ -795,7 +795,7 @@ namespace ZensaLix.Plugins.InterfacesV2
         {
             if (OnChannelModeUserOwnered == null) return eatData;
 
-            AdiIRCAPIv2.Enumerators.EatData _ed = (AdiIRCAPIv2.Enumerators.EatData)eatData;
+            ZensaLix.Plugins.ApiV2.Enumerators.EatData _ed = (ZensaLix.Plugins.ApiV2.Enumerators.EatData)eatData;
 
             try
             {
@@ -820,7 +820,7 @@ namespace ZensaLix.Plugins.InterfacesV2
         {
             if (OnChannelModeUserDeownered == null) return eatData;
 
-            AdiIRCAPIv2.Enumerators.EatData _ed = (AdiIRCAPIv2.Enumerators.EatData)eatData;
+            ZensaLix.Plugins.ApiV2.Enumerators.EatData _ed = (ZensaLix.Plugins.ApiV2.Enumerators.EatData)eatData;
 
             try
             {
@@ -848,7 +848,7 @@ namespace ZensaLix.Plugins.InterfacesV2
         {
             if (OnChannelModeListBanExempt == null) return eatData;
 
-            AdiIRCAPIv2.Enumerators.EatData _ed = (AdiIRCAPIv2.Enumerators.EatData)eatData;
+            ZensaLix.Plugins.ApiV2.Enumerators.EatData _ed = (ZensaLix.Plugins.ApiV2.Enumerators.EatData)eatData;
 
             try
             {
@@ -873,7 +873,7 @@ namespace ZensaLix.Plugins.InterfacesV2
         {
             if (OnChannelModeListBan == null) return eatData;
 
-            AdiIRCAPIv2.Enumerators.EatData _ed = (AdiIRCAPIv2.Enumerators.EatData)eatData;
+            ZensaLix.Plugins.ApiV2.Enumerators.EatData _ed = (ZensaLix.Plugins.ApiV2.Enumerators.EatData)eatData;
 
             try
             {
@@ -898,7 +898,7 @@ namespace ZensaLix.Plugins.InterfacesV2
         {
             if (OnChannelModeListUnban == null) return eatData;
 
-            AdiIRCAPIv2.Enumerators.EatData _ed = (AdiIRCAPIv2.Enumerators.EatData)eatData;
+            ZensaLix.Plugins.ApiV2.Enumerators.EatData _ed = (ZensaLix.Plugins.ApiV2.Enumerators.EatData)eatData;
 
             try
             {
@@ -923,7 +923,7 @@ namespace ZensaLix.Plugins.InterfacesV2
         {
             if (OnChannelModeListBanUnexempt == null) return eatData;
 
-            AdiIRCAPIv2.Enumerators.EatData _ed = (AdiIRCAPIv2.Enumerators.EatData)eatData;
+            ZensaLix.Plugins.ApiV2.Enumerators.EatData _ed = (ZensaLix.Plugins.ApiV2.Enumerators.EatData)eatData;
 
             try
             {
@@ -948,7 +948,7 @@ namespace ZensaLix.Plugins.InterfacesV2
         {
             if (OnChannelModeListInviteExempt == null) return eatData;
 
-            AdiIRCAPIv2.Enumerators.EatData _ed = (AdiIRCAPIv2.Enumerators.EatData)eatData;
+            ZensaLix.Plugins.ApiV2.Enumerators.EatData _ed = (ZensaLix.Plugins.ApiV2.Enumerators.EatData)eatData;
 
             try
             {
@@ -973,7 +973,7 @@ namespace ZensaLix.Plugins.InterfacesV2
         {
             if (OnChannelModeListInviteUnexempt == null) return eatData;
 
-            AdiIRCAPIv2.Enumerators.EatData _ed = (AdiIRCAPIv2.Enumerators.EatData)eatData;
+            ZensaLix.Plugins.ApiV2.Enumerators.EatData _ed = (ZensaLix.Plugins.ApiV2.Enumerators.EatData)eatData;
 
             try
             {
@@ -998,7 +998,7 @@ namespace ZensaLix.Plugins.InterfacesV2
         {
             if (OnChannelModeListQuiet == null) return eatData;
 
-            AdiIRCAPIv2.Enumerators.EatData _ed = (AdiIRCAPIv2.Enumerators.EatData)eatData;
+            ZensaLix.Plugins.ApiV2.Enumerators.EatData _ed = (ZensaLix.Plugins.ApiV2.Enumerators.EatData)eatData;
 
             try
             {
@@ -1023,7 +1023,7 @@ namespace ZensaLix.Plugins.InterfacesV2
         {
             if (OnChannelModeListUnquiet == null) return eatData;
 
-            AdiIRCAPIv2.Enumerators.EatData _ed = (AdiIRCAPIv2.Enumerators.EatData)eatData;
+            ZensaLix.Plugins.ApiV2.Enumerators.EatData _ed = (ZensaLix.Plugins.ApiV2.Enumerators.EatData)eatData;
 
             try
             {
@@ -1052,7 +1052,7 @@ namespace ZensaLix.Plugins.InterfacesV2
         {
             if (OnChannelRawServerMode == null) return eatData;
 
-            AdiIRCAPIv2.Enumerators.EatData _ed = (AdiIRCAPIv2.Enumerators.EatData)eatData;
+            ZensaLix.Plugins.ApiV2.Enumerators.EatData _ed = (ZensaLix.Plugins.ApiV2.Enumerators.EatData)eatData;
 
             try
             {
@@ -1077,7 +1077,7 @@ namespace ZensaLix.Plugins.InterfacesV2
         {
             if (OnChannelServerMode == null) return eatData;
 
-            AdiIRCAPIv2.Enumerators.EatData _ed = (AdiIRCAPIv2.Enumerators.EatData)eatData;
+            ZensaLix.Plugins.ApiV2.Enumerators.EatData _ed = (ZensaLix.Plugins.ApiV2.Enumerators.EatData)eatData;
 
             try
             {
@@ -1106,7 +1106,7 @@ namespace ZensaLix.Plugins.InterfacesV2
         {
             if (OnChannelServerModeUserVoiced == null) return eatData;
 
-            AdiIRCAPIv2.Enumerators.EatData _ed = (AdiIRCAPIv2.Enumerators.EatData)eatData;
+            ZensaLix.Plugins.ApiV2.Enumerators.EatData _ed = (ZensaLix.Plugins.ApiV2.Enumerators.EatData)eatData;
 
             try
             {
@@ -1131,7 +1131,7 @@ namespace ZensaLix.Plugins.InterfacesV2
         {
             if (OnChannelServerModeUserDevoiced == null) return eatData;
 
-            AdiIRCAPIv2.Enumerators.EatData _ed = (AdiIRCAPIv2.Enumerators.EatData)eatData;
+            ZensaLix.Plugins.ApiV2.Enumerators.EatData _ed = (ZensaLix.Plugins.ApiV2.Enumerators.EatData)eatData;
 
             try
             {
@@ -1156,7 +1156,7 @@ namespace ZensaLix.Plugins.InterfacesV2
         {
             if (OnChannelServerModeUserOpped == null) return eatData;
 
-            AdiIRCAPIv2.Enumerators.EatData _ed = (AdiIRCAPIv2.Enumerators.EatData)eatData;
+            ZensaLix.Plugins.ApiV2.Enumerators.EatData _ed = (ZensaLix.Plugins.ApiV2.Enumerators.EatData)eatData;
 
             try
             {
@@ -1181,7 +1181,7 @@ namespace ZensaLix.Plugins.InterfacesV2
         {
             if (OnChannelServerModeUserDeopped == null) return eatData;
 
-            AdiIRCAPIv2.Enumerators.EatData _ed = (AdiIRCAPIv2.Enumerators.EatData)eatData;
+            ZensaLix.Plugins.ApiV2.Enumerators.EatData _ed = (ZensaLix.Plugins.ApiV2.Enumerators.EatData)eatData;
 
             try
             {
@@ -1206,7 +1206,7 @@ namespace ZensaLix.Plugins.InterfacesV2
         {
             if (OnChannelServerModeUserHalfOpped == null) return eatData;
 
-            AdiIRCAPIv2.Enumerators.EatData _ed = (AdiIRCAPIv2.Enumerators.EatData)eatData;
+            ZensaLix.Plugins.ApiV2.Enumerators.EatData _ed = (ZensaLix.Plugins.ApiV2.Enumerators.EatData)eatData;
 
             try
             {
@@ -1231,7 +1231,7 @@ namespace ZensaLix.Plugins.InterfacesV2
         {
             if (OnChannelServerModeUserDehalfOpped == null) return eatData;
 
-            AdiIRCAPIv2.Enumerators.EatData _ed = (AdiIRCAPIv2.Enumerators.EatData)eatData;
+            ZensaLix.Plugins.ApiV2.Enumerators.EatData _ed = (ZensaLix.Plugins.ApiV2.Enumerators.EatData)eatData;
 
             try
             {
@@ -1256,7 +1256,7 @@ namespace ZensaLix.Plugins.InterfacesV2
         {
             if (OnChannelServerModeUserAdmined == null) return eatData;
 
-            AdiIRCAPIv2.Enumerators.EatData _ed = (AdiIRCAPIv2.Enumerators.EatData)eatData;
+            ZensaLix.Plugins.ApiV2.Enumerators.EatData _ed = (ZensaLix.Plugins.ApiV2.Enumerators.EatData)eatData;
 
             try
             {
@@ -1281,7 +1281,7 @@ namespace ZensaLix.Plugins.InterfacesV2
         {
             if (OnChannelServerModeUserDeadmined == null) return eatData;
 
-            AdiIRCAPIv2.Enumerators.EatData _ed = (AdiIRCAPIv2.Enumerators.EatData)eatData;
+            ZensaLix.Plugins.ApiV2.Enumerators.EatData _ed = (ZensaLix.Plugins.ApiV2.Enumerators.EatData)eatData;
 
             try
             {
@@ -1306,7 +1306,7 @@ namespace ZensaLix.Plugins.InterfacesV2
         {
             if (OnChannelServerModeUserOwnered == null) return eatData;
 
-            AdiIRCAPIv2.Enumerators.EatData _ed = (AdiIRCAPIv2.Enumerators.EatData)eatData;
+            ZensaLix.Plugins.ApiV2.Enumerators.EatData _ed = (ZensaLix.Plugins.ApiV2.Enumerators.EatData)eatData;
 
             try
             {
@@ -1331,7 +1331,7 @@ namespace ZensaLix.Plugins.InterfacesV2
         {
             if (OnChannelServerModeUserDeownered == null) return eatData;
 
-            AdiIRCAPIv2.Enumerators.EatData _ed = (AdiIRCAPIv2.Enumerators.EatData)eatData;
+            ZensaLix.Plugins.ApiV2.Enumerators.EatData _ed = (ZensaLix.Plugins.ApiV2.Enumerators.EatData)eatData;
 
             try
             {
@@ -1356,7 +1356,7 @@ namespace ZensaLix.Plugins.InterfacesV2
         {
             if (OnChannelServerModeListBan == null) return eatData;
 
-            AdiIRCAPIv2.Enumerators.EatData _ed = (AdiIRCAPIv2.Enumerators.EatData)eatData;
+            ZensaLix.Plugins.ApiV2.Enumerators.EatData _ed = (ZensaLix.Plugins.ApiV2.Enumerators.EatData)eatData;
 
             try
             {
@@ -1381,7 +1381,7 @@ namespace ZensaLix.Plugins.InterfacesV2
         {
             if (OnChannelServerModeListUnban == null) return eatData;
 
-            AdiIRCAPIv2.Enumerators.EatData _ed = (AdiIRCAPIv2.Enumerators.EatData)eatData;
+            ZensaLix.Plugins.ApiV2.Enumerators.EatData _ed = (ZensaLix.Plugins.ApiV2.Enumerators.EatData)eatData;
 
             try
             {
@@ -1406,7 +1406,7 @@ namespace ZensaLix.Plugins.InterfacesV2
         {
             if (OnChannelServerModeListBanExempt == null) return eatData;
 
-            AdiIRCAPIv2.Enumerators.EatData _ed = (AdiIRCAPIv2.Enumerators.EatData)eatData;
+            ZensaLix.Plugins.ApiV2.Enumerators.EatData _ed = (ZensaLix.Plugins.ApiV2.Enumerators.EatData)eatData;
 
             try
             {
@@ -1431,7 +1431,7 @@ namespace ZensaLix.Plugins.InterfacesV2
         {
             if (OnChannelServerModeListBanUnexempt == null) return eatData;
 
-            AdiIRCAPIv2.Enumerators.EatData _ed = (AdiIRCAPIv2.Enumerators.EatData)eatData;
+            ZensaLix.Plugins.ApiV2.Enumerators.EatData _ed = (ZensaLix.Plugins.ApiV2.Enumerators.EatData)eatData;
 
             try
             {
@@ -1456,7 +1456,7 @@ namespace ZensaLix.Plugins.InterfacesV2
         {
             if (OnChannelServerModeListInviteExempt == null) return eatData;
 
-            AdiIRCAPIv2.Enumerators.EatData _ed = (AdiIRCAPIv2.Enumerators.EatData)eatData;
+            ZensaLix.Plugins.ApiV2.Enumerators.EatData _ed = (ZensaLix.Plugins.ApiV2.Enumerators.EatData)eatData;
 
             try
             {
@@ -1481,7 +1481,7 @@ namespace ZensaLix.Plugins.InterfacesV2
         {
             if (OnChannelServerModeListInviteUnexempt == null) return eatData;
 
-            AdiIRCAPIv2.Enumerators.EatData _ed = (AdiIRCAPIv2.Enumerators.EatData)eatData;
+            ZensaLix.Plugins.ApiV2.Enumerators.EatData _ed = (ZensaLix.Plugins.ApiV2.Enumerators.EatData)eatData;
 
             try
             {
@@ -1506,7 +1506,7 @@ namespace ZensaLix.Plugins.InterfacesV2
         {
             if (OnChannelServerModeListQuiet == null) return eatData;
 
-            AdiIRCAPIv2.Enumerators.EatData _ed = (AdiIRCAPIv2.Enumerators.EatData)eatData;
+            ZensaLix.Plugins.ApiV2.Enumerators.EatData _ed = (ZensaLix.Plugins.ApiV2.Enumerators.EatData)eatData;
 
             try
             {
@@ -1531,7 +1531,7 @@ namespace ZensaLix.Plugins.InterfacesV2
         {
             if (OnChannelServerModeListUnquiet == null) return eatData;
 
-            AdiIRCAPIv2.Enumerators.EatData _ed = (AdiIRCAPIv2.Enumerators.EatData)eatData;
+            ZensaLix.Plugins.ApiV2.Enumerators.EatData _ed = (ZensaLix.Plugins.ApiV2.Enumerators.EatData)eatData;
 
             try
             {
@@ -1677,7 +1677,7 @@ namespace ZensaLix.Plugins.InterfacesV2
         /// Nothing happens for files without an extension, extensions with no engine, or engines
         /// whose plugin never subscribed to OnEngineScriptLoad.
         /// </summary>
-        internal void SendEngineScriptLoad(string filename, AdiIRCAPIv2.Enumerators.PluginScriptLoadType loadType)
+        internal void SendEngineScriptLoad(string filename, ZensaLix.Plugins.ApiV2.Enumerators.PluginScriptLoadType loadType)
         {
             string ext = System.IO.Path.GetExtension(filename);
             if (string.IsNullOrEmpty(ext))
@@ -1798,7 +1798,7 @@ namespace ZensaLix.Plugins.InterfacesV2
         {
             if (OnServerPongPreceived == null) return eatData;
 
-            AdiIRCAPIv2.Enumerators.EatData _ed = (AdiIRCAPIv2.Enumerators.EatData)eatData;
+            ZensaLix.Plugins.ApiV2.Enumerators.EatData _ed = (ZensaLix.Plugins.ApiV2.Enumerators.EatData)eatData;
 
             try
             {
@@ -1823,7 +1823,7 @@ namespace ZensaLix.Plugins.InterfacesV2
         {
             if (OnServerPingReceived == null) return eatData;
 
-            AdiIRCAPIv2.Enumerators.EatData _ed = (AdiIRCAPIv2.Enumerators.EatData)eatData;
+            ZensaLix.Plugins.ApiV2.Enumerators.EatData _ed = (ZensaLix.Plugins.ApiV2.Enumerators.EatData)eatData;
 
             try
             {
@@ -1867,7 +1867,7 @@ namespace ZensaLix.Plugins.InterfacesV2
             // through get EatNone.
             if (OnNotifyUserOnline == null) return Enums.EatData.EatNone;
 
-            AdiIRCAPIv2.Enumerators.EatData _ed = (AdiIRCAPIv2.Enumerators.EatData)eatData;
+            ZensaLix.Plugins.ApiV2.Enumerators.EatData _ed = (ZensaLix.Plugins.ApiV2.Enumerators.EatData)eatData;
 
             try
             {
@@ -1893,7 +1893,7 @@ namespace ZensaLix.Plugins.InterfacesV2
             // Same as SendNotifyOnline: no subscribers gives EatNone, not the caller's value.
             if (OnNotifyUserOffline == null) return Enums.EatData.EatNone;
 
-            AdiIRCAPIv2.Enumerators.EatData _ed = (AdiIRCAPIv2.Enumerators.EatData)eatData;
+            ZensaLix.Plugins.ApiV2.Enumerators.EatData _ed = (ZensaLix.Plugins.ApiV2.Enumerators.EatData)eatData;
 
             try
             {
@@ -1918,7 +1918,7 @@ namespace ZensaLix.Plugins.InterfacesV2
         {
             if (OnServerErrorMessage == null) return eatData;
 
-            AdiIRCAPIv2.Enumerators.EatData _ed = (AdiIRCAPIv2.Enumerators.EatData)eatData;
+            ZensaLix.Plugins.ApiV2.Enumerators.EatData _ed = (ZensaLix.Plugins.ApiV2.Enumerators.EatData)eatData;
 
             try
             {
@@ -2136,11 +2136,11 @@ namespace ZensaLix.Plugins.InterfacesV2
         /// Handlers receive the live ToolStripItemCollection, so items they add or remove change
         /// the menu itself. EatData is merged by maximum as elsewhere.
         /// </summary>
-        internal Enums.EatData SendMenu(IWindow window, AdiIRCAPIv2.Enumerators.MenuType menuType, AdiIRCAPIv2.Enumerators.MenuContext menuContext, string text, ToolStripItemCollection menuItems, Enums.EatData eatData)
+        internal Enums.EatData SendMenu(IWindow window, ZensaLix.Plugins.ApiV2.Enumerators.MenuType menuType, ZensaLix.Plugins.ApiV2.Enumerators.MenuContext menuContext, string text, ToolStripItemCollection menuItems, Enums.EatData eatData)
         {
             if (OnMenu == null) return eatData;
 
-            AdiIRCAPIv2.Enumerators.EatData _ed = (AdiIRCAPIv2.Enumerators.EatData)eatData;
+            ZensaLix.Plugins.ApiV2.Enumerators.EatData _ed = (ZensaLix.Plugins.ApiV2.Enumerators.EatData)eatData;
 
             try
             {
@@ -2165,7 +2165,7 @@ namespace ZensaLix.Plugins.InterfacesV2
         {
             if (OnConnect == null) return eatData;
 
-            AdiIRCAPIv2.Enumerators.EatData _ed = (AdiIRCAPIv2.Enumerators.EatData)eatData;
+            ZensaLix.Plugins.ApiV2.Enumerators.EatData _ed = (ZensaLix.Plugins.ApiV2.Enumerators.EatData)eatData;
 
             try
             {
@@ -2190,7 +2190,7 @@ namespace ZensaLix.Plugins.InterfacesV2
         {
             if (OnDisconnect == null) return eatData;
 
-            AdiIRCAPIv2.Enumerators.EatData _ed = (AdiIRCAPIv2.Enumerators.EatData)eatData;
+            ZensaLix.Plugins.ApiV2.Enumerators.EatData _ed = (ZensaLix.Plugins.ApiV2.Enumerators.EatData)eatData;
 
             try
             {
@@ -2218,7 +2218,7 @@ namespace ZensaLix.Plugins.InterfacesV2
         {
             if (OnConnectFailure == null) return eatData;
 
-            AdiIRCAPIv2.Enumerators.EatData _ed = (AdiIRCAPIv2.Enumerators.EatData)eatData;
+            ZensaLix.Plugins.ApiV2.Enumerators.EatData _ed = (ZensaLix.Plugins.ApiV2.Enumerators.EatData)eatData;
 
             try
             {
@@ -2243,7 +2243,7 @@ namespace ZensaLix.Plugins.InterfacesV2
         {
             if (OnRawServerEventReceived == null) return eatData;
 
-            AdiIRCAPIv2.Enumerators.EatData _ed = (AdiIRCAPIv2.Enumerators.EatData)eatData;
+            ZensaLix.Plugins.ApiV2.Enumerators.EatData _ed = (ZensaLix.Plugins.ApiV2.Enumerators.EatData)eatData;
 
             try
             {
@@ -2268,7 +2268,7 @@ namespace ZensaLix.Plugins.InterfacesV2
         {
             if (OnPrivateNoticeMessage == null) return eatData;
 
-            AdiIRCAPIv2.Enumerators.EatData _ed = (AdiIRCAPIv2.Enumerators.EatData)eatData;
+            ZensaLix.Plugins.ApiV2.Enumerators.EatData _ed = (ZensaLix.Plugins.ApiV2.Enumerators.EatData)eatData;
 
             try
             {
@@ -2293,7 +2293,7 @@ namespace ZensaLix.Plugins.InterfacesV2
         {
             if (OnChannelNoticeMessage == null) return eatData;
 
-            AdiIRCAPIv2.Enumerators.EatData _ed = (AdiIRCAPIv2.Enumerators.EatData)eatData;
+            ZensaLix.Plugins.ApiV2.Enumerators.EatData _ed = (ZensaLix.Plugins.ApiV2.Enumerators.EatData)eatData;
 
             try
             {
@@ -2318,7 +2318,7 @@ namespace ZensaLix.Plugins.InterfacesV2
         {
             if (OnServerNoticeMessage == null) return eatData;
 
-            AdiIRCAPIv2.Enumerators.EatData _ed = (AdiIRCAPIv2.Enumerators.EatData)eatData;
+            ZensaLix.Plugins.ApiV2.Enumerators.EatData _ed = (ZensaLix.Plugins.ApiV2.Enumerators.EatData)eatData;
 
             try
             {
@@ -2353,7 +2353,7 @@ namespace ZensaLix.Plugins.InterfacesV2
             message2 = message;
             if (OnChannelNormalMessage == null) return eatData;
 
-            AdiIRCAPIv2.Enumerators.EatData _ed = (AdiIRCAPIv2.Enumerators.EatData)eatData;
+            ZensaLix.Plugins.ApiV2.Enumerators.EatData _ed = (ZensaLix.Plugins.ApiV2.Enumerators.EatData)eatData;
 
             try
             {
@@ -2381,7 +2381,7 @@ namespace ZensaLix.Plugins.InterfacesV2
         {
             if (OnPrivateNormalMessage == null) return eatData;
 
-            AdiIRCAPIv2.Enumerators.EatData _ed = (AdiIRCAPIv2.Enumerators.EatData)eatData;
+            ZensaLix.Plugins.ApiV2.Enumerators.EatData _ed = (ZensaLix.Plugins.ApiV2.Enumerators.EatData)eatData;
 
             try
             {
@@ -2406,7 +2406,7 @@ namespace ZensaLix.Plugins.InterfacesV2
         {
             if (OnChannelActionMessage == null) return eatData;
 
-            AdiIRCAPIv2.Enumerators.EatData _ed = (AdiIRCAPIv2.Enumerators.EatData)eatData;
+            ZensaLix.Plugins.ApiV2.Enumerators.EatData _ed = (ZensaLix.Plugins.ApiV2.Enumerators.EatData)eatData;
 
             try
             {
@@ -2431,7 +2431,7 @@ namespace ZensaLix.Plugins.InterfacesV2
         {
             if (OnPrivateActionMessage == null) return eatData;
 
-            AdiIRCAPIv2.Enumerators.EatData _ed = (AdiIRCAPIv2.Enumerators.EatData)eatData;
+            ZensaLix.Plugins.ApiV2.Enumerators.EatData _ed = (ZensaLix.Plugins.ApiV2.Enumerators.EatData)eatData;
 
             try
             {
@@ -2456,7 +2456,7 @@ namespace ZensaLix.Plugins.InterfacesV2
         {
             if (OnChannelCtcpMessage == null) return eatData;
 
-            AdiIRCAPIv2.Enumerators.EatData _ed = (AdiIRCAPIv2.Enumerators.EatData)eatData;
+            ZensaLix.Plugins.ApiV2.Enumerators.EatData _ed = (ZensaLix.Plugins.ApiV2.Enumerators.EatData)eatData;
 
             try
             {
@@ -2481,7 +2481,7 @@ namespace ZensaLix.Plugins.InterfacesV2
         {
             if (OnPrivateCtcpMessage == null) return eatData;
 
-            AdiIRCAPIv2.Enumerators.EatData _ed = (AdiIRCAPIv2.Enumerators.EatData)eatData;
+            ZensaLix.Plugins.ApiV2.Enumerators.EatData _ed = (ZensaLix.Plugins.ApiV2.Enumerators.EatData)eatData;
 
             try
             {
@@ -2506,7 +2506,7 @@ namespace ZensaLix.Plugins.InterfacesV2
         {
             if (OnChannelCtcpReplyMessage == null) return eatData;
 
-            AdiIRCAPIv2.Enumerators.EatData _ed = (AdiIRCAPIv2.Enumerators.EatData)eatData;
+            ZensaLix.Plugins.ApiV2.Enumerators.EatData _ed = (ZensaLix.Plugins.ApiV2.Enumerators.EatData)eatData;
 
             try
             {
@@ -2531,7 +2531,7 @@ namespace ZensaLix.Plugins.InterfacesV2
         {
             if (OnServerWallopsMessage == null) return eatData;
 
-            AdiIRCAPIv2.Enumerators.EatData _ed = (AdiIRCAPIv2.Enumerators.EatData)eatData;
+            ZensaLix.Plugins.ApiV2.Enumerators.EatData _ed = (ZensaLix.Plugins.ApiV2.Enumerators.EatData)eatData;
 
             try
             {
@@ -2556,7 +2556,7 @@ namespace ZensaLix.Plugins.InterfacesV2
         {
             if (OnPrivateCtcpReplyMessage == null) return eatData;
 
-            AdiIRCAPIv2.Enumerators.EatData _ed = (AdiIRCAPIv2.Enumerators.EatData)eatData;
+            ZensaLix.Plugins.ApiV2.Enumerators.EatData _ed = (ZensaLix.Plugins.ApiV2.Enumerators.EatData)eatData;
 
             try
             {
@@ -2582,14 +2582,14 @@ namespace ZensaLix.Plugins.InterfacesV2
         /// last handler's Message is what message2 returns. Each handler still starts from the
         /// original text.
         /// </summary>
-        internal Enums.EatData SendMessageSent(IServer server, string target, string message, string command, AdiIRCAPIv2.Enumerators.MessageType messageType, Enums.EatData eatData, out string message2)
+        internal Enums.EatData SendMessageSent(IServer server, string target, string message, string command, ZensaLix.Plugins.ApiV2.Enumerators.MessageType messageType, Enums.EatData eatData, out string message2)
         {
             // message2 is assigned first so callers always get a value, including when nobody is
             // subscribed.
             message2 = message;
             if (OnMessageSent == null) return eatData;
 
-            AdiIRCAPIv2.Enumerators.EatData _ed = (AdiIRCAPIv2.Enumerators.EatData)eatData;
+            ZensaLix.Plugins.ApiV2.Enumerators.EatData _ed = (ZensaLix.Plugins.ApiV2.Enumerators.EatData)eatData;
 
             try
             {
@@ -2617,7 +2617,7 @@ namespace ZensaLix.Plugins.InterfacesV2
         {
             if (OnUserMode == null) return eatData;
 
-            AdiIRCAPIv2.Enumerators.EatData _ed = (AdiIRCAPIv2.Enumerators.EatData)eatData;
+            ZensaLix.Plugins.ApiV2.Enumerators.EatData _ed = (ZensaLix.Plugins.ApiV2.Enumerators.EatData)eatData;
 
             try
             {
@@ -2646,7 +2646,7 @@ namespace ZensaLix.Plugins.InterfacesV2
         {
             if (OnUserInvitedToChannel == null) return eatData;
 
-            AdiIRCAPIv2.Enumerators.EatData _ed = (AdiIRCAPIv2.Enumerators.EatData)eatData;
+            ZensaLix.Plugins.ApiV2.Enumerators.EatData _ed = (ZensaLix.Plugins.ApiV2.Enumerators.EatData)eatData;
 
             // The first throwing handler stops the loop and unwinds straight out of this method,
             // so no EatData is returned.
@@ -2666,7 +2666,7 @@ namespace ZensaLix.Plugins.InterfacesV2
         {
             if (OnChannelInvite == null) return eatData;
 
-            AdiIRCAPIv2.Enumerators.EatData _ed = (AdiIRCAPIv2.Enumerators.EatData)eatData;
+            ZensaLix.Plugins.ApiV2.Enumerators.EatData _ed = (ZensaLix.Plugins.ApiV2.Enumerators.EatData)eatData;
 
             try
             {
@@ -2690,7 +2690,7 @@ namespace ZensaLix.Plugins.InterfacesV2
         {
             if (OnQuit == null) return eatData;
 
-            AdiIRCAPIv2.Enumerators.EatData _ed = (AdiIRCAPIv2.Enumerators.EatData)eatData;
+            ZensaLix.Plugins.ApiV2.Enumerators.EatData _ed = (ZensaLix.Plugins.ApiV2.Enumerators.EatData)eatData;
 
             try
             {
@@ -2715,7 +2715,7 @@ namespace ZensaLix.Plugins.InterfacesV2
         {
             if (OnNick == null) return eatData;
 
-            AdiIRCAPIv2.Enumerators.EatData _ed = (AdiIRCAPIv2.Enumerators.EatData)eatData;
+            ZensaLix.Plugins.ApiV2.Enumerators.EatData _ed = (ZensaLix.Plugins.ApiV2.Enumerators.EatData)eatData;
 
             try
             {
@@ -2740,7 +2740,7 @@ namespace ZensaLix.Plugins.InterfacesV2
         {
             if (OnChannelTopic == null) return eatData;
 
-            AdiIRCAPIv2.Enumerators.EatData _ed = (AdiIRCAPIv2.Enumerators.EatData)eatData;
+            ZensaLix.Plugins.ApiV2.Enumerators.EatData _ed = (ZensaLix.Plugins.ApiV2.Enumerators.EatData)eatData;
 
             try
             {
@@ -2765,7 +2765,7 @@ namespace ZensaLix.Plugins.InterfacesV2
         {
             if (OnChannelKick == null) return eatData;
 
-            AdiIRCAPIv2.Enumerators.EatData _ed = (AdiIRCAPIv2.Enumerators.EatData)eatData;
+            ZensaLix.Plugins.ApiV2.Enumerators.EatData _ed = (ZensaLix.Plugins.ApiV2.Enumerators.EatData)eatData;
 
             try
             {
@@ -2790,7 +2790,7 @@ namespace ZensaLix.Plugins.InterfacesV2
         {
             if (OnChannelJoin == null) return eatData;
 
-            AdiIRCAPIv2.Enumerators.EatData _ed = (AdiIRCAPIv2.Enumerators.EatData)eatData;
+            ZensaLix.Plugins.ApiV2.Enumerators.EatData _ed = (ZensaLix.Plugins.ApiV2.Enumerators.EatData)eatData;
 
             try
             {
@@ -2815,7 +2815,7 @@ namespace ZensaLix.Plugins.InterfacesV2
         {
             if (OnChannelPart == null) return eatData;
 
-            AdiIRCAPIv2.Enumerators.EatData _ed = (AdiIRCAPIv2.Enumerators.EatData)eatData;
+            ZensaLix.Plugins.ApiV2.Enumerators.EatData _ed = (ZensaLix.Plugins.ApiV2.Enumerators.EatData)eatData;
 
             try
             {
@@ -2899,7 +2899,7 @@ namespace ZensaLix.Plugins.InterfacesV2
         /// </summary>
         internal Enums.EatData SendSignal(string signal, string text, Enums.EatData eatData)
         {
-            AdiIRCAPIv2.Enumerators.EatData _ed = (AdiIRCAPIv2.Enumerators.EatData)eatData;
+            ZensaLix.Plugins.ApiV2.Enumerators.EatData _ed = (ZensaLix.Plugins.ApiV2.Enumerators.EatData)eatData;
 
             if (OnScriptSignalEvent != null)
             {

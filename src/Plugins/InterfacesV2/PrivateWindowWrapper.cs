@@ -9,7 +9,7 @@ namespace ZensaLix.Plugins.InterfacesV2
     /// A query window is keyed by the other party's nick. WindowName is also the key into the
     /// server's Users table.
     /// </summary>
-    public class PrivateWindowWrapper : WindowWrapper, AdiIRCAPIv2.Interfaces.IPrivateWindow 
+    public class PrivateWindowWrapper : WindowWrapper, ZensaLix.Plugins.ApiV2.Interfaces.IPrivateWindow 
     {
         public PrivateWindowWrapper(string serverName, string windowName, string fullName) : base(serverName, windowName, fullName)
         {
@@ -39,7 +39,7 @@ namespace ZensaLix.Plugins.InterfacesV2
         {
             get
             {
-                var m_return = new List<AdiIRCAPIv2.Interfaces.IChannel>();
+                var m_return = new List<ZensaLix.Plugins.ApiV2.Interfaces.IChannel>();
                 if (User == null)
                     return m_return;
                 // Held in a local so the lock and the loop use the same User object, not two

@@ -12,7 +12,7 @@ namespace ZensaLix.Plugins.InterfacesV2
     /// Each member resolves the server by name on every access. When it is gone, members return
     /// fixed defaults rather than throwing.
     /// </summary>
-    public class ServerWrapper : WindowWrapper, AdiIRCAPIv2.Interfaces.IServer
+    public class ServerWrapper : WindowWrapper, ZensaLix.Plugins.ApiV2.Interfaces.IServer
     {
         public ServerWrapper(string serverName, string windowName, string fullName) : base(serverName, windowName, fullName)
         {
@@ -27,7 +27,7 @@ namespace ZensaLix.Plugins.InterfacesV2
         {
             get
             {
-                var m_return = new List<AdiIRCAPIv2.Interfaces.IChannel>();
+                var m_return = new List<ZensaLix.Plugins.ApiV2.Interfaces.IChannel>();
                 if (LocalServer != null)
                 {
                     foreach (var t in LocalServer.GetChannels)
@@ -39,11 +39,11 @@ namespace ZensaLix.Plugins.InterfacesV2
             }
         }
 
-        public List<AdiIRCAPIv2.Interfaces.IChannel> Channels
+        public List<ZensaLix.Plugins.ApiV2.Interfaces.IChannel> Channels
         {
             get
             {
-                var m_return = new List<AdiIRCAPIv2.Interfaces.IChannel>();
+                var m_return = new List<ZensaLix.Plugins.ApiV2.Interfaces.IChannel>();
                 if (LocalServer != null)
                 {
                     foreach (var t in LocalServer.GetChannels)
@@ -63,7 +63,7 @@ namespace ZensaLix.Plugins.InterfacesV2
         {
             get
             {
-                var m_return = new List<AdiIRCAPIv2.Interfaces.IUser>();
+                var m_return = new List<ZensaLix.Plugins.ApiV2.Interfaces.IUser>();
                 if (LocalServer != null)
                 {
                     foreach (var t in LocalServer.GetUsers)
@@ -75,11 +75,11 @@ namespace ZensaLix.Plugins.InterfacesV2
             }
         }
 
-        public List<AdiIRCAPIv2.Interfaces.IUser> Users
+        public List<ZensaLix.Plugins.ApiV2.Interfaces.IUser> Users
         {
             get
             {
-                var m_return = new List<AdiIRCAPIv2.Interfaces.IUser>();
+                var m_return = new List<ZensaLix.Plugins.ApiV2.Interfaces.IUser>();
                 if (LocalServer != null)
                 {
                     foreach (var t in LocalServer.GetUsers)
@@ -283,7 +283,7 @@ namespace ZensaLix.Plugins.InterfacesV2
         /// Returns null only when the server is gone. If the own nick is not in Users, a new User
         /// is built from the current nick so callers still get an object.
         /// </summary>
-        public AdiIRCAPIv2.Interfaces.IUser Self
+        public ZensaLix.Plugins.ApiV2.Interfaces.IUser Self
         {
             get
             {

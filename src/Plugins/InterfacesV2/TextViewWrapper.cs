@@ -4,7 +4,7 @@ using System.Collections.Generic;
 using ZensaLix.GUI;
 using ZensaLix.GUI.Controls;
 using ZensaLix.IRC.Client;
-using AdiIRCAPIv2.Interfaces;
+using ZensaLix.Plugins.ApiV2.Interfaces;
 
 namespace ZensaLix.Plugins.InterfacesV2
 {

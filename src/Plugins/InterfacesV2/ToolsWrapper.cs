@@ -7,7 +7,7 @@ namespace ZensaLix.Plugins.InterfacesV2
     /// Thin pass-through for add-ons. Every member except Strip dereferences
     /// Options.Options.MainForm on each call, so that form must be set first.
     /// </summary>
-    public class ToolsWrapper : AdiIRCAPIv2.Interfaces.ITools
+    public class ToolsWrapper : ZensaLix.Plugins.ApiV2.Interfaces.ITools
     {
         /// <summary>
         /// Strip colors, bold, italic, underline formatting code from text

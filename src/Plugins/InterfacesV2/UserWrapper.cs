@@ -1,7 +1,7 @@
 using System.Collections;
 using System.Collections.Generic;
 using ZensaLix.IRC.Core;
-using AdiIRCAPIv2.Interfaces;
+using ZensaLix.Plugins.ApiV2.Interfaces;
 
 namespace ZensaLix.Plugins.InterfacesV2
 {

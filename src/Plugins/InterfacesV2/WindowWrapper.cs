@@ -3,7 +3,7 @@ using System.Collections.Generic;
 using System.Windows.Forms;
 using ZensaLix.GUI;
 using ZensaLix.Options;
-using AdiIRCAPIv2.Interfaces;
+using ZensaLix.Plugins.ApiV2.Interfaces;
 using ZensaLix.IRC.Client;
 using ZensaLix.IRC.Scripting;
 using ZensaLix.Utils;

@@ -6,7 +6,7 @@ using System.Windows.Forms;
 using ZensaLix.GUI.Controls;
 using ZensaLix.EventHandlers;
 using ZensaLix.Options;
-using AdiIRC.Properties;
+using ZensaLix.Properties;
 using ZensaLix.Utils;
 
 namespace ZensaLix.GUI.OptionPanels.IconsTabs

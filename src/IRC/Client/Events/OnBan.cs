@@ -7,7 +7,7 @@ using ZensaLix.IRC.Scripting;
 using ZensaLix.IRC.Scripting.Classes;
 using ZensaLix.Plugins;
 using ZensaLix.Utils;
-using ZensaLix.Utils.Enums;
+using static ZensaLix.Utils.Enums;
 
 namespace ZensaLix.IRC.Client.Events
 {

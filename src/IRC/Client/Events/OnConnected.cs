@@ -5,7 +5,7 @@ namespace ZensaLix.IRC.Client.Events {
     using ZensaLix.IRC.Scripting.Classes;
     using ZensaLix.Options;
     using ZensaLix.Utils;
-    using ZensaLix.Utils.Enums;
+    using static ZensaLix.Utils.Enums;
     using System;
     using System.Collections.Generic;
     using System.Windows.Forms;

@@ -3,8 +3,8 @@ namespace ZensaLix.IRC.Client.Events {
     using ZensaLix.IRC.Core;
     using ZensaLix.IRC.Core.IRCv3;
     using ZensaLix.Options;
-    using ZensaLix.Plugins.PluginControl;
-    using ZensaLix.Utils.Enums;
+    using static ZensaLix.Plugins.PluginControl;
+    using static ZensaLix.Utils.Enums;
     using System;
 
     internal static class OnCreatedOn {

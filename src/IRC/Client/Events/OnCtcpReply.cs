@@ -2,14 +2,14 @@ namespace ZensaLix.IRC.Client.Events {
     using ZensaLix.GUI;
     using ZensaLix.IRC.Core;
     using ZensaLix.IRC.Core.Channel;
-    using ZensaLix.IRC.Core.ModeParser;
+    using static ZensaLix.IRC.Core.ModeParser;
     using ZensaLix.IRC.Scripting;
     using ZensaLix.IRC.Scripting.Classes;
     using ZensaLix.Options;
     using ZensaLix.Plugins.InterfacesV2;
-    using ZensaLix.Plugins.PluginControl;
+    using static ZensaLix.Plugins.PluginControl;
     using ZensaLix.Utils;
-    using ZensaLix.Utils.Enums;
+    using static ZensaLix.Utils.Enums;
     using System;
     using System.Collections.Generic;
     using System.Windows.Forms;

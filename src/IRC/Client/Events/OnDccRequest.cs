@@ -12,9 +12,9 @@ using ZensaLix.Options;
 using ZensaLix.Options.GlobalSettings;
 using ZensaLix.Plugins;
 using ZensaLix.Plugins.Interfaces;
-using ZensaLix.Plugins.PluginControl;
+using static ZensaLix.Plugins.PluginControl;
 using ZensaLix.Utils;
-using ZensaLix.Utils.Enums;
+using static ZensaLix.Utils.Enums;
 using Dcc = ZensaLix.IRC.DCC.Dcc;
 using User = ZensaLix.IRC.Core.User;
 

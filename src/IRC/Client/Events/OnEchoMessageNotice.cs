@@ -1,6 +1,6 @@
 using ZensaLix.IRC.Core;
 using ZensaLix.Utils;
-using ZensaLix.Utils.Enums;
+using static ZensaLix.Utils.Enums;
 using ZensaLix.Utils.RegexExt;
 using System;
 

@@ -2,7 +2,7 @@ using ZensaLix.GUI;
 using ZensaLix.GUI.Controls;
 using ZensaLix.IRC.Core;
 using ZensaLix.Utils;
-using ZensaLix.Utils.Enums;
+using static ZensaLix.Utils.Enums;
 using ZensaLix.Utils.RegexExt;
 using System;
 

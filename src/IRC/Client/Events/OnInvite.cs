@@ -2,8 +2,8 @@ using ZensaLix.IRC.Core;
 using ZensaLix.IRC.Core.Channel;
 using ZensaLix.Options;
 using ZensaLix.Plugins.InterfacesV2;
-using ZensaLix.Plugins.PluginControl;
-using ZensaLix.Utils.Enums;
+using static ZensaLix.Plugins.PluginControl;
+using static ZensaLix.Utils.Enums;
 using ZensaLix.Utils.RegexExt;
 using System;
 

@@ -1,6 +1,6 @@
 using System;
 using ZensaLix.IRC.Core;
-using ZensaLix.Utils.Enums;
+using static ZensaLix.Utils.Enums;
 
 namespace ZensaLix.IRC.Client.Events
 {

@@ -4,9 +4,9 @@ using ZensaLix.GUI.Controls.Lists;
 using ZensaLix.IRC.Core;
 using ZensaLix.IRC.Core.ServerEventArgs;
 using ZensaLix.Options;
-using ZensaLix.Plugins.PluginControl;
+using static ZensaLix.Plugins.PluginControl;
 using ZensaLix.Utils;
-using ZensaLix.Utils.Enums;
+using static ZensaLix.Utils.Enums;
 
 namespace ZensaLix.IRC.Client.Events
 {

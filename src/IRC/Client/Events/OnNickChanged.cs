@@ -2,7 +2,7 @@ using ZensaLix.GUI;
 using ZensaLix.GUI.Docking;
 using ZensaLix.IRC.Core;
 using ZensaLix.Options;
-using ZensaLix.Utils.Enums;
+using static ZensaLix.Utils.Enums;
 
 namespace ZensaLix.IRC.Client.Events
 {

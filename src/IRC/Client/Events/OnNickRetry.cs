@@ -2,8 +2,8 @@ using ZensaLix.GUI;
 using ZensaLix.IRC.Core;
 using ZensaLix.IRC.Scripting;
 using ZensaLix.Options;
-using ZensaLix.Utils.Enums;
-using Language = AdiIRC.Properties.Language;
+using static ZensaLix.Utils.Enums;
+using Language = ZensaLix.Language;
 
 namespace ZensaLix.IRC.Client.Events
 {

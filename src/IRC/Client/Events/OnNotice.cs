@@ -5,12 +5,12 @@ using ZensaLix.IRC.Scripting;
 using ZensaLix.IRC.Scripting.Classes;
 using ZensaLix.IRC.Core;
 using ZensaLix.IRC.Core.IRCv3;
-using ZensaLix.IRC.Core.ModeParser;
+using static ZensaLix.IRC.Core.ModeParser;
 using ZensaLix.Options;
-using AdiIRC.Properties;
+using ZensaLix.Properties;
 using ZensaLix.Utils;
 using ZensaLix.Utils.RegexExt;
-using ZensaLix.Utils.Enums;
+using static ZensaLix.Utils.Enums;
 // ReSharper disable once RedundantUsingDirective
 using System.Collections.Generic;
 // ReSharper disable once RedundantUsingDirective

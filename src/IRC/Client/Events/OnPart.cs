@@ -8,7 +8,7 @@ using ZensaLix.IRC.Scripting.Classes;
 using ZensaLix.Options;
 using ZensaLix.Plugins;
 using ZensaLix.Utils;
-using ZensaLix.Utils.Enums;
+using static ZensaLix.Utils.Enums;
 using ZensaLix.Utils.RegexExt;
 using System;
 

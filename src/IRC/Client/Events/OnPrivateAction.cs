@@ -5,14 +5,14 @@ using ZensaLix.GUI.Controls;
 using ZensaLix.GUI.Docking;
 using ZensaLix.IRC.Away;
 using ZensaLix.IRC.Core;
-using ZensaLix.IRC.Core.ModeParser;
+using static ZensaLix.IRC.Core.ModeParser;
 using ZensaLix.IRC.Scripting;
 using ZensaLix.IRC.Scripting.Classes;
 using ZensaLix.Options;
 using ZensaLix.Plugins.InterfacesV2;
-using ZensaLix.Plugins.PluginControl;
+using static ZensaLix.Plugins.PluginControl;
 using ZensaLix.Utils;
-using ZensaLix.Utils.Enums;
+using static ZensaLix.Utils.Enums;
 using Date = ZensaLix.Utils.Date;
 
 namespace ZensaLix.IRC.Client.Events

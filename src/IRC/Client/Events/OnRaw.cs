@@ -6,12 +6,12 @@ using System.Windows.Forms;
 
 using ZensaLix.GUI;
 using ZensaLix.IRC.Core;
-using ZensaLix.IRC.Core.ModeParser;
+using static ZensaLix.IRC.Core.ModeParser;
 using ZensaLix.IRC.Core.IRCv3;
 using ZensaLix.IRC.Scripting;
 using ZensaLix.IRC.Scripting.Classes;
 using ZensaLix.Utils;
-using ZensaLix.Utils.Enums;
+using static ZensaLix.Utils.Enums;
 using ZensaLix.Utils.RegexExt;
 using ZensaLix.Plugins;
 

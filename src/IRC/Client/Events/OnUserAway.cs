@@ -1,7 +1,7 @@
 using System;
 using System.Collections.Concurrent;
 using System.Linq;
-using ZensaLix.Utils.Enums;
+using static ZensaLix.Utils.Enums;
 using ZensaLix.GUI;
 using ZensaLix.Options;
 using ZensaLix.Plugins;
@@ -15,7 +15,7 @@ using EatData = ZensaLix.Utils.Enums.EatData;
 using Channel = ZensaLix.IRC.Core.Channel.Channel;
 using Server = ZensaLix.IRC.Core.Server;
 using Strings = ZensaLix.Utils.Strings;
-using ZensaLix.IRC.Core.ModeParser;
+using static ZensaLix.IRC.Core.ModeParser;
 using ZensaLix.IRC.Scripting.Classes;
 using ZensaLix.Utils;
 using Scripting = ZensaLix.IRC.Scripting.Scripting;

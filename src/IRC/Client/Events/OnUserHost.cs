@@ -1,6 +1,6 @@
 using System;
 using System.Linq;
-using ZensaLix.Utils.Enums;
+using static ZensaLix.Utils.Enums;
 using ZensaLix.GUI;
 using ZensaLix.Options;
 using ZensaLix.Plugins;
@@ -12,7 +12,7 @@ using EatData = ZensaLix.Utils.Enums.EatData;
 using Server = ZensaLix.IRC.Core.Server;
 using Strings = ZensaLix.Utils.Strings;
 using ZensaLix.IRC.Core.Channel;
-using ZensaLix.IRC.Core.ModeParser;
+using static ZensaLix.IRC.Core.ModeParser;
 using ZensaLix.IRC.Scripting.Classes;
 using ZensaLix.Utils;
 

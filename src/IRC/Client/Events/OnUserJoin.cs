@@ -1,7 +1,7 @@
 using System;
 using System.Linq;
 using System.Timers;
-using ZensaLix.Utils.Enums;
+using static ZensaLix.Utils.Enums;
 using ZensaLix.GUI;
 using ZensaLix.Options;
 using ZensaLix.Plugins;

@@ -1,9 +1,9 @@
 using System;
 using System.Collections.Generic;
 using ZensaLix.GUI;
-using ZensaLix.Plugins.PluginControl;
+using static ZensaLix.Plugins.PluginControl;
 using ZensaLix.Utils;
-using ZensaLix.Utils.Enums;
+using static ZensaLix.Utils.Enums;
 using ZensaLix.IRC.Core;
 using ZensaLix.IRC.Client.Events.Core;
 using ZensaLix.IRC.Core.Channel;

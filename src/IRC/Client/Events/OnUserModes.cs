@@ -1,8 +1,8 @@
 using System;
 using ZensaLix.GUI;
-using ZensaLix.Plugins.PluginControl;
+using static ZensaLix.Plugins.PluginControl;
 using ZensaLix.Utils;
-using ZensaLix.Utils.Enums;
+using static ZensaLix.Utils.Enums;
 using ZensaLix.IRC.Core;
 using ZensaLix.IRC.Client.Events.Core;
 using ZensaLix.IRC.Scripting;

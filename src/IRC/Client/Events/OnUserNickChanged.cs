@@ -1,10 +1,10 @@
 using System;
 using ZensaLix.GUI;
 using ZensaLix.Utils;
-using ZensaLix.Utils.Enums;
+using static ZensaLix.Utils.Enums;
 using ZensaLix.IRC.Core;
 using ZensaLix.IRC.Client.Events.Core;
-using ZensaLix.Plugins.PluginControl;
+using static ZensaLix.Plugins.PluginControl;
 
 namespace ZensaLix.IRC.Client.Events
 {

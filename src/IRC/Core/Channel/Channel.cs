@@ -157,7 +157,7 @@ namespace ZensaLix.IRC.Core.Channel
         /// Looks up the window by "name¦server" and yields null if no window matches or it is not a
         /// v2 channel.
         /// </summary>
-        internal AdiIRCAPIv2.Interfaces.IChannel ChannelWrapperv2 { get { var window = IRC.Client.WindowControl.GetFormWindow($"{name}¦{(server != null ? server.Name : string.Empty)}"); return window != null ? window.WindowWrapperv2 as AdiIRCAPIv2.Interfaces.IChannel : null; } }
+        internal ZensaLix.Plugins.ApiV2.Interfaces.IChannel ChannelWrapperv2 { get { var window = IRC.Client.WindowControl.GetFormWindow($"{name}¦{(server != null ? server.Name : string.Empty)}"); return window != null ? window.WindowWrapperv2 as ZensaLix.Plugins.ApiV2.Interfaces.IChannel : null; } }
 
         internal Collection<string> TopicHistory { get { return topicHistory; } }
 

@@ -9,7 +9,7 @@ using ZensaLix.IRC.Client;
 using ZensaLix.IRC.Core;
 using ZensaLix.Options;
 using ZensaLix.Utils;
-using ZensaLix.Utils.Enums;
+using static ZensaLix.Utils.Enums;
 using ZensaLix.Utils.RegexExt;
 
 namespace ZensaLix.IRC.Scripting.Classes

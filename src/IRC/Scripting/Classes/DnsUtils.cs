@@ -12,7 +12,7 @@ using ZensaLix.Options;
 using ZensaLix.Utils;
 using ZensaLix.Utils.RegexExt;
 
-using AdiIRCAPIv2.Interfaces;
+using ZensaLix.Plugins.ApiV2.Interfaces;
 using ZensaLix.Plugins;
 using ZensaLix.IRC.Core;
 

@@ -12,7 +12,7 @@ using ZensaLix.Utils.RegexExt;
 using System;
 using System.ComponentModel;
 using Uri = System.Uri;
-using AdiIRCAPIv2.Interfaces;
+using ZensaLix.Plugins.ApiV2.Interfaces;
 using UserVariable = ZensaLix.IRC.Core.UserVariable;
 using ZensaLix.Plugins;
 using ZensaLix.IRC.Core;

@@ -11,7 +11,7 @@ using ZensaLix.IRC.Core;
 using ZensaLix.IRC.Core.Channel;
 using ZensaLix.Options;
 using ZensaLix.Utils;
-using ZensaLix.Utils.Enums;
+using static ZensaLix.Utils.Enums;
 using ZensaLix.Utils.RegexExt;
 using MetaMgr = ZensaLix.Utils.RegexExt.MetaRegexExt;
 using Notify2 = ZensaLix.Utils.Notify;

@@ -10,7 +10,7 @@ using ZensaLix.IRC.Core;
 using ZensaLix.IRC.Identd;
 using ZensaLix.Options;
 using ZensaLix.Utils;
-using ZensaLix.Utils.Enums;
+using static ZensaLix.Utils.Enums;
 using ZensaLix.Utils.RegexExt;
 
 using ZensaLix.IRC.Core.IRCv3;

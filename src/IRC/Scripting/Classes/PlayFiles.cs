@@ -5,7 +5,7 @@ using System.Windows.Forms;
 using ZensaLix.GUI;
 using ZensaLix.IRC.Client;
 using ZensaLix.IRC.Core;
-using ZensaLix.IRC.Core.ModeParser;
+using static ZensaLix.IRC.Core.ModeParser;
 using ZensaLix.Options;
 using ZensaLix.Utils;
 

@@ -2,7 +2,7 @@ using ZensaLix.GUI.Controls;
 using ZensaLix.GUI.Docking;
 using ZensaLix.IRC.Core.Channel;
 using ZensaLix.IRC.Scripting.Classes;
-using AdiIRC.Properties;
+using ZensaLix.Properties;
 using ZensaLix.Utils;
 using PCRE;
 using System;
