@@ -325,9 +325,9 @@ namespace ZensaLix {
             }
         }
         
-        internal static string OnlyShowIfAdiIRCIsNotFocused {
+        internal static string OnlyShowIfZensaLixIsNotFocused {
             get {
-                return ResourceManager.GetString("OnlyShowIfAdiIRCIsNotFocused", resourceCulture);
+                return ResourceManager.GetString("OnlyShowIfZensaLixIsNotFocused", resourceCulture);
             }
         }
         
@@ -478,6 +478,12 @@ namespace ZensaLix {
         internal static string OpenWith {
             get {
                 return ResourceManager.GetString("OpenWith", resourceCulture);
+            }
+        }
+        
+        internal static string op32x45x102 {
+            get {
+                return ResourceManager.GetString("op32x45x102", resourceCulture);
             }
         }
         

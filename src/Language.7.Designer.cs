@@ -142,9 +142,9 @@ namespace ZensaLix {
             }
         }
         
-        internal static string ThereIsANew0VersionOfAdiIRCAvailableV1 {
+        internal static string ThereIsANew0VersionOfZensaLixAvailableV1 {
             get {
-                return ResourceManager.GetString("ThereIsANew0VersionOfAdiIRCAvailableV1", resourceCulture);
+                return ResourceManager.GetString("ThereIsANew0VersionOfZensaLixAvailableV1", resourceCulture);
             }
         }
         
@@ -166,9 +166,9 @@ namespace ZensaLix {
             }
         }
         
-        internal static string ThereWasAnErrorCausingAdiIRCToCrash {
+        internal static string ThereWasAnErrorCausingZensaLixToCrash {
             get {
-                return ResourceManager.GetString("ThereWasAnErrorCausingAdiIRCToCrash", resourceCulture);
+                return ResourceManager.GetString("ThereWasAnErrorCausingZensaLixToCrash", resourceCulture);
             }
         }
         
@@ -280,9 +280,9 @@ namespace ZensaLix {
             }
         }
         
-        internal static string ThisisnotanAdiIRC {
+        internal static string ThisisnotanZensaLix {
             get {
-                return ResourceManager.GetString("ThisisnotanAdiIRC", resourceCulture);
+                return ResourceManager.GetString("ThisisnotanZensaLix", resourceCulture);
             }
         }
         

@@ -28,7 +28,7 @@ namespace ZensaLix {
         internal static global::System.Resources.ResourceManager ResourceManager {
             get {
                 if (object.ReferenceEquals(resourceMan, null)) {
-                    global::System.Resources.ResourceManager temp = new global::System.Resources.ResourceManager("AdiIRC.Language", typeof(Language).Assembly);
+                    global::System.Resources.ResourceManager temp = new global::System.Resources.ResourceManager("ZensaLix.Language", typeof(Language).Assembly);
                     resourceMan = temp;
                 }
                 return resourceMan;
@@ -529,9 +529,9 @@ namespace ZensaLix {
             }
         }
         
-        internal static string AdiIRCThemes {
+        internal static string ZensaLixThemes {
             get {
-                return ResourceManager.GetString("AdiIRCThemes", resourceCulture);
+                return ResourceManager.GetString("ZensaLixThemes", resourceCulture);
             }
         }
         

@@ -787,7 +787,7 @@ namespace ZensaLix.GUI
             translatedText[ZensaLix.Language.General].Add(ZensaLix.Language.ConfirmClosingChannelWindows);
             translatedText[ZensaLix.Language.General].Add(ZensaLix.Language.ConfirmClosingPrivateWindows);
             translatedText[ZensaLix.Language.General].Add(ZensaLix.Language.ConfirmDisconnectingWhenClickingConnectIcon);
-            translatedText[ZensaLix.Language.General].Add(ZensaLix.Language.ConfirmClosingAdiIRCWhileConnectedToServer);
+            translatedText[ZensaLix.Language.General].Add(ZensaLix.Language.ConfirmClosingZensaLixWhileConnectedToServer);
             translatedText[ZensaLix.Language.General].Add(ZensaLix.Language.JoinChannelsWhenInvited);
             translatedText[ZensaLix.Language.General].Add(ZensaLix.Language.Add);
             translatedText[ZensaLix.Language.General].Add(ZensaLix.Language.Remove);
@@ -1356,7 +1356,7 @@ namespace ZensaLix.GUI
             translatedText[ZensaLix.Language.Tips].Add(ZensaLix.Language.HideTipsWhenFullscreen);
             translatedText[ZensaLix.Language.Tips].Add(ZensaLix.Language.Queue);
             translatedText[ZensaLix.Language.Tips].Add(ZensaLix.Language.ShowFor);
-            translatedText[ZensaLix.Language.Tips].Add(ZensaLix.Language.OnlyShowIfAdiIRCIsNotFocused);
+            translatedText[ZensaLix.Language.Tips].Add(ZensaLix.Language.OnlyShowIfZensaLixIsNotFocused);
             translatedText[ZensaLix.Language.Tips].Add(ZensaLix.Language.AnimateTips);
             translatedText[ZensaLix.Language.Tips].Add(ZensaLix.Language.ShowOnMonitor);
             translatedText[ZensaLix.Language.Tips].Add(ZensaLix.Language.secs);
@@ -1412,7 +1412,7 @@ namespace ZensaLix.GUI
             translatedText[ZensaLix.Language.Windows].Add(ZensaLix.Language.SaveAndRestoreWindowSizePositions);
             translatedText[ZensaLix.Language.Windows].Add(ZensaLix.Language.MinimizeWindowsWhenPressingXCloseButton);
             translatedText[ZensaLix.Language.Windows].Add(ZensaLix.Language.SaveAndRestoreMainwindowSizePosition);
-            translatedText[ZensaLix.Language.Windows].Add(ZensaLix.Language.StartAdiIRCWithMaximizedWindows);
+            translatedText[ZensaLix.Language.Windows].Add(ZensaLix.Language.StartZensaLixWithMaximizedWindows);
             translatedText[ZensaLix.Language.Windows].Add(ZensaLix.Language.SortServerWindowsByConnection);
             translatedText[ZensaLix.Language.Windows].Add(ZensaLix.Language.SortServerWindows);
             translatedText[ZensaLix.Language.Windows].Add(ZensaLix.Language.SortChannelPrivate);

@@ -126,7 +126,7 @@ namespace ZensaLix.GUI.OptionPanels.IconsTabs
                 case 0:
                     // Cases 0 to 8 convert an icon resource with IconToImage. Cases 10 and up pass
                     // the resource to ScaleIcon directly.
-                    button1.Image = Options.Icons.ScaleIcon(Options.Options.MainForm, Files.IconToImage(Resources.AdiIRC4));
+                    button1.Image = Options.Icons.ScaleIcon(Options.Options.MainForm, Files.IconToImage(Resources.ZensaLix4));
                     break;
                 case 1:
                     button1.Image = Options.Icons.ScaleIcon(Options.Options.MainForm, Files.IconToImage(Resources.server));
@@ -138,10 +138,10 @@ namespace ZensaLix.GUI.OptionPanels.IconsTabs
                     button1.Image = Options.Icons.ScaleIcon(Options.Options.MainForm, Files.IconToImage(Resources.query));
                     break;
                 case 4:
-                    button1.Image = Options.Icons.ScaleIcon(Options.Options.MainForm, Files.IconToImage(Resources.AdiIRC4));
+                    button1.Image = Options.Icons.ScaleIcon(Options.Options.MainForm, Files.IconToImage(Resources.ZensaLix4));
                     break;
                 case 5:
-                    button1.Image = Options.Icons.ScaleIcon(Options.Options.MainForm, Files.IconToImage(Resources.AdiIRC4));
+                    button1.Image = Options.Icons.ScaleIcon(Options.Options.MainForm, Files.IconToImage(Resources.ZensaLix4));
                     break;
                 case 6:
                     button1.Image = Options.Icons.ScaleIcon(Options.Options.MainForm, Files.IconToImage(Resources.folder));
@@ -150,7 +150,7 @@ namespace ZensaLix.GUI.OptionPanels.IconsTabs
                     button1.Image = Options.Icons.ScaleIcon(Options.Options.MainForm, Files.IconToImage(Resources.query));
                     break;
                 case 8:
-                    button1.Image = Options.Icons.ScaleIcon(Options.Options.MainForm, Files.IconToImage(Resources.AdiIRC4));
+                    button1.Image = Options.Icons.ScaleIcon(Options.Options.MainForm, Files.IconToImage(Resources.ZensaLix4));
                     break;
                 case 9:
                     button1.Image = null;
