@@ -1,30 +1,39 @@
 using System.Drawing;
 using System.Drawing.Drawing2D;
 using System.Windows.Forms;
+using ZensaLix.Options;
 
-namespace ZensaLix {
+namespace ZensaLix.GUI.Controls {
     /// <summary>
     /// Header panel that paints a gradient background and draws its Tag text in bold on top.
     /// </summary>
-    public class TopPanel : Panel {
-        private readonly Color col1 = Color.FromArgb(196, 85, 40);
-        private readonly Color col2 = Color.White;
-        private readonly Color col3 = Color.White;
+    internal class TopPanel : Panel {
+        private Color col1 = Color.FromArgb(196, 85, 40);
+        private Color col2 = Color.White;
+        private Color col3 = Color.White;
 
         public TopPanel() {
+            SetColors();
+        }
+
+        /// <summary>
+        /// Read again at each paint, so a Refresh after the colours change shows the new ones.
+        /// </summary>
+        private void SetColors() {
             // With no loaded colors the fields keep their initializer values; indexing the empty
             // list would throw.
-            if (Options.Colors.Count <= 0) {
+            if (ColorOptions.Colors.Count <= 0) {
                 return;
             }
 
             // Indexes 55 to 57 must exist and hold Color values, or the casts throw.
-            col1 = (Color)Options.Colors[55];
-            col2 = (Color)Options.Colors[56];
-            col3 = (Color)Options.Colors[57];
+            col1 = (Color)ColorOptions.Colors[55];
+            col2 = (Color)ColorOptions.Colors[56];
+            col3 = (Color)ColorOptions.Colors[57];
         }
 
         protected override void OnPaint(PaintEventArgs e) {
+            SetColors();
             string text = Tag != null ? Tag.ToString() : string.Empty;
             base.OnPaint(e);
             var linearGradientBrush = new LinearGradientBrush(ClientRectangle, col1, col2, 10f, true);

@@ -6,9 +6,7 @@ using System.Linq;
 using System.IO;
 using ZensaLix.Plugins;
 using ZensaLix.Options;
-using AdiIRC.UI;
 using ZensaLix.Utils;
-using AdiIRC.Extras;
 using ZensaLix.GUI.Controls;
 using ZensaLix.IRC.Client;
 using ZensaLix.IRC.Scripting;
@@ -19,24 +17,6 @@ namespace ZensaLix.GUI
 {
     internal sealed partial class EditForm : SavedWindow
     {
-        private readonly EditType editType;
-
-        private readonly PluginScriptEngine engine;
-
-        private MetaCustomRichTextBox selectedItem;
-
-        private TopPanel topPanel;
-
-        private CustomMenuItem todoMenuItem;
-        private CustomMenuItem editorsMenuItem;
-
-        private CustomMenuItem showCloseIconsOff;
-        private CustomMenuItem showCloseIconsHover;
-        private CustomMenuItem showCloseIconsAlways;
-        private CustomMenuItem showCloseIconsActive;
-        private CustomTreeview2 treeView1;
-        private CustomSplitter splitContainer1;
-
         /// <summary>
         /// Handles show close icons menu changing
         /// </summary>
@@ -503,14 +483,6 @@ namespace ZensaLix.GUI
         }
 
         /// <summary>
-        /// These statics are shared by every edit form and are read by UpdateFontsColors. SetFont
-        /// must run before that, or the font is built from unset values.
-        /// </summary>
-        internal static string EditFormFont;
-        internal static int EditFormFontSize;
-        internal static FontStyle EditFormFontStyle;
-
-        /// <summary>
         /// Sets the font for controls that need it
         /// fontstring: FontName|Size|FontStyle
         /// </summary>
@@ -523,16 +495,6 @@ namespace ZensaLix.GUI
             EditFormFontSize = fontItem.Size;
             EditFormFontStyle = fontItem.FontStyle;
         }
-
-        /// <summary>
-        /// Handles the timer event to remove messages from the title bar
-        /// </summary>
-        private readonly Timer timer;
-
-        /// <summary>
-        /// Holds the temp title string parts
-        /// </summary>
-        private string timerString;
 
         /// <summary>
         /// Finds a box based off its name

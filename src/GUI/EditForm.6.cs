@@ -12,7 +12,6 @@ using ZensaLix.Utils;
 using static ZensaLix.Utils.Enums;
 using NHunspell;
 using ZensaLix.Plugins.ApiV2.Utils;
-using AdiIRC.Dialogs;
 using ZensaLix.Properties;
 
 namespace ZensaLix.GUI

@@ -557,7 +557,7 @@ namespace ZensaLix.GUI
             }
         }
 
-        private string FixEndings(string text, bool useCr)
+        private string FixEndings(string text, bool useCr = false)
         {
             text = text.TrimEnd('\r', '\n');
             // Trailing CR/LF is trimmed and exactly one line ending is added back. Empty text

@@ -6,6 +6,7 @@ using ZensaLix.IRC.Client;
 using ZensaLix.IRC.Scripting.Classes;
 using ZensaLix.Plugins.Interfaces;
 using ZensaLix.Plugins.InterfacesV2;
+using UserWrapper = ZensaLix.Plugins.Interfaces.UserWrapper;
 using ZensaLix.Utils;
 using static ZensaLix.Utils.Enums;
 

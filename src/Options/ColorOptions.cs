@@ -1,5 +1,6 @@
 using System.Collections;
 using static ZensaLix.Utils.Enums;
+using Color = System.Drawing.Color;
 using System.Collections.Generic;
 using System;
 using System.Drawing;
@@ -95,6 +96,13 @@ namespace ZensaLix.Options {
         /// </summary>
         internal static Color GetColor(int num) {
             return (Color)Colors[num];
+        }
+
+        /// <summary>
+        /// The colour of a named slot; Enums.Color keeps the slot numbers.
+        /// </summary>
+        internal static Color GetColor(Utils.Enums.Color color) {
+            return GetColor((int)color);
         }
 
         /// <summary>
@@ -209,6 +217,13 @@ namespace ZensaLix.Options {
             if (color > -1 && color < IrcMessages.OrgMessageColors.Count && IrcMessages.OrgMessageColors.Count > 0)
                 return IrcMessages.OrgMessageColors[color];
             return Color.White;
+        }
+
+        /// <summary>
+        /// The same for a named slot; Enums.Color keeps the slot numbers.
+        /// </summary>
+        internal static Color GetRealEventColor(EventNameColors eventName, Utils.Enums.Color color) {
+            return GetRealEventColor(eventName, (int)color);
         }
 
         /// <summary>
@@ -681,5 +696,54 @@ namespace ZensaLix.Options {
             }
             return EventNameColors.None;
         }    
+
+        /// <summary>
+        /// Slots of the script editor's text, as the Colors page numbers them.
+        /// </summary>
+        internal static class BuiltIn {
+            internal const int ScriptsBackground = 106;
+            internal const int ScriptsText = 107;
+        }
+
+        /// <summary>
+        /// Slots of the script editor's syntax colours.
+        /// </summary>
+        internal static class Keywords {
+            internal const int Command = 110;
+            internal const int CurlyBrackets = 111;
+            internal const int Parenthesis = 112;
+            internal const int Variable = 113;
+            internal const int Identifier = 114;
+            internal const int Label = 115;
+            internal const int Group = 116;
+            internal const int SquareBrackets = 134;
+            internal const int Property = 137;
+            internal const int Operators = 138;
+
+            internal static class Comments {
+                internal const int SingleLine = 108;
+                internal const int MultiLine = 109;
+            }
+        }
+
+        /// <summary>
+        /// Slots of the script editor's line number column.
+        /// </summary>
+        internal static class LineNumbers {
+            internal const int Background = 117;
+            internal const int Text = 118;
+            internal const int Border = 119;
+            internal const int CurrentLineNumberBackground = 135;
+            internal const int CurrentLineNumberText = 136;
+        }
+
+        /// <summary>
+        /// The line number slots as the LineNumbers control reads them.
+        /// </summary>
+        internal enum Pixx {
+            TextboxNumberBack = 117,
+            TextboxNumberFore = 118,
+            TextboxNumberBorder = 119
+        }
     }
 }

@@ -1,5 +1,6 @@
 using ZensaLix.GUI.Controls;
 using ZensaLix.Utils;
+using RegexExt = ZensaLix.Utils.RegexExt;
 using System.Collections.Generic;
 using System.IO;
 using System.Windows.Forms;

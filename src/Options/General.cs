@@ -153,13 +153,13 @@ namespace ZensaLix.Options
                 Options.MainForm.Switchbar.SetLayout();
         }
         /// <summary>
-        /// Paints the MDI-facing edge in the MdiBorder colour. It covers the same strip that
+        /// Paints the MDI-facing edge in the tooling border colour. It covers the same strip that
         /// UpdatePadding reserved.
         /// </summary>
         internal static void DrawToolstripBorder(ToolStrip toolStrip, DockStyle dockStyle, Graphics g)
         {
             if (!ToolstripFacingMdi(toolStrip)) return;
-            using (SolidBrush backgroundBrush = new SolidBrush(ColorOptions.GetColor(Colours.MdiBorder)))
+            using (SolidBrush backgroundBrush = new SolidBrush(ColorOptions.GetColor(Utils.Enums.Color.ToolingBorders)))
                 switch (dockStyle)
                 {
                     case DockStyle.Left:

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Drawing;
 using System.Threading;
 using System.Windows.Forms;
-using ZensaLix.Controls;
 using ZensaLix.GUI;
 using ZensaLix.IRC.Client;
 using ZensaLix.Properties;

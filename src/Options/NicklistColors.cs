@@ -10,6 +10,7 @@ using ZensaLix.IRC.Scripting;
 using ZensaLix.IRC.Scripting.Classes;
 using ZensaLix.Utils;
 using static ZensaLix.Utils.Enums;
+using Color = System.Drawing.Color;
 using Abook = ZensaLix.IRC.Scripting.Classes.Abook;
 
 namespace ZensaLix.Options

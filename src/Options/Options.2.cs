@@ -18,6 +18,8 @@ using static ZensaLix.Plugins.PluginControl;
 using ZensaLix.GUI;
 using ZensaLix.GUI.Docking;
 using ZensaLix.GUI.Toasts;
+using ZensaLix.MediaPlayers;
+using Toolbar = ZensaLix.GUI.Controls.Toolbar;
 
 namespace ZensaLix.Options
 {
@@ -26,7 +28,7 @@ namespace ZensaLix.Options
     /// colours, fonts and layout onto every open window. All state here is static, so each call
     /// overwrites what the previous call set.
     /// </summary>
-    internal static class Options
+    internal static partial class Options
     {
         #region Public Methods
 

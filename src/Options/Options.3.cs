@@ -6,8 +6,6 @@ using System.Text.RegularExpressions;
 using System.Windows.Forms;
 using ZensaLix.GUI;
 using ZensaLix.GUI.Controls;
-using ZensaLix.GUI.DockControls;
-using ZensaLix.GUI.Dockers;
 using ZensaLix.IRC.Client;
 using ZensaLix.IRC.Core;
 using ZensaLix.IRC.Core.Channel;
@@ -16,6 +14,8 @@ using ZensaLix.IRC.Scripting.Classes;
 using ZensaLix.Properties;
 using ZensaLix.Utils;
 using static ZensaLix.Utils.Enums;
+using Toolbar = ZensaLix.GUI.Controls.Toolbar;
+using Color = System.Drawing.Color;
 
 namespace ZensaLix.Options
 {

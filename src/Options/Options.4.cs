@@ -5,30 +5,15 @@ using System.Drawing;
 using System.Globalization;
 using System.Text;
 using System.Windows.Forms;
-using AudioPlay=AdiIRC.Media.Audio;
 using ZensaLix.GUI;
 using ZensaLix.GUI.Controls;
-using ZensaLix.GUI.CustomTabs;
-using ZensaLix.GUI.CustomTabs.UpdateAvailable;
 using ZensaLix.IRC.Client;
-using ZensaLix.IRC.DataTypes;
-using ZensaLix.IRC.Events;
-using ZensaLix.IRC.ProtocolHandlers;
 using ZensaLix.IRC.Scripting;
-using ZensaLix.IRC.Server;
 using ZensaLix.Properties;
 using ZensaLix.Utils;
 using static ZensaLix.Utils.Enums;
-#if (SpellCheck)
-using AdiIRC.Media.SpellChecking;
-#endif
-using ZensaLix.GUI.Controls.ChannelDialog;
-using ZensaLix.GUI.Controls.NicklistBox;
-using ZensaLix.GUI.Controls.ProgressBarDialog;
-using ZensaLix.GUI.Controls.RichInputBox;
-using ZensaLix.GUI.Controls.StatusBox;
-using ZensaLix.GUI.Controls.TreeBar;
-using ZensaLix.Options.Replacements;
+using Color = System.Drawing.Color;
+using static ZensaLix.GUI.Controls.NicklistBox;
 
 namespace ZensaLix.Options
 {
@@ -74,7 +59,6 @@ namespace ZensaLix.Options
         internal static string CustomColors = string.Empty;
         internal static string LastScript = string.Empty;
         internal static string LastAlias = string.Empty;
-        internal static List<int[]> LastEditScrollPos = new List<int[]>();
         internal static int LastScriptSplit = 100;
         internal static int LastThemeSplit = 152;
         internal static int LastServerSplit = 222;

@@ -6,6 +6,7 @@ using ZensaLix.IRC.Client;
 using ZensaLix.IRC.Scripting.Classes;
 using ZensaLix.Utils;
 using static ZensaLix.Utils.Enums;
+using Color = System.Drawing.Color;
 
 namespace ZensaLix.Options
 {

@@ -2,6 +2,7 @@ using ZensaLix.GUI;
 using ZensaLix.GUI.Controls;
 using ZensaLix.Utils;
 using static ZensaLix.Utils.Enums;
+using Color = System.Drawing.Color;
 using ZensaLix.IRC.Scripting;
 using ZensaLix.IRC.Core;
 using System;

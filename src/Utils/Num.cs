@@ -51,7 +51,7 @@ namespace ZensaLix.Utils
         /// Strips the sign, trailing fractional zeros and leading zeros. A "+" sign is dropped. For
         /// "-007.500" the result is "-7.5" when isIf is set and "-07.5" when it is not.
         /// </summary>
-        internal static string FormatNumber(string text, bool isIf)
+        internal static string FormatNumber(this string text, bool isIf = false)
         {
             var negative = text.StartsWith("-", StringComparison.Ordinal);
             var positive = text.StartsWith("+", StringComparison.Ordinal);
@@ -135,7 +135,7 @@ namespace ZensaLix.Utils
         /// is dropped. "-0042abc" gives "-42", "000x" gives "0", and text that does not start with
         /// a digit gives an empty string.
         /// </summary>
-        internal static string ExtractNumber(string text)
+        internal static string ExtractNumber(this string text)
         {
             bool isNegative = text.Length > 0 && text[0] == '-';
             bool isPositive = text.Length > 0 && text[0] == '+';
@@ -178,7 +178,7 @@ namespace ZensaLix.Utils
         /// Copies the leading run of digits, commas and dots after an optional sign, and drops "+".
         /// For example "-1,234.5kg" gives "-1,234.5".
         /// </summary>
-        internal static string ExtractDecimal(string text)
+        internal static string ExtractDecimal(this string text)
         {
             var sb = new StringBuilder();
             int offset = 0;
@@ -241,7 +241,7 @@ namespace ZensaLix.Utils
             return ((IPAddress.HostToNetworkOrder(hostOrder)) >> 32) & 0x00000000FFFFFFFF;
         }
 
-        internal static bool IsZero(double num)
+        internal static bool IsZero(this double num)
         {
             // NaN and both infinities are treated as zero, along with anything within 1e-7 of
             // zero.
@@ -252,42 +252,42 @@ namespace ZensaLix.Utils
         /// In this family of parsers, empty input returns 0 rather than the default. The default is
         /// returned only when parsing fails. Separators follow Options.ScriptCulture.
         /// </summary>
-        internal static int ToInt(string text, int defaultInt)
+        internal static int ToInt(this string text, int defaultInt = 0)
         {
             if (string.IsNullOrEmpty(text)) return 0;
             int i;
             return !int.TryParse(text, NumberStyles.AllowLeadingSign, Options.Options.ScriptCulture, out i) ? defaultInt : i;
         }
 
-        internal static short ToShort(string text, short defaultInt)
+        internal static short ToShort(this string text, short defaultInt = 0)
         {
             if (string.IsNullOrEmpty(text)) return 0;
             short i;
             return !short.TryParse(text, NumberStyles.AllowLeadingSign, Options.Options.ScriptCulture, out i) ? defaultInt : i;
         }
 
-        internal static double ToDouble(string text, double defaultDouble)
+        internal static double ToDouble(this string text, double defaultDouble = 0)
         {
             if (string.IsNullOrEmpty(text)) return 0;
             double result;
             return !double.TryParse(text, NumberStyles.AllowLeadingSign | NumberStyles.AllowDecimalPoint, Options.Options.ScriptCulture, out result) ? defaultDouble : result;
         }
 
-        internal static BigInteger ToBigInteger(string text, BigInteger defaultDecimal)
+        internal static BigInteger ToBigInteger(this string text, BigInteger defaultDecimal = default(BigInteger))
         {
             BigInteger result;
             if (string.IsNullOrEmpty(text)) return 0;
             return !BigInteger.TryParse(text, NumberStyles.AllowLeadingSign | NumberStyles.AllowDecimalPoint, Options.Options.ScriptCulture, out result) ? defaultDecimal : result;
         }
 
-        internal static decimal ToDecimal(string text, decimal defaultDecimal)
+        internal static decimal ToDecimal(this string text, decimal defaultDecimal = 0)
         {
             Decimal result;
             if (string.IsNullOrEmpty(text)) return Decimal.Zero;
             return !Decimal.TryParse(text, NumberStyles.AllowLeadingSign | NumberStyles.AllowDecimalPoint, Options.Options.ScriptCulture, out result) ? defaultDecimal : result;
         }
 
-        internal static float ToFloat(string text, float defaultFloat)
+        internal static float ToFloat(string text, float defaultFloat = 0)
         {
             if (string.IsNullOrEmpty(text)) return 0;
             float result;
@@ -298,7 +298,7 @@ namespace ZensaLix.Utils
         /// ToLong and ToUlong parse with the current culture and default integer styles, unlike the
         /// ScriptCulture parsers above.
         /// </summary>
-        internal static long ToLong(string text, long defaultLong)
+        internal static long ToLong(this string text, long defaultLong = 0)
         {
             if (string.IsNullOrEmpty(text)) return 0;
             long l;
@@ -343,12 +343,12 @@ namespace ZensaLix.Utils
             return true;
         }
 
-        internal static bool IsBigInteger(string text)
+        internal static bool IsBigInteger(this string text)
         {
             return !string.IsNullOrEmpty(text) && BigInteger.TryParse(text, NumberStyles.AllowLeadingSign, Options.Options.ScriptCulture, out BigInteger _);
         }
 
-        internal static bool IsNumeric(string text)
+        internal static bool IsNumeric(this string text)
         {
             return !string.IsNullOrEmpty(text) && double.TryParse(text, NumberStyles.AllowLeadingSign | NumberStyles.AllowDecimalPoint, Options.Options.ScriptCulture, out double _);
         }
@@ -356,7 +356,7 @@ namespace ZensaLix.Utils
         /// <summary>
         /// IsIntNumeric and IsLong use the current culture, not ScriptCulture.
         /// </summary>
-        internal static bool IsIntNumeric(string text)
+        internal static bool IsIntNumeric(this string text)
         {
             return !string.IsNullOrEmpty(text) && int.TryParse(text, out int _);
         }

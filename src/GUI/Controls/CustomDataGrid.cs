@@ -458,7 +458,7 @@ namespace ZensaLix.GUI.Controls
         /// numeric2 to the one at column2. If both indexes are equal only numeric is stored. All
         /// other cells keep Numeric 0.
         /// </summary>
-        internal void AddRow(string[] row, int column, long numeric, int column2, long numeric2)
+        internal void AddRow(string[] row, int column, long numeric, int column2, long numeric2 = 0)
         {
             if (row.Length <= 0)
             {

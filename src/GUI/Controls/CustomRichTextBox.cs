@@ -7,6 +7,8 @@ using System.Runtime.InteropServices;
 using System.Windows.Forms;
 using ZensaLix.Options;
 using ZensaLix.Utils;
+using NativeConstants = ZensaLix.GUI.Controls.WindowsMessages;
+using ShortcutFunction = ZensaLix.Options.Shortcuts.GlobalShortcutsEnum;
 
 namespace ZensaLix.GUI.Controls
 {

@@ -1,11 +1,13 @@
 using System;
 using System.Collections.Generic;
 using System.Drawing;
+using Color = System.Drawing.Color;
 using System.Runtime.InteropServices;
 using System.Windows.Forms;
 using ZensaLix.GUI.Accessibility;
 using ZensaLix.Options;
 using ZensaLix.Utils;
+using WM = ZensaLix.GUI.Controls.WindowsMessages;
 using static ZensaLix.Utils.Enums;
 
 namespace ZensaLix.GUI.Controls
@@ -1489,7 +1491,7 @@ namespace ZensaLix.GUI.Controls
                 p.rgrc0 = rectangleClientCurrentBounds;
                 Marshal.StructureToPtr(p, m.LParam, false); }
 
-            m.Result = new IntPtr((int)WVR.VALIDRECTS);
+            m.Result = new IntPtr(WM.WVR_VALIDRECTS);
             NativeMethods.ReleaseDC(Handle, hWindowDC);
         }
 

@@ -2,10 +2,12 @@ using System;
 using System.Collections.Generic;
 using System.ComponentModel;
 using System.Drawing;
+using Color = System.Drawing.Color;
 using System.Text;
 using System.Windows.Forms;
 using ZensaLix.IRC.Scripting;
 using ZensaLix.Options;
+using Shortcuts = ZensaLix.Options.Shortcuts;
 using ZensaLix.Properties;
 using ZensaLix.Utils;
 using static ZensaLix.Utils.Enums;
@@ -3396,73 +3398,73 @@ namespace ZensaLix.GUI.Controls
         SetCaretPos(false);
         Invalidate();
       }
-      else if ((e.Modifiers == Keys.Control) && (e.KeyCode == Keys.D1 || e.KeyCode == Keys.D2) && !Tools.IsAltGrPressed && Shortcuts.FindShortcut(e.KeyData) == Shortcuts.ShortcutActions.None)
+      else if ((e.Modifiers == Keys.Control) && (e.KeyCode == Keys.D1 || e.KeyCode == Keys.D2) && !Tools.IsAltGrPressed && Shortcuts.FindShortcut(e.KeyData) == Shortcuts.GlobalShortcutsEnum.None)
       {
         // handle these in MdiMain instead
         e.Handled = true;
         e.SuppressKeyPress = true;
       }
-      else if ((e.Modifiers == Keys.Control) && (e.KeyCode == Keys.J) && Shortcuts.FindShortcut(e.KeyData) == Shortcuts.ShortcutActions.None)
+      else if ((e.Modifiers == Keys.Control) && (e.KeyCode == Keys.J) && Shortcuts.FindShortcut(e.KeyData) == Shortcuts.GlobalShortcutsEnum.None)
       {
         // handle these in MdiMain instead
         e.Handled = true;
         e.SuppressKeyPress = true;
       }
-      else if ((e.Modifiers == Keys.Control) && (e.KeyCode == Keys.L) && Shortcuts.FindShortcut(e.KeyData) == Shortcuts.ShortcutActions.None)
+      else if ((e.Modifiers == Keys.Control) && (e.KeyCode == Keys.L) && Shortcuts.FindShortcut(e.KeyData) == Shortcuts.GlobalShortcutsEnum.None)
       {
         // handle these in MdiMain instead
         e.Handled = true;
         e.SuppressKeyPress = true;
       }
-      else if ((e.Modifiers == Keys.Control) && (e.KeyCode == Keys.R) && Shortcuts.FindShortcut(e.KeyData) == Shortcuts.ShortcutActions.None)
+      else if ((e.Modifiers == Keys.Control) && (e.KeyCode == Keys.R) && Shortcuts.FindShortcut(e.KeyData) == Shortcuts.GlobalShortcutsEnum.None)
       {
         // handle these in MdiMain instead
         e.Handled = true;
         e.SuppressKeyPress = true;
       }
-      else if ((e.Modifiers == Keys.Control) && (e.KeyCode == Keys.T) && Shortcuts.FindShortcut(e.KeyData) == Shortcuts.ShortcutActions.None)
+      else if ((e.Modifiers == Keys.Control) && (e.KeyCode == Keys.T) && Shortcuts.FindShortcut(e.KeyData) == Shortcuts.GlobalShortcutsEnum.None)
       {
         // handle these in MdiMain instead
         e.Handled = true;
         e.SuppressKeyPress = true;
       }
-      else if ((e.Modifiers == Keys.Control) && (e.KeyCode == Keys.OemOpenBrackets) && Shortcuts.FindShortcut(e.KeyData) == Shortcuts.ShortcutActions.None)
+      else if ((e.Modifiers == Keys.Control) && (e.KeyCode == Keys.OemOpenBrackets) && Shortcuts.FindShortcut(e.KeyData) == Shortcuts.GlobalShortcutsEnum.None)
       {
         // handle these in MdiMain instead
         e.Handled = true;
         e.SuppressKeyPress = true;
       }
-      else if ((e.Modifiers == Keys.Control) && (e.KeyCode == Keys.OemCloseBrackets) && Shortcuts.FindShortcut(e.KeyData) == Shortcuts.ShortcutActions.None)
+      else if ((e.Modifiers == Keys.Control) && (e.KeyCode == Keys.OemCloseBrackets) && Shortcuts.FindShortcut(e.KeyData) == Shortcuts.GlobalShortcutsEnum.None)
       {
         // handle these in MdiMain instead
         e.Handled = true;
         e.SuppressKeyPress = true;
       }
-      else if ((e.Control) && (e.Shift) && !e.Alt && (e.KeyCode == Keys.T) && Shortcuts.FindShortcut(e.KeyData) == Shortcuts.ShortcutActions.None)
+      else if ((e.Control) && (e.Shift) && !e.Alt && (e.KeyCode == Keys.T) && Shortcuts.FindShortcut(e.KeyData) == Shortcuts.GlobalShortcutsEnum.None)
       {
         // handle these in MdiMain instead
         e.Handled = true;
         e.SuppressKeyPress = true;
       }
-      else if ((e.Control) && (e.Shift) && !e.Alt && (e.KeyCode == Keys.L) && Shortcuts.FindShortcut(e.KeyData) == Shortcuts.ShortcutActions.None)
+      else if ((e.Control) && (e.Shift) && !e.Alt && (e.KeyCode == Keys.L) && Shortcuts.FindShortcut(e.KeyData) == Shortcuts.GlobalShortcutsEnum.None)
       {
         // handle these in MdiMain instead
         e.Handled = true;
         e.SuppressKeyPress = true;
       }
-      else if ((e.Control) && (e.Shift) && !e.Alt && (e.KeyCode == Keys.N) && Shortcuts.FindShortcut(e.KeyData) == Shortcuts.ShortcutActions.None)
+      else if ((e.Control) && (e.Shift) && !e.Alt && (e.KeyCode == Keys.N) && Shortcuts.FindShortcut(e.KeyData) == Shortcuts.GlobalShortcutsEnum.None)
       {
         // handle these in MdiMain instead
         e.Handled = true;
         e.SuppressKeyPress = true;
       }
-      else if (e.Modifiers == Keys.Control && e.KeyCode == Keys.Oemplus && Shortcuts.FindShortcut(e.KeyData) == Shortcuts.ShortcutActions.None)
+      else if (e.Modifiers == Keys.Control && e.KeyCode == Keys.Oemplus && Shortcuts.FindShortcut(e.KeyData) == Shortcuts.GlobalShortcutsEnum.None)
       {
         // handle these in MdiMain instead
         e.Handled = true;
         e.SuppressKeyPress = true;
       }
-      else if ((e.Control) && (e.Shift) && !e.Alt && (e.KeyCode == Keys.Oemplus) && Shortcuts.FindShortcut(e.KeyData) == Shortcuts.ShortcutActions.None)
+      else if ((e.Control) && (e.Shift) && !e.Alt && (e.KeyCode == Keys.Oemplus) && Shortcuts.FindShortcut(e.KeyData) == Shortcuts.GlobalShortcutsEnum.None)
       {
         // handle these in MdiMain instead
         e.Handled = true;

@@ -12,13 +12,11 @@ namespace ZensaLix.GUI.Controls
     using ZensaLix.Utils;
     using static ZensaLix.Utils.Enums;
     using ZensaLix.IRC.Client;
-    using ZensaLix.IRC.Controls;
-    using ZensaLix.IRC.Controls.Events;
     using ZensaLix.IRC.Scripting;
-    using ZensaLix.IRC.Scripting.Tokenizers;
     using ZensaLix.EventHandlers;
 
     using Options = ZensaLix.Options;
+    using Shortcuts = ZensaLix.Options.Shortcuts;
 
     /// <summary>
     /// Chat input box. EditboxLines picks the sizing mode: 0 grows with the content, 1 is

@@ -3,6 +3,7 @@ using System.ComponentModel;
 using System.Drawing;
 using System.Windows.Forms;
 using ZensaLix.Options;
+using Shortcuts = ZensaLix.Options.Shortcuts;
 using ZensaLix.Properties;
 using ZensaLix.Utils;
 using ZensaLix.IRC.Scripting;

@@ -2,13 +2,13 @@ using System;
 using System.ComponentModel;
 using System.Drawing;
 using System.Windows.Forms;
-using AdiIRC.Calls;
 using ZensaLix.EventHandlers;
 using ZensaLix.IRC.Client;
 using ZensaLix.IRC.Commands;
 using ZensaLix.IRC.Scripting;
 using ZensaLix.MediaPlayers;
 using ZensaLix.Options;
+using Shortcuts = ZensaLix.Options.Shortcuts;
 using ZensaLix.Utils;
 
 namespace ZensaLix.GUI.Controls

@@ -8,10 +8,14 @@ namespace ZensaLix.GUI.Controls {
     using EventHandlers;
     using Options;
     using Utils;
-    using Utils.Enums;
+    using static Utils.Enums;
     using IRC;
     using IRC.Client;
 	using IRC.Scripting;
+    using Options = ZensaLix.Options;
+    using Shortcuts = ZensaLix.Options.Shortcuts;
+    using Color = System.Drawing.Color;
+    using ColorsIndex = ZensaLix.Utils.Enums.Color;
 
     /// <summary>
     /// Provides functionality for creating a Switchbar that holds all the windows.

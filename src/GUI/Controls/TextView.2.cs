@@ -235,8 +235,8 @@ namespace ZensaLix.GUI.Controls
             FormatLine(message, -1, -1, -1, -1, -1, IsBottom, false);
         }
 
-        internal void AddLine(string message, short indent, bool beep, short linecolor, short rgbcolor, short backColor,
-                              List<Utils.Urls.UrlItem> urls, bool skipControlCodes)
+        internal void AddLine(string message, short indent, bool beep, short linecolor, short rgbcolor = -1, short backColor = -1,
+                              List<Utils.Urls.UrlItem> urls = null, bool skipControlCodes = false)
         {
             var currentTick = (long)(DateTime.Now - Utils.Sysinfo.UptimeDate).TotalMilliseconds;
 

@@ -1,19 +1,19 @@
 #region Using Directives
 
-using ZensaLix.API.Events;
 using ZensaLix.GUI.Docking;
 using ZensaLix.IRC.Client;
 using ZensaLix.IRC.Commands;
 using ZensaLix.IRC.Core;
-using ZensaLix.IRC.Parser;
 using ZensaLix.IRC.Scripting;
 using ZensaLix.Options;
+using Shortcuts = ZensaLix.Options.Shortcuts;
 using ZensaLix.Properties;
 using ZensaLix.Utils;
 using static ZensaLix.Utils.Enums;
-using ZensaLix.Utils.Network;
 using System;
 using System.Drawing;
+using Color = System.Drawing.Color;
+using ColorMappings = ZensaLix.Utils.Enums.Color;
 using System.Drawing.Drawing2D;
 using System.Linq;
 using System.Text.RegularExpressions;

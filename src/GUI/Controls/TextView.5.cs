@@ -12,7 +12,6 @@ using ZensaLix.IRC.Core;
 using ZensaLix.IRC.Scripting;
 using ZensaLix.Options;
 using ZensaLix.Utils;
-using ZensaLix.Utils.DataObjects;
 using static ZensaLix.Utils.Enums;
 using ZensaLix.Utils.RegexExt;
 using Microsoft.Win32;

@@ -18,6 +18,7 @@ using ZensaLix.IRC.Scripting;
 using ZensaLix.Options;
 using ZensaLix.Utils;
 using ZensaLix.Utils.Urls;
+using Client = ZensaLix.IRC.Client;
 
 namespace ZensaLix.GUI.Controls
 {

@@ -2,6 +2,7 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using System.Drawing;
+using Color = System.Drawing.Color;
 using System.Drawing.Text;
 using System.Text;
 using System.Text.RegularExpressions;
@@ -178,7 +179,7 @@ namespace ZensaLix.GUI.Controls
 
         #region Constructor
 
-        internal TextView(TextViewType textViewType, FormWindow formWindow)
+        internal TextView(TextViewType textViewType, FormWindow formWindow = null)
         {
             SetPaintTimerInterval(Messages.RefreshTime);
             paintTimer.Tick += this.PaintTimerTick;

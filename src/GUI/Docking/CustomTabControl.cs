@@ -3,7 +3,6 @@ using System.Drawing;
 using System.Windows.Forms;
 using System.Collections.Generic;
 using ZensaLix.IRC.Scripting;
-using ZensaLix.API;
 using ZensaLix.GUI.Controls.NewTabControl;
 using ZensaLix.IRC.Client;
 using ZensaLix.Options;

@@ -2,6 +2,7 @@ using System;
 using System.ComponentModel;
 using System.Windows.Forms;
 using System.Drawing;
+using ZensaLix.GUI.Controls;
 using ZensaLix.GUI.Controls.NewTabControl;
 using ZensaLix.IRC.Client;
 using ZensaLix.Options;

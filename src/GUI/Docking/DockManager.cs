@@ -13,6 +13,7 @@ using ZensaLix.IRC.Scripting.Dialogs;
 using ZensaLix.Options;
 using ZensaLix.Properties;
 using ZensaLix.Utils;
+using Color = ZensaLix.Utils.Enums.Color;
 
 namespace ZensaLix.GUI.Docking
 {

@@ -11,7 +11,7 @@ namespace ZensaLix.GUI.Docking
 {
     internal partial class DockPanelTop : UserControl
     {
-        readonly NewTabControl.Tab tabPage;
+        readonly Controls.NewTabControl.Tab tabPage;
 
         bool hoverClose, hoverLocked, hoverPinned, hoverOptions;
         bool locked, pinned;
@@ -20,7 +20,7 @@ namespace ZensaLix.GUI.Docking
 
         Size preferredSize = Size.Empty;
 
-        public DockPanelTop(NewTabControl.Tab tabPage)
+        public DockPanelTop(Controls.NewTabControl.Tab tabPage)
         {
             InitializeComponent();
             this.tabPage = tabPage;

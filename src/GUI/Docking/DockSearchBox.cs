@@ -5,7 +5,7 @@ using System.Windows.Forms;
 using ZensaLix.GUI.Controls;
 using ZensaLix.IRC.Client;
 using ZensaLix.Options;
-using ZensaLix.Options.Shortcuts;
+using static ZensaLix.Options.Shortcuts;
 using ZensaLix.Properties;
 using ZensaLix.Utils;
 

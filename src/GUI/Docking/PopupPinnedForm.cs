@@ -3,8 +3,10 @@ using System.ComponentModel;
 using System.Drawing;
 using System.Runtime.InteropServices;
 using System.Windows.Forms;
+using ZensaLix.GUI.Controls;
 using ZensaLix.GUI.Controls.NewTabControl;
 using ZensaLix.Options;
+using Colors = ZensaLix.Utils.Enums.Color;
 
 namespace ZensaLix.GUI.Docking
 {

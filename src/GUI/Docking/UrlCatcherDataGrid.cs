@@ -3,7 +3,6 @@ using System.Drawing;
 using System.Windows.Forms;
 using System.ComponentModel;
 using System.Collections.Generic;
-using ZensaLix.API;
 using ZensaLix.IRC.Scripting;
 using ZensaLix.EventHandlers;
 using ZensaLix.GUI.Controls;

@@ -4,7 +4,7 @@ using System.ComponentModel;
 using System.Windows.Forms;
 using ZensaLix.GUI.Controls;
 using ZensaLix.Options;
-using ZensaLix.Options.Networks;
+using static ZensaLix.Options.Networks;
 
 namespace ZensaLix.GUI.NetworkListPanels {
 

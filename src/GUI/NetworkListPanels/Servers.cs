@@ -1,7 +1,7 @@
 using ZensaLix.GUI.Controls;
 using ZensaLix.GUI.Controls.NewTabControl;
 using ZensaLix.Options;
-using ZensaLix.Options.Networks;
+using static ZensaLix.Options.Networks;
 using System;
 using System.Collections.Generic;
 using System.ComponentModel;

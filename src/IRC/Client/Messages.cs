@@ -12,6 +12,7 @@ using ZensaLix.IRC.Scripting;
 using ZensaLix.Options;
 using ZensaLix.Utils;
 using static ZensaLix.Utils.Enums;
+using Color = System.Drawing.Color;
 
 namespace ZensaLix.IRC.Client
 {

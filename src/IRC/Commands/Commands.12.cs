@@ -236,7 +236,7 @@ namespace ZensaLix.IRC.Commands
                     try { ext = Path.GetExtension(file); }
                     catch (Exception) { }
 
-                    var engine = Plugins.PluginControl.PluginHostv2.GetEngineFromExtension(ext);
+                    var engine = ZensaLix.Plugins.PluginControl.PluginHostv2.GetEngineFromExtension(ext);
 
                     if (engine == null)
                     {
@@ -247,9 +247,9 @@ namespace ZensaLix.IRC.Commands
                     // Plugin scripts are listed per extension, and a list is created the first
                     // time an extension is used. Ordering with loadNum applies only within that
                     // extension's list.
-                    if (!Plugins.PluginControl.PluginHostv2.LoadedPluginScripts.ContainsKey(ext))
-                        Plugins.PluginControl.PluginHostv2.LoadedPluginScripts.Add(ext, new CsList());
-                    var pluginScriptList = Plugins.PluginControl.PluginHostv2.LoadedPluginScripts[ext];
+                    if (!ZensaLix.Plugins.PluginControl.PluginHostv2.LoadedPluginScripts.ContainsKey(ext))
+                        ZensaLix.Plugins.PluginControl.PluginHostv2.LoadedPluginScripts.Add(ext, new CsList());
+                    var pluginScriptList = ZensaLix.Plugins.PluginControl.PluginHostv2.LoadedPluginScripts[ext];
                     if (loadNum > 0 && pluginScriptList.Count > 1)
                     {
                         var hasId = pluginScriptList.Contains(file);
@@ -262,9 +262,9 @@ namespace ZensaLix.IRC.Commands
                         if (x > pluginScriptList.Count)
                             x = pluginScriptList.Count;
                         pluginScriptList.Insert(x, file);
-                        Plugins.PluginControl.PluginHostv2.SavePluginScripts();
+                        ZensaLix.Plugins.PluginControl.PluginHostv2.SavePluginScripts();
 
-                        Plugins.PluginControl.PluginHostv2.SendEngineScriptLoad(file,
+                        ZensaLix.Plugins.PluginControl.PluginHostv2.SendEngineScriptLoad(file,
                             hasId ? PluginScriptLoadType.Reloading : PluginScriptLoadType.ReOrder);
                     }
                     else
@@ -272,14 +272,14 @@ namespace ZensaLix.IRC.Commands
                         if (!pluginScriptList.Contains(file))
                         {
                             pluginScriptList.Add(file);
-                            Plugins.PluginControl.PluginHostv2.SavePluginScripts();
+                            ZensaLix.Plugins.PluginControl.PluginHostv2.SavePluginScripts();
 
-                            Plugins.PluginControl.PluginHostv2.SendEngineScriptLoad(file, PluginScriptLoadType.Loading);
+                            ZensaLix.Plugins.PluginControl.PluginHostv2.SendEngineScriptLoad(file, PluginScriptLoadType.Loading);
                         }
                         else
                         {
                             // Send api message
-                            Plugins.PluginControl.PluginHostv2.SendEngineScriptLoad(file, PluginScriptLoadType.Reloading);
+                            ZensaLix.Plugins.PluginControl.PluginHostv2.SendEngineScriptLoad(file, PluginScriptLoadType.Reloading);
                         }
 
                     }
@@ -552,7 +552,7 @@ namespace ZensaLix.IRC.Commands
                     // value.
                     try { ext = Path.GetExtension(file); }catch { }
 
-                    var engine = Plugins.PluginControl.PluginHostv2.GetEngineFromExtension(ext);
+                    var engine = ZensaLix.Plugins.PluginControl.PluginHostv2.GetEngineFromExtension(ext);
 
                     if (engine == null)
                     {
@@ -560,9 +560,9 @@ namespace ZensaLix.IRC.Commands
                         return;
                     }
 
-                    if (!Plugins.PluginControl.PluginHostv2.LoadedPluginScripts.ContainsKey(ext))
-                        Plugins.PluginControl.PluginHostv2.LoadedPluginScripts.Add(ext, new CsList());
-                    var pluginScriptList = Plugins.PluginControl.PluginHostv2.LoadedPluginScripts[ext];
+                    if (!ZensaLix.Plugins.PluginControl.PluginHostv2.LoadedPluginScripts.ContainsKey(ext))
+                        ZensaLix.Plugins.PluginControl.PluginHostv2.LoadedPluginScripts.Add(ext, new CsList());
+                    var pluginScriptList = ZensaLix.Plugins.PluginControl.PluginHostv2.LoadedPluginScripts[ext];
                     if (loadNum > 0 && pluginScriptList.Count > 1)
                     {
                         var hasId = pluginScriptList.Contains(file);
@@ -573,9 +573,9 @@ namespace ZensaLix.IRC.Commands
                         if (x > pluginScriptList.Count)
                             x = pluginScriptList.Count;
                         pluginScriptList.Insert(x, file);
-                        Plugins.PluginControl.PluginHostv2.SavePluginScripts();
+                        ZensaLix.Plugins.PluginControl.PluginHostv2.SavePluginScripts();
 
-                        Plugins.PluginControl.PluginHostv2.SendEngineScriptLoad(file,
+                        ZensaLix.Plugins.PluginControl.PluginHostv2.SendEngineScriptLoad(file,
                             hasId ? PluginScriptLoadType.Reloading : PluginScriptLoadType.ReOrder);
                     }
                     else
@@ -583,9 +583,9 @@ namespace ZensaLix.IRC.Commands
                         if (!pluginScriptList.Contains(file))
                         {
                             pluginScriptList.Add(file);
-                            Plugins.PluginControl.PluginHostv2.SavePluginScripts();
+                            ZensaLix.Plugins.PluginControl.PluginHostv2.SavePluginScripts();
 
-                            Plugins.PluginControl.PluginHostv2.SendEngineScriptLoad(file, PluginScriptLoadType.Loading);
+                            ZensaLix.Plugins.PluginControl.PluginHostv2.SendEngineScriptLoad(file, PluginScriptLoadType.Loading);
                         }
                     }
 

@@ -18,7 +18,7 @@ namespace ZensaLix.IRC.Commands
     using Scripting = ZensaLix.IRC.Scripting.Scripting;
     using DccOptions = ZensaLix.Options.Dcc;
 
-    internal static class Commands
+    internal static partial class Commands
     {
         internal static void Dcc(Server server, string[] param, string window, bool quiet, Script script, int line)
         {

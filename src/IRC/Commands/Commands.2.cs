@@ -373,16 +373,16 @@ namespace ZensaLix.IRC.Commands {
             style = FontStyle.Regular;
           }
 
-          Statusbar.StatusbarFont = fontName;
-          Statusbar.StatusbarFontSize = fontSize;
-          Statusbar.StatusbarFontStyle = style;
+          GUI.Controls.Statusbar.StatusbarFont = fontName;
+          GUI.Controls.Statusbar.StatusbarFontSize = fontSize;
+          GUI.Controls.Statusbar.StatusbarFontStyle = style;
 
-          Files.SaveConfig("Fonts", "StatusbarFont", Statusbar.StatusbarFont + "," + Statusbar.StatusbarFontSize.ToString() + "," + ((int)Statusbar.StatusbarFontStyle).ToString());
+          Files.SaveConfig("Fonts", "StatusbarFont", GUI.Controls.Statusbar.StatusbarFont + "," + GUI.Controls.Statusbar.StatusbarFontSize.ToString() + "," + ((int)GUI.Controls.Statusbar.StatusbarFontStyle).ToString());
 
           // The setting is saved before the Font is built, so a value the Font constructor rejects
           // (such as size 0) is still stored. The empty catch keeps the command from aborting.
           try {
-            Options.Options.MainForm.Statusbar.Font = new Font(Statusbar.StatusbarFont, Statusbar.StatusbarFontSize, Statusbar.StatusbarFontStyle);
+            Options.Options.MainForm.Statusbar.Font = new Font(GUI.Controls.Statusbar.StatusbarFont, GUI.Controls.Statusbar.StatusbarFontSize, GUI.Controls.Statusbar.StatusbarFontStyle);
           } catch { }
         }
 
@@ -393,14 +393,14 @@ namespace ZensaLix.IRC.Commands {
             style = FontStyle.Regular;
           }
 
-          Switchbar.SwitchbarFont = fontName;
-          Switchbar.SwitchbarFontSize = fontSize;
-          Switchbar.SwitchbarFontStyle = style;
+          GUI.Controls.Switchbar.SwitchbarFont = fontName;
+          GUI.Controls.Switchbar.SwitchbarFontSize = fontSize;
+          GUI.Controls.Switchbar.SwitchbarFontStyle = style;
 
-          Files.SaveConfig("Fonts", "SwitchbarFont", Switchbar.SwitchbarFont + "," + Switchbar.SwitchbarFontSize.ToString() + "," + ((int)Switchbar.SwitchbarFontStyle).ToString());
+          Files.SaveConfig("Fonts", "SwitchbarFont", GUI.Controls.Switchbar.SwitchbarFont + "," + GUI.Controls.Switchbar.SwitchbarFontSize.ToString() + "," + ((int)GUI.Controls.Switchbar.SwitchbarFontStyle).ToString());
 
           try {
-            Options.Options.MainForm.Switchbar.Font = new Font(Switchbar.SwitchbarFont, Switchbar.SwitchbarFontSize, Switchbar.SwitchbarFontStyle);
+            Options.Options.MainForm.Switchbar.Font = new Font(GUI.Controls.Switchbar.SwitchbarFont, GUI.Controls.Switchbar.SwitchbarFontSize, GUI.Controls.Switchbar.SwitchbarFontStyle);
           } catch { }
         }
 
@@ -429,13 +429,13 @@ namespace ZensaLix.IRC.Commands {
             style = FontStyle.Regular;
           }
 
-          Menubar.MenubarFont = fontName;
-          Menubar.MenubarFontSize = fontSize;
-          Menubar.MenubarFontStyle = style;
+          GUI.Controls.Menubar.MenubarFont = fontName;
+          GUI.Controls.Menubar.MenubarFontSize = fontSize;
+          GUI.Controls.Menubar.MenubarFontStyle = style;
 
-          Files.SaveConfig("Fonts", "MenubarFont", Menubar.MenubarFont + "," + Menubar.MenubarFontSize.ToString() + "," + ((int)Menubar.MenubarFontStyle).ToString());
+          Files.SaveConfig("Fonts", "MenubarFont", GUI.Controls.Menubar.MenubarFont + "," + GUI.Controls.Menubar.MenubarFontSize.ToString() + "," + ((int)GUI.Controls.Menubar.MenubarFontStyle).ToString());
 
-          Options.Options.MainForm.Menubar.Font = new Font(Menubar.MenubarFont, Menubar.MenubarFontSize, Menubar.MenubarFontStyle);
+          Options.Options.MainForm.Menubar.Font = new Font(GUI.Controls.Menubar.MenubarFont, GUI.Controls.Menubar.MenubarFontSize, GUI.Controls.Menubar.MenubarFontStyle);
         }
 
         if (otherMonitor) {

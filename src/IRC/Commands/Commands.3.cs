@@ -2,16 +2,12 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Windows.Forms;
-using AdiIRC.Get;
 using ZensaLix.GUI;
 using ZensaLix.IRC.Client;
 using ZensaLix.Options;
 using ZensaLix.IRC.Core;
-using ZensaLix.IRC.Panels;
-using ZensaLix.IRC.Panels.MDI;
 using ZensaLix.IRC.Scripting;
 using ZensaLix.Utils;
-using ZensaLix.IRC.Panels.MDI.Window;
 using ZensaLix.IRC.Scripting.Classes;
 using Other = ZensaLix.Utils.Other;
 using static ZensaLix.IRC.Client.WindowControl;
@@ -176,9 +172,9 @@ namespace ZensaLix.IRC.Commands {
 			var now = DateTime.UtcNow;
 			// Idle time is set to that many seconds before now. For example, "30" makes the idle
 			// start 30 seconds ago. A missing or non-numeric value resets it to now.
-			Away.Away.GlobalIdleTime = now.AddSeconds(-(param.Length > 1 && param[1].IsNumeric() ? param[1].ToInt() : 0));
+			IRC.Away.Away.GlobalIdleTime = now.AddSeconds(-(param.Length > 1 && param[1].IsNumeric() ? param[1].ToInt() : 0));
 			if (server != null) {
-				server.IdleTime = Away.Away.GlobalIdleTime;
+				server.IdleTime = IRC.Away.Away.GlobalIdleTime;
 			}
 		}
 

@@ -18,7 +18,7 @@ using Timer = System.Windows.Forms.Timer;
 namespace ZensaLix.IRC.Commands
 {
     // IRC Commands
-    internal static class Commands
+    internal static partial class Commands
     {
         /// <summary>
         /// Runs /filter. It reads lines from one source, keeps those that match (or with -x those
@@ -515,7 +515,7 @@ namespace ZensaLix.IRC.Commands
                             {
                                 Text = item.Text,
                                 NickColor = optionL ? item.NickColor : 0,
-                                RgbNickColor = optionL ? item.RgbNickColor : Color.Empty
+                                RgbNickColor = optionL ? item.RgbNickColor : System.Drawing.Color.Empty
                             });
                         }
                     }
@@ -730,7 +730,7 @@ namespace ZensaLix.IRC.Commands
                         if (optionL)
                         {
                             var isBottom = window.TextView.IsBottom;
-                            var emptyColor = Color.FromArgb(0, 0, 0, 0);
+                            var emptyColor = System.Drawing.Color.FromArgb(0, 0, 0, 0);
                             for (var j = 0; j < filtered.Count; j++)
                             {
                                 var item = filtered[j];

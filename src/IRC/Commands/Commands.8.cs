@@ -374,7 +374,7 @@ namespace ZensaLix.IRC.Commands
 
             // All channel windows of this server are joined into one comma-separated target list,
             // so the action goes out in a single send. TrimEnd turns "#a,#b," into "#a,#b".
-            foreach (FormWindow client in WindowControl.Windows.Where(w => (w.WindowType == WindowType.Channel && System.ReferenceEquals(w.Server, server))))
+            foreach (FormWindow client in WindowControl.Windows.Where(w => (w.WindowType == WindowType.Channel && object.ReferenceEquals(w.Server, server))))
             {
                 builder.Append(client.WindowName);
                 builder.Append(',');
@@ -415,7 +415,7 @@ namespace ZensaLix.IRC.Commands
             var builder = new System.Text.StringBuilder();
 
             // Same target list as /ame, sent as a plain message.
-            foreach (FormWindow client in WindowControl.Windows.Where(w => (w.WindowType == WindowType.Channel && System.ReferenceEquals(w.Server, server))))
+            foreach (FormWindow client in WindowControl.Windows.Where(w => (w.WindowType == WindowType.Channel && object.ReferenceEquals(w.Server, server))))
             {
                 builder.Append(client.WindowName);
                 builder.Append(',');
@@ -723,11 +723,11 @@ namespace ZensaLix.IRC.Commands
             // With the away system in use, away is cleared on every server marked away, not only
             // this one. Otherwise a bare AWAY, which by the IRC protocol removes away status, is
             // sent only if server.HasAway.
-            if (Away.Away.UseAway)
+            if (IRC.Away.Away.UseAway)
             {
                 foreach (var srv in Options.Options.MainForm.IrcCore.Servers.Values.Where(s => s.Away))
                 {
-                    Away.Away.ToggleAway(srv, false, String.Empty);
+                    IRC.Away.Away.ToggleAway(srv, false, String.Empty);
                 }
             }
             else if (server.HasAway)

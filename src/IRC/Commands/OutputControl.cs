@@ -7,13 +7,14 @@ using ZensaLix.IRC.Core;
 using ZensaLix.IRC.Core.Channel;
 using static ZensaLix.IRC.Core.ModeParser;
 using ZensaLix.IRC.DCC;
-using ZensaLix.IRC.DCC.Emerald;
 using ZensaLix.IRC.Scripting;
 using ZensaLix.IRC.Scripting.Classes;
 using ZensaLix.Plugins.ApiV2.Enumerators;
 using ZensaLix.Utils;
 using static ZensaLix.Utils.Enums;
 using ZensaLix.Options;
+using AutoUserControl = ZensaLix.IRC.Scripting.Classes.AutoUserControl;
+using Dcc = ZensaLix.IRC.DCC.Dcc;
 
 namespace ZensaLix.IRC.Commands
 {
@@ -489,7 +490,7 @@ namespace ZensaLix.IRC.Commands
 
                 case "/showmirc":
                 case "/showadiirc":
-                    Commands.ShowAdiIRC(param);
+                    Commands.ShowZensaLix(param);
                     return string.Empty;
 
                 case "/splay":

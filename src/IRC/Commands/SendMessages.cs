@@ -10,6 +10,7 @@ using ZensaLix.IRC.Core;
 using ZensaLix.IRC.DCC;
 using ZensaLix.IRC.Scripting;
 using ZensaLix.Options;
+using Dcc = ZensaLix.IRC.DCC.Dcc;
 using ZensaLix.Utils;
 using static ZensaLix.Utils.Enums;
 

@@ -25,7 +25,7 @@ namespace ZensaLix.IRC.Core
         /// <summary>
         /// Occurs just before a line is about to be written.
         /// </summary>
-        internal event BeforeWriteLine OnBeforeWriteLine;
+        internal event Server.BeforeWriteLine OnBeforeWriteLine;
 
         /// <summary>
         /// Occurs when readline.
@@ -549,7 +549,7 @@ namespace ZensaLix.IRC.Core
             server.OnWriteLine += WriteLine;
             server.OnBeforeWriteLine += ServerOnBeforeWriteLine;
             server.OnDisconnect += Disconnect;
-            server.OnServerError += ServerError;
+            server.OnServerError += ServerOnServerError;
             server.OnReconnect += Reconnecting;
 
             servers.Add(window, server);
@@ -575,7 +575,7 @@ namespace ZensaLix.IRC.Core
             server.OnBeforeWriteLine -= ServerOnBeforeWriteLine;
             server.OnWriteLine -= WriteLine;
             server.OnDisconnect -= Disconnect;
-            server.OnServerError -= ServerError;
+            server.OnServerError -= ServerOnServerError;
             server.OnReconnect -= Reconnecting;
             server.Dispose();
 
@@ -1086,7 +1086,7 @@ namespace ZensaLix.IRC.Core
             s.Users.Clear();
         }
 
-        private void ServerError(object sender, EventArgs e)
+        private void ServerOnServerError(object sender, EventArgs e)
         {
             var s = (Server) sender;
             if (s == null) return;

@@ -3,7 +3,7 @@ using System.Collections.Generic;
 using ZensaLix.IRC.Client.Events;
 using ZensaLix.IRC.Core.Channel;
 using static ZensaLix.Plugins.PluginControl;
-using ZensaLix.Plugins.InterfacesV2;
+using ChannelUserWrapper = ZensaLix.Plugins.InterfacesV2.ChannelUserWrapper;
 using ZensaLix.Utils;
 using static ZensaLix.Utils.Enums;
 using System.Linq;
@@ -179,7 +179,7 @@ namespace ZensaLix.IRC.Core
                             {
                                 // The setter and the current Unix time are recorded locally, since
                                 // MODE carries neither.
-                                var cMask = new ChannelMask(param[idx], Date.DateToUnixTime(DateTime.Now), fromUser);
+                                var cMask = new ChannelMask(param[idx], (long)Date.DateToUnixTime(DateTime.Now), fromUser);
                                 channel.BanList.Add(cMask);
 
                                 var outOfSequen = true;
@@ -226,7 +226,7 @@ namespace ZensaLix.IRC.Core
                                 // An unknown mask still raises UNBAN, using a fresh entry, so
                                 // handlers see every removal.
                                 if (!removed)
-                                    eventList.Add(new ModesStruct { Type = seq, EventName = "UNBAN", ChannelMask = new ChannelMask(param[idx], Date.DateToUnixTime(DateTime.Now), fromUser) });
+                                    eventList.Add(new ModesStruct { Type = seq, EventName = "UNBAN", ChannelMask = new ChannelMask(param[idx], (long)Date.DateToUnixTime(DateTime.Now), fromUser) });
                             }
                             break;
                         // Same pattern as bans: add and queue EXCEPT, or remove the first match
@@ -239,7 +239,7 @@ namespace ZensaLix.IRC.Core
                                     continue;
                                 if (plus)
                                 {
-                                    var cMask = new ChannelMask(param[idx], Date.DateToUnixTime(DateTime.Now), fromUser);
+                                    var cMask = new ChannelMask(param[idx], (long)Date.DateToUnixTime(DateTime.Now), fromUser);
                                     channel.ExceptList.Add(cMask);
 
                                     var outOfSequence = true;
@@ -283,7 +283,7 @@ namespace ZensaLix.IRC.Core
                                         }
                                     }
                                     if (!removed)
-                                        eventList.Add(new ModesStruct { Type = seqx, EventName = "UNEXCEPT", ChannelMask = new ChannelMask(param[idx], Date.DateToUnixTime(DateTime.Now), fromUser) });
+                                        eventList.Add(new ModesStruct { Type = seqx, EventName = "UNEXCEPT", ChannelMask = new ChannelMask(param[idx], (long)Date.DateToUnixTime(DateTime.Now), fromUser) });
                                 }
                             }
                             break;
@@ -295,7 +295,7 @@ namespace ZensaLix.IRC.Core
                                     continue;
                                 if (plus)
                                 {
-                                    var cMask = new ChannelMask(param[idx], Date.DateToUnixTime(DateTime.Now), fromUser);
+                                    var cMask = new ChannelMask(param[idx], (long)Date.DateToUnixTime(DateTime.Now), fromUser);
                                     channel.InviteList.Add(cMask);
 
                                     var outOfSequence = true;
@@ -339,7 +339,7 @@ namespace ZensaLix.IRC.Core
                                         }
                                     }
                                     if (!removed)
-                                        eventList.Add(new ModesStruct { Type = seq, EventName = "UNINVITE", ChannelMask = new ChannelMask(param[idx], Date.DateToUnixTime(DateTime.Now), fromUser) });
+                                        eventList.Add(new ModesStruct { Type = seq, EventName = "UNINVITE", ChannelMask = new ChannelMask(param[idx], (long)Date.DateToUnixTime(DateTime.Now), fromUser) });
                                 }
                             }
                             break;
@@ -354,7 +354,7 @@ namespace ZensaLix.IRC.Core
                                     continue;
                                 if (plus)
                                 {
-                                    var cMask = new ChannelMask(param[idx], Date.DateToUnixTime(DateTime.Now), fromUser);
+                                    var cMask = new ChannelMask(param[idx], (long)Date.DateToUnixTime(DateTime.Now), fromUser);
                                     channel.QuietList.Add(cMask);
 
                                     var outOfSequence = true;
@@ -397,7 +397,7 @@ namespace ZensaLix.IRC.Core
                                         }
                                     }
                                     if (!removed)
-                                        eventList.Add(new ModesStruct { Type = seq, EventName = "UNQUIET", ChannelMask = new ChannelMask(param[idx], Date.DateToUnixTime(DateTime.Now), fromUser) });
+                                        eventList.Add(new ModesStruct { Type = seq, EventName = "UNQUIET", ChannelMask = new ChannelMask(param[idx], (long)Date.DateToUnixTime(DateTime.Now), fromUser) });
                                 }
                             }
                             else

@@ -3,7 +3,7 @@ using System.Collections;
 using System.Collections.Generic;
 using System.Text;
 using ZensaLix.Options;
-using ZensaLix.Options.Networks;
+using static ZensaLix.Options.Networks;
 using ZensaLix.Utils;
 using System.Windows.Forms;
 using static ZensaLix.Utils.Enums;
@@ -21,7 +21,7 @@ using System.Net.Sockets;
 using ZensaLix.IRC.Core.Threads;
 using ZensaLix.IRC.Core.Proxy;
 using System.Net;
-using ZensaLix.Utils.Notify;
+using static ZensaLix.Utils.Notify;
 using ZensaLix.IRC.Identd;
 
 namespace ZensaLix.IRC.Core
@@ -1785,7 +1785,7 @@ namespace ZensaLix.IRC.Core
         }
         #endregion
         #region Public methods
-        internal bool SendRaw(string data, bool isMsg, bool utf8)
+        internal bool SendRaw(string data, bool isMsg = false, bool utf8 = true)
         {
             if (isMsg)
             {

@@ -8,14 +8,10 @@ using System.Text;
 using System.Windows.Forms;
 using ZensaLix.IRC.Client;
 using ZensaLix.IRC.Client.Events;
-using ZensaLix.IRC.Client.Painting;
 using ZensaLix.IRC.Core.Channel;
 using ZensaLix.IRC.Core.Proxy;
-using ZensaLix.IRC.Core.Sasl;
 using ZensaLix.IRC.Scripting;
 using ZensaLix.IRC.Scripting.Classes;
-using AdiIRC.MainWindow.Forms.Addressbook;
-using AdiIRC.MainWindow.Forms.Channellist;
 using ZensaLix.Options;
 using ZensaLix.Utils;
 using static ZensaLix.Utils.Enums;
@@ -112,6 +108,18 @@ namespace ZensaLix.IRC.Core
                     }
                 }
             }
+        }
+
+        /// <summary>
+        /// One line of the raw log: the text, whether it was sent (true) or received, and when.
+        /// </summary>
+        internal class RawlogLine
+        {
+            internal bool IsOut { get; set; }
+
+            internal string Line { get; set; }
+
+            internal DateTime Timestamp { get; set; }
         }
 
         #endregion

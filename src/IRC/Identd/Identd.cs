@@ -6,7 +6,6 @@ using System.Net;
 using System.Net.Sockets;
 using System.Threading;
 using System.Windows.Forms;
-using AdiIRC.BugReport;
 using ZensaLix.GUI;
 using ZensaLix.IRC.Client;
 using ZensaLix.IRC.Core;

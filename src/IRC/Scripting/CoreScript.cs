@@ -1,8 +1,6 @@
 using System.Collections.Generic;
 using System.IO;
-using ZensaLix.TextParsing;
 using ZensaLix.IRC.Scripting.Classes;
-using ZensaLix.IRC.Scripting.Functions;
 using ZensaLix.IRC.Core;
 
 namespace ZensaLix.IRC.Scripting
@@ -28,7 +26,7 @@ namespace ZensaLix.IRC.Scripting
         private bool local = false;
         private bool menu = false;
         private int parentMenu;
-        private string menuDepth = string.Empty;
+        private int menuDepth;
         private bool regex = false;
         private bool notHalted = false;
         private bool onlyOps = false;
@@ -49,7 +47,7 @@ namespace ZensaLix.IRC.Scripting
             }
         }
 
-        internal string MenuDepth
+        internal int MenuDepth
         {
             get { return menuDepth; }
             set { menuDepth = value; }

@@ -4,7 +4,6 @@ using System.Numerics;
 using System.Text;
 using ZensaLix.IRC.Client;
 using ZensaLix.IRC.Core.Channel;
-using ZensaLix.IRC.Scripting.Internal;
 using ZensaLix.Options;
 using ZensaLix.Utils;
 using static ZensaLix.Utils.Enums;
@@ -290,9 +289,9 @@ namespace ZensaLix.IRC.Scripting
 
                             i++;
 
-                            var tempFilter = new List<StringToken>();
-                            tempFilter.Add(list[i]);
-                            var res = MetaIdentifiers.ExecuteIdentifiers(script, line, tempFilter, false);
+                            var notFilter = new List<StringToken>();
+                            notFilter.Add(list[i]);
+                            var res = MetaIdentifiers.ExecuteIdentifiers(script, line, notFilter, false);
 
                             if (Num.IsNumeric(res))
                             {
@@ -1163,7 +1162,7 @@ namespace ZensaLix.IRC.Scripting
                     return false;
                 // True only for a single URL spanning all of var1, so "see example.org" is false.
                 case "isurl":
-                    var urlResult = new List<Utils.Urls.UrlItem>();
+                    urlResult = new List<Utils.Urls.UrlItem>();
                     Utils.Urls.ParseUrl(var1, false, false, urlResult);
                     return urlResult.Count == 1 && urlResult[0].Start == 0 && urlResult[0].Length == var1.Length;
                 case "isop":
@@ -1358,7 +1357,7 @@ namespace ZensaLix.IRC.Scripting
                     }
                     return false;
                 case "isignore":
-                    var flags = GetFlags(var2);
+                    flags = GetFlags(var2);
                     return IrcClient.CheckIgnore2(var1, flags, script.Server, string.Empty, string.Empty);
                 // A nick in NotifyList with a network set matches only on that network or host.
                 case "isnotify":

@@ -75,9 +75,9 @@ namespace ZensaLix.IRC.Scripting
                     return ValidateParams(script, 1, 1, parameters.Count, function, line) ? Sounds.Mp3(parameters, property) : string.Empty;
 
                 case "$send":
-                    return ValidateParams(script, 1, 2, parameters.Count, function, line) ? Windows.Send(parameters, script, property) : string.Empty;
+                    return ValidateParams(script, 1, 2, parameters.Count, function, line) ? Classes.Windows.Send(parameters, script, property) : string.Empty;
                 case "$get":
-                    return ValidateParams(script, 1, 2, parameters.Count, function, line) ? Windows.Get(parameters, script, property) : string.Empty;
+                    return ValidateParams(script, 1, 2, parameters.Count, function, line) ? Classes.Windows.Get(parameters, script, property) : string.Empty;
                 case "$msgtags":
                     return ValidateParams(script, 1, 1, parameters.Count, function, line) ? Other.Msgtags(parameters, property, script) : string.Empty;
                 case "$hotlink":
@@ -161,18 +161,18 @@ namespace ZensaLix.IRC.Scripting
                 case "$mode":
                     return ValidateParams(script, 1, 1, parameters.Count, function, line) ? Remote.Mode(parameters, script, property) : string.Empty;
                 case "$chat":
-                    return ValidateParams(script, 1, 1, parameters.Count, function, line) ? Windows.Chat(parameters, property) : string.Empty;
+                    return ValidateParams(script, 1, 1, parameters.Count, function, line) ? Classes.Windows.Chat(parameters, property) : string.Empty;
                 //dialogs
                 case "$didtok":
-                    return ValidateParams(script, 2, 3, parameters.Count, function, line) ? Dialogs.DidTok(parameters, script) : string.Empty;
+                    return ValidateParams(script, 2, 3, parameters.Count, function, line) ? Classes.Dialogs.DidTok(parameters, script) : string.Empty;
                 case "$didwm":
-                    return ValidateParams(script, 1, 4, parameters.Count, function, line) ? Dialogs.DidWm(parameters, script) : string.Empty;
+                    return ValidateParams(script, 1, 4, parameters.Count, function, line) ? Classes.Dialogs.DidWm(parameters, script) : string.Empty;
                 case "$didreg":
-                    return ValidateParams(script, 1, 4, parameters.Count, function, line) ? Dialogs.DidReg(parameters, script) : string.Empty;
+                    return ValidateParams(script, 1, 4, parameters.Count, function, line) ? Classes.Dialogs.DidReg(parameters, script) : string.Empty;
                 case "$did":
-                    return ValidateParams(script, 1, 3, parameters.Count, function, line) ? Dialogs.Did(parameters, script, line, property) : string.Empty;
+                    return ValidateParams(script, 1, 3, parameters.Count, function, line) ? Classes.Dialogs.Did(parameters, script, line, property) : string.Empty;
                 case "$dialog":
-                    return ValidateParams(script, 1, 3, parameters.Count, function, line) ? Dialogs.Dialog(parameters, property, script, line) : string.Empty;
+                    return ValidateParams(script, 1, 3, parameters.Count, function, line) ? Classes.Dialogs.Dialog(parameters, property, script, line) : string.Empty;
                 case "$toolbar":
                     return ValidateParams(script, 1, 1, parameters.Count, function, line) ? Toolbar.ToolbarIdentifier(parameters, property) : string.Empty;
                 case "$utfencode":
@@ -252,7 +252,7 @@ namespace ZensaLix.IRC.Scripting
                 case "$base":
                     return ValidateParams(script, 3, 5, parameters.Count, function, line) ? TextNumbers.Base(parameters) : string.Empty;
                 case "$query":
-                    return ValidateParams(script, 1, 1, parameters.Count, function, line) ? Windows.Query(parameters, property, script) : string.Empty;
+                    return ValidateParams(script, 1, 1, parameters.Count, function, line) ? Classes.Windows.Query(parameters, property, script) : string.Empty;
                 case "$colour":
                 case "$color":
                     return ValidateParams(script, 1, 1, parameters.Count, function, line) ? Other.Color(parameters, property) : string.Empty;
@@ -666,7 +666,7 @@ namespace ZensaLix.IRC.Scripting
                 case "$channel":
                 // $channel and $chan share one helper.
                 case "$chan":
-                    return ValidateParams(script, 1, 1, parameters.Count, function, line) ? Windows.Chan(script, parameters, property) : string.Empty;
+                    return ValidateParams(script, 1, 1, parameters.Count, function, line) ? Classes.Windows.Chan(script, parameters, property) : string.Empty;
                 case "$nick":
                     return ValidateParams(script, 2, 4, parameters.Count, function, line) ? NickAddress.Nick(script, parameters, property) : string.Empty;
                 case "$vnick":
@@ -716,11 +716,11 @@ namespace ZensaLix.IRC.Scripting
                 case "$auto":
                 // $auto and $aop share the auto-op helper.
                 case "$aop":
-                    return ValidateParams(script, 1, 1, parameters.Count, function, line) ? AutoUserControl.AopIdent(parameters, property) : string.Empty;
+                    return ValidateParams(script, 1, 1, parameters.Count, function, line) ? Classes.AutoUserControl.AopIdent(parameters, property) : string.Empty;
                 case "$avoice":
-                    return ValidateParams(script, 1, 1, parameters.Count, function, line) ? AutoUserControl.VopIdent(parameters, property) : string.Empty;
+                    return ValidateParams(script, 1, 1, parameters.Count, function, line) ? Classes.AutoUserControl.VopIdent(parameters, property) : string.Empty;
                 case "$protect":
-                    return ValidateParams(script, 1, 1, parameters.Count, function, line) ? AutoUserControl.ProtectIdent(parameters, property) : string.Empty;
+                    return ValidateParams(script, 1, 1, parameters.Count, function, line) ? Classes.AutoUserControl.ProtectIdent(parameters, property) : string.Empty;
                 case "$play":
                     // $play skips the count check, so PlayIdent must cope with any argument count.
                     return PlayFiles.PlayIdent(parameters, script, property);

@@ -106,8 +106,8 @@ namespace ZensaLix.IRC.Scripting {
                     // Otherwise it is relative to the script's own window.
                     if (Strings.Compare(script.EventCode, "DIALOG", true) &&
                         script.Variables.ContainsValue("$dname") &&
-                        Dialogs.DialogForms.ContainsKey(script.Variables["$dname"])) {
-                        mxForm = Dialogs.DialogForms[script.Variables["$dname"]];
+                        Classes.Dialogs.DialogForms.ContainsKey(script.Variables["$dname"])) {
+                        mxForm = Classes.Dialogs.DialogForms[script.Variables["$dname"]];
                     } else {
                         mxForm = WindowControl.GetFormWindow(script.Window);
                     }
@@ -128,8 +128,8 @@ namespace ZensaLix.IRC.Scripting {
                     Form myForm;
                     if (Strings.Compare(script.EventCode, "DIALOG", true) &&
                         script.Variables.ContainsValue("$dname") &&
-                        Dialogs.DialogForms.ContainsKey(script.Variables["$dname"])) {
-                        myForm = Dialogs.DialogForms[script.Variables["$dname"]];
+                        Classes.Dialogs.DialogForms.ContainsKey(script.Variables["$dname"])) {
+                        myForm = Classes.Dialogs.DialogForms[script.Variables["$dname"]];
                     } else {
                         myForm = WindowControl.GetFormWindow(script.Window);
                     }
@@ -168,7 +168,7 @@ namespace ZensaLix.IRC.Scripting {
                     if (LeftWindow == null) return string.Empty;
                     // The status window is reported by the fixed name "Status Window" rather than
                     // its window name. $target, $active and $lactive do the same.
-                    return LeftWindow.WindowType != Classes.WindowType.Status ? LeftWindow.WindowName : "Status Window";
+                    return LeftWindow.WindowType != WindowType.Status ? LeftWindow.WindowName : "Status Window";
                 case "$leftwinwid":
                     if (LeftWindow == null) return string.Empty;
                     return LeftWindow.WindowId.ToString();
@@ -279,7 +279,7 @@ namespace ZensaLix.IRC.Scripting {
                     return CustomWindows.Flinen;
 
                 case "$regerrstr":
-                    return RegexExt.MetaRegexExt.LastError;
+                    return Utils.RegexExt.MetaRegexExt.LastError;
 
                 case "$error":
                     return script.ErrorMsg;
@@ -317,7 +317,7 @@ namespace ZensaLix.IRC.Scripting {
                 case "$result":
                     return Scripting.ReturnString;
                 case "$pcre":
-                    return RegexExt.MetaRegexExt.UsePcre && RegexExt.MetaRegexExt.VcInstalled && RegexExt.MetaRegexExt.PcreWorking ? "$true" : "$false";
+                    return Utils.RegexExt.MetaRegexExt.UsePcre && Utils.RegexExt.MetaRegexExt.VcInstalled && Utils.RegexExt.MetaRegexExt.PcreWorking ? "$true" : "$false";
                 case "$prefix":
                     return script.Server == null ? "@%+" : script.Server.UserPrefix;
                 case "$compact":
@@ -619,11 +619,11 @@ namespace ZensaLix.IRC.Scripting {
                     return string.Empty;
                 case "$auto":
                 case "$aop":
-                    return AutoUserControl.UseAutoOpUsers ? "$true" : "$false";
+                    return ZensaLix.Options.AutoUserControl.UseAutoOpUsers ? "$true" : "$false";
                 case "$vop":
-                    return AutoUserControl.UseAutoVoiceUsers ? "$true" : "$false";
+                    return ZensaLix.Options.AutoUserControl.UseAutoVoiceUsers ? "$true" : "$false";
                 case "$protect":
-                    return AutoUserControl.UseAutoProtectUsers ? "$true" : "$false";
+                    return ZensaLix.Options.AutoUserControl.UseAutoProtectUsers ? "$true" : "$false";
                 case "$menucontext":
                     return "window"; // it's either window or editbox -- this is always window by default.
                 case "$ctrlenter":
@@ -833,23 +833,23 @@ namespace ZensaLix.IRC.Scripting {
                     return TimeData.GetDayLight().ToString();
                 case "$target":
                     FormWindow fTarget = WindowControl.GetFormWindow(script.Window);
-                    return (fTarget == null) ? string.Empty : (fTarget.WindowType == Classes.WindowType.Status) ? "Status Window" : fTarget.WindowName;
+                    return (fTarget == null) ? string.Empty : (fTarget.WindowType == WindowType.Status) ? "Status Window" : fTarget.WindowName;
                 case "$mouse.win":
                     IntPtr handle = NativeMethods.WindowFromPoint(Cursor.Position);
                     if (handle != IntPtr.Zero) {
                         Control ctrl = Control.FromHandle(handle);
                         if (ctrl != null) {
                             FormWindow tmp = ctrl.FindForm() as FormWindow;
-                            if (tmp != null) return (tmp.WindowType == Classes.WindowType.Status) ? "Status Window" : tmp.WindowName;
+                            if (tmp != null) return (tmp.WindowType == WindowType.Status) ? "Status Window" : tmp.WindowName;
                         }
                     }
                     return string.Empty;
                 case "$window":
                 case "$active":
                     FormWindow fActiveWindow = WindowControl.GetFormWindow(WindowControl.SelectedWindow);
-                    return (fActiveWindow == null) ? string.Empty : (fActiveWindow.WindowType == Classes.WindowType.Status) ? "Status Window" : fActiveWindow.WindowName;
+                    return (fActiveWindow == null) ? string.Empty : (fActiveWindow.WindowType == WindowType.Status) ? "Status Window" : fActiveWindow.WindowName;
                 case "$lactive":
-                    return (Options.Options.LastFormWindow == null) ? string.Empty : (Options.Options.LastFormWindow.WindowType != Classes.WindowType.Status) ? Options.Options.LastFormWindow.WindowName : "Status Window";
+                    return (Options.Options.LastFormWindow == null) ? string.Empty : (Options.Options.LastFormWindow.WindowType != WindowType.Status) ? Options.Options.LastFormWindow.WindowName : "Status Window";
                 case "$lactivewid":
                     return (Options.Options.LastFormWindow == null) ? string.Empty : Options.Options.LastFormWindow.WindowId.ToString();
                 case "$lactivecid":

@@ -15,7 +15,6 @@ using ZensaLix.GUI.Docking;
 using ZensaLix.IRC.Client;
 using ZensaLix.IRC.Core;
 using ZensaLix.IRC.Core.Channel;
-using ZensaLix.IRC.Core.Client;
 using ZensaLix.Plugins;
 using ZensaLix.Properties;
 using static ZensaLix.Utils.Enums;
@@ -1829,7 +1828,7 @@ namespace ZensaLix.IRC.Scripting
             // only for such windows.
             dockItem.Checked = (formWindow.MdiParent == null);
             dockItem.Tag = "dock";
-            dockItem.ShortcutKeyDisplayString = Shortcuts.GetShortcut(Shortcuts.GlobalShortcutsEnum.CtrlD);
+            dockItem.ShortcutKeyDisplayString = Options.Shortcuts.GetShortcut(Options.Shortcuts.GlobalShortcutsEnum.CtrlD);
             dockItem.Click += WindowControl.ParseDockMenu;
             menuItems.Add(dockItem);
 
@@ -2185,7 +2184,7 @@ namespace ZensaLix.IRC.Scripting
             var rcloseItem = new CustomMenuItem();
             rcloseItem.Name = formWindow.Name;
             rcloseItem.Text = Language.Close;
-            rcloseItem.ShortcutKeyDisplayString = Shortcuts.GetShortcut(Shortcuts.GlobalShortcutsEnum.CtrlW);
+            rcloseItem.ShortcutKeyDisplayString = Options.Shortcuts.GetShortcut(Options.Shortcuts.GlobalShortcutsEnum.CtrlW);
             rcloseItem.Tag = "close";
             rcloseItem.Click += WindowControl.ParseDockMenu;
             menuItems.Add(rcloseItem);

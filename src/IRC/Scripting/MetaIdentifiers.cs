@@ -18,7 +18,7 @@ namespace ZensaLix.IRC.Scripting
         /// call, which runs at its ')'. Returns an empty string whenever the script halts or errors
         /// partway through.
         /// </summary>
-        internal static string ExecuteIdentifiers(Script script, int line, List<StringToken> variableTokens, bool testraw)
+        internal static string ExecuteIdentifiers(Script script, int line, List<StringToken> variableTokens, bool testraw = false)
         {
             List<string> parameters = new List<string>();
             StringBuilder result = new StringBuilder();
@@ -661,7 +661,7 @@ namespace ZensaLix.IRC.Scripting
         /// are read. Plain text collects in sb and is split by ParseUserVariables whenever a token
         /// boundary is reached.
         /// </summary>
-        internal static List<StringToken> ParseIdentifiers(string text, bool expression, bool calc, Script script, int line, bool brackets)
+        internal static List<StringToken> ParseIdentifiers(string text, bool expression = false, bool calc = false, Script script = null, int line = 0, bool brackets = false)
         {   // Called by multiple threads and functions
             if (brackets) { text = Brackets.ParseBrackets(text, script, line, false); }
             var list = new List<StringToken>();    // script tokens

@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Diagnostics.CodeAnalysis;
 using System.Text;
-using ZensaLix.IRC.Service;
 using ZensaLix.Utils;
 
 namespace ZensaLix.IRC.Scripting
@@ -78,7 +77,7 @@ namespace ZensaLix.IRC.Scripting
         /// Strips any mix of leading '/', '!', '.' and '&amp;', and spaces too when whitespace is
         /// true. Example: "/!.$x" becomes "$x".
         /// </summary>
-        internal static string TrimSpecialCharacters(string text, bool whitespace)
+        internal static string TrimSpecialCharacters(string text, bool whitespace = false)
         {
             return whitespace ? text.TrimStart(' ', '/', '!', '.', '&') : text.TrimStart('/', '!', '.', '&');
         }
@@ -87,7 +86,7 @@ namespace ZensaLix.IRC.Scripting
         /// Returns false only for empty or all-space text. Otherwise the tokens are grouped into
         /// script.Tokens and true is returned.
         /// </summary>
-        internal static bool Parse(CoreScript script, string text, int startline, bool editBox)
+        internal static bool Parse(CoreScript script, string text, int startline = 0, bool editBox = false)
         {
             // Depth is counted on the raw text, before spaces are collapsed below.
             if (script.Menu)

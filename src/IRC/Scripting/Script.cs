@@ -8,17 +8,12 @@ using System.Security;
 using System.Security.Cryptography.X509Certificates;
 using System.Text;
 using System.Threading;
-using ZensaLix.Config;
-using ZensaLix.IRC.AdvStructures;
 using ZensaLix.IRC.Core;
 using ZensaLix.IRC.Core.Channel;
 using ZensaLix.IRC.DCC;
 using ZensaLix.IRC.Scripting.Classes;
-using ZensaLix.Scripting;
-using ZensaLix.UI.Controls;
+using static ZensaLix.IRC.Scripting.Scripting;
 using ZensaLix.Utils;
-using ZensaLix.Globals;
-using ZensaLix.UI.Menus;
 using Application = System.Windows.Forms.Application;
 
 namespace ZensaLix.IRC.Scripting

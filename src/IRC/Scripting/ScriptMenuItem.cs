@@ -5,11 +5,9 @@ using ZensaLix.GUI.Controls;
 using ZensaLix.IRC.Client;
 using ZensaLix.Options;
 using ZensaLix.IRC.Scripting;
-using ZensaLix.IRC.Logger;
 using System.Collections.Generic;
 using ZensaLix.IRC.Core;
 using ZensaLix.IRC.Scripting.Classes;
-using ZensaLix.Other.Extensions;
 
 namespace ZensaLix.IRC.Scripting
 {

@@ -17,7 +17,7 @@ using static ZensaLix.Plugins.PluginControl;
 using ZensaLix.Utils;
 using static ZensaLix.Utils.Enums;
 using ZensaLix.Utils.RegexExt;
-using ZensaLix.Plugins.ApiV2.Enumerators;
+using MenuContext = ZensaLix.Plugins.ApiV2.Enumerators.MenuContext;
 
 namespace ZensaLix.IRC.Scripting
 {
@@ -661,9 +661,10 @@ namespace ZensaLix.IRC.Scripting
         /// <summary>
         /// Shows client text in a window and fires CLIENTTEXT handlers. A before-handler can eat
         /// the text so it is not inserted; regular handlers still run and see $halted. quiet
-        /// suppresses everything, handlers included.
+        /// suppresses everything, handlers included. nick and hide are handed to Messages.Insert
+        /// as the line's nick and its hide flag.
         /// </summary>
-        internal static void ClientMessage(string text, string window2, bool highlight, bool quiet)
+        internal static void ClientMessage(string text, string window2, bool highlight = false, bool quiet = false, string nick = null, bool hide = false)
         {
             if (quiet) return;
             // if window doesn't exist, send to last active
@@ -772,8 +773,8 @@ namespace ZensaLix.IRC.Scripting
                 }
             }
             // The text is inserted only when no before-handler ate it.
-            if (ret == EatData.EatNone) Messages.Insert(null, string.Empty, string.Empty, text, formWindow.Name,
-                                                                  highlight ? MessageType.Event | MessageType.Highlight : MessageType.Event, -1, DateTime.UtcNow);
+            if (ret == EatData.EatNone) Messages.Insert(nick, string.Empty, string.Empty, text, formWindow.Name,
+                                                                  highlight ? MessageType.Event | MessageType.Highlight : MessageType.Event, -1, DateTime.UtcNow, EventName.Normal, hide);
             if (!Events)
                 return;
             lastAlias = string.Empty;
@@ -891,8 +892,8 @@ namespace ZensaLix.IRC.Scripting
         internal static string OnEvent(Script script, string eventCode, long eventId, string alias, User user, Channel channel, Server server, string window,
             string[] message, string[] rawMessage, string[] messagex, string[] rawMessagex, string[] rawBytes, string[] parmMessagex,
             Dictionary<string, string> variables, Dictionary<string, UserVariable> localVariables, Dictionary<string, UserVariable> binaryVariables,
-            List<string> runAfter, List<Calias> calias, List<ModesStruct> modesStructs, Sock sock, Classes.DnsUtils.DnsStruct dns, bool blockDebug, bool doRunAfter,
-            string errorMsg, bool isid, string prop)
+            List<string> runAfter, List<Calias> calias, List<ModesStruct> modesStructs, Sock sock = null, Classes.DnsUtils.DnsStruct dns = null, bool blockDebug = false, bool doRunAfter = true,
+            string errorMsg = "", bool isid = false, string prop = "")
         {
             script.EventCode = eventCode;
             script.EventId = eventId;
@@ -1031,12 +1032,12 @@ namespace ZensaLix.IRC.Scripting
                         subScript.Window = window;
                     }
                     // The title is the result of running the root script. After a halt with no
-                    // result, MenuDepth is used as the title.
+                    // result, MenuDepth dots are used as the title, which keeps the item's depth.
                     string menuTitle = (ExecuteScript(scriptRoot, 0, 0)).TrimStart(' ');
                     if (scriptRoot.Halt || scriptRoot.FakeHalt)
                     {
                         if (string.IsNullOrEmpty(menuTitle))
-                            menuTitle = scriptRoot.CoreScript.MenuDepth;
+                            menuTitle = new string('.', scriptRoot.CoreScript.MenuDepth);
                     }
                     if (!string.IsNullOrEmpty(scriptRoot.ErrorMsg))
                     {
@@ -1318,7 +1319,7 @@ namespace ZensaLix.IRC.Scripting
         /// unwinds by returning until the frame whose index equals LabelIndex picks the jump up at
         /// the top of its loop. Returns the value produced on exit, otherwise empty.
         /// </summary>
-        internal static string ExecuteScript(Script script, int index, int subindex)
+        internal static string ExecuteScript(Script script, int index = 0, int subindex = 0)
         {
             // ifBlock means inside an if chain and whileMet inside a while. whileBlock means the
             // current body should run, and loopMet means a branch of the chain was already taken.
@@ -1894,7 +1895,7 @@ namespace ZensaLix.IRC.Scripting
         /// console output, '!' skips user aliases, and '!&amp;' also replaces a trailing %variable
         /// with its value.
         /// </summary>
-        internal static string ExecuteAlias(string text, string window, Script script, int line, bool fromEditbox, bool cmdBox, bool notTrim)
+        internal static string ExecuteAlias(string text, string window, Script script = null, int line = 0, bool fromEditbox = false, bool cmdBox = false, bool notTrim = false)
         {
             // Editbox and command-box origin comes from the script only at the outermost call,
             // while its alias call stack is empty.

@@ -15,6 +15,7 @@ using ZensaLix.Utils;
 using static ZensaLix.Utils.Enums;
 using ZensaLix.Plugins.Api;
 using EatData = ZensaLix.Utils.Enums.EatData;
+using WindowType = ZensaLix.Utils.Enums.WindowType;
 
 namespace ZensaLix.Plugins.Interfaces
 {
@@ -1310,11 +1311,11 @@ namespace ZensaLix.Plugins.Interfaces
                         channel = new Channel(formWindow.Server, formWindow.WindowName, string.Empty);
                     return channel.ChannelWrapper;
                 case WindowType.Server:
-                    return formWindow.Server;
+                    return formWindow.Server.ServerWrapper;
                 case WindowType.Private:
                 case WindowType.Chat:
                     if (formWindow.Server != null)
-                        return formWindow.Server.FindUser(formWindow.WindowName);
+                        return formWindow.Server.FindUser(formWindow.WindowName)?.UserWrapper;
                     // Without a server, a standalone user wrapper is built from the window name
                     // alone.
                     return new ChannelUser(new User(formWindow.WindowName, null), null).UserWrapper;

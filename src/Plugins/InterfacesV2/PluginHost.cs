@@ -28,7 +28,7 @@ using ZensaLix.Plugins.ApiV2.Arguments.WindowInteraction;
 using ZensaLix.Plugins.ApiV2.Arguments.ZipCompression;
 using ZensaLix.Plugins.ApiV2.Delegates;
 using ZensaLix.Plugins.ApiV2.Interfaces;
-using Channel = ZensaLix.IRC.Client.Channel;
+using Channel = ZensaLix.IRC.Core.Channel.Channel;
 using Server = ZensaLix.IRC.Core.Server;
 
 namespace ZensaLix.Plugins.InterfacesV2

@@ -9,7 +9,7 @@ namespace ZensaLix.Plugins.InterfacesV2
     {
         private readonly User user;
 
-        public UserWrapper(User user)
+        internal UserWrapper(User user)
         {
             this.user = user;
         }

@@ -1,4 +1,3 @@
-using ZensaLix.IRC.Scripting.Users.Functions;
 using System;
 using System.Collections.Generic;
 using System.Text;

@@ -197,7 +197,7 @@ namespace ZensaLix.Utils.RegexExt
         /// that Regex classes can use
         /// </summary>
         /// <returns></returns>
-        internal static Regex WildCard(string text, bool ignoreCase)
+        internal static Regex WildCard(string text, bool ignoreCase = true)
         {
             return WildCard(text, ignoreCase ? RegexOptions.IgnoreCase : RegexOptions.None);
         }

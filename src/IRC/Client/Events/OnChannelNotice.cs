@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using AdiIRC.Chat;
 using ZensaLix.GUI;
 using ZensaLix.GUI.Docking;
 using ZensaLix.IRC.Core;
@@ -13,6 +12,7 @@ using ZensaLix.Plugins.Api;
 using static ZensaLix.Plugins.PluginControl;
 using ZensaLix.Utils;
 using static ZensaLix.Utils.Enums;
+using Classes = ZensaLix.IRC.Scripting.Classes;
 
 namespace ZensaLix.IRC.Client.Events
 {

@@ -1,4 +1,6 @@
 namespace ZensaLix.IRC.Client.Events {
+    using Options = ZensaLix.Options;
+    using Scripting = ZensaLix.IRC.Scripting;
     using ZensaLix.IRC.Core;
     using ZensaLix.IRC.Scripting;
     using ZensaLix.IRC.Scripting.Classes;

@@ -1,4 +1,7 @@
 namespace ZensaLix.IRC.Client.Events {
+    using Options = ZensaLix.Options;
+    using Scripting = ZensaLix.IRC.Scripting;
+    using RegexExt = ZensaLix.Utils.RegexExt;
     using ZensaLix.GUI;
     using ZensaLix.IRC.Core;
     using ZensaLix.IRC.Scripting;

@@ -1,4 +1,5 @@
 namespace ZensaLix.IRC.Client.Events {
+    using Options = ZensaLix.Options;
     using ZensaLix.GUI;
     using ZensaLix.IRC.Core;
     using ZensaLix.IRC.Core.IRCv3;

@@ -1,4 +1,7 @@
 namespace ZensaLix.IRC.Client.Events {
+    using Options = ZensaLix.Options;
+    using Scripting = ZensaLix.IRC.Scripting;
+    using RegexExt = ZensaLix.Utils.RegexExt;
     using ZensaLix.GUI;
     using ZensaLix.IRC.Core;
     using ZensaLix.IRC.Core.Channel;
@@ -6,7 +9,7 @@ namespace ZensaLix.IRC.Client.Events {
     using ZensaLix.IRC.Scripting;
     using ZensaLix.IRC.Scripting.Classes;
     using ZensaLix.Options;
-    using ZensaLix.Plugins.InterfacesV2;
+    using UserWrapper = ZensaLix.Plugins.InterfacesV2.UserWrapper;
     using static ZensaLix.Plugins.PluginControl;
     using ZensaLix.Utils;
     using static ZensaLix.Utils.Enums;

@@ -11,7 +11,6 @@ using ZensaLix.IRC.Scripting;
 using ZensaLix.Options;
 using ZensaLix.Options.GlobalSettings;
 using ZensaLix.Plugins;
-using ZensaLix.Plugins.Interfaces;
 using static ZensaLix.Plugins.PluginControl;
 using ZensaLix.Utils;
 using static ZensaLix.Utils.Enums;

@@ -9,11 +9,11 @@ namespace ZensaLix.IRC.Client.Events
     /// <summary>
     /// Echoed DCC requests come here and are dropped: nothing is shown and no event fires.
     /// </summary>
-    internal static class OnEchoMessageDccRéquest
+    internal static class OnEchoMessageDccRequest
     {
         #region IRCCore OnEchoMessageDccRequest
 
-        internal static void IRCCore_OnEchoMessageDccRéquest(Server server, Channel channel, User user, string command, string args, string rawMessage, DateTime serverTime, string messageTags)
+        internal static void IRCCore_OnEchoMessageDccRequest(Server server, Channel channel, User user, string command, string args, string rawMessage, DateTime serverTime, string messageTags)
         {
             // Not in use
         }

@@ -1,7 +1,7 @@
 using ZensaLix.IRC.Core;
 using ZensaLix.IRC.Core.Channel;
 using ZensaLix.Options;
-using ZensaLix.Plugins.InterfacesV2;
+using ChannelUserWrapper = ZensaLix.Plugins.InterfacesV2.ChannelUserWrapper;
 using static ZensaLix.Plugins.PluginControl;
 using static ZensaLix.Utils.Enums;
 using ZensaLix.Utils.RegexExt;

@@ -9,6 +9,8 @@ using ZensaLix.Options;
 using ZensaLix.Plugins;
 using ZensaLix.Utils;
 using static ZensaLix.Utils.Enums;
+using Classes = ZensaLix.IRC.Scripting.Classes;
+using AutoUserControl = ZensaLix.Options.AutoUserControl;
 
 namespace ZensaLix.IRC.Client.Events
 {

@@ -11,6 +11,7 @@ using ZensaLix.Options;
 using static ZensaLix.Plugins.PluginControl;
 using ZensaLix.Utils;
 using static ZensaLix.Utils.Enums;
+using AutoUserControl = ZensaLix.Options.AutoUserControl;
 
 namespace ZensaLix.IRC.Client.Events
 {

@@ -1,21 +1,13 @@
 using ZensaLix.GUI.Docking;
-using ZensaLix.IRC.Client.CTCPs;
-using ZensaLix.IRC.Client.Sounds;
 using ZensaLix.IRC.Commands;
 using ZensaLix.IRC.Core;
 using ZensaLix.IRC.Core.Channel;
 using ZensaLix.IRC.Core.IRCv3;
 using static ZensaLix.IRC.Core.ModeParser;
-using ZensaLix.IRC.Core.Parser;
-using ZensaLix.IRC.Core.ServerManager;
 using ZensaLix.IRC.Scripting;
 using ZensaLix.IRC.Scripting.Classes;
-using ZensaLix.IRC.Tools.ActiveMode;
-using ZensaLix.IRC.Tools.Dcc;
-using AdiIRC.Logging;
 using ZensaLix.Options;
 using static ZensaLix.Plugins.PluginControl;
-using AdiIRC.Sounds;
 using ZensaLix.Utils;
 using static ZensaLix.Utils.Enums;
 using ZensaLix.Utils.RegexExt;
@@ -24,7 +16,6 @@ using System;
 using System.Collections.Generic;
 using System.Text.RegularExpressions;
 using System.Windows.Forms;
-using ServerOptions = ZensaLix.IRC.Core.ServerManager.ServerOptions;
 
 namespace ZensaLix.IRC.Client.Events
 {

@@ -1,20 +1,12 @@
 using ZensaLix.GUI.Docking;
-using ZensaLix.IRC.Client.CTCPs;
-using ZensaLix.IRC.Client.Sounds;
 using ZensaLix.IRC.Commands;
 using ZensaLix.IRC.Core;
 using ZensaLix.IRC.Core.Channel;
 using ZensaLix.IRC.Core.IRCv3;
-using ZensaLix.IRC.Core.Parser;
-using ZensaLix.IRC.Core.ServerManager;
 using ZensaLix.IRC.Scripting;
 using ZensaLix.IRC.Scripting.Classes;
-using ZensaLix.IRC.Tools.ActiveMode;
-using ZensaLix.IRC.Tools.Dcc;
-using AdiIRC.Logging;
 using ZensaLix.Options;
 using static ZensaLix.Plugins.PluginControl;
-using AdiIRC.Sounds;
 using ZensaLix.Utils;
 using static ZensaLix.Utils.Enums;
 using ZensaLix.Utils.RegexExt;
@@ -23,7 +15,6 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Text.RegularExpressions;
 using System.Windows.Forms;
-using ServerOptions = ZensaLix.IRC.Core.ServerManager.ServerOptions;
 
 namespace ZensaLix.IRC.Client.Events
 {

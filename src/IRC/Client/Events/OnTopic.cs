@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Windows.Forms;
-using ZensaLix.Plugins.Api;
 using static ZensaLix.Utils.Enums;
 using ZensaLix.GUI;
 using ZensaLix.Options;

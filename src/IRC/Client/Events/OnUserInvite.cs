@@ -8,6 +8,7 @@ using ZensaLix.Options;
 using ZensaLix.Plugins;
 using ZensaLix.Utils;
 using static ZensaLix.Utils.Enums;
+using Classes = ZensaLix.IRC.Scripting.Classes;
 
 namespace ZensaLix.IRC.Client.Events
 {

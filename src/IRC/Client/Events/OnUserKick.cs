@@ -7,7 +7,6 @@ using ZensaLix.Options;
 using ZensaLix.Utils;
 using ZensaLix.IRC.Core;
 using ZensaLix.IRC.Core.Channel;
-using ZensaLix.IRC.Client.Events.Core;
 using static ZensaLix.Utils.Enums;
 using ZensaLix.IRC.Scripting;
 using ZensaLix.IRC.Scripting.Classes;

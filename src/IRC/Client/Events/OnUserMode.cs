@@ -5,7 +5,6 @@ using static ZensaLix.Plugins.PluginControl;
 using ZensaLix.Utils;
 using static ZensaLix.Utils.Enums;
 using ZensaLix.IRC.Core;
-using ZensaLix.IRC.Client.Events.Core;
 using ZensaLix.IRC.Core.Channel;
 using ZensaLix.IRC.Scripting;
 using ZensaLix.IRC.Scripting.Classes;

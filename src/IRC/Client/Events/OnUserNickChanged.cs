@@ -3,7 +3,6 @@ using ZensaLix.GUI;
 using ZensaLix.Utils;
 using static ZensaLix.Utils.Enums;
 using ZensaLix.IRC.Core;
-using ZensaLix.IRC.Client.Events.Core;
 using static ZensaLix.Plugins.PluginControl;
 
 namespace ZensaLix.IRC.Client.Events

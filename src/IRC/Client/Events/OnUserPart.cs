@@ -4,7 +4,6 @@ using ZensaLix.GUI;
 using static ZensaLix.Plugins.PluginControl;
 using static ZensaLix.Utils.Enums;
 using ZensaLix.IRC.Core;
-using ZensaLix.IRC.Client.Events.Core;
 using ZensaLix.IRC.Core.Channel;
 
 namespace ZensaLix.IRC.Client.Events

@@ -8,6 +8,7 @@ using ZensaLix.Utils;
 using static ZensaLix.Utils.Enums;
 using System;
 using System.Collections.Generic;
+using AutoUserControl = ZensaLix.Options.AutoUserControl;
 
 namespace ZensaLix.IRC.Client.Events
 {

@@ -548,7 +548,7 @@ namespace ZensaLix.IRC.Scripting.Classes
             return handle;
         }
 
-        private static byte[] TrimBytes(byte[] bytes, bool unicode)
+        internal static byte[] TrimBytes(this byte[] bytes, bool unicode = false)
         {
             var newBytes = new List<byte>();
             if (unicode)

@@ -42,7 +42,7 @@ namespace ZensaLix.IRC.Scripting.Classes
         /// <summary>
         ///     Resolves DNS address.
         /// </summary>
-        internal static void Lookup(string[] param, string window, Core.Server server, bool quiet, Core.Script script, int line)
+        internal static void Lookup(string[] param, string window, Core.Server server, bool quiet, Script script, int line)
         {
             // param[0] is skipped. When param[1] starts with '-' it holds the switches and the
             // host moves to param[2].
@@ -334,7 +334,7 @@ namespace ZensaLix.IRC.Scripting.Classes
 
                             // The script copy carries this lookup so $dns() can read it inside the
                             // handler.
-                            bool veto = Scripting.OnBeforeEvent(new Core.Script(o) { Dns = dnsStruct }, "DNS", null, null, f != null ? f.Server : null, window, new string[0], new string[0], new string[0], new string[0], new string[0], new string[0], evars,
+                            bool veto = Scripting.OnBeforeEvent(new Script(o) { Dns = dnsStruct }, "DNS", null, null, f != null ? f.Server : null, window, new string[0], new string[0], new string[0], new string[0], new string[0], new string[0], evars,
                                 new List<Core.ModeParser.ModesStruct>(), halted);
 
                             // Once any handler vetoes, halted stays true, and later handlers see
@@ -461,7 +461,7 @@ namespace ZensaLix.IRC.Scripting.Classes
         /// allowed-family addresses. For entries [v4, v4, v6] with only ipv4 set, the result is
         /// "2".
         /// </summary>
-        internal static string GetDns(List<string> parameters, string property, Core.Script script)
+        internal static string GetDns(List<string> parameters, string property, Script script)
         {
             if (string.IsNullOrEmpty(parameters[0])) return string.Empty;
             // Text that is not a number parses as 0 and is treated like position 0.

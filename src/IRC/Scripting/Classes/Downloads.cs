@@ -13,7 +13,7 @@ using System;
 using System.ComponentModel;
 using Uri = System.Uri;
 using ZensaLix.Plugins.ApiV2.Interfaces;
-using UserVariable = ZensaLix.IRC.Core.UserVariable;
+using UserVariable = ZensaLix.IRC.Scripting.UserVariable;
 using ZensaLix.Plugins;
 using ZensaLix.IRC.Core;
 using WindowControl = ZensaLix.IRC.Client.WindowControl;
@@ -76,7 +76,7 @@ namespace ZensaLix.IRC.Scripting.Classes
             if (counter == 0) return c.ToString();
             return string.Empty;
         }
-        internal static void Download(string[] param, Core.Server server, string window, Core.Script script, int line)
+        internal static void Download(string[] param, Core.Server server, string window, Script script, int line)
         {
             // The parameters are rejoined and split on quotes, so a quoted path with spaces stays
             // one token.
@@ -315,7 +315,7 @@ namespace ZensaLix.IRC.Scripting.Classes
 
                     // The event is tied to the server's window when a server is known, otherwise
                     // to the selected window.
-                    Scripting.OnEvent(new Core.Script(o), "DOWNLOAD", eventId, string.Empty, null, null, server, server != null ? server.Name : WindowControl.SelectedWindow, new string[0], new string[0],
+                    Scripting.OnEvent(new Script(o), "DOWNLOAD", eventId, string.Empty, null, null, server, server != null ? server.Name : WindowControl.SelectedWindow, new string[0], new string[0],
                        new string[0], new string[0], new string[0], new string[0], evars, new Dictionary<string, UserVariable>(StringComparer.OrdinalIgnoreCase),
                        new Dictionary<string, UserVariable>(StringComparer.OrdinalIgnoreCase), new List<string>(), new List<Scripting.Calias>(),
                        new List<Core.ModeParser.ModesStruct>(), null, null, false, true, string.Empty, false, string.Empty);

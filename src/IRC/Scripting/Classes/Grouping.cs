@@ -31,7 +31,7 @@ namespace ZensaLix.IRC.Scripting.Classes
 			internal int Line;
 		}
 
-		internal static bool CheckGroup(CoreScript coreScript)
+		internal static bool CheckGroup(this CoreScript coreScript)
 		{
 			// A script runs when it has no group, when its group is unknown, or when its group is
 			// on. A null script never runs.

@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using ZensaLix.GUI;
 using ZensaLix.Utils;
+using static ZensaLix.Utils.Enums;
 using ZensaLix.IRC.Client;
 using ZensaLix.IRC.Core;
 using ZensaLix.Options;
@@ -125,7 +126,7 @@ namespace ZensaLix.IRC.Scripting.Classes
 
 		#region / Commands
 
-		internal static string Scon(string[] param, string window, Script script, int line, bool scon)
+		internal static string Scon(string[] param, string window, Script script, int line, bool scon = false)
 		{
 			var scriptFile = script != null ? script.FullPath : string.Empty;
 			var restore = false;

@@ -2072,7 +2072,7 @@ namespace ZensaLix.IRC.Scripting.Classes
         /// target window when the options contain 's', the title, the default text, then list
         /// items.
         /// </summary>
-        internal static string Input(List<string> parameters, Script script, int line)
+        internal static string Input(List<string> parameters, Script script = null, int line = 0)
         {
             var next = 0;
 

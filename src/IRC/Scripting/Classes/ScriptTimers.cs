@@ -7,7 +7,6 @@ using ZensaLix.IRC.Client;
 using ZensaLix.IRC.Core;
 using static ZensaLix.IRC.Core.ModeParser;
 using ZensaLix.IRC.Scripting;
-using ZensaLix.IRC.UserInfo;
 using ZensaLix.Options;
 using ZensaLix.Utils;
 using ZensaLix.Utils.RegexExt;

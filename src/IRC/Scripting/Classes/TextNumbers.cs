@@ -9,11 +9,11 @@ using System.Globalization;
 using System.Numerics;
 using System.Security.Cryptography;
 using System.Text.RegularExpressions;
-using ZensaLix.GUI.Controls.TextView;
+using static ZensaLix.GUI.Controls.TextView;
 using ZensaLix.IRC.Client;
 using ZensaLix.Options;
 using ZensaLix.Utils;
-using ZensaLix.Utils.BaseConverter;
+using static ZensaLix.Utils.BaseConverter;
 
 namespace ZensaLix.IRC.Scripting.Classes
 {

@@ -411,7 +411,7 @@ namespace ZensaLix.IRC.Scripting.Classes
         /// Finds the smallest or highest string
         /// </summary>
         /// <returns></returns>
-        internal static string MinMaxTok(List<string> parameters, Classes.Script script, string property, bool min)
+        internal static string MinMaxTok(List<string> parameters, Script script, string property, bool min)
         {
             // The default is numeric. ".text" sorts alphabetically ignoring case, ".textcs"
             // alphabetically with case, and ".nick" in nick-list order.

@@ -25,7 +25,7 @@ namespace ZensaLix.IRC.Scripting.Classes
         /// Returns whether mask holds the requested level. ulevel gets the stored level that
         /// satisfied it, or the default level when none did.
         /// </summary>
-        internal static bool CheckAccessLevel(string level, string mask, out string ulevel)
+        internal static bool CheckAccessLevel(this string level, string mask, out string ulevel)
         {
             ulevel = UserAccessLevels.DefaultLevel.ToString(CultureInfo.CurrentCulture);
             bool operators = false;

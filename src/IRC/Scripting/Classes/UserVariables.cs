@@ -5,7 +5,6 @@ using System.Numerics;
 using System.Text;
 using System.Text.RegularExpressions;
 using ZensaLix.GUI;
-using ZensaLix.GUI.Dialogs.Scripting;
 using ZensaLix.Options;
 using ZensaLix.Utils;
 using ZensaLix.Utils.RegexExt;

@@ -65,7 +65,7 @@ namespace ZensaLix.IRC.Scripting.Classes
 			
 			if (dccWindow == null)
 			{
-				foreach (DccFile t in Dcc.Threads)
+				foreach (DccFile t in IRC.DCC.Dcc.Threads)
 				{
 					DccFile tmpFile = t;
 					// Only matching receives advance index. When counter is 0 the loop never
@@ -164,7 +164,7 @@ namespace ZensaLix.IRC.Scripting.Classes
 			}
 			if (dccWindow == null)
 			{
-				foreach (DccFile t in Dcc.Threads)
+				foreach (DccFile t in IRC.DCC.Dcc.Threads)
 				{
 					DccFile tmpFile = t;
 					if (tmpFile.IsSend && (regex == null || regex.IsMatch(tmpFile.Nick)))
@@ -3998,9 +3998,9 @@ namespace ZensaLix.IRC.Scripting.Classes
 						if (index == i)
 						{
 							DccFile chat = null;
-							if (Dcc.Chats.ContainsKey(window.DccId))
+							if (IRC.DCC.Dcc.Chats.ContainsKey(window.DccId))
 							{
-								chat = Dcc.Chats[window.DccId];
+								chat = IRC.DCC.Dcc.Chats[window.DccId];
 							}
 							switch (property)
 							{

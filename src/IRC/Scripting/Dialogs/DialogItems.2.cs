@@ -10,12 +10,19 @@ namespace ZensaLix.IRC.Scripting.Dialogs
     /// </summary>
     internal class DialogLink : Control
     {
-        private int align;
+        internal enum AlignStyle
+        {
+            Left,
+            Right,
+            Center
+        }
+
+        private AlignStyle align;
 
         /// <summary>
-        /// 0 is left, 1 is right and 2 is center, in both OnPaint and OnMouseMove.
+        /// The same alignment in both OnPaint and OnMouseMove.
         /// </summary>
-        internal int Align { set { align = value; } }
+        internal AlignStyle Align { set { align = value; } }
 
         internal new string Text
         {
@@ -58,10 +65,10 @@ namespace ZensaLix.IRC.Scripting.Dialogs
                 // Same alignment cases as OnPaint. Left keeps X at 0.
                 switch (align)
                 {
-                    case 1: // Right
+                    case AlignStyle.Right:
                         linkBounds.X = ClientSize.Width - txtsize.Width;
                         break;
-                    case 2: // Center
+                    case AlignStyle.Center:
                         linkBounds.X = (ClientSize.Width - txtsize.Width) / 2;
                         break;
                 }
@@ -102,17 +109,17 @@ namespace ZensaLix.IRC.Scripting.Dialogs
            
             switch (align)
             {
-                case 0: // Left
+                case AlignStyle.Left:
                     Utils.Fonts.DrawString(hdc, e.Graphics, text.TrimStart(), Font.Name, fontsize, fs, 
                         Enabled ? Color.Blue : SystemColors.GrayText,
                         Color.Empty, location.X, location.Y, true, true);
                     break;
-                case 1: // Right
+                case AlignStyle.Right:
                     Utils.Fonts.DrawString(hdc, e.Graphics, text.TrimStart(), Font.Name, fontsize, fs, 
                         Enabled ? Color.Blue : SystemColors.GrayText, 
                         Color.Empty, e.ClipRectangle.Width - txtsize.Width, location.Y, true, true);
                     break;
-                case 2: // Center
+                case AlignStyle.Center:
                     Utils.Fonts.DrawString(hdc, e.Graphics, text.TrimStart(), Font.Name, fontsize, fs, 
                         Enabled ? Color.Blue : SystemColors.GrayText,
                         Color.Empty, (e.ClipRectangle.Width - txtsize.Width) / 2, location.Y, true, true);
@@ -168,10 +175,17 @@ namespace ZensaLix.IRC.Scripting.Dialogs
     /// </summary>
     internal class DialogPictureBox : Control
     {
+        internal enum AlignStyle
+        {
+            Left,
+            Right,
+            Center
+        }
+
 
         private Image image, cacheImage;
         internal bool IsIcon;
-        internal int Align;
+        internal AlignStyle Align;
         internal bool Border;
 
         internal Image Image
@@ -409,7 +423,14 @@ namespace ZensaLix.IRC.Scripting.Dialogs
     /// </summary>
     internal sealed class DialogText : Control
     {
-        private int align;
+        internal enum AlignStyle
+        {
+            Left,
+            Right,
+            Center
+        }
+
+        private AlignStyle align;
         private bool nowrap;
         private bool enabled = true;
 
@@ -427,7 +448,7 @@ namespace ZensaLix.IRC.Scripting.Dialogs
             }
         }
 
-        internal int Align { set { align = value; } }
+        internal AlignStyle Align { set { align = value; } }
 
         internal new String Text
         {
@@ -483,19 +504,19 @@ namespace ZensaLix.IRC.Scripting.Dialogs
 
                     switch (align)
                     {
-                        case 0: // Left
+                        case AlignStyle.Left:
                             Utils.Fonts.DrawString(hdc, e.Graphics, currentText.Substring(0, charFit),
                                                     Font.Name, fontsize, FontStyle.Regular,
                                                     Enabled ? ForeColor : SystemColors.GrayText, Color.Empty,
                                                     location.X, location.Y, true, true);
                             break;
-                        case 1: // Right
+                        case AlignStyle.Right:
                             Utils.Fonts.DrawString(hdc, e.Graphics, currentText.Substring(0, charFit),
                                                     Font.Name, fontsize, FontStyle.Regular,
                                                     enabled ? ForeColor : SystemColors.GrayText, Color.Empty,
                                                     e.ClipRectangle.Width - txtsize.Width, location.Y, true, true);
                             break;
-                        case 2: // Center
+                        case AlignStyle.Center:
                             Utils.Fonts.DrawString(hdc, e.Graphics, currentText.Substring(0, charFit),
                                                     Font.Name, fontsize, FontStyle.Regular,
                                                     enabled ? ForeColor : SystemColors.GrayText, Color.Empty,

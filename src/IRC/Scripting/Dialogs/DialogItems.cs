@@ -4,7 +4,6 @@ using ZensaLix.IRC.Core.Channel;
 using ZensaLix.IRC.Scripting.Classes;
 using ZensaLix.Properties;
 using ZensaLix.Utils;
-using PCRE;
 using System;
 using System.Collections.Generic;
 using System.Drawing;

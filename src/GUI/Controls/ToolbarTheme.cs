@@ -1,0 +1,13 @@
+namespace ZensaLix.GUI.Controls
+{
+    /// <summary>
+    /// Visual style class set a NativeMainMenu draws the menus and toolbars with.
+    /// </summary>
+    internal enum ToolbarTheme
+    {
+        HelpBar,
+        BrowserTabBar,
+        MediaToolbar,
+        CommunicationsToolbar
+    }
+}
