@@ -313,9 +313,9 @@ namespace ZensaLix {
             }
         }
         
-        internal static string OnlyPlaySoundsIfAdiIRCIsNotFocused {
+        internal static string OnlyPlaySoundsIfZensaLixIsNotFocused {
             get {
-                return ResourceManager.GetString("OnlyPlaySoundsIfAdiIRCIsNotFocused", resourceCulture);
+                return ResourceManager.GetString("OnlyPlaySoundsIfZensaLixIsNotFocused", resourceCulture);
             }
         }
         

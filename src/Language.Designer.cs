@@ -877,9 +877,9 @@ namespace ZensaLix {
             }
         }
         
-        internal static string AssociateAdiIRCWithIrcLinks {
+        internal static string AssociateZensaLixWithIrcLinks {
             get {
-                return ResourceManager.GetString("AssociateAdiIRCWithIrcLinks", resourceCulture);
+                return ResourceManager.GetString("AssociateZensaLixWithIrcLinks", resourceCulture);
             }
         }
         

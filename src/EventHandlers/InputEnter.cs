@@ -9,7 +9,7 @@ using ZensaLix.IRC.Core.Channel;
 using static ZensaLix.IRC.Core.ModeParser;
 using ZensaLix.IRC.Scripting;
 using ZensaLix.IRC.Scripting.Classes;
-using ZensaLix.Utils; using ZensaLix.Utils.Enums;
+using ZensaLix.Utils; using static ZensaLix.Utils.Enums;
 
 namespace ZensaLix.EventHandlers
 {

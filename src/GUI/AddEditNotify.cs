@@ -9,9 +9,10 @@ using ZensaLix.Options;
 using ZensaLix.Properties;
 using ZensaLix.Utils;
 using static ZensaLix.Utils.Enums;
-using ZensaLix.Utils.Notify;
+using static ZensaLix.Utils.Notify;
 using ZensaLix.GUI.OptionPanels.NotifyTabs;
 using ZensaLix.GUI.Controls;
+using Color = System.Drawing.Color;
 
 namespace ZensaLix.GUI
 {

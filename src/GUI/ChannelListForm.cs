@@ -14,6 +14,7 @@ using ZensaLix.Properties;
 using ZensaLix.Utils;
 using static ZensaLix.Utils.Enums;
 using Ini = ZensaLix.IRC.Scripting.Classes.Ini;
+using Shortcuts = ZensaLix.Options.Shortcuts;
 
 namespace ZensaLix.GUI
 {
@@ -69,7 +70,7 @@ namespace ZensaLix.GUI
             Shown += (a, b) => { TopMost = Strings.CheckTopMost(Options.Options.MainForm); };
             insertTimer.Interval = 1000;
             insertTimer.Tick += InsertTimerOnTick;
-            var myForm = WindowControl.GetFormWindow(WindowControl.SelectedWindow) ?? Options.Options.MainForm;
+            var myForm = (Form)WindowControl.GetFormWindow(WindowControl.SelectedWindow) ?? Options.Options.MainForm;
             // Without a parent form to place against, everything below is skipped, including the
             // labels, columns and Show().
             if (myForm == null)

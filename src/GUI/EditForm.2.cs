@@ -12,6 +12,7 @@ using ZensaLix.IRC.Client;
 using ZensaLix.IRC.Scripting;
 using static ZensaLix.Utils.Enums;
 using ZensaLix.IRC.Scripting.Classes;
+using Color = System.Drawing.Color;
 
 namespace ZensaLix.GUI
 {

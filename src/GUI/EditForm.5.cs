@@ -211,7 +211,7 @@ namespace ZensaLix.GUI
                     // four characters before the caret.
                     for (var x = Math.Min((charStart - lineStart), currentLine.Length) - 1; x > -1; x--)
                     {
-                        if (!Strings.IsHex(currentLine[x])) break;
+                        if (!Strings.IsHex(currentLine[x].ToString())) break;
                         charStart--;
                     }
                     try

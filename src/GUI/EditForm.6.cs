@@ -11,8 +11,8 @@ using ZensaLix.Plugins;
 using ZensaLix.Utils;
 using static ZensaLix.Utils.Enums;
 using NHunspell;
-using ZensaLix.Plugins.ApiV2.Utils;
 using ZensaLix.Properties;
+using Color = System.Drawing.Color;
 
 namespace ZensaLix.GUI
 {

@@ -498,7 +498,7 @@ namespace ZensaLix.GUI {
         /// init list and history. Returns true only when a rename happened. An empty choice, a
         /// loaded target, or the same path already on disk returns false.
         /// </summary>
-        private bool SaveAs(MetaCustomRichTextBox customRichTextBox, string file) {
+        private bool SaveAs(MetaCustomRichTextBox customRichTextBox, string file = "") {
             if (customRichTextBox == null) {
                 return false;
             }

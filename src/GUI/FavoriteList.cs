@@ -13,9 +13,8 @@ using ZensaLix.Options;
 using static ZensaLix.Options.Networks;
 using ZensaLix.Properties;
 using ZensaLix.Utils;
-using ZensaLix.Utils.Language;
-using Constants = ZensaLix.Options.Constants;
-using Language = ZensaLix.Options.Language;
+using Constants = ZensaLix.Constants;
+using Language = ZensaLix.Language;
 
 namespace ZensaLix.GUI
 {
@@ -73,7 +72,7 @@ namespace ZensaLix.GUI
             names.Text = Language.Names;
             closeButton.Text = Language.Close;
             joinButton.Text = Language.Join;
-            Text = Constants.AppTitleName + Options.Language.Favorites +
+            Text = Constants.AppTitleName + Language.Favorites +
                     (this.server != null && !string.IsNullOrEmpty(this.server.Network)
                         ? " - " + this.server.Network
                         : "");

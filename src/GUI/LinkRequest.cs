@@ -3,7 +3,7 @@ using System.ComponentModel;
 using System.Windows.Forms;
 using ZensaLix.IRC.Client;
 using ZensaLix.Options;
-using ZensaLix.Options.Networks;
+using static ZensaLix.Options.Networks;
 using ZensaLix.Utils;
 
 namespace ZensaLix.GUI {

@@ -8,7 +8,6 @@ using System.Text.RegularExpressions;
 using System.Text;
 using System.Threading;
 using System.Windows.Forms;
-using ZensaLix.Classes;
 using ZensaLix.EventHandlers;
 using ZensaLix.GUI.Controls;
 using ZensaLix.IRC.Client;
@@ -18,6 +17,7 @@ using ZensaLix.Options;
 using ZensaLix.Properties;
 using ZensaLix.Utils;
 using ZensaLix.Utils.RegexExt;
+using Shortcuts = ZensaLix.Options.Shortcuts;
 
 namespace ZensaLix.GUI
 {

@@ -15,19 +15,16 @@ using ZensaLix.EventHandlers;
 using ZensaLix.GUI.Controls;
 using ZensaLix.GUI.Toasts;
 using ZensaLix.IRC.Client;
-using ZensaLix.IRC.CoreCommands.Commands;
 using ZensaLix.IRC.Core;
 using ZensaLix.IRC.Core.Channel;
-using ZensaLix.IRC.Events.Wrappers;
 using ZensaLix.IRC.Identd;
-using ZensaLix.IRC.Parsers.Outbound;
 using ZensaLix.IRC.Scripting;
 using ZensaLix.IRC.Scripting.Classes;
 using ZensaLix.MediaPlayers;
-using ZensaLix.Net;
 using ZensaLix.Options;
 using ZensaLix.Properties;
 using ZensaLix.Utils;
+using Shortcuts = ZensaLix.Options.Shortcuts;
 
 namespace ZensaLix.GUI
 {

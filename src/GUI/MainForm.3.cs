@@ -8,15 +8,16 @@ using ZensaLix.IRC.Away;
 using ZensaLix.IRC.Client;
 using ZensaLix.IRC.Core;
 using ZensaLix.IRC.DCC;
-using ZensaLix.IRC.Parser;
 using ZensaLix.IRC.Scripting;
 using ZensaLix.IRC.Scripting.Classes;
 using ZensaLix.Options;
-using ZensaLix.Options.Networks;
+using static ZensaLix.Options.Networks;
 using ZensaLix.Plugins;
 using ZensaLix.Properties;
 using ZensaLix.Utils;
 using static ZensaLix.Utils.Enums;
+using Dcc = ZensaLix.IRC.DCC.Dcc;
+using Toolbar = ZensaLix.GUI.Controls.Toolbar;
 
 namespace ZensaLix.GUI
 {

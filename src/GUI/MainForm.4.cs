@@ -25,6 +25,9 @@ using System.Threading;
 using System.Windows.Forms;
 using Timer = System.Timers.Timer;
 using ModesStruct = ZensaLix.IRC.Core.ModeParser.ModesStruct;
+using Dcc = ZensaLix.IRC.DCC.Dcc;
+using Shortcuts = ZensaLix.IRC.Scripting.Shortcuts;
+using Sysinfo = ZensaLix.Utils.Sysinfo;
 
 
 namespace ZensaLix.GUI
@@ -315,7 +318,7 @@ namespace ZensaLix.GUI
             }
 
             // A minimized or hidden form is shown again before Activate.
-            if (m.Msg == NativeMethods.ADIIRC_ACTIVATE && (int)m.WParam == Process.GetCurrentProcess().Id) // Called when next launched instance activates previous instance
+            if (m.Msg == NativeMethods.ZENSALIX_ACTIVATE && (int)m.WParam == Process.GetCurrentProcess().Id) // Called when next launched instance activates previous instance
             {
                 if (WindowState == FormWindowState.Minimized || !Visible)
                 {

@@ -11,7 +11,6 @@ using System.Threading;
 using System.Windows.Forms;
 using ZensaLix.GUI.Controls;
 using ZensaLix.GUI.Docking;
-using ZensaLix.GUI.Generics;
 using ZensaLix.IRC.Core;
 using static ZensaLix.IRC.Core.ModeParser;
 using ZensaLix.IRC.Scripting;
@@ -27,7 +26,8 @@ using ZensaLix.IRC.Client;
 using ZensaLix.Options;
 using ZensaLix.GUI.Controls.NewTabControl;
 using ZensaLix.Plugins;
-using ConfigurationManager = ZensaLix.Options.ConfigurationManager;
+using Dcc = ZensaLix.IRC.DCC.Dcc;
+using Sysinfo = ZensaLix.Utils.Sysinfo;
 
 namespace ZensaLix.GUI
 {

@@ -17,6 +17,8 @@ using ZensaLix.MediaPlayers;
 using ZensaLix.Options;
 using ZensaLix.Plugins;
 using ZensaLix.Utils;
+using Toolbar = ZensaLix.GUI.Controls.Toolbar;
+using Sysinfo = ZensaLix.Utils.Sysinfo;
 
 namespace ZensaLix.GUI
 {

@@ -12,10 +12,8 @@ using System.Net.NetworkInformation;
 using System.Threading;
 using System.Windows.Forms;
 using ZensaLix.EventHandlers;
-using ZensaLix.GUI.Api;
 using ZensaLix.GUI.Controls;
 using ZensaLix.GUI.Docking;
-using ZensaLix.IRC.Api;
 using ZensaLix.IRC.Client;
 using ZensaLix.IRC.Core;
 using ZensaLix.IRC.Core.ServerEventArgs;
@@ -32,6 +30,8 @@ using Clipboard = System.Windows.Forms.Clipboard;
 using File = System.IO.File;
 using Path = System.IO.Path;
 using Timer = System.Windows.Forms.Timer;
+using Toolbar = ZensaLix.GUI.Controls.Toolbar;
+using Sysinfo = ZensaLix.Utils.Sysinfo;
 
 namespace ZensaLix.GUI
 {
@@ -172,7 +172,7 @@ namespace ZensaLix.GUI
             Text = Constants.AppName;
             Options.Options.MainForm = this;
             HashCode = GetType().GetHashCode();
-            NativeMethods.ADIIRC_ACTIVATE = NativeMethods.RegisterWindowMessage("ADIIRC_ACTIVATE");
+            NativeMethods.ZENSALIX_ACTIVATE = NativeMethods.RegisterWindowMessage("ZENSALIX_ACTIVATE");
             Tools.ChangeCulture(CurrentCulture);
             WindowOptions.LoadMainWindow();
 
@@ -198,7 +198,7 @@ namespace ZensaLix.GUI
                         }
                           
                         // Send activate message..
-                        NativeMethods.PostMessage((IntPtr)0xFFFF, NativeMethods.ADIIRC_ACTIVATE, (IntPtr)procs[i].Id, IntPtr.Zero);
+                        NativeMethods.PostMessage((IntPtr)0xFFFF, NativeMethods.ZENSALIX_ACTIVATE, (IntPtr)procs[i].Id, IntPtr.Zero);
                         IsClosing = true;
                         break;
                     }

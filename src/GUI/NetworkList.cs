@@ -10,12 +10,14 @@ using ZensaLix.IRC.Client;
 using ZensaLix.IRC.Scripting;
 using ZensaLix.IRC.Scripting.Classes;
 using ZensaLix.Options;
-using ZensaLix.Options.Shortcuts;
+using static ZensaLix.Options.Shortcuts;
 using ZensaLix.Utils;
 using static ZensaLix.Utils.Enums;
 using Label = System.Windows.Forms.Label;
 using Timer = System.Windows.Forms.Timer;
 using Network = ZensaLix.Options.Networks.Network;
+using General = ZensaLix.GUI.NetworkListPanels.General;
+using Servers = ZensaLix.GUI.NetworkListPanels.Servers;
 
 namespace ZensaLix.GUI
 {

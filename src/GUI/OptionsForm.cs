@@ -8,7 +8,6 @@ using System.Drawing;
 using System.IO.Compression;
 using System.Threading;
 using ZensaLix.Utils;
-using ZensaLix.Utils.BufferUtils;
 using ZensaLix.Utils.RegexExt;
 using ZensaLix.IRC.Client;
 using ZensaLix.IRC.Core;
@@ -20,6 +19,8 @@ using ZensaLix.GUI.Controls;
 using ZensaLix.GUI.OptionPanels;
 using ZensaLix.Options;
 using ZensaLix.EventHandlers;
+using Toolbar = ZensaLix.GUI.Controls.Toolbar;
+using AutoUserControl = ZensaLix.Options.AutoUserControl;
 
 namespace ZensaLix.GUI
 {
@@ -793,7 +794,7 @@ namespace ZensaLix.GUI
             translatedText[ZensaLix.Language.General].Add(ZensaLix.Language.Remove);
             translatedText[ZensaLix.Language.General].Add(ZensaLix.Language.IgnoreChannels);
             translatedText[ZensaLix.Language.General].Add(ZensaLix.Language.Checkassociationonstartup);
-            translatedText[ZensaLix.Language.General].Add(ZensaLix.Language.AssociateAdiIRCWithIrcLinks);
+            translatedText[ZensaLix.Language.General].Add(ZensaLix.Language.AssociateZensaLixWithIrcLinks);
             translatedText[ZensaLix.Language.General].Add(ZensaLix.Language.WhenOpeningIrcLLinks);
             translatedText[ZensaLix.Language.General].Add(ZensaLix.Language.LockBars);
             translatedText[ZensaLix.Language.General].Add(ZensaLix.Language.GlobalShortcutToHideShowMainWindow);
@@ -834,7 +835,7 @@ namespace ZensaLix.GUI
             translatedText[ZensaLix.Language.Highlights].Add(ZensaLix.Language.EnableNoticeAlert);
             translatedText[ZensaLix.Language.Highlights].Add(ZensaLix.Language.Enablesounds);
             translatedText[ZensaLix.Language.Highlights].Add(ZensaLix.Language.EnableTips);
-            translatedText[ZensaLix.Language.Highlights].Add(ZensaLix.Language.OnlyPlaySoundsIfAdiIRCIsNotFocused);
+            translatedText[ZensaLix.Language.Highlights].Add(ZensaLix.Language.OnlyPlaySoundsIfZensaLixIsNotFocused);
             translatedText[ZensaLix.Language.Highlights].Add(ZensaLix.Language.PlayInActiveWindows);
             translatedText[ZensaLix.Language.Highlights].Add(ZensaLix.Language.AnimateTrayiconOn);
             translatedText[ZensaLix.Language.Highlights].Add(ZensaLix.Language.WhoisOn);
@@ -1292,7 +1293,7 @@ namespace ZensaLix.GUI
             translatedText[ZensaLix.Language.Sounds].Add(ZensaLix.Language.SelectFolder);
             translatedText[ZensaLix.Language.Sounds].Add(ZensaLix.Language.Enablesounds);
             translatedText[ZensaLix.Language.Sounds].Add(ZensaLix.Language.PlayMessageSoundsActiveWindow);
-            translatedText[ZensaLix.Language.Sounds].Add(ZensaLix.Language.OnlyPlaySoundsIfAdiIRCIsNotFocused);
+            translatedText[ZensaLix.Language.Sounds].Add(ZensaLix.Language.OnlyPlaySoundsIfZensaLixIsNotFocused);
             translatedText[ZensaLix.Language.Sounds].Add(ZensaLix.Language.TemporaryMuteSounds);
 
             translatedText.Add(ZensaLix.Language.Statusbar, new CsList());
@@ -2256,7 +2257,7 @@ namespace ZensaLix.GUI
             // restarts the client; Cancel keeps it running with the old language until the next
             // start.
             if (RtlAwareBox.Show(this, ZensaLix.Language.AdiIRCNeedsToBeRestartedToChangeLanguage, ZensaLix.Language.Warning, MessageBoxButtons.OKCancel, MessageBoxIcon.Warning) == DialogResult.OK)
-                Options.Options.MainForm.RestartAdiIrc(string.Empty, string.Empty, false);
+                Options.Options.MainForm.RestartZensaLix(string.Empty, string.Empty, false);
         }
 
         /// <summary>

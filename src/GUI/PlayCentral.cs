@@ -1,7 +1,7 @@
 using ZensaLix.EventHandlers;
 using ZensaLix.GUI.Controls;
 using ZensaLix.IRC.Client;
-using ZensaLix.IRC.Scripting.Classes.PlayFiles;
+using static ZensaLix.IRC.Scripting.Classes.PlayFiles;
 using ZensaLix.Options;
 using ZensaLix.Utils;
 using static ZensaLix.Utils.Enums;
@@ -9,7 +9,7 @@ using System;
 using System.ComponentModel;
 using System.Drawing;
 using System.Windows.Forms;
-using Constants = ZensaLix.Utils.Constants;
+using Constants = ZensaLix.Constants;
 
 namespace ZensaLix.GUI
 {

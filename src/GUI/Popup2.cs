@@ -154,7 +154,7 @@ namespace ZensaLix.GUI
 
             // Brings the owner back into view and restores it so the popup is not left behind a
             // hidden or minimized window.
-            Options.Options.MainForm.RealMainFormToggleDisplay(toggle: true, command: false);
+            Options.Options.MainForm.RealMainFormToggleDisplay(true, false);
             if (!owner.Visible)
             {
                 owner.Visible = true;

@@ -4,7 +4,7 @@ using System.Security.Permissions;
 using System.Drawing;
 
 namespace ZensaLix.GUI {
-  public sealed class ServerTreeView : TreeView {
+  internal sealed class ServerTreeView : TreeView {
     ServerList serverList;
     System.ComponentModel.IContainer components;
 

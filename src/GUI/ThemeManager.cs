@@ -17,9 +17,12 @@ using ZensaLix.IRC.Client;
 using ZensaLix.IRC.Scripting;
 using ZensaLix.IRC.Scripting.Classes;
 using ZensaLix.Options;
-using ZensaLix.Options.Shortcuts;
+using static ZensaLix.Options.Shortcuts;
+using Shortcuts = ZensaLix.Options.Shortcuts;
 using ZensaLix.Utils;
 using static ZensaLix.Utils.Enums;
+using Color = System.Drawing.Color;
+using Toolbar = ZensaLix.GUI.Controls.Toolbar;
 #endregion
 
 namespace ZensaLix.GUI

@@ -8,7 +8,7 @@ namespace ZensaLix.GUI
     using ZensaLix.IRC.Client;
     using ZensaLix.GUI.Controls;
     using ZensaLix.Options;
-    using ZensaLix.Options.Shortcuts;
+    using static ZensaLix.Options.Shortcuts;
     using ZensaLix.Utils;
 
     /// <summary>

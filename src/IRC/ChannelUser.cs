@@ -7,6 +7,7 @@ using ZensaLix.IRC.Scripting.Classes;
 using ZensaLix.Plugins.Interfaces;
 using ZensaLix.Plugins.InterfacesV2;
 using UserWrapper = ZensaLix.Plugins.Interfaces.UserWrapper;
+using Color = System.Drawing.Color;
 using ZensaLix.Utils;
 using static ZensaLix.Utils.Enums;
 

@@ -192,7 +192,7 @@ namespace ZensaLix.Options
             return null;
         }
 
-        internal static void SaveCóntrolStatus()
+        internal static void SaveControlStatus()
         {
             Files.SaveConfig("Misc", "UseAutoOpUsers", UseAutoOpUsers.ToString());
             Files.SaveConfig("Misc", "UseAutoVoiceUsers", UseAutoVoiceUsers.ToString());

@@ -21,7 +21,7 @@ namespace ZensaLix.Options
 
         internal static List<DccFolderItem> FolderItems = new List<DccFolderItem>();
 
-        internal static string GetFolder(string file, string nick)
+        internal static string GetFolder(string file, string nick = null)
         {
             file = Strings.NoQt(file);
 

@@ -158,7 +158,7 @@ namespace ZensaLix.Options
         /// Get an emoticon image and toggle animation
         /// </summary>
         /// <returns>Returns an emoticon Image Structure</returns>
-        internal static ImageItem GetImage(FormWindow formWindow, string imageKey, short lineHeight, bool start)
+        internal static ImageItem GetImage(FormWindow formWindow, string imageKey, short lineHeight, bool start = false)
         {
             // LineHeight is overwritten on each call, so the last caller's height applies. Each
             // window is registered only once.

@@ -82,7 +82,7 @@ namespace ZensaLix.Options
             return sbl.ToString().TrimEnd(new[] { '¦' } );
         }
 
-        internal static string BoldiFyText(string text)
+        internal static string BoldiFyText(this string text)
         {
             // When control codes are stripped, the text is returned unwrapped.
             if(!IRC.Client.Messages.BoldiFy || IRC.Client.Messages.StripControlCodes) return text;

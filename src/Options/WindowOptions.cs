@@ -309,7 +309,7 @@ namespace ZensaLix.Options
                 if (!WindowOrder.Contains("Custom Windows"))
                     WindowOrder.Add("Custom Windows");
                 // The list is always rebuilt, but the bars are reset only when the text changed.
-                if (Compare(oldValue, windowOrderOptions, true)) return;
+                if (Strings.Compare(oldValue, windowOrderOptions, true)) return;
                 Options.MainForm.Switchbar.Reset();
                 Options.MainForm.DockManager.Treebar.Reset();
             }
@@ -424,10 +424,10 @@ namespace ZensaLix.Options
                             Options.MainForm.FormBorderStyle = BorderStyle;
                         break;
                     case "startminimized":
-                        General.StartMinimized = Compare(split[1], "true", true);
+                        General.StartMinimized = Strings.Compare(split[1], "true", true);
                         break;
                     case "savemainwin":
-                        if (Compare(split[1], "false", true))
+                        if (Strings.Compare(split[1], "false", true))
                             RestoreMainWindow = false;
                         else
                             RestoreMainWindow = true;
@@ -459,10 +459,10 @@ namespace ZensaLix.Options
                         }
                         break;
                     case "fullscreen":
-                        FullScreen = IsBool(split[1]);
+                        FullScreen = Strings.IsBool(split[1]);
                         break;
                     case "onlyonecopy":
-                        General.OnlyOneCopy = Compare(split[1], "true", true);
+                        General.OnlyOneCopy = Strings.Compare(split[1], "true", true);
                         break;
                     case "lang":
                         if (split.Length != 2 || string.IsNullOrEmpty(split[1])) break;
@@ -476,8 +476,8 @@ namespace ZensaLix.Options
                         }
                         break;
                     case "hidetaskbar":
-                        Options.MainForm.ShowInTaskbar = IsBool(split[1]);
-                        HideTaskbar = IsBool(split[1]);
+                        Options.MainForm.ShowInTaskbar = Strings.IsBool(split[1]);
+                        HideTaskbar = Strings.IsBool(split[1]);
                         break;
                 }
             }
@@ -637,7 +637,7 @@ namespace ZensaLix.Options
             {
                 for (int i = 0; i < Options.FirstRunOptions.Count; i++)
                 {
-                    if (Compare(Options.FirstRunOptions[i], "[SavedWindows]", true))
+                    if (Strings.Compare(Options.FirstRunOptions[i], "[SavedWindows]", true))
                     {
                         // The section ends at the first blank line or at the next "[" header.
                         for (int off = i + 1;
@@ -677,9 +677,9 @@ namespace ZensaLix.Options
                 if ((info.Length <= 6) || (SavedWindows.ContainsKey(key))) continue;
 
                 var ws = new WindowSettings();
-                if (Compare(info[2], "minimized", true))
+                if (Strings.Compare(info[2], "minimized", true))
                     ws.FormWindowState =  FormWindowState.Minimized;
-                else if (Compare(info[2], "maximized", true))
+                else if (Strings.Compare(info[2], "maximized", true))
                     ws.FormWindowState = FormWindowState.Maximized;
                 else
                     ws.FormWindowState = FormWindowState.Normal;
@@ -688,8 +688,8 @@ namespace ZensaLix.Options
                 // 3.
                 ws.Size = new Size(Num.ToInt(info[4], -1), Num.ToInt(info[3], -1));
                 ws.Location = new Point(Num.ToInt(info[5], -1), Num.ToInt(info[6], -1));
-                ws.IsUnDocked = ((info.Length > 7) && (Compare(info[7], "true", true)));
-                ws.IsExpanded = ((info.Length > 8) && (Compare(info[8], "true", true)));
+                ws.IsUnDocked = ((info.Length > 7) && (Strings.Compare(info[7], "true", true)));
+                ws.IsExpanded = ((info.Length > 8) && (Strings.Compare(info[8], "true", true)));
                 ws.NicklistWidth = info.Length > 9 ? Num.ToInt(info[9], NicklistSize) : NicklistSize;
 
                 if (info.Length > 10)
@@ -784,7 +784,7 @@ namespace ZensaLix.Options
         internal static void DoSave(FormWindow formWindow)
         {
             // Custom windows are not saved, except the theme manager.
-            if (formWindow == null || (formWindow.WindowType == WindowType.Custom && !Compare("@thememanager", formWindow.Name, true)))
+            if (formWindow == null || (formWindow.WindowType == WindowType.Custom && !Strings.Compare("@thememanager", formWindow.Name, true)))
                 return;
             string key = string.Empty;
             bool expanded = true;
@@ -796,7 +796,7 @@ namespace ZensaLix.Options
                 if (formWindow.Server == null) return;
                 key = formWindow.Server.Network + "|";
             }
-            else if (formWindow.WindowType == WindowType.Tool || formWindow.WindowType == WindowType.Panel || Compare("@thememanager", formWindow.Name, true))
+            else if (formWindow.WindowType == WindowType.Tool || formWindow.WindowType == WindowType.Panel || Strings.Compare("@thememanager", formWindow.Name, true))
             {
                 key = formWindow.Name + "|";
             }

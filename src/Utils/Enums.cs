@@ -460,21 +460,29 @@ namespace ZensaLix.Utils
 
         /// <summary>
         /// Slots of ColorOptions.Colors, numbered as the Colors page shows them
-        /// (GUI/OptionPanels/OColors.cs: Color&lt;slot&gt;).
+        /// (GUI/OptionPanels/OColors.cs: Color&lt;slot&gt;). The page has no slot of its own for
+        /// the selected switchbar button, which takes the switchbar's Normal slot.
         /// </summary>
         internal enum Color
         {
-            TopicBackground = 51,
-            TopicText = 52,
-            MdiBackground = 54,
+            ChannelBackgroundAndWindow = 22,
+            SwitchbarDefaultText = 23,
+            SwitchbarSelected = 23,
+            SwitchbarMsgText = 24,
+            SwitchbarHighlightText = 25,
+            SwitchbarSysText = 26,
             Listbox = 27,
             ListboxText = 28,
             Editbox = 29,
             EditboxText = 30,
+            TopicBackground = 51,
+            TopicText = 52,
+            MdiBackground = 54,
             Treebar = 58,
             SelectedTreebarBackground = 66,
             SelectedTreebarText = 67,
             ToolingBorders = 76,
+            MessageLine = 78,
             SwitchbarBackground = 82,
             MenubarBackgorund = 83,
             MenubarText = 84,
@@ -487,12 +495,24 @@ namespace ZensaLix.Utils
             StatusbarAway = 94,
             ToastBackground = 103,
             ToastText = 104,
+            Divider = 105,
+            EditTree1BackColorControl = 106,
+            EditTree1ForeColorControl = 107,
+            EditTree3ForeColorControl = 117,
+            EditTree3BackColorControl = 118,
+            HorizontalLine = 125,
             DataGridViewBorder = 126,
             DataGridViewColumnBackground = 127,
             DataGridViewColumnForeground = 128,
             DataGridViewSelectedBackground = 129,
             DataGridViewSelectedForeground = 130,
-            TabBackground = 139
+            HoverNickBackcolor = 131,
+            HoverNickForecolor = 132,
+            NickColumn = 133,
+            TabBackground = 139,
+            TabForeground = 140,
+            TabActiveBackground = 141,
+            TabActiveForeground = 142
         }
     }
 

@@ -41,7 +41,7 @@ namespace ZensaLix.Utils
             {
                 lineHeight = value;
 
-                var height = (short)Math.Ceiling(lineHeight * InlineImages.MaxLines);
+                var height = (short)Math.Ceiling((double)(lineHeight * InlineImages.MaxLines));
                 if (image.Height > height)
                 {
                     // original ratio * new height.

@@ -6,8 +6,6 @@ using ZensaLix.Options;
 using System.Text.RegularExpressions;
 using ZensaLix.GUI;
 using ZensaLix.IRC.Client;
-using ZensaLix.IRC.Client.Buffers;
-using ZensaLix.IRC.Client.Structures;
 using ZensaLix.IRC.Scripting.Classes;
 using ZensaLix.Properties;
 

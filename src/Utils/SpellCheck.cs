@@ -140,7 +140,7 @@ namespace ZensaLix.Utils
         /// <summary>
         /// Any error yields an empty list.
         /// </summary>
-        internal static List<string> GetSuggestions(string word, FormWindow formWindow)
+        internal static List<string> GetSuggestions(string word, FormWindow formWindow = null)
         {
             try
             {

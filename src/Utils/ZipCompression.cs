@@ -4,7 +4,7 @@ namespace ZensaLix.Utils
     using IRC.Scripting;
     using IRC.Scripting.Classes;
     using Options;
-    using Plugins.PluginControl;
+    using static Plugins.PluginControl;
     using System;
     using System.Collections.Generic;
     using System.IO;
@@ -789,7 +789,7 @@ namespace ZensaLix.Utils
                                                                         new string[0], extraLocalIdentifiers, new Dictionary<string, UserVariable>(StringComparer.OrdinalIgnoreCase),
                                                                         new Dictionary<string, UserVariable>(StringComparer.OrdinalIgnoreCase), new List<string>(),
                                                                         new List<Scripting.Calias>(), new List<IRC.Core.ModeParser.ModesStruct>(), null, null,
-                                                                        false, cIgnore: true, raweventdataargs: string.Empty);
+                                                                        false, doRunAfter: true, errorMsg: string.Empty);
                                 }
                             }
                         }

@@ -475,7 +475,7 @@ namespace ZensaLix.GUI.Controls
             NativeMethods.SendMessage(new HandleRef(this, this.Handle), NativeMethods.EM_SETCHARFORMAT, NativeMethods.SCF_SELECTION, ref cf);
         }
         
-        internal void DoSubmit(bool control, bool editBox, bool inpaste)
+        internal void DoSubmit(bool control = false, bool editBox = false, bool inpaste = false)
         {
             var text = this.Text;
             // The text and lines are captured before SetDefaultText clears the box, because the

@@ -7,7 +7,6 @@ using ZensaLix.IRC.Client;
 using ZensaLix.Options;
 using ZensaLix.Utils;
 using static ZensaLix.Utils.Enums;
-using ZensaLix.Utils.Extensions;
 
 namespace ZensaLix.GUI.Controls
 {

@@ -289,7 +289,7 @@ namespace ZensaLix.GUI.Controls
         /// nick column indent, or 0 without a nick column.
         /// </summary>
         internal int FormatLineHdc(IntPtr hdc, string line, short indent, int index, short linecolor, short rgblinecolor,
-            short lineBackColor, bool isBottom, bool skipControlCodes)
+            short lineBackColor, bool isBottom, bool skipControlCodes = false)
         {
             // A line colour of -1 means the theme's normal text colour.
             linecolor = (linecolor == -1) ? (short)ColorOptions.GetEventColor(EventNameColors.Normal) : linecolor;

@@ -343,7 +343,7 @@ namespace ZensaLix.GUI.Controls
                             }
                             else
                             {
-                                var tokenText = formattedLine[j].Text.Replace(Constants.NormalChar.ToString(),
+                                var tokenText = formattedLine[j].Text.Replace(Constants.StopTags.ToString(),
                                                                           string.Empty);
                                 offset += tokenText.Length;
                                 lineBuilder.Append(tokenText);
@@ -490,7 +490,7 @@ namespace ZensaLix.GUI.Controls
                 }
                 else
                 {
-                    var tokenText = metaMatch.Text.Replace(Constants.NormalChar.ToString(), string.Empty);
+                    var tokenText = metaMatch.Text.Replace(Constants.StopTags.ToString(), string.Empty);
                     offset += tokenText.Length;
                     lineBuilder.Append(tokenText);
                 }

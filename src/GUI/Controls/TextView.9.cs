@@ -17,7 +17,7 @@ using ZensaLix.IRC.Core;
 using ZensaLix.IRC.Scripting;
 using ZensaLix.Options;
 using ZensaLix.Utils;
-using ZensaLix.Utils.Urls;
+using static ZensaLix.Utils.Urls;
 using Client = ZensaLix.IRC.Client;
 
 namespace ZensaLix.GUI.Controls
@@ -763,7 +763,7 @@ namespace ZensaLix.GUI.Controls
 
 					#region Style
 
-					case Constants.NOCOLOUR:
+					case Constants.StopTags:
 						if (!d)
 						{
 							if (linestr.Length > 0)
@@ -777,7 +777,7 @@ namespace ZensaLix.GUI.Controls
 						fontStyle = Style.Regular;
 						a = false; b = false; c = false;
 						continue;
-					case Constants.BOLD:
+					case Constants.BoldChar:
 						if (!d)
 						{
 							if (linestr.Length > 0)
@@ -800,7 +800,7 @@ namespace ZensaLix.GUI.Controls
 							a = true;
 						}
 						continue;
-					case Constants.UNDERLINE:
+					case Constants.UnderLineChar:
 						if (!d)
 						{
 							if (linestr.Length > 0)
@@ -820,7 +820,7 @@ namespace ZensaLix.GUI.Controls
 							c = true;
 						}
 						continue;
-					case Constants.ITALIC:
+					case Constants.ItalicChar:
 						if (!d)
 						{
 							if (linestr.Length > 0)
@@ -866,7 +866,7 @@ namespace ZensaLix.GUI.Controls
 						}
 						continue;
 
-					case Constants.COLOUR:
+					case Constants.ColorChar:
 						if (!d)
 						{
 							if (linestr.Length > 0)

@@ -1111,7 +1111,7 @@ namespace ZensaLix.GUI.Controls
         /// Trim removes only the one newline added after the last line. The lines "a" and "b" give
         /// "a\r\nb" with trim and "a\r\nb\r\n" without it.
         /// </summary>
-        internal string FormattedText(bool keepNickcolumnChar, bool trim)
+        internal string FormattedText(bool keepNickcolumnChar = false, bool trim = false)
         {
             StringBuilder formatted = new StringBuilder();
             for (int j = 0; j < formattedLines.Count; j++)

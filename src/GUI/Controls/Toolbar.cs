@@ -1297,7 +1297,7 @@ namespace ZensaLix.GUI.Controls
                     bool anyconnected = false;
                     foreach (FormWindow window in WindowControl.Windows)
                     {
-                        if (window.WindowType == FormWindow.WindowTypes.Server)
+                        if (window.WindowType == WindowType.Server)
                         {
                             connected = true;
                             if (window.Server != null)
@@ -1890,7 +1890,7 @@ namespace ZensaLix.GUI.Controls
             // the selected window is checked.
             foreach (FormWindow window in WindowControl.Windows)
             {
-                if (window.WindowType == FormWindow.WindowTypes.Server)
+                if (window.WindowType == WindowType.Server)
                 {
                     connected = true;
                 }

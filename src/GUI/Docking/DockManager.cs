@@ -1153,7 +1153,7 @@ namespace ZensaLix.GUI.Docking
         /// Add monitor used Docks to main.
         /// </summary>
         /// <param name="dockContainer">DockContainer to add.</param>
-        internal void AddMonitorDocks(DockContainer dockContainer) {
+        internal void AddMonitorDocks(DockContainer dockContainer = null) {
             // A new container goes to index 0 of its side list, so it becomes the outermost dock
             // on that side once the controls are re-added below. Both branches end with it at
             // index 0. A null argument only re-applies the order.

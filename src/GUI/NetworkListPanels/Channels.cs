@@ -8,7 +8,7 @@ using static ZensaLix.Options.Networks;
 
 namespace ZensaLix.GUI.NetworkListPanels {
 
-	internal partial class Channels : NewTabControl.Tab 
+	internal partial class Channels : Controls.NewTabControl.Tab 
 	{
 		private readonly NetworkList networkList;
 

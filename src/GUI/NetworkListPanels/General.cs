@@ -54,6 +54,7 @@ namespace ZensaLix.GUI.NetworkListPanels
             minimizeServer.Text = Language.MinimizeTheServerWindow;
             ipv6.Text = Language.PrioritizeIPv6;
             useNetworkLabel.Text = Language.Useserverlistgrouplabelsasnetworkname;
+
             // Items carry the code page as value. A binding context of its own lets SelectedValue
             // work before the page is on a form.
             var encodings = new List<KeyValuePair<int, string>>();

@@ -44,6 +44,7 @@ namespace ZensaLix.GUI.NetworkListPanels
             serverTime.Items.Add(Language.Default);
             serverTime.Items.Add(Language.On);
             serverTime.Items.Add(Language.Off);
+
             ecooMessage.SelectedIndex = 0;
             sts.SelectedIndex = 0;
             saslError.SelectedIndex = 0;

@@ -79,7 +79,7 @@ namespace ZensaLix.GUI.OptionPanels {
 		internal override void LoadCurrent() {
 			// RegIrcUrl, AlwaysOnTop and StartWithWindows come from Sysinfo or the main form's
 			// current state, not from values held in Options.
-			isRegged = Sysinfo.CheckReg();
+			isRegged = Utils.Sysinfo.CheckReg();
 			generalTab.ChannelEditOp.Checked = Options.General.DisbleChannelEditOp;
 			generalTab.LockBars.Checked = Options.General.LockToolbars;
 			generalTab.HideChannelKey.Checked = Options.General.HideChannelKey;
@@ -92,7 +92,7 @@ namespace ZensaLix.GUI.OptionPanels {
 			generalTab.AlwaysOnTop.Checked = Strings.CheckTopMost(Options.Options.MainForm);
 			generalTab.AllowOnlyOneCopy.Checked = Options.General.OnlyOneCopy;
 			generalTab.StartMinimized.Checked = Options.General.StartMinimized;
-			generalTab.StartWithWindows.Checked = Sysinfo.CheckStart();
+			generalTab.StartWithWindows.Checked = Utils.Sysinfo.CheckStart();
 			generalLinksTab.RegIrcUrl.Checked = isRegged;
 			generalLinksTab.CheckIrcUrl.Checked = Options.General.CheckRegUrl;
 			generalLinksTab.OpenLinks.SelectedIndex = Options.General.OpenIrcUrl;
@@ -119,8 +119,8 @@ namespace ZensaLix.GUI.OptionPanels {
 		/// </summary>
 		internal override string Save() {
 
-			Sysinfo.SaveReg(generalLinksTab.RegIrcUrl.Checked);
-			Sysinfo.SetStart(generalTab.StartWithWindows.Checked);
+			Utils.Sysinfo.SaveReg(generalLinksTab.RegIrcUrl.Checked);
+			Utils.Sysinfo.SetStart(generalTab.StartWithWindows.Checked);
 
 
 			var sb = new System.Text.StringBuilder();

@@ -7,6 +7,7 @@ using ZensaLix.Utils;
 using System;
 using System.Text;
 using ZensaLix.GUI.Controls;
+using Client = ZensaLix.IRC.Client;
 
 #endregion
 

@@ -7,6 +7,7 @@ using System.Windows.Forms;
 
 using ZensaLix.Utils;
 using static ZensaLix.Utils.Enums;
+using Color = System.Drawing.Color;
 
 using ZensaLix.EventHandlers;
 
@@ -436,7 +437,7 @@ namespace ZensaLix.GUI.OptionPanels
                     }
                     else
                     {
-                        Color bg = Messages.OrgMessageColors[confColors[(EventNameColors)color1]];
+                        Color bg = IRC.Client.Messages.OrgMessageColors[confColors[(EventNameColors)color1]];
                         colorGrid.AddItem(prefix + color1, bg, bg, false);
                     }
                     colorGrid.AddItem(text2, Color.Empty, Color.Empty, false);
@@ -447,7 +448,7 @@ namespace ZensaLix.GUI.OptionPanels
                     }
                     else
                     {
-                        Color bg = Messages.OrgMessageColors[confColors[(EventNameColors)color2]];
+                        Color bg = IRC.Client.Messages.OrgMessageColors[confColors[(EventNameColors)color2]];
                         colorGrid.AddItem(prefix2 + color2, bg, bg, false);
                     }
                 }
@@ -461,7 +462,7 @@ namespace ZensaLix.GUI.OptionPanels
                     }
                     else
                     {
-                        Color bg = Messages.OrgMessageColors[confColors[(EventNameColors)color1]];
+                        Color bg = IRC.Client.Messages.OrgMessageColors[confColors[(EventNameColors)color1]];
                         colorGrid.AddItem(prefix + color1, bg, bg, false);
                     }
                     colorGrid.AddItem(string.Empty, Color.Empty, Color.Empty, false);
@@ -514,7 +515,7 @@ namespace ZensaLix.GUI.OptionPanels
                     if (dialog.ShowDialog(this) != DialogResult.OK || dialog.SelectedColor == -1) return;
                     // The table stores the palette index, while the cell shows the palette color
                     // that index maps to.
-                    newColor = Messages.OrgMessageColors[dialog.SelectedColor];
+                    newColor = IRC.Client.Messages.OrgMessageColors[dialog.SelectedColor];
                     if (confColors.ContainsKey((EventNameColors)index))
                     {
                         confColors[(EventNameColors)index] = dialog.SelectedColor;
@@ -604,7 +605,7 @@ namespace ZensaLix.GUI.OptionPanels
                 int index = Num.ToInt(colorGrid.SelectedItem.Text.Substring(10, colorGrid.SelectedItem.Text.Length - 10), 1);
                 if (!confColors.ContainsKey((EventNameColors)index)) return;
                 confColors[(EventNameColors)index] = index2;
-                SetCellColor(colorGrid.SelectedItem, Messages.OrgMessageColors[index2]);
+                SetCellColor(colorGrid.SelectedItem, IRC.Client.Messages.OrgMessageColors[index2]);
                 ClipBoard.Copy(index2.ToString(), false);
             }
         }
@@ -626,7 +627,7 @@ namespace ZensaLix.GUI.OptionPanels
                 if (confColors.ContainsKey((EventNameColors)index))
                 {
                     confColors[(EventNameColors)index] = ColorOptions.GetDefaultEventColor((EventNameColors)index);
-                    SetCellColor(colorGrid.SelectedItem, Messages.OrgMessageColors[confColors[(EventNameColors)index]]);
+                    SetCellColor(colorGrid.SelectedItem, IRC.Client.Messages.OrgMessageColors[confColors[(EventNameColors)index]]);
                 }
             }
         }

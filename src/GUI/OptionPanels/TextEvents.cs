@@ -58,7 +58,7 @@ namespace ZensaLix.GUI.OptionPanels
         /// </summary>
         private readonly Dictionary<string, global::ZensaLix.Options.TextEvents.TextEventItem> events = new Dictionary<string, global::ZensaLix.Options.TextEvents.TextEventItem>(StringComparer.OrdinalIgnoreCase);
 
-        private readonly string rtfColors = Messages.FixRtfColors(ColorOptions.GetRealEventColor(EventNameColors.Background));
+        private readonly string rtfColors = IRC.Client.Messages.FixRtfColors(ColorOptions.GetRealEventColor(EventNameColors.Background));
 
         /// <summary>
         /// Empty until the first selection. SaveEvent and LoadEvent do nothing while it is empty.
@@ -125,7 +125,7 @@ namespace ZensaLix.GUI.OptionPanels
             // font.
             try
             {
-                this.richTextBox1.Font = new Font(Messages.MessageFont, (float)Messages.MessageFontSize, Messages.MessageFontStyle);
+                this.richTextBox1.Font = new Font(IRC.Client.Messages.MessageFont, (float)IRC.Client.Messages.MessageFontSize, IRC.Client.Messages.MessageFontStyle);
             }
             catch { }
         }
@@ -162,7 +162,7 @@ namespace ZensaLix.GUI.OptionPanels
                 // Maps the user prefix $-tokens to %:: variables. $nickicon and $pnick are
                 // replaced before $nick, or $nick would match inside them, turning $pnick into
                 // $p%::nick. Line-color tokens are dropped.
-                prefix = Messages.PrefixUser.Replace("$nickicon", "%::nickicon").Replace("$status", "%::cmode").Replace("$user", "%::nick").Replace("$imagechar", '\uF001'.ToString().Replace("$nickcolor", "%::cnick")).Replace("$rgbnickcolor", "%::crgbnick").Replace("$linecolor", string.Empty).Replace("$rgblinecolor", string.Empty).Replace("$pnick", "%::pnick").Replace("$nick", "%::nick").Replace("$target", "%::target");
+                prefix = IRC.Client.Messages.PrefixUser.Replace("$nickicon", "%::nickicon").Replace("$status", "%::cmode").Replace("$user", "%::nick").Replace("$imagechar", '\uF001'.ToString().Replace("$nickcolor", "%::cnick")).Replace("$rgbnickcolor", "%::crgbnick").Replace("$linecolor", string.Empty).Replace("$rgblinecolor", string.Empty).Replace("$pnick", "%::pnick").Replace("$nick", "%::nick").Replace("$target", "%::target");
             }
             if (string.IsNullOrEmpty(text))
             {
@@ -203,7 +203,7 @@ namespace ZensaLix.GUI.OptionPanels
             };
             // Uses the current time and the user's timestamp settings, so the preview changes with
             // the clock.
-            fmtvars.Timestamp = Date.FormatTime(Messages.UseTimestamp, Messages.TimeFormat, DateTime.Now);
+            fmtvars.Timestamp = Date.FormatTime(IRC.Client.Messages.UseTimestamp, IRC.Client.Messages.TimeFormat, DateTime.Now);
             if (this.checkBox1.Checked)
             {
                 // A stand-alone script context with sample user, channel and message, so
@@ -261,7 +261,7 @@ namespace ZensaLix.GUI.OptionPanels
             token2 = token2.Replace(@"\", @"\\");
             token2 = token2.Replace("}", "\\}");
             token2 = token2.Replace("{", "\\{");
-            token2 = Messages.Encode(Strings.StripAllRtf(token2, this.richTextBox1.Font.Style, false));
+            token2 = IRC.Client.Messages.Encode(Strings.StripAllRtf(token2, this.richTextBox1.Font.Style, false));
             // \fs takes half-points, and the size is truncated before doubling. For example,
             // 9.75pt becomes 9 and then \fs18. \cf1 selects the first entry of the color table
             // built from rtfColors.

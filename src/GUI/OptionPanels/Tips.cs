@@ -40,7 +40,7 @@ namespace ZensaLix.GUI.OptionPanels {
                 tipsTab.QueueTips.Enabled       = tipsTab.UseTips.Checked;
                 tipsTab.TipTimes.Enabled        = tipsTab.UseTips.Checked;
                 tipsTab.TipsScreen.Enabled      = tipsTab.UseTips.Checked;
-                tipsTab.UseWindowsToast.Enabled = tipsTab.UseTips.Checked && !Sysinfo.Wine; 
+                tipsTab.UseWindowsToast.Enabled = tipsTab.UseTips.Checked && !Utils.Sysinfo.Wine; 
 
                 channelTipsTab.ChannelCtcp.Enabled     = tipsTab.UseTips.Checked;
                 channelTipsTab.ChannelJoin.Enabled     = tipsTab.UseTips.Checked;

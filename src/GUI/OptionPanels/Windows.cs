@@ -88,8 +88,8 @@ namespace ZensaLix.GUI.OptionPanels
             windowsTooltipsTab.ChannelTooltips = string.Empty;
             windowsTooltipsTab.ServerTooltips = string.Empty;
             windowsTooltipsTab.PrivateTooltips = string.Empty;
-            windowsTooltipsTab.WindowTooltipText.Text = Resources.DefaultChannelTitles;
-            windowsTitlesTab.WindowTitleText.Text = string.Empty;
+            windowsTooltipsTab.WindowTooltipText.Text = string.Empty;
+            windowsTitlesTab.WindowTitleText.Text = Resources.DefaultChannelTitles;
             windowsTab.AutoTile.SelectedIndex = 0;
             windowsTab.ToggleSearchbox.Checked = true;
             windowsTab.Toolbar.Checked = true;
@@ -148,7 +148,7 @@ namespace ZensaLix.GUI.OptionPanels
             windowsTab.ToggleSearchbox.Checked = WindowOptions.ToggleSearchbox;
             windowsTab.AutoTile.SelectedIndex = WindowOptions.AutoTile;
             windowsTab.Toolbar.Checked = Toolbar.ShowToolbar;
-            windowsTab.DockbarVisible.Checked = Switchbar.ShowSwitchbar;
+            windowsTab.DockbarVisible.Checked = GUI.Controls.Switchbar.ShowSwitchbar;
             windowsTab.OpenWinMsg.Checked = WindowOptions.OpenWindowOnMsg;
             windowsTab.OpenWinQuery.Checked = WindowOptions.OpenWindowOnPriv;
             // Both checkboxes hold the inverse of their WindowOptions flag. AutoFocusWin is

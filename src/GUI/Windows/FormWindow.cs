@@ -514,7 +514,14 @@ namespace ZensaLix.GUI
             {
                 nicklist = new NicklistBox(this);
                 nicklist.Name = string.Format("Nicklist{0}{1}", '¦', Name);
+                nicklist.CreateFont(NicklistBox.NicklistFont, NicklistBox.NicklistFontSize, NicklistBox.NicklistFontStyle);
+                nicklist.BackColor = ColorOptions.GetRealEventColor(EventNameColors.Listbox, 27);
+                nicklist.ForeColor = ColorOptions.GetRealEventColor(EventNameColors.ListboxText, 28);
                 nicklist.Width = WindowOptions.NicklistSize;
+                nicklist.Dock = NicklistBox.NicklistDefaultPos == WindowOptions.NicklistPos.Left ? DockStyle.Left : DockStyle.Right;
+                nicklist.Off = NicklistBox.NicklistDefaultPos == WindowOptions.NicklistPos.Off;
+                nicklist.AutoHide = NicklistBox.NicklistAutoHide;
+                nicklist.Visible = !nicklist.Off && !nicklist.AutoHide;
                 Controls.Add(nicklist);
             }
 
@@ -528,6 +535,13 @@ namespace ZensaLix.GUI
             editbox.BorderColor = ColorOptions.GetColor(76);
             editbox.BackColor = ColorOptions.GetRealEventColor(EventNameColors.Editbox, 29);
             editbox.ForeColor = ColorOptions.GetRealEventColor(EventNameColors.EditboxText, 30);
+            try
+            {
+                editbox.Font = new Font(Editbox.EditboxFont, Editbox.EditboxFontSize, Editbox.EditboxFontStyle);
+            }
+            catch (ArgumentException)
+            {
+            }
             editbox.EditboxLines = WindowOptions.EditboxLines;
             Controls.Add(editbox);
             // Each window keeps its own typed lines unless the history is shared.

@@ -704,11 +704,11 @@ namespace ZensaLix.IRC.Client
         /// <param name="window">Window to display the message</param>
         /// <param name="messageType">Message Type</param>
         /// <param name="lineColor">Color of message</param>
-        /// <param name="date">Timestamp of message</param>
+        /// <param name="timeStamp">Timestamp of message</param>
         internal static void Insert(string userNick, string messageTimestamp, string messagePrefix,
-                                    string text, string window, MessageType messageType, int lineColor, DateTime date)
+                                    string text, string window, MessageType messageType, int lineColor = -1, DateTime timeStamp = default(DateTime))
         {
-            Insert(userNick, messageTimestamp, messagePrefix, text, window, messageType, lineColor, date, EventName.Normal, false);
+            Insert(userNick, messageTimestamp, messagePrefix, text, window, messageType, lineColor, timeStamp, EventName.Normal, false);
         }
 
         /// <summary>

@@ -6,7 +6,7 @@ using ZensaLix.IRC.Scripting.Classes;
 using ZensaLix.Options;
 using ZensaLix.Utils;
 using static ZensaLix.Utils.Enums;
-using ZensaLix.Utils.Notify;
+using static ZensaLix.Utils.Notify;
 using System;
 using System.Collections.Generic;
 using System.Windows.Forms;

@@ -5,7 +5,6 @@ using System.Linq;
 using System.Net.Sockets;
 using System.Threading;
 using System.Windows.Forms;
-using ZensaLix.GUI.ConfigControls;
 using ZensaLix.GUI.Controls;
 using ZensaLix.IRC;
 using ZensaLix.IRC.Scripting;
@@ -14,7 +13,6 @@ using ZensaLix.Options;
 using ZensaLix.Utils;
 using ZensaLix.Plugins.ApiV2.Enumerators;
 using Microsoft.Win32;
-using Timer = ZensaLix.Utils.Timer;
 
 namespace ZensaLix.IRC.Commands
 {

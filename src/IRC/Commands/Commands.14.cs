@@ -11,7 +11,6 @@ using ZensaLix.GUI.Controls.NewTabControl;
 using ZensaLix.GUI.Docking;
 using ZensaLix.IRC.Client;
 using ZensaLix.IRC.Core;
-using ZensaLix.GUI.SwitchBar;
 using ZensaLix.IRC.Core.Channel;
 using ZensaLix.IRC.Scripting;
 using ZensaLix.IRC.Scripting.Classes;

@@ -303,9 +303,9 @@ namespace ZensaLix.IRC.Commands {
             var reason = string.Join(" ", param, i, param.Length - i);
             if (restart) {
                 // A declined confirmation cancels the restart. ask is also passed on to
-                // RestartAdiIrc.
+                // RestartZensaLix.
                 if (ask && !Options.Options.MainForm.ConfirmClose()) return;
-                Options.Options.MainForm.RestartAdiIrc(string.Empty, reason, ask);
+                Options.Options.MainForm.RestartZensaLix(string.Empty, reason, ask);
             } else if (ask) {
                 Options.Options.MainForm.MainFormExit(Options.Options.MainForm, EventArgs.Empty);
             } else {

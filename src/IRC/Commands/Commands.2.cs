@@ -5,8 +5,6 @@ using ZensaLix.IRC.Client;
 using ZensaLix.IRC.Core;
 using ZensaLix.IRC.Core.Channel;
 using ZensaLix.IRC.Scripting;
-using ZensaLix.IRC.Scripting.Event;
-using ZensaLix.IRC.Scripting.Group.Menu;
 using ZensaLix.Options;
 using ZensaLix.Utils;
 using static ZensaLix.Utils.Enums;

@@ -9,7 +9,6 @@ using ZensaLix.IRC.Core;
 using ZensaLix.IRC.Scripting;
 using ZensaLix.Utils;
 using ZensaLix.IRC.Scripting.Classes;
-using Other = ZensaLix.Utils.Other;
 using static ZensaLix.IRC.Client.WindowControl;
 using static ZensaLix.IRC.Scripting.Scripting;
 using ZensaLix.IRC.Away;

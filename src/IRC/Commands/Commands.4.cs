@@ -6,7 +6,6 @@ using System.Windows.Forms;
 using ZensaLix.GUI;
 using ZensaLix.GUI.Controls;
 using ZensaLix.IRC.Client;
-using ZensaLix.IRC.Commands.Base;
 using ZensaLix.IRC.Core;
 using ZensaLix.IRC.Scripting;
 using ZensaLix.IRC.Scripting.Classes;
@@ -480,7 +479,7 @@ namespace ZensaLix.IRC.Commands
                 if (optionC && server != null) sourceWindow = server.Name;
                 else if (!sourceWindow.StartsWith("@", StringComparison.Ordinal) && server != null)
                 {
-                    if (server.ChannelPrefix.IsChan(sourceWindow)) sourceWindow = sourceWindow + '¦' + server.Name;
+                    if (Tools.IsChan(server.ChannelPrefix, sourceWindow)) sourceWindow = sourceWindow + '¦' + server.Name;
                     else sourceWindow = '\u0002' + sourceWindow + '¦' + server.Name;
                 }
 
@@ -689,7 +688,7 @@ namespace ZensaLix.IRC.Commands
                 if (optionD && server != null) destWindow = server.Name;
                 else if (!destWindow.StartsWith("@", StringComparison.Ordinal) && server != null)
                 {
-                    if (server.ChannelPrefix.IsChan(destWindow)) destWindow = destWindow + '¦' + server.Name;
+                    if (Tools.IsChan(server.ChannelPrefix, destWindow)) destWindow = destWindow + '¦' + server.Name;
                     else destWindow = '\u0002' + destWindow + '¦' + server.Name;
                 }
 

@@ -11,12 +11,12 @@ using ZensaLix.GUI.Controls;
 using ZensaLix.IRC.Client;
 using ZensaLix.IRC.Core;
 using ZensaLix.IRC.Scripting;
-using ZensaLix.IRC.Sound;
 using ZensaLix.Options;
 using ZensaLix.Utils;
 using static ZensaLix.Utils.Enums;
 using ZensaLix.Plugins.ApiV2;
 using ZensaLix.Plugins.ApiV2.Enumerators;
+using EatData = ZensaLix.Utils.Enums.EatData;
 
 namespace ZensaLix.IRC.Commands
 {

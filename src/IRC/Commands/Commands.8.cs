@@ -26,7 +26,7 @@ namespace ZensaLix.IRC.Commands
             // Players not handled below make /wsearch do nothing, with no error shown.
             switch (NowPlaying.MyMediaPlayer)
             {
-                case NowPlaying.Player.Winamp:
+                case 1: // Winamp
                     if (File.Exists(NowPlaying.WinampM3U))
                     {
                         var counter = 0;
@@ -132,8 +132,8 @@ namespace ZensaLix.IRC.Commands
                     else
                         Scripting.Scripting.ShowScriptError(script, "/wsearch: " + Language.NoM3uPlaylistFound, line);
                     break;
-                case NowPlaying.Player.iTunes:
-                case NowPlaying.Player.Songsdb:
+                case 4: // iTunes
+                case 6: // MediaMonkey (SongsDB)
                     // The terms are joined back into one string and handed to the player's own
                     // search. Each returned key is shown as the entry number.
                     var search = Options.Options.MainForm.NowPlaying.Search(String.Join(" ", param, 1, param.Length - 1));

@@ -297,25 +297,25 @@ namespace ZensaLix.IRC.Commands
                         {
                             // A script echoes to its own window rather than to the window it was
                             // called with. The other echo commands below follow the same choice.
-                            Windows.Echo(script != null ? script.Window : window, server, param, quiet, script, line);
+                            Scripting.Classes.Windows.Echo(script != null ? script.Window : window, server, param, quiet, script, line);
                         }
                         else
                         {
-                            Windows.Echo(script != null ? script.Window : window, server, param, quiet, script, line);
+                            Scripting.Classes.Windows.Echo(script != null ? script.Window : window, server, param, quiet, script, line);
                             // Every 'a' becomes 's', so "-a" turns into "-s" and "-at" into "-st"
                             // for the second echo.
                             param[index] = param[index].Replace("a", "s");
-                            Windows.Echo(script != null ? script.Window : window, server, param, quiet, script, line);
+                            Scripting.Classes.Windows.Echo(script != null ? script.Window : window, server, param, quiet, script, line);
                         }
                     }
                     else
                     {
-                        Windows.Echo(script != null ? script.Window : window, server, param, quiet, script, line);
+                        Scripting.Classes.Windows.Echo(script != null ? script.Window : window, server, param, quiet, script, line);
                     }
                     return string.Empty;
 
                 case "/echox":
-                    Windows.Echox(script != null ? script.Window : window, server, param, quiet, script, line);
+                    Scripting.Classes.Windows.Echox(script != null ? script.Window : window, server, param, quiet, script, line);
                     return string.Empty;
 
                 case "/echomonitor":
@@ -679,49 +679,49 @@ namespace ZensaLix.IRC.Commands
                     return string.Empty;
 
                 case "/aline":
-                    Windows.Aline(param, server, window, script, line);
+                    Scripting.Classes.Windows.Aline(param, server, window, script, line);
                     return string.Empty;
 
                 case "/iline":
-                    Windows.Iline(param, server, window, script, line);
+                    Scripting.Classes.Windows.Iline(param, server, window, script, line);
                     return string.Empty;
 
                 case "/sline":
-                    Windows.Sline(param, server, window, script, line);
+                    Scripting.Classes.Windows.Sline(param, server, window, script, line);
                     return string.Empty;
 
                 case "/rline":
-                    Windows.Rline(param, server, window, script, line);
+                    Scripting.Classes.Windows.Rline(param, server, window, script, line);
                     return string.Empty;
 
                 case "/dline":
-                    Windows.Dline(param, server, window, script, line);
+                    Scripting.Classes.Windows.Dline(param, server, window, script, line);
                     return string.Empty;
 
                 case "/cline":
-                    Windows.Cline(param, server, window, script, line);
+                    Scripting.Classes.Windows.Cline(param, server, window, script, line);
                     return string.Empty;
 
                 case "/oline":
-                    Windows.Oline(param, server, window, script, line);
+                    Scripting.Classes.Windows.Oline(param, server, window, script, line);
                     return string.Empty;
 
                 case "/window":
-                    Windows.Window(param, server, script, line);
+                    Scripting.Classes.Windows.Window(param, server, script, line);
                     return string.Empty;
 
                 case "/renwin":
-                    Windows.RenWin(param, script, line);
+                    Scripting.Classes.Windows.RenWin(param, script, line);
                     return string.Empty;
 
                 case "/close":
-                    Windows.Close(param, window, server);
+                    Scripting.Classes.Windows.Close(param, window, server);
                     return string.Empty;
 
                 case "/closemsg":
                     // Uses a fixed argument list {"/close", "-m"} and ignores any arguments typed
                     // after /closemsg.
-                    Windows.Close("/close -m".Split(' '), window, server);
+                    Scripting.Classes.Windows.Close("/close -m".Split(' '), window, server);
                     return string.Empty;
 
                 case "/bindip":

@@ -65,7 +65,7 @@ namespace ZensaLix.IRC.Commands
         /// dccChat routes output to the DCC link instead of the server.
         /// </summary>
         internal static void SendMsg(string text, string target, string nick, Server server, string window, MessageType messageType, bool quiet, bool notice,
-            bool haveWin, EatData eatData, DccFile dccChat)
+            bool haveWin, EatData eatData, DccFile dccChat = null)
         {
             // EatAll stops both the local display and the send. Other non-EatNone values still
             // send and only skip the display below.

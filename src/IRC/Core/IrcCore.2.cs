@@ -1,4 +1,5 @@
 using ZensaLix.IRC.Client;
+using ZensaLix.IRC.Client.Events;
 using ZensaLix.IRC.Core.Channel;
 using ZensaLix.IRC.Core.IRCv3;
 using ZensaLix.IRC.Core.IRCv3.Sasl;
@@ -134,19 +135,11 @@ namespace ZensaLix.IRC.Core
                 if (Strings.Compare(param[0], "AUTHENTICATE", true))
                 {
                     ignore = e.Server.SaslSent;
-                    // MainForm.Invoke runs the script handler synchronously on the UI thread. This
-                    // reader waits until the handler returns, so events keep the order in which
-                    // lines arrived. Every event below uses the same pattern.
-                    Options.Options.MainForm.Invoke(new MethodInvoker(delegate
-                    {
-                        var info =
-                            AllEvents.RunWithReturn(string.Concat("RAW ", Data.RawEvent.Authenticate),
-                                e.Server.WindowName, message);
-                        // Returning on Halt only leaves this delegate. The AUTHENTICATE reply
-                        // below is still sent.
-                        if (info.GroupsHashCode == AllEvents.Halt.GetHashCode())
-                            return;
-                    }));
+                    // InsertRaw runs the handlers synchronously on the UI thread through
+                    // MainForm.Invoke. This reader waits until they return, so events keep the
+                    // order in which lines arrived. Every event below uses the same pattern.
+                    InsertRaw(param, false, serverLine, e, null, ignore,
+                                  localTime, serverTime, serverStamp, messageTags, string.Empty, string.Empty, 1);
                     // The client answers only while a SASL exchange that it started is in
                     // progress.
                     if (e.Server.SaslSent)
@@ -226,11 +219,8 @@ namespace ZensaLix.IRC.Core
                 {
                     // TAGMSG carries only tags and no text, so it is never shown as a normal line.
                     ignore = true;
-                    Options.Options.MainForm.Invoke(new MethodInvoker(delegate
-                    {
-                        AllEvents.RunWithReturn(string.Concat("RAW ", Data.RawEvent.TagMessage),
-                            e.Server.WindowName, message);
-                    }));
+                    InsertRaw(param, false, serverLine, e, null, ignore,
+                                  localTime, serverTime, serverStamp, messageTags, string.Empty, string.Empty, 1);
                 }
 
                 //ERROR
@@ -238,8 +228,8 @@ namespace ZensaLix.IRC.Core
                 {
                     Options.Options.MainForm.Invoke(new MethodInvoker(delegate
                     {
-                        AllEvents.RunWithReturn(string.Concat("RAW ", Data.RawEvent.Error.ToLower()), e.Server.WindowName,
-                                                message);
+                        OnError.IRCCore_OnError(e.Server, null, "ERROR", message, serverLine, e.RawLine, ignore,
+                                                localTime, serverTime, serverStamp, messageTags);
                     }));
 
                     // ERROR closes the connection only when a quit was under way, as KILL below
@@ -262,15 +252,8 @@ namespace ZensaLix.IRC.Core
                     else
                         user2 = new User(e.Server.HostFromServ, e.Server);
 
-                    Options.Options.MainForm.Invoke(new MethodInvoker(delegate
-                    {
-                        AllEvents.RunWithReturn(string.Concat("RAW ", Data.RawEvent.TOPIC),
-                                                user2.WindowName,
-                                                channelName, message);
-                    }));
-
-                    // The raw event fires before the stored topic changes and the Topic event
-                    // after it, so handlers of the first still see the old topic.
+                    // The stored topic changes before the Topic event, so handlers see the new
+                    // topic.
                     if (!e.Server.Channels.ContainsKey(channelName))
                     {
                         WriteLine(e.Server, string.Format("TOPIC - channel doesn't exist {0}", channelName));
@@ -282,8 +265,8 @@ namespace ZensaLix.IRC.Core
 
                     Options.Options.MainForm.Invoke(new MethodInvoker(delegate
                     {
-                        AllEvents.RunWithReturn(string.Concat("RAW ", Data.RawEvent.Topic), channelName,
-                                                message);
+                        OnTopic.IRCCore_OnTopic(e.Server, channelName, user2, message, serverLine, e.RawLine,
+                                                localTime, serverTime, serverStamp, messageTags);
                     }));
                 }
 
@@ -295,8 +278,8 @@ namespace ZensaLix.IRC.Core
                     e.Server.SendRaw("PONG " + (param.Length > 1 ? param[1] : string.Empty), false, true);
                     Options.Options.MainForm.Invoke(new MethodInvoker(delegate
                     {
-                        AllEvents.RunWithReturn(string.Concat("RAW ", Data.RawEvent.Ping), e.Server.WindowName,
-                                                message);
+                        OnPing.IRCCore_OnPing(e.Server, message, serverLine, e.RawLine, localTime, serverTime,
+                                                messageTags);
                     }));
                 }
 
@@ -319,8 +302,8 @@ namespace ZensaLix.IRC.Core
                     }
                     Options.Options.MainForm.Invoke(new MethodInvoker(delegate
                     {
-                        AllEvents.RunWithReturn(string.Concat("RAW ", Data.RawEvent.Ping), e.Server.WindowName,
-                                                message);
+                        OnPong.IRCCore_OnPong(e.Server, message, serverLine, e.RawLine, localTime, serverTime,
+                                                messageTags);
                     }));
                 }
 
@@ -483,9 +466,7 @@ namespace ZensaLix.IRC.Core
                         case "KILL":
                             Options.Options.MainForm.Invoke(new MethodInvoker(delegate
                             {
-                                AllEvents.RunWithReturn(string.Concat("RAW ", Data.RawEvent.Kill),
-                                                        user != null ? user.WindowName : e.Server.WindowName,
-                                                        from, message);
+                                OnKill.IRCCore_OnKill(e.Server, user, message, localTime, messageTags);
                             }));
                             // This marks the connection as quitting, so the ERROR that follows
                             // closes it.
@@ -527,17 +508,16 @@ namespace ZensaLix.IRC.Core
                                 {
                                     Options.Options.MainForm.Invoke(new MethodInvoker(delegate
                                     {
-                                        AllEvents.RunWithReturn(string.Concat("NOTICE_ECHO_CTCP_", tmpx.args[0].ToUpper()),
-                                           user.WindowName, notice_target, string.Concat('\x01', tmpx.args[0].ToUpper()), RemoveFormatting(tmpx.args.Length > 1 ? string.Join(" ", tmpx.args, 1, tmpx.args.Length - 1) : string.Empty));
+                                        OnEchoMessageCtcpReply.IRCCore_OnEchoMessageCtcpReply(e.Server, e.Server.Channels.ContainsKey(notice_target) ? e.Server.Channels[notice_target] : null,
+                                           user, tmpx.args[0].ToUpper(), tmpx.args.Length > 1 ? string.Join(" ", tmpx.args, 1, tmpx.args.Length - 1) : string.Empty, serverLine, e.RawLine, localTime, serverTime, serverStamp, messageTags);
                                     }));
                                 }
                                 else
                                 {
                                     Options.Options.MainForm.Invoke(new MethodInvoker(delegate
                                     {
-                                        AllEvents.RunWithReturn(string.Concat("EVENT_NOTICE_CTCP_", tmpx.args[0].ToUpper()),
-                                           user != null ? user.WindowName : e.Server.WindowName,
-                                           from, string.Concat('\x01', tmpx.args[0].ToUpper()), RemoveFormatting(tmpx.args.Length > 1 ? string.Join(" ", tmpx.args, 1, tmpx.args.Length - 1) : string.Empty));
+                                        OnCtcpReply.IRCCore_OnCtcpReply(e.Server, e.Server.Channels.ContainsKey(notice_target) ? e.Server.Channels[notice_target] : null,
+                                           user, tmpx.args[0].ToUpper(), tmpx.args.Length > 1 ? string.Join(" ", tmpx.args, 1, tmpx.args.Length - 1) : string.Empty, serverLine, e.RawLine, localTime, serverTime, serverStamp, messageTags);
                                     }));
                                 }
                             }
@@ -547,8 +527,8 @@ namespace ZensaLix.IRC.Core
                                 {
                                     Options.Options.MainForm.Invoke(new MethodInvoker(delegate
                                     {
-                                        AllEvents.RunWithReturn(Data.RawEvent.NoticeEcho.ToUpper(),
-                                           user.WindowName, notice_target, message);
+                                        OnEchoMessageNotice.IRCCore_OnEchoMessageNotice(e.Server, notice_target, message, serverLine, e.RawLine,
+                                           localTime, serverTime, serverStamp, messageTags);
                                     }));
                                 }
                                 else
@@ -569,13 +549,8 @@ namespace ZensaLix.IRC.Core
                                         // NOTICE on Channel
                                         Options.Options.MainForm.Invoke(new MethodInvoker(delegate
                                         {
-                                            // The mode symbol is "@" for an op and "+" for a
-                                            // voiced user; it is empty otherwise and for an
-                                            // unknown sender.
-                                            AllEvents.RunWithReturn(Data.RawEvent.Notice,
-                                               user != null ? user.WindowName : e.Server.WindowName,
-                                               from, notice_target, message,
-                                               user != null ? user.HasOp ? "@" : user.HasVoice ? "+" : string.Empty : string.Empty);
+                                            OnChannelNotice.IRCCore_OnChannelNotice(e.Server, e.Server.Channels[notice_target], user, message,
+                                               serverLine, e.RawLine, localTime, serverTime, serverStamp, messageTags);
                                         }));
                                     }
                                     // checks for Q challenge auth
@@ -592,40 +567,28 @@ namespace ZensaLix.IRC.Core
                                                     Strings.Compare(TrimColon(param[3]), "CHALLENGE", true))
                                                 {
                                                     var loginInfo = new LoginInfo(e.Server.LoginUsername, e.Server.LoginPassword);
-                                                    // When the text names both hashes, HMAC-SHA-256 wins
-                                                    // because it is checked first.
+                                                    // param[4] is the challenge. When the text names both
+                                                    // hashes, HMAC-SHA-256 wins because it is checked
+                                                    // first. With neither, no answer is sent and the
+                                                    // notice is only shown below.
                                                     if (message.IndexOf("HMAC-SHA-256", StringComparison.OrdinalIgnoreCase) > -1)
                                                     {
                                                         Options.Options.MainForm.Invoke(new MethodInvoker(delegate
                                                         {
-                                                            AllEvents.RunWithReturn(string.Concat("EVENT_NOTICE_CTCP_CHALLENGE"),
-                                                                                e.Server.WindowName, from,
-                                                                                string.Concat("CHALLENGE"),
-                                                                                RemoveFormatting(
-                                                                                new QHMAC(loginInfo.Password, message.Substring(
-                                                                                    26, message.Length - 27)).Digest));
+                                                            Scripting.Scripting.ExecuteAlias(string.Format("/!.msg Q@CServe.quakenet.org CHALLENGEAUTH {0} {1} HMAC-SHA-256",
+                                                                                loginInfo.Username,
+                                                                                ChallengeAuth.CreateHmac2(loginInfo.Username, loginInfo.Password, param[4])),
+                                                                                e.Server.Name, null, 0, false, false, false);
                                                         }));
                                                     }
                                                     else if (message.IndexOf("HMAC-SHA-1", StringComparison.OrdinalIgnoreCase) > -1)
                                                     {
                                                         Options.Options.MainForm.Invoke(new MethodInvoker(delegate
                                                         {
-                                                            AllEvents.RunWithReturn(string.Concat("EVENT_NOTICE_CTCP_CHALLENGE"),
-                                                                                e.Server.WindowName, from,
-                                                                                string.Concat("CHALLENGE"),
-                                                                                RemoveFormatting(
-                                                                                new QHMAC(loginInfo.Password, message.Substring(
-                                                                                    23, message.Length - 24)).Digest));
-                                                        }));
-                                                    }
-                                                    else
-                                                    {
-                                                        Options.Options.MainForm.Invoke(new MethodInvoker(delegate
-                                                        {
-                                                            AllEvents.RunWithReturn(string.Concat("EVENT_NOTICE_CTCP_CHALLENGE"),
-                                                                                e.Server.WindowName, from,
-                                                                                string.Concat("CHALLENGE"),
-                                                                                RemoveFormatting(message.Substring(10, message.Length - 10)));
+                                                            Scripting.Scripting.ExecuteAlias(string.Format("/!.msg Q@CServe.quakenet.org CHALLENGEAUTH {0} {1} HMAC-SHA-1",
+                                                                                loginInfo.Username,
+                                                                                ChallengeAuth.CreateHmac(loginInfo.Username, loginInfo.Password, param[4])),
+                                                                                e.Server.Name, null, 0, false, false, false);
                                                         }));
                                                     }
                                                 }
@@ -637,17 +600,16 @@ namespace ZensaLix.IRC.Core
                                             {
                                                 // A private notice raises the private notice event
                                                 // even when it came from Q.
-                                                AllEvents.RunWithReturn(string.Concat("NOTICE_PRIVATE"), "Active", user.WindowName,
-                                                                    from, RemoveFormatting(message));
+                                                OnNotice.IRCCore_OnNotice(e.Server, user, notice_target, message, serverLine, e.RawLine,
+                                                                    localTime, serverTime, serverStamp, messageTags);
                                             }));
                                         }
                                         else
                                         {
                                             Options.Options.MainForm.Invoke(new MethodInvoker(delegate
                                             {
-                                                AllEvents.RunWithReturn(string.Concat(Data.RawEvent.NoticeAny),
-                                                                    e.Server.WindowName,
-                                                                    from, notice_target, message);
+                                                OnNotice.IRCCore_OnNotice(e.Server, user, notice_target, message, serverLine, e.RawLine,
+                                                                    localTime, serverTime, serverStamp, messageTags);
                                             }));
                                         }
                                     }
@@ -656,9 +618,8 @@ namespace ZensaLix.IRC.Core
                                     {
                                         Options.Options.MainForm.Invoke(new MethodInvoker(delegate
                                         {
-                                            AllEvents.RunWithReturn(string.Concat(Data.RawEvent.NoticeAny),
-                                                                e.Server.WindowName,
-                                                                from, notice_target, message);
+                                            OnServerNotice.IRCCore_OnServerNotice(e.Server, user, message, serverLine, e.RawLine,
+                                                                localTime, serverTime, serverStamp, messageTags);
                                         }));
                                     }
                                 }
@@ -714,9 +675,8 @@ namespace ZensaLix.IRC.Core
                             // in the channel.
                             Options.Options.MainForm.Invoke(new MethodInvoker(delegate
                             {
-                                AllEvents.RunWithReturn(string.Concat("RAW ", Data.RawEvent.Part),
-                                                               u.WindowName,
-                                                               from, channelName, message, e.Server.Nick);
+                                OnPart.IRCCore_OnPart(e.Server, channel, u, user, message, serverLine, e.RawLine,
+                                                               localTime, serverTime, serverStamp, messageTags);
                             }));
 
                             channel.RemoveUser(from, u);
@@ -742,12 +702,12 @@ namespace ZensaLix.IRC.Core
                                 }
                             }
 
-                            Options.Options.MainForm.Invoke(new MethodInvoker(delegate
-                            {
-                                // Left is raised after all state changes are done.
-                                AllEvents.RunWithReturn(Data.RawEvent.Left, channelName,
-                                                        message);
-                            }));
+                            // Our own part is handled after all state changes are done.
+                            if (Strings.Compare(from, e.Server.Nick, true))
+                                Options.Options.MainForm.Invoke(new MethodInvoker(delegate
+                                {
+                                    OnUserPart.IRCCore_OnUserPart(e.Server, channel, message);
+                                }));
 
                             break;
                         }
@@ -776,8 +736,7 @@ namespace ZensaLix.IRC.Core
 
                             Options.Options.MainForm.Invoke(new MethodInvoker(delegate
                             {
-                                AllEvents.RunWithReturn(string.Concat(Data.RawEvent.Away), string.Concat("EVENT_", Data.RawEvent.Away), user.WindowName,
-                                                    RemoveFormatting(message));
+                                OnAway.IRCCore_OnAway(e.Server, user, from, !string.IsNullOrEmpty(message), serverLine);
                             }));
                             InsertRaw(param, raw, serverLine, e, user, ignore,
                                           localTime, serverTime, serverStamp, messageTags, address, fulladdress, 3);
@@ -810,19 +769,11 @@ namespace ZensaLix.IRC.Core
                         case "SETNAME":
                             if (param.Length > 2)
                             {
-                                // The real name comes from the trailing text. The event fires only
-                                // for the client's own nick, and the line itself is always hidden.
+                                // The real name comes from the trailing text; ChangeIal reports the
+                                // change. The line itself is always hidden.
                                 ChangeIal(user, user.Ident, user.Host, TrimColon(message), user.AccountName,
                                         user.IsAway, user.IsBot, serverLine, e.RawLine, messageTags, serverTime,
                                         serverStamp, user.AwayMessage);
-                            }
-                            if (Strings.Compare(user.Nick, e.Server.Nick, true))
-                            {
-                                Options.Options.MainForm.Invoke(new MethodInvoker(delegate
-                                {
-                                    AllEvents.RunWithReturn(string.Concat(Data.RawEvent.RealName), user.WindowName,
-                                                        message);
-                                }));
                             }
                             ignore = true; // ignore this output
                             InsertRaw(param, raw, serverLine, e, user, ignore,
@@ -877,43 +828,6 @@ namespace ZensaLix.IRC.Core
                                     // because it can arrive at any time. LS is handled only after
                                     // the client's own CAP LS.
                                     var isNew = Strings.Compare(capCommand, "NEW", true);
-                                    if (!isNew)
-                                    {
-                                        if (e.Server.CapSent)
-                                        {
-                                            var temp = message;
-                                            // When the continuation "*" is present, it is skipped
-                                            // in the text shown to scripts.
-                                            if (param.Length > 5)
-                                                temp = (param.Length > 4 && Strings.Compare(param[4], "*", false))
-                                                    ? string.Join(" ", param, 5, param.Length - 5)
-                                                    : string.Join(" ", param, 4, param.Length - 4);
-                                            Options.Options.MainForm.Invoke(new MethodInvoker(delegate
-                                            {
-                                                AllEvents.RunWithReturn(Data.RawEvent.CapList,
-                                                                        e.Server.WindowName, param[1], temp);
-                                            }));
-                                        }
-                                    }
-                                    else
-                                    {
-                                        Options.Options.MainForm.Invoke(new MethodInvoker(delegate
-                                        {
-                                            AllEvents.RunWithReturn(Data.RawEvent.CapList,
-                                                                    e.Server.WindowName, param[1],
-                                                                    (param.Length > 4 && param[4] == "*")
-                                                                        ? param.Length > 5
-                                                                              ? string.Join(" ",
-                                                                                            param,
-                                                                                            5,
-                                                                                            param.Length -
-                                                                                            5)
-                                                                              : string.Empty
-                                                                        : string.Join(" ",
-                                                                                      param, 4,
-                                                                                      param.Length - 4));
-                                        }));
-                                    }
                                     if (e.Server.CapSent || isNew)
                                     {
                                         ignore = true;
@@ -1165,14 +1079,7 @@ namespace ZensaLix.IRC.Core
                                                 // label cleanup, OnReadLine and the raw log update.
                                                 if (!e.Server.SslConnected && port > -1)
                                                 {
-                                                    IRCv3.Sts.AddSts(e.Server.HostTarget, e.Server.HostIp.ToString(), port, duration);
-                                                    Options.Options.MainForm.Invoke(new MethodInvoker(delegate
-                                                    {
-                                                        AllEvents.RunWithReturn(
-                                                            string.Concat(Data.RawEvent.Sts, "_CACHED"),
-                                                            e.Server.WindowName,
-                                                            e.Server.HostTarget, e.Server.IsUsingTls.ToString());
-                                                    }));
+                                                    IRCv3.Sts.AddSts(e.Server.HostTarget, e.Server.HostIp?.ToString(), port, duration);
                                                     e.Server.Disconnect(); // bye
                                                     e.Server.Connect(); // reconnect
                                                     return;
@@ -1415,17 +1322,11 @@ namespace ZensaLix.IRC.Core
 
                                 // CAP * LIST :away-notify
                                 case "LIST":
-                                    // The LIST reply is shown only once, for the CAP LIST sent
-                                    // when negotiation ended.
+                                    // The LIST reply to the CAP LIST sent when negotiation
+                                    // ended clears CapListSent, and is shown like any other.
                                     if (e.Server.CapListSent)
                                     {
-                                        ignore = true;
                                         e.Server.CapListSent = false;
-                                        Options.Options.MainForm.Invoke(new MethodInvoker(delegate
-                                        {
-                                            AllEvents.RunWithReturn(Data.RawEvent.CapList,
-                                                                    e.Server.WindowName, param[1], message);
-                                        }));
                                     }
                                     break;
 
@@ -1487,13 +1388,6 @@ namespace ZensaLix.IRC.Core
                                         if (e.Server.CapsAvailable.ContainsKey(item))
                                             e.Server.CapsAvailable.Remove(item);
                                     }
-                                    if (capFailed)
-                                        break;
-                                    Options.Options.MainForm.Invoke(new MethodInvoker(delegate
-                                    {
-                                        AllEvents.RunWithReturn(string.Concat(Data.RawEvent.CapList, "_DEL"),
-                                                                e.Server.WindowName, param[1], message);
-                                    }));
                                     break;
                             }
 
@@ -1501,13 +1395,8 @@ namespace ZensaLix.IRC.Core
                             if (capFailed)
                                 break;
 
-                            Options.Options.MainForm.Invoke(new MethodInvoker(delegate
-                            {
-                                AllEvents.RunWithReturn(string.Concat("RAW ", Data.RawEvent.Cap),
-                                                    e.Server.WindowName,
-                                                    param.Length > 3 ? param[3] : string.Empty,
-                                                    param.Length > 2 ? TrimColon(string.Join(" ", param, 2, param.Length - 2)) : TrimColon(string.Join(" ", param, 1, param.Length - 1)));
-                            }));
+                            InsertRaw(param, raw, serverLine, e, user, ignore,
+                                          localTime, serverTime, serverStamp, messageTags, address, fulladdress, 3);
                             break;
                         }
 

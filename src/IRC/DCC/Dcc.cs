@@ -17,7 +17,7 @@ using static ZensaLix.IRC.Core.ModeParser;
 using ZensaLix.IRC.Core.Proxy;
 using ZensaLix.IRC.Scripting;
 using ZensaLix.IRC.Scripting.Classes;
-using ZensaLix.IRC.Scripting.Classes.Sockets;
+using static ZensaLix.IRC.Scripting.Classes.Sockets;
 using ZensaLix.Options;
 using ZensaLix.Utils;
 using static ZensaLix.Utils.Enums;

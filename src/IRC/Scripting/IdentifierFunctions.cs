@@ -730,7 +730,7 @@ namespace ZensaLix.IRC.Scripting
                     if (!ValidateParams(script, 2, 3, parameters.Count, function, line)) return string.Empty;
                     // Uses the script's own window as the popup owner, but falls back to the main
                     // form when there is none or when it is an MDI child.
-                    var parentForm = WindowControl.GetFormWindow(script.Window);
+                    Form parentForm = WindowControl.GetFormWindow(script.Window);
                     if (parentForm == null || parentForm.IsMdiChild) parentForm = Options.Options.MainForm;
 
                     // The popup is kept in MainForm.Popup while it is shown. Note that the second

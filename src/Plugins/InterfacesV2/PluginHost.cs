@@ -472,7 +472,7 @@ namespace ZensaLix.Plugins.InterfacesV2
         /// <summary>
         /// Local time on both sides, so UptimeDate must be local for the difference to be right.
         /// </summary>
-        public TimeSpan SystemUptime => (DateTime.Now - Sysinfo.UptimeDate);
+        public TimeSpan SystemUptime => (DateTime.Now - Utils.Sysinfo.UptimeDate);
         /// <summary>
         /// The trailing separator lets callers append file names directly.
         /// </summary>

@@ -44,6 +44,7 @@ namespace ZensaLix.GUI.OptionPanels.DccTabs
             dccExists.Items.Add(Language.Ask);
             dccExists.Items.Add(Language.Resume);
             dccExists.Items.Add(Language.Overwrite);
+
             // The host list is only read when files are accepted from the listed hosts.
             customComboBox.SelectedIndexChanged += (a, b) => dccHosts.Enabled = customComboBox.SelectedIndex == 3;
         }

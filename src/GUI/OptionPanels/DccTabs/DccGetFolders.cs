@@ -33,6 +33,7 @@ namespace ZensaLix.GUI.OptionPanels.DccTabs
 
             fileTypeLabel.Text = string.Format("{0}:", Language.Type);
             folderLabel.Text = string.Format("{0}:", Language.Folder);
+
             listView.Columns.Add(Language.Type, 120);
             listView.Columns.Add(Language.Folder, 250);
             addButton = new CustomButton { AutoSize = true, Text = Language.Add };

@@ -26,7 +26,7 @@ namespace ZensaLix.GUI.OptionPanels.DccTabs
             this.dccExIp.Items.Clear();
             // Only adapter names are listed. The box is not a drop-down list, so other text can be
             // typed.
-            var items = Sysinfo.GetNetworkInterfaces().Select(i => i.Name).ToArray();
+            var items = Utils.Sysinfo.GetNetworkInterfaces().Select(i => i.Name).ToArray();
             foreach (var item in items)
             {
                 this.dccExIp.Items.Add(item);

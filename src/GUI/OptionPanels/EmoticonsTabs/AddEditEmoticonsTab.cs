@@ -30,6 +30,7 @@ namespace ZensaLix.GUI.OptionPanels.EmoticonsTabs
 
             emoticonTextLabel.Text = string.Format("{0}:", Language.Text);
             emoticonFileLabel.Text = string.Format("{0}:", Language.File);
+
             browseButton = new CustomButton { AutoSize = true, Text = Language.Browse };
             addButton = new CustomButton { AutoSize = true, Text = Language.Add };
             removeButton = new CustomButton { AutoSize = true, Text = Language.Remove };

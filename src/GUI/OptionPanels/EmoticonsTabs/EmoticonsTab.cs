@@ -22,6 +22,10 @@ namespace ZensaLix.GUI.OptionPanels.EmoticonsTabs
         private CustomCheckBox useAnimatedGifs;
         private CustomCheckBox stretchEmoticons;
 
+        /// <summary>
+        /// The owning page passes itself in, as it does for the tabs that need it; this tab keeps
+        /// nothing of it.
+        /// </summary>
         internal EmoticonsTab(Emoticons emoticons)
         {
             AutoScroll = true;

@@ -63,8 +63,8 @@ namespace ZensaLix.GUI.OptionPanels.GeneralTabs
                     foreach (string file in folders)
                     {
                         // A folder counts as a language pack only if it holds a file ending in
-                        // AdiIRC.resources.dll, in any letter case.
-                        if (!file.EndsWith("AdiIRC.resources.dll", StringComparison.OrdinalIgnoreCase))
+                        // ZensaLix.resources.dll (the satellite assembly name), in any letter case.
+                        if (!file.EndsWith("ZensaLix.resources.dll", StringComparison.OrdinalIgnoreCase))
                         {
                             continue;
                         }

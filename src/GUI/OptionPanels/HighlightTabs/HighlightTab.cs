@@ -26,6 +26,10 @@ namespace ZensaLix.GUI.OptionPanels.HighlightTabs
         private CustomCheckBox highWhois;
         private CustomCheckBox privWhois;
 
+        /// <summary>
+        /// The owning page passes itself in, as it does for the tabs that need it; this tab keeps
+        /// nothing of it.
+        /// </summary>
         internal HighlightTab(Highlights highlights)
         {
             AutoScroll = true;

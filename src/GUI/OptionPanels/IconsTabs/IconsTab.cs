@@ -11,7 +11,7 @@ using ZensaLix.Utils;
 
 namespace ZensaLix.GUI.OptionPanels.IconsTabs
 {
-    internal partial class IconsTab : NewTabControl.Tab
+    internal partial class IconsTab : Controls.NewTabControl.Tab
     {
         /// <summary>
         /// -1 means no item has been selected yet; SaveIcon and LoadIcon do nothing until then.

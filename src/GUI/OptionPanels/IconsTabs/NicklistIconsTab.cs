@@ -33,6 +33,7 @@ namespace ZensaLix.GUI.OptionPanels.IconsTabs
             InitializeComponent();
 
             showNicklistIcons.Text = Language.EnableNicklistIcons;
+
             addButton = new CustomButton { AutoSize = true, Text = Language.Add };
             editButton = new CustomButton { AutoSize = true, Text = Language.Edit };
             deleteButton = new CustomButton { AutoSize = true, Text = Language.Delete };
@@ -48,7 +49,6 @@ namespace ZensaLix.GUI.OptionPanels.IconsTabs
         }
 
         internal CustomCheckBox ShowNicklistIcons => showNicklistIcons;
-        internal CustomListBox ListBox => listBox;
 
         /// <summary>
         /// The page's working copy of the items; the add/edit dialog writes into it and then calls

@@ -26,6 +26,10 @@ namespace ZensaLix.GUI.OptionPanels.InlineImagesTabs
         private Label cacheFolderLabel;
         private CustomCheckBox useProxy;
 
+        /// <summary>
+        /// The owning page passes itself in, as it does for the tabs that need it; this tab keeps
+        /// nothing of it.
+        /// </summary>
         internal InlineImagesTab(InlineImages inlineImages)
         {
             AutoScroll = true;
@@ -41,6 +45,7 @@ namespace ZensaLix.GUI.OptionPanels.InlineImagesTabs
             useTempFolder.Text = Language.UseWindowsTempFolder;
             cacheFolderLabel.Text = string.Format("{0}:", Language.CacheFolder);
             useProxy.Text = Language.UseProxy;
+
             // The cache folder is only used when the temp folder is not.
             useTempFolder.CheckedChanged += (a, b) => cacheFolder.Enabled = !useTempFolder.Checked;
         }

@@ -48,6 +48,7 @@ namespace ZensaLix.GUI.OptionPanels.LoggingTabs
             logUseTimestamp.Text = Language.UseTimestamp;
             logTimestampLabel.Text = string.Format("{0}:", Language.Timeformat);
             logServerTime.Text = Language.UseServerTime;
+
             variables.Text = Language.VariablesNetworkChannelCount;
             logFileName.TextChanged += (a, b) => GeneratePreview();
         }

@@ -27,10 +27,10 @@ namespace ZensaLix.GUI.OptionPanels.LoggingTabs
 
             logChanLast.Text = Language.MessagesInChannelWindows;
             restoreChanCountLabel.Text = string.Format("{0}:", Language.RestoreLast);
-            restoreChanCount.Suffix =  " " + Language.Lines;
+            restoreChanCount.Suffix = " " + Language.Lines;
             logPrivLast.Text = Language.MessagesInPrivateWindows;
             restorePrivCountLabel.Text = string.Format("{0}:", Language.RestoreLast);
-            restorePrivCount.Suffix =  " " + Language.Lines;
+            restorePrivCount.Suffix = " " + Language.Lines;
         }
 
         internal CustomCheckBox LogChanLast => logChanLast;

@@ -29,6 +29,10 @@ namespace ZensaLix.GUI.OptionPanels.LoggingTabs
         private TextBoxFix customEditor;
         private Label customEditorLabel;
 
+        /// <summary>
+        /// The owning page passes itself in, as it does for the tabs that need it; this tab keeps
+        /// nothing of it.
+        /// </summary>
         internal LoggingTab(Logging logging)
         {
             AutoScroll = true;

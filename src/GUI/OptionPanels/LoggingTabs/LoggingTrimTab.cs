@@ -30,7 +30,7 @@ namespace ZensaLix.GUI.OptionPanels.LoggingTabs
             logsRotate.Text = Language.SplitLogFilesAt;
             logsRotateMax.Suffix = " KB";
             removeOldFiles.Text = Language.RemoveLogFilesOlderThan;
-            removeOldFilesNum.Suffix =  " " + Language.Days;
+            removeOldFilesNum.Suffix = " " + Language.Days;
         }
 
         internal CustomCheckBox UseTrimLogFiles => useTrimLogFiles;

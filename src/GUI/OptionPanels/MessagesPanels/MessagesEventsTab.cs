@@ -26,7 +26,7 @@ namespace ZensaLix.GUI.OptionPanels.MessagesPanels
             shortJoinsParts.Text = Language.ShowShortJoins;
             showAddresses.Text = Language.ShowUserAddressesInJoins;
             showRecentEvents.Text = Language.OnlyShowJoin;
-            showRecentEventsMin.Suffix =  " " + Language.Minutes;
+            showRecentEventsMin.Suffix = " " + Language.Minutes;
         }
 
         internal CustomCheckBox ShortJoinsParts => shortJoinsParts;

@@ -26,7 +26,7 @@ namespace ZensaLix.GUI.OptionPanels.MessagesPanels
 
             useUnreadLine.Text = Language.UseUnreadLineMarker;
             markerSizeLabel.Text = string.Format("{0}:", Language.LineMarkerSize);
-            markerSize.Suffix =  " " + Language.Pixels;
+            markerSize.Suffix = " " + Language.Pixels;
             showLineMarkerIcon.Text = Language.ShowLineMarkerIcon;
             smallUnreadLine.Text = Language.UseSmallUnreadLineMarker;
         }

@@ -31,7 +31,7 @@ namespace ZensaLix.GUI.OptionPanels.MessagesPanels
 
             useNickColumn.Text = Language.UseNickColumn;
             nickColumnWidthLabel.Text = string.Format("{0}:", Language.NickColumnWidth);
-            nickColumnWidth.Suffix =  " " + Language.Pixels;
+            nickColumnWidth.Suffix = " " + Language.Pixels;
             nickColumnExpand.Text = Language.ExpandNickColumnLongNicks;
             nickColumDividerLabel.Text = string.Format("{0}:", Language.NickColumnDivider);
             nickColumDivider.Items.Add(Language.On);
@@ -39,7 +39,7 @@ namespace ZensaLix.GUI.OptionPanels.MessagesPanels
             nickColumDivider.Items.Add(Language.Autohide);
             nickColumDivider.Items.Add(Language.Locked);
             nickColumnDividerWidthLabel.Text = string.Format("{0}:", Language.NickColumnDividerWidth);
-            nickColumnDividerWidth.Suffix =  " " + Language.Pixels;
+            nickColumnDividerWidth.Suffix = " " + Language.Pixels;
             sepNickColumnColors.Text = Language.UseSeparateLeftDivider;
         }
 

@@ -47,13 +47,13 @@ namespace ZensaLix.GUI.OptionPanels.MessagesPanels
             InitializeComponent();
 
             msgMaxBufferLabel.Text = string.Format("{0}:", Language.Maxbuffer);
-            msgMaxBuffer.Suffix =  " " + Language.Lines;
+            msgMaxBuffer.Suffix = " " + Language.Lines;
             msgWrapWidthLabel.Text = string.Format("{0}:", Language.IndentWrappedLinesWith);
-            msgWrapWidth.Suffix =  " " + Language.Pixels;
+            msgWrapWidth.Suffix = " " + Language.Pixels;
             leftBorderLabel.Text = string.Format("{0}:", Language.LeftBorder);
-            leftBorder.Suffix =  " " + Language.Pixels;
+            leftBorder.Suffix = " " + Language.Pixels;
             bottomBorderLabel.Text = string.Format("{0}:", Language.BottomBorder);
-            bottomBorder.Suffix =  " " + Language.Pixels;
+            bottomBorder.Suffix = " " + Language.Pixels;
             spacingLabel.Text = string.Format("{0}:", Language.LineSpacing);
             spacing.Items.Add("1");
             spacing.Items.Add("1.5");
@@ -61,7 +61,7 @@ namespace ZensaLix.GUI.OptionPanels.MessagesPanels
             spacing.Items.Add("2.5");
             spacing.Items.Add("3");
             pixelSpacingLabel.Text = string.Format("{0}:", Language.Spacing);
-            pixelSpacing.Suffix =  " " + Language.Pixels;
+            pixelSpacing.Suffix = " " + Language.Pixels;
             hoverMatch.Text = Language.HighlightMatchingLines;
             boldify.Text = Language.MakeCertainPartOfMessagesBold;
             stripmirc.Text = Language.StripMIRCTagsColorsBoldItalicUnderline;

@@ -32,17 +32,17 @@ namespace ZensaLix.GUI.OptionPanels.MonitorPanelsTabs
             InitializeComponent();
 
             serverBufferLabel.Text = string.Format("{0}:", Language.ServerBuffer);
-            serverBuffer.Suffix =  " " + Language.Lines;
+            serverBuffer.Suffix = " " + Language.Lines;
             channelBufferLabel.Text = string.Format("{0}:", Language.ChannelBuffer);
-            channelBuffer.Suffix =  " " + Language.Lines;
+            channelBuffer.Suffix = " " + Language.Lines;
             privateBufferLabel.Text = string.Format("{0}:", Language.PrivateBuffer);
-            privateBuffer.Suffix =  " " + Language.Lines;
+            privateBuffer.Suffix = " " + Language.Lines;
             noticeBufferLabel.Text = string.Format("{0}:", Language.NoticeBuffer);
-            noticeBuffer.Suffix =  " " + Language.Lines;
+            noticeBuffer.Suffix = " " + Language.Lines;
             highlightBufferLabel.Text = string.Format("{0}:", Language.HighlightsBuffer);
-            highlightBuffer.Suffix =  " " + Language.Lines;
+            highlightBuffer.Suffix = " " + Language.Lines;
             urlBufferLabel.Text = string.Format("{0}:", Language.UrlBuffer);
-            urlBuffer.Suffix =  " " + Language.Lines;
+            urlBuffer.Suffix = " " + Language.Lines;
         }
 
         internal CustomNumeric ServerBuffer => serverBuffer;

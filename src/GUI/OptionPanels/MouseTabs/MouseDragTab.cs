@@ -30,6 +30,7 @@ namespace ZensaLix.GUI.OptionPanels.MouseTabs
             customComboBox.Items.Add(Language.None);
             customComboBox.Items.Add(Language.ShiftKey);
             textBoxFixLabel.Text = string.Format("{0}:", Language.CommandToPerformDragged);
+
             customComboBox.SelectedIndexChanged += CustomComboBoxOnSelectedIndexChanged;
         }
 

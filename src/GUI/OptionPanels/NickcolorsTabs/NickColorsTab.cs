@@ -37,6 +37,7 @@ namespace ZensaLix.GUI.OptionPanels.NickcolorsTabs
             useNickColors.Text = Language.Enablenickcolors;
             entireLine.Text = Language.ColorEntireLine;
             showNickColors.Text = Language.ColorNicksInMessages;
+
             addButton = new CustomButton { AutoSize = true, Text = Language.Add };
             editButton = new CustomButton { AutoSize = true, Text = Language.Edit };
             deleteButton = new CustomButton { AutoSize = true, Text = Language.Delete };

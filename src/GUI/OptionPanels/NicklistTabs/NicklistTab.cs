@@ -45,7 +45,7 @@ namespace ZensaLix.GUI.OptionPanels.NicklistTabs
             position.Items.Add(Language.Left);
             position.Items.Add(Language.Off);
             nicklistSizeLabel.Text = string.Format("{0}:", Language.Size);
-            nicklistSize.Suffix =  " " + Language.Pixels;
+            nicklistSize.Suffix = " " + Language.Pixels;
             sortLabel.Text = string.Format("{0}:", Language.SortBy);
             sort.Items.Add(Language.Status);
             sort.Items.Add(Language.Name);
@@ -54,7 +54,7 @@ namespace ZensaLix.GUI.OptionPanels.NicklistTabs
             showScrollbar.Items.Add(Language.Hide);
             showScrollbar.Items.Add(Language.Autohide);
             spacingLabel.Text = string.Format("{0}:", Language.LineSpacing);
-            spacing.Suffix =  " " + Language.Pixels;
+            spacing.Suffix = " " + Language.Pixels;
             buttons.Text = Language.ShowNicklistButtons;
             autohide.Text = Language.Autohide;
             autoHideIntervalLabel.Text = string.Format("{0}:", Language.DelayAutohideFor);

@@ -36,6 +36,7 @@ namespace ZensaLix.GUI.OptionPanels.NotifyTabs
             useNotify.Text = Language.EnableNotify;
             showAddress.Text = Language.ShowAddress;
             showTime.Text = Language.ShowTime;
+
             addButton = new CustomButton { AutoSize = true, Text = Language.Add };
             editButton = new CustomButton { AutoSize = true, Text = Language.Edit };
             deleteButton = new CustomButton { AutoSize = true, Text = Language.Delete };
@@ -53,7 +54,6 @@ namespace ZensaLix.GUI.OptionPanels.NotifyTabs
         internal CustomCheckBox UseNotify => useNotify;
         internal CustomCheckBox ShowAddress => showAddress;
         internal CustomCheckBox ShowTime => showTime;
-        internal CustomListBox ListBox => listBox;
 
         /// <summary>
         /// The page's working copy of the items; the add/edit dialog writes into it and then calls

@@ -30,9 +30,10 @@ namespace ZensaLix.GUI.OptionPanels.ServerTabs
             autoResume.Text = Language.ReconnectOnResumeFromSleep;
             autoRetry.Text = Language.RetryFailedConnections;
             autoRetryTimesLabel.Text = string.Format("{0}:", Language.Retry);
-            autoRetryTimes.Suffix =  " " + Language.Times;
+            autoRetryTimes.Suffix = " " + Language.Times;
             retryAfterLabel.Text = string.Format("{0}:", Language.Wait);
-            retryAfter.Suffix =  " " + Language.seconds;
+            retryAfter.Suffix = " " + Language.seconds;
+
             autoRetry.CheckedChanged += (a, b) => ToggleRetry();
         }
 

@@ -66,10 +66,11 @@ namespace ZensaLix.GUI.OptionPanels.ServerTabs
             sendDelay.Suffix = " ms";
             regainNick.Text = Language.Trytoregainnick;
             regainNickSecsLabel.Text = string.Format("{0}:", Language.RegainNickEvery);
-            regainNickSecs.Suffix =  " " + Language.seconds;
+            regainNickSecs.Suffix = " " + Language.seconds;
             saveServers.Text = Language.SaveOpenServersOnExit;
             alwaysAutoJoin.Text = Language.AlwaysRejoinAutoChannels;
             closeWindowsDisconnect.Text = Language.CloseChannelPrivateWindows;
+
             // A binding context of its own lets SelectedValue work before the page is on a form.
             var encodings = new List<KeyValuePair<int, string>> { new KeyValuePair<int, string>(-1, Language.Default) };
             foreach (EncodingInfo info in Encoding.GetEncodings())

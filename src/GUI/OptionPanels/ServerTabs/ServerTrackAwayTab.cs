@@ -24,7 +24,8 @@ namespace ZensaLix.GUI.OptionPanels.ServerTabs
 
             trackAway.Text = Language.TrackUsersAwayStatus;
             trackAwayMaxLabel.Text = string.Format("{0}:", Language.OnlyTrackAway);
-            trackAwayMax.Suffix =  " " + Language.Users;
+            trackAwayMax.Suffix = " " + Language.Users;
+
             trackAway.CheckedChanged += (a, b) => ToggleTrackAway();
         }
 

@@ -30,6 +30,10 @@ namespace ZensaLix.GUI.OptionPanels.ShortcutsTabs
         private CustomButton removeButton;
         private Keys shortcutKeys;
 
+        /// <summary>
+        /// The owning page passes itself in, as it does for the tabs that need it; this tab keeps
+        /// nothing of it.
+        /// </summary>
         internal CustomShortcutsTab(Shortcuts shortcuts)
         {
             AutoScroll = true;
@@ -43,13 +47,14 @@ namespace ZensaLix.GUI.OptionPanels.ShortcutsTabs
                 context.Items.Add(name);
             }
             context.SelectedIndex = 0;
+
             addButton = new CustomButton { AutoSize = true, Text = Language.Add };
             editButton = new CustomButton { AutoSize = true, Text = Language.Edit };
             removeButton = new CustomButton { AutoSize = true, Text = Language.Remove };
             buttons.Controls.AddRange(new Control[] { addButton, editButton, removeButton });
             addButton.Click += (a, b) => { if (command.Text.Trim().Length > 0) SetRow(dataTable2.NewRow(), true); };
             editButton.Click += (a, b) => { if (SelectedRow() != null && command.Text.Trim().Length > 0) SetRow(SelectedRow().Row, false); };
-            removeButton.Click += (a, b) => { if (SelectedRow() != null) SelectedRow().Row.Delete(); };
+            removeButton.Click += (a, b) => { if (SelectedRow() != null) dataTable2.Rows.Remove(SelectedRow().Row); };
             shortcutKey.KeyDown += ShortcutKeyOnKeyDown;
             dataGridView2.SelectionChanged += DataGridView2OnSelectionChanged;
 
@@ -64,8 +69,6 @@ namespace ZensaLix.GUI.OptionPanels.ShortcutsTabs
             dataTable2.Columns[3].ColumnMapping = MappingType.Hidden;
             dataGridView2.DataSource = dataTable2;
         }
-
-        internal DataGridView DataGridView2 => dataGridView2;
 
         internal DataGridView DataGridView2 => dataGridView2;
         internal DataTable DataTable2 => dataTable2;

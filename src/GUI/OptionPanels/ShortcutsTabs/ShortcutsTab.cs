@@ -35,6 +35,7 @@ namespace ZensaLix.GUI.OptionPanels.ShortcutsTabs
             InitializeComponent();
 
             shortcutKeyLabel.Text = string.Format("{0}:", Language.Shortcut);
+
             resetButton = new CustomButton { AutoSize = true, Text = Language.Reset };
             unsetButton = new CustomButton { AutoSize = true, Text = Language.Unset };
             buttons.Controls.AddRange(new Control[] { resetButton, unsetButton });

@@ -25,6 +25,10 @@ namespace ZensaLix.GUI.OptionPanels.SoundsTabs
         private readonly Dictionary<SoundEvent, SoundItem> soundEvents = new Dictionary<SoundEvent, SoundItem>();
         private int shownEvent = -1;
 
+        /// <summary>
+        /// The owning page passes itself in, as it does for the tabs that need it; this tab keeps
+        /// nothing of it.
+        /// </summary>
         internal SoundsEventsTab(Sounds sounds)
         {
             AutoScroll = true;
@@ -39,6 +43,7 @@ namespace ZensaLix.GUI.OptionPanels.SoundsTabs
             comboBox2.Items.Add(Language.Beep);
             comboBox2.Items.Add(Language.File);
             textBox1Label.Text = string.Format("{0}:", Language.File);
+
             comboBox1.SelectedIndexChanged += ComboBox1OnSelectedIndexChanged;
         }
 

@@ -33,6 +33,7 @@ namespace ZensaLix.GUI.OptionPanels.SoundsTabs
             folderType.Items.Add("Wma (*.wma)");
             folderType.Items.Add("Ogg (*.ogg)");
             textBoxFix1Label.Text = string.Format("{0}:", Language.Folder);
+
             folderType.SelectedIndexChanged += FolderTypeOnSelectedIndexChanged;
             folderType.SelectedIndex = 0;
         }

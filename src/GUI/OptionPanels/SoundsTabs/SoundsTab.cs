@@ -18,6 +18,10 @@ namespace ZensaLix.GUI.OptionPanels.SoundsTabs
         private CustomCheckBox playActiveWindows;
         private CustomCheckBox muteSounds;
 
+        /// <summary>
+        /// The owning page passes itself in, as it does for the tabs that need it; this tab keeps
+        /// nothing of it.
+        /// </summary>
         internal SoundsTab(Sounds sounds)
         {
             AutoScroll = true;

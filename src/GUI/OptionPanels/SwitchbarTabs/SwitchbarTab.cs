@@ -31,14 +31,15 @@ namespace ZensaLix.GUI.OptionPanels.SwitchbarTabs
             InitializeComponent();
 
             switchbarSizeLabel.Text = string.Format("{0}:", Language.Size);
-            switchbarSize.Suffix =  " " + Language.Pixels;
+            switchbarSize.Suffix = " " + Language.Pixels;
             switchbarMinSizeLabel.Text = string.Format("{0}:", Language.MinimumSize);
-            switchbarMinSize.Suffix =  " " + Language.Pixels;
+            switchbarMinSize.Suffix = " " + Language.Pixels;
             linesLabel.Text = string.Format("{0}:", Language.Lines);
             showNick.Text = Language.ShowNickName;
             showNetwork.Text = Language.ShowNetworkName;
             showIcons.Text = Language.ShowIcons;
             showTooltips.Text = Language.ShowTooltips;
+
             sizeNote.Text = Language._0WillFillTheSwitchbar;
         }
 

@@ -29,7 +29,7 @@ namespace ZensaLix.GUI.OptionPanels.SysinfoTabs {
             // Row 0 is "Disable", so adapter ni[i] appears at row i + 1. For example, row 3 is
             // ni[2] and row 0 means no adapter.
             bw.Items.Add(Language.Disable);
-            var ni = Sysinfo.GetNetworkInterfaces();
+            var ni = Utils.Sysinfo.GetNetworkInterfaces();
             for (var i = 0; i < ni.Length; i++) {
                 bw.Items.Add(ni[i].Description);
             }

@@ -27,6 +27,7 @@ namespace ZensaLix.GUI.OptionPanels.SysinfoTabs
 
             comboTriggersLabel.Text = string.Format("{0}:", Language.ChangeSettingsFor);
             sysOutputLabel.Text = string.Format("{0}:", Language.ShowSystemVariables);
+
             comboTriggers.SelectedIndexChanged += ComboTriggersOnSelectedIndexChanged;
         }
 

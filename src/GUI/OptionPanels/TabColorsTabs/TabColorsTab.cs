@@ -37,7 +37,7 @@ namespace ZensaLix.GUI.OptionPanels.TabColorsTabs {
             InitializeComponent();
             // The palette is read once, here. Rule colour indexes point into it, so later changes
             // to ColorOptions are not reflected until the page is rebuilt.
-            colors = Messages.ExtractMessageColors(ColorOptions.Colors, Color.Empty, ColorOptions.UseRgbColors);
+            colors = IRC.Client.Messages.ExtractMessageColors(ColorOptions.Colors, Color.Empty, ColorOptions.UseRgbColors);
             add.Text = Language.Add;
             edit.Text = Language.Edit;
             delete.Text = Language.Delete;

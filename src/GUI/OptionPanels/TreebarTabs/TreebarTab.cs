@@ -60,7 +60,7 @@ namespace ZensaLix.GUI.OptionPanels.TreebarTabs
             showCloseIcon.Items.Add(Language.Always);
             showCloseIcon.Items.Add(Language.Active);
             spacingLabel.Text = string.Format("{0}:", Language.LineSpacing);
-            spacing.Suffix =  " " + Language.Pixels;
+            spacing.Suffix = " " + Language.Pixels;
             showNetwork.Text = Language.ShowNetworkName;
             showNick.Text = Language.ShowNickName;
             showicons.Text = Language.ShowWindowIcons;

@@ -46,6 +46,7 @@ namespace ZensaLix.GUI.OptionPanels.WindowsTabs
             comboBox1.Items.Add("Private Windows");
             comboBox1.Items.Add("Chat Windows");
             comboBox1.Items.Add("Custom Windows");
+
             addButton = new CustomButton { AutoSize = true, Text = Language.Add };
             deleteButton = new CustomButton { AutoSize = true, Text = Language.Delete };
             upButton = new CustomButton { AutoSize = true, Text = Language.Up };

@@ -88,9 +88,9 @@ namespace ZensaLix.GUI.OptionPanels.WindowsTabs
             autoTile.Items.Add(Language.Cascade);
             autoTile.Items.Add("Arrange icons");
             topicBoxPaddingLabel.Text = string.Format("{0}:", Language.TopicboxPadding);
-            topicBoxPadding.Suffix =  " " + Language.Pixels;
+            topicBoxPadding.Suffix = " " + Language.Pixels;
             editBoxPaddingLabel.Text = string.Format("{0}:", Language.EditboxPadding);
-            editBoxPadding.Suffix =  " " + Language.Pixels;
+            editBoxPadding.Suffix = " " + Language.Pixels;
         }
 
         internal CustomCheckBox DockbarVisible => dockbarVisible;

@@ -30,6 +30,7 @@ namespace ZensaLix.GUI.OptionPanels.WindowsTabs
             windowTitle.Items.Add(Language.Channel);
             windowTitle.Items.Add(Language.Server);
             windowTitle.Items.Add(Language.Private);
+
             windowTitle.SelectedIndexChanged += WindowTitleOnSelectedIndexChanged;
         }
 

@@ -27,6 +27,7 @@ namespace ZensaLix.GUI.OptionPanels.WindowsTabs
             windowTooltip.Items.Add(Language.Channel);
             windowTooltip.Items.Add(Language.Server);
             windowTooltip.Items.Add(Language.Private);
+
             windowTooltip.SelectedIndexChanged += WindowTooltipOnSelectedIndexChanged;
         }
 

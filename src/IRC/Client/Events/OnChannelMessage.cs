@@ -7,7 +7,6 @@ using ZensaLix.IRC.Core.IRCv3;
 using ZensaLix.IRC.Scripting;
 using ZensaLix.IRC.Scripting.Classes;
 using ZensaLix.Options;
-using ZensaLix.Plugins.Api;
 using static ZensaLix.Plugins.PluginControl;
 using ZensaLix.Utils;
 using static ZensaLix.Utils.Enums;

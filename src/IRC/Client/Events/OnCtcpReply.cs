@@ -5,6 +5,7 @@ namespace ZensaLix.IRC.Client.Events {
     using ZensaLix.GUI;
     using ZensaLix.IRC.Core;
     using ZensaLix.IRC.Core.Channel;
+    using ZensaLix.IRC.Core.IRCv3;
     using static ZensaLix.IRC.Core.ModeParser;
     using ZensaLix.IRC.Scripting;
     using ZensaLix.IRC.Scripting.Classes;

@@ -9,7 +9,6 @@ using ZensaLix.IRC.Scripting;
 using ZensaLix.IRC.Scripting.Classes;
 using ZensaLix.Options;
 using ZensaLix.IRC.Core.IRCv3;
-using ZensaLix.Options.GlobalSettings;
 using ZensaLix.Plugins;
 using UserWrapper = ZensaLix.Plugins.InterfacesV2.UserWrapper;
 using static ZensaLix.Plugins.PluginControl;

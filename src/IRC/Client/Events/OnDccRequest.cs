@@ -9,7 +9,6 @@ using ZensaLix.IRC.Core.Channel;
 using ZensaLix.IRC.DCC;
 using ZensaLix.IRC.Scripting;
 using ZensaLix.Options;
-using ZensaLix.Options.GlobalSettings;
 using ZensaLix.Plugins;
 using static ZensaLix.Plugins.PluginControl;
 using ZensaLix.Utils;

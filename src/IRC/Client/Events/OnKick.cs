@@ -8,6 +8,7 @@ using ZensaLix.IRC.Core.ServerEventArgs;
 using ZensaLix.IRC.Scripting;
 using ZensaLix.IRC.Scripting.Classes;
 using ZensaLix.Options;
+using ZensaLix.Plugins;
 using static ZensaLix.Plugins.PluginControl;
 using ZensaLix.Utils;
 using static ZensaLix.Utils.Enums;

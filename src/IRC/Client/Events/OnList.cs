@@ -1,9 +1,9 @@
 using System;
 using ZensaLix.GUI;
-using ZensaLix.GUI.Controls.Lists;
 using ZensaLix.IRC.Core;
 using ZensaLix.IRC.Core.ServerEventArgs;
 using ZensaLix.Options;
+using ZensaLix.Plugins;
 using static ZensaLix.Plugins.PluginControl;
 using ZensaLix.Utils;
 using static ZensaLix.Utils.Enums;

@@ -4,6 +4,7 @@ using ZensaLix.GUI.Controls;
 using ZensaLix.IRC.Core;
 using ZensaLix.IRC.Scripting.Classes;
 using ZensaLix.Options;
+using ZensaLix.Plugins;
 using static ZensaLix.Plugins.PluginControl;
 using ZensaLix.Utils;
 using static ZensaLix.Utils.Enums;

@@ -1,6 +1,7 @@
 using ZensaLix.GUI;
 using ZensaLix.GUI.Docking;
 using ZensaLix.IRC.Core;
+using ZensaLix.Utils;
 using ZensaLix.Options;
 using static ZensaLix.Utils.Enums;
 

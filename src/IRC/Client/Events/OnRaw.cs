@@ -468,7 +468,7 @@ namespace ZensaLix.IRC.Client.Events
         /// pattern against message. Returns the possibly changed eatData.
         /// </summary>
         internal static EatData LoopOnRaw(string raw, EatData eatData, Server server, User user, string message, string rawMessage, 
-            string rawBytes, DateTime localTime, DateTime serverTime, bool serverStamp, string messageTags, string address, string fulladdress)
+            string rawBytes, DateTime localTime, DateTime serverTime, bool serverStamp, string messageTags, string address = "", string fulladdress = "")
         {
             // On RAW Script Event
             if (Scripting.Scripting.Raw)

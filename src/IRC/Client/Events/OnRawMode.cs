@@ -17,6 +17,8 @@ using System.Windows.Forms;
 
 namespace ZensaLix.IRC.Client.Events
 {
+  using Scripting = ZensaLix.IRC.Scripting.Scripting;
+
   internal static class OnRawMode
   {
     /// <summary>

@@ -19,6 +19,8 @@ using System.Windows.Forms;
 
 namespace ZensaLix.IRC.Client.Events
 {
+  using Scripting = ZensaLix.IRC.Scripting.Scripting;
+
   internal static class OnServerMode
   {
     /// <summary>
@@ -115,7 +117,7 @@ namespace ZensaLix.IRC.Client.Events
           var mode = ban ? $@"{'\u0003'}24{Options.Options.BoldiFyText(modes)}" : Options.Options.BoldiFyText(modes);
           // With the Server setting the line goes to the server window, otherwise to the channel.
           // Both sets the final flag.
-          Messages.Insert(null, string.Empty, null, string.Format(Language.SetsMode1, nick, mode), eventWin == ActiveEventWin.Server ? server.Name : actions, MessageType.MsgServer, ColorOptions.GetEventColor(EventNameColors.Mode), localTime, EventName.Mode, eventWin == ActiveEventWin.Both ? true : false);
+          Messages.Insert(null, string.Empty, null, string.Format(Language.SetsMode1, nick, mode), eventWin == 1 ? server.Name : actions, MessageType.MsgServer, ColorOptions.GetEventColor(EventNameColors.Mode), localTime, EventName.Mode, eventWin == 2);
         }
 
         return halted;

@@ -3,6 +3,7 @@ using ZensaLix.IRC.Commands;
 using ZensaLix.IRC.Core;
 using ZensaLix.IRC.Core.Channel;
 using ZensaLix.IRC.Core.IRCv3;
+using static ZensaLix.IRC.Core.ModeParser;
 using ZensaLix.IRC.Scripting;
 using ZensaLix.IRC.Scripting.Classes;
 using ZensaLix.Options;
@@ -18,6 +19,8 @@ using System.Windows.Forms;
 
 namespace ZensaLix.IRC.Client.Events
 {
+  using Scripting = ZensaLix.IRC.Scripting.Scripting;
+
   internal static class OnServerNotice
   {
     /// <summary>

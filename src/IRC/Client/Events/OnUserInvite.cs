@@ -42,7 +42,7 @@ namespace ZensaLix.IRC.Client.Events
             Core.Channel.Channel curChannel = server.Channels.ContainsKey(channel)
                 ? server.Channels[channel]
                 : new Core.Channel.Channel(server, channel, string.Empty);
-            User curUser = server.FindUser(user.Nick);
+            var curUser = server.FindUser(user.Nick);
 
             pluginEvent = PluginControl.PluginHost.SendUserInvite(server.ServerWrapper, curChannel.ChannelWrapper, curUser.UserWrapper, pluginEvent);
             // EatAll ends handling here. Anything less still records LastInvite before the ignore

@@ -14,6 +14,8 @@ using static ZensaLix.Plugins.PluginControl;
 
 namespace ZensaLix.IRC.Client.Events
 {
+    using Scripting = ZensaLix.IRC.Scripting.Scripting;
+
     /// <summary>
     /// Reacts to a KICK in which server.Nick is the kicked nick ($knick) and user is the one who
     /// kicked, as the tip and messages show.

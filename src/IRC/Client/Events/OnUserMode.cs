@@ -5,12 +5,15 @@ using static ZensaLix.Plugins.PluginControl;
 using ZensaLix.Utils;
 using static ZensaLix.Utils.Enums;
 using ZensaLix.IRC.Core;
+using ZensaLix.Options;
 using ZensaLix.IRC.Core.Channel;
 using ZensaLix.IRC.Scripting;
 using ZensaLix.IRC.Scripting.Classes;
 
 namespace ZensaLix.IRC.Client.Events
 {
+    using Scripting = ZensaLix.IRC.Scripting.Scripting;
+
     /// <summary>
     /// Reacts to a user mode change, with user as the nick that set it and modes as the mode text.
     /// </summary>

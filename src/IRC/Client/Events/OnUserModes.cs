@@ -4,6 +4,7 @@ using static ZensaLix.Plugins.PluginControl;
 using ZensaLix.Utils;
 using static ZensaLix.Utils.Enums;
 using ZensaLix.IRC.Core;
+using ZensaLix.Options;
 using ZensaLix.IRC.Scripting;
 using ZensaLix.IRC.Scripting.Classes;
 

@@ -3,6 +3,7 @@ using ZensaLix.GUI;
 using ZensaLix.Utils;
 using static ZensaLix.Utils.Enums;
 using ZensaLix.IRC.Core;
+using ZensaLix.Options;
 using static ZensaLix.Plugins.PluginControl;
 
 namespace ZensaLix.IRC.Client.Events

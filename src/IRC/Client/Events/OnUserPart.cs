@@ -5,6 +5,8 @@ using static ZensaLix.Plugins.PluginControl;
 using static ZensaLix.Utils.Enums;
 using ZensaLix.IRC.Core;
 using ZensaLix.IRC.Core.Channel;
+using ZensaLix.Options;
+using ZensaLix.Utils;
 
 namespace ZensaLix.IRC.Client.Events
 {

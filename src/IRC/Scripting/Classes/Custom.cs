@@ -1511,12 +1511,12 @@ namespace ZensaLix.IRC.Scripting.Classes
         {
             int ador = Num.ToInt(Num.ExtractNumber(parameters[0]), 0);
             // 0 returns the CPU count. Positions above that count give an empty result.
-            if (ador == 0) return Sysinfo.CpuCount;
-            int maxCpu = Num.ToInt(Sysinfo.CpuCount, 0);
+            if (ador == 0) return Utils.Sysinfo.CpuCount;
+            int maxCpu = Num.ToInt(Utils.Sysinfo.CpuCount, 0);
             if (ador > maxCpu) return string.Empty;
             // Converts to the zero-based index that Sysinfo.CpuLoad takes.
             ador--;
-            return Sysinfo.CpuLoad(ador.ToString(), cores);
+            return Utils.Sysinfo.CpuLoad(ador.ToString(), cores);
         }
 
         internal static string Font(List<string> p)
@@ -1527,7 +1527,7 @@ namespace ZensaLix.IRC.Scripting.Classes
             if (Num.IsIntNumeric(p[0]))
             {
                 int pos = Num.ToInt(p[0], -1);
-                if (pos == 0) return showFonts ? new System.Drawing.Text.InstalledFontCollection().Families.Length.ToString() : Sysinfo.Fonts.Count.ToString();
+                if (pos == 0) return showFonts ? new System.Drawing.Text.InstalledFontCollection().Families.Length.ToString() : Utils.Sysinfo.Fonts.Count.ToString();
                 pos--;
                 if (showFonts)
                 {
@@ -1537,8 +1537,8 @@ namespace ZensaLix.IRC.Scripting.Classes
                 }
                 else
                 {
-                    if (pos > -1 && pos < Sysinfo.Fonts.Count)
-                        return Sysinfo.Fonts[pos];
+                    if (pos > -1 && pos < Utils.Sysinfo.Fonts.Count)
+                        return Utils.Sysinfo.Fonts[pos];
                 }
             }
             else
@@ -1553,9 +1553,9 @@ namespace ZensaLix.IRC.Scripting.Classes
                     }
                     return "$false";
                 }
-                for (int i = 0; i < Sysinfo.Fonts.Count; i++)
+                for (int i = 0; i < Utils.Sysinfo.Fonts.Count; i++)
                 {
-                    if (Strings.Compare(p[0], Sysinfo.Fonts[i], true))
+                    if (Strings.Compare(p[0], Utils.Sysinfo.Fonts[i], true))
                         return "$true";
                 }
                 return "$false";

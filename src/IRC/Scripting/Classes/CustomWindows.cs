@@ -226,7 +226,7 @@ namespace ZensaLix.IRC.Scripting.Classes
                     if (window.Editbox == null) return "0";
                     return "1";
                 case ".bitmap":
-                    return window.GetBitmao.ToString();
+                    return window.PictureWindow ? "$true" : "$false";
                 case ".collapsed":
                     var node = Options.Options.MainForm.DockManager.Treebar.FindNode(
                         (window.Server != null) ? window.Server.Name : string.Empty, window.Server);

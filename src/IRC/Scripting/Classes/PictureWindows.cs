@@ -1382,7 +1382,7 @@ namespace ZensaLix.IRC.Scripting.Classes
             }
 
             var fontName = pw.WindowFont;
-            var fontSize = pw.WindowFontSize;
+            float fontSize = pw.WindowFontSize;
 
             // A non-numeric token here is a font name, and the size after it is optional. Without
             // a font, the window's font and size are used.

@@ -1151,7 +1151,7 @@ namespace ZensaLix.IRC.Scripting.Classes
                 {
                     // Must be a network adapter
                     string ip = String.Join(" ", param, 1, param.Length - 1).Replace("\"", String.Empty);
-                    NetworkInterface[] netinterfaces = Sysinfo.GetNetworkInterfaces();
+                    NetworkInterface[] netinterfaces = Utils.Sysinfo.GetNetworkInterfaces();
                     for (int i = 0; i < netinterfaces.Length; i++)
                     {
                         if (Strings.Compare(netinterfaces[i].Name, ip, true))
@@ -1167,13 +1167,13 @@ namespace ZensaLix.IRC.Scripting.Classes
                         }
                     }
                     Dcc.UseIpFromServer = false;
-                    Sysinfo.BindIp = ip;
-                    Files.SaveConfig("DCC", "DccExIp", Sysinfo.BindIp);
+                    Utils.Sysinfo.BindIp = ip;
+                    Files.SaveConfig("DCC", "DccExIp", Utils.Sysinfo.BindIp);
                     Files.SaveConfig("DCC", "AutogetIp", Dcc.UseIpFromServer.ToString());
                 }
             }
 
-            Scripting.ClientMessage(Dcc.UseIpFromServer ? Language.BindingIsOff : String.Format(Language.BindingIsOn0, Sysinfo.GetBindIp(null)), WindowControl.SelectedWindow, false, quiet);
+            Scripting.ClientMessage(Dcc.UseIpFromServer ? Language.BindingIsOff : String.Format(Language.BindingIsOn0, Utils.Sysinfo.GetBindIp(null)), WindowControl.SelectedWindow, false, quiet);
         }
 
         internal static string BindIp(List<string> parameters, string property)
@@ -1181,7 +1181,7 @@ namespace ZensaLix.IRC.Scripting.Classes
             if (String.IsNullOrEmpty(parameters[0]))
                 return String.Empty;
 
-            NetworkInterface[] adapters = Sysinfo.GetNetworkInterfaces();
+            NetworkInterface[] adapters = Utils.Sysinfo.GetNetworkInterfaces();
             if (parameters[0].IndexOf('.') > -1 || parameters[0].IndexOf(':') > -1)
             {
                 // If given an IP address we can accurately do this, if not, use first active address
@@ -1189,7 +1189,7 @@ namespace ZensaLix.IRC.Scripting.Classes
                 {
                     string ip;
                     if (Strings.Compare(parameters[0], "::", false))
-                        ip = Sysinfo.GetLocalIpV6();
+                        ip = Utils.Sysinfo.GetLocalIpV6();
                     else if (Strings.Compare(parameters[0], "0.0.0.0", false))
                         ip = parameters[0];
                     else
@@ -1221,7 +1221,7 @@ namespace ZensaLix.IRC.Scripting.Classes
                     {
                         foreach (var test in adapter.GetIPProperties().UnicastAddresses)
                         {
-                            if (!Strings.Compare(test.Address.ToString(), Sysinfo.BindIp, true))
+                            if (!Strings.Compare(test.Address.ToString(), Utils.Sysinfo.BindIp, true))
                                 continue;
                             switch (property)
                             {
@@ -1301,7 +1301,7 @@ namespace ZensaLix.IRC.Scripting.Classes
             if (parameters.Count > 1)
             {
                 ip = parameters[1];
-                NetworkInterface[] netinterfaces = Sysinfo.GetNetworkInterfaces();
+                NetworkInterface[] netinterfaces = Utils.Sysinfo.GetNetworkInterfaces();
                 for (int i = 0; i < netinterfaces.Length; i++)
                 {
                     if (Strings.Compare(netinterfaces[i].Name, ip, true))
@@ -1539,10 +1539,10 @@ namespace ZensaLix.IRC.Scripting.Classes
                 if (Socket.Listen)
                 {
                     if (Socket.Udp)
-                        Scripting.ClientMessage(item + " " + Sysinfo.LocalIp + ":" + Socket.BindPort + " udp " + (!Socket.IsRunning ? Language.Inactive.ToLower() : Language.Active.ToLower() + " (on: " + Socket.BindIp + ":" + Socket.BindPort + ")"), window);
+                        Scripting.ClientMessage(item + " " + Utils.Sysinfo.LocalIp + ":" + Socket.BindPort + " udp " + (!Socket.IsRunning ? Language.Inactive.ToLower() : Language.Active.ToLower() + " (on: " + Socket.BindIp + ":" + Socket.BindPort + ")"), window);
                     else
                     {
-                        Scripting.ClientMessage(item + " " + Sysinfo.LocalIp + ":" + Socket.BindPort + (Socket.UseBindIp ? " (" + Socket.BindIp + ")" : String.Empty) + " tcp " + (!Socket.IsRunning ? Language.Paused.ToLower() : Language.Listening.ToLower()), window);
+                        Scripting.ClientMessage(item + " " + Utils.Sysinfo.LocalIp + ":" + Socket.BindPort + (Socket.UseBindIp ? " (" + Socket.BindIp + ")" : String.Empty) + " tcp " + (!Socket.IsRunning ? Language.Paused.ToLower() : Language.Listening.ToLower()), window);
                     }
                 }
                 else

@@ -503,7 +503,7 @@ namespace ZensaLix.IRC.Scripting.Classes
                     timeSpan = DateTime.UtcNow.Subtract(server.ConnectedAt);
                     break;
                 case "system":
-                    timeSpan = DateTime.Now - Sysinfo.UptimeDate;
+                    timeSpan = DateTime.Now - Utils.Sysinfo.UptimeDate;
                     break;
             }
 
