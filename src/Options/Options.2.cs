@@ -20,6 +20,7 @@ using ZensaLix.GUI.Docking;
 using ZensaLix.GUI.Toasts;
 using ZensaLix.MediaPlayers;
 using Toolbar = ZensaLix.GUI.Controls.Toolbar;
+using Sysinfo = ZensaLix.Utils.Sysinfo;
 
 namespace ZensaLix.Options
 {

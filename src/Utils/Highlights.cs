@@ -115,7 +115,7 @@ namespace ZensaLix.Utils
 		/// The checks run in this order: active-window suppression first, then the global sound
 		/// switches, then the per-target lists for message events, then the event's own play type.
 		/// </summary>
-		internal static void PlayEventSound(Enums.SoundEvent soundEvent, string target, string targetWindow) {
+		internal static void PlayEventSound(Enums.SoundEvent soundEvent, string target = "", string targetWindow = "") {
 			if (Options.Options.MainForm.IsActive) {
 				//If the main window is active and the target is the currently selected window and we shouldn't play sound in active windows return
 				if (!Options.SoundOptions.PlayActiveWindows && String.Compare(WindowControl.SelectedWindow, targetWindow, StringComparison.OrdinalIgnoreCase) == 0) {
@@ -128,17 +128,17 @@ namespace ZensaLix.Utils
 			if (soundEvent == Enums.SoundEvent.ChanMsg || soundEvent == Enums.SoundEvent.DccChatMsg || soundEvent == Enums.SoundEvent.PrivMsg) {
 				// For message events, the exclude list silences a target whose event has a sound.
 				// The include list lets a target beep even when the event is set to not play.
-				if (Options.SoundOptions.SoundEvents[soundEvent].Play != Enums.PlayType.NoPlay && Options.SoundOptions.BeepingExcludeList.Contains(target)) {
+				if ((Enums.PlayType)Options.SoundOptions.SoundEvents[soundEvent].Play != Enums.PlayType.NoPlay && Options.SoundOptions.BeepingExcludeList.Contains(target)) {
 					// Excluded for this event but not for beeping
 					return;
 				}
-				if (Options.SoundOptions.SoundEvents[soundEvent].Play == Enums.PlayType.NoPlay && Options.SoundOptions.BeepingIncludeList.Contains(target)) {
+				if ((Enums.PlayType)Options.SoundOptions.SoundEvents[soundEvent].Play == Enums.PlayType.NoPlay && Options.SoundOptions.BeepingIncludeList.Contains(target)) {
 					// Not included for this event but is used for beeping
 					Beep();
 					return;
 				}
 			}
-			switch (Options.SoundOptions.SoundEvents[soundEvent].Play) {
+			switch ((Enums.PlayType)Options.SoundOptions.SoundEvents[soundEvent].Play) {
 				case Enums.PlayType.Beep:
 					if (soundEvent == Enums.SoundEvent.ChanMsg || soundEvent == Enums.SoundEvent.DccChatMsg || soundEvent == Enums.SoundEvent.PrivMsg) {
 						Beep();

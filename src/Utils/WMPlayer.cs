@@ -6,9 +6,9 @@ namespace ZensaLix.Utils
 
     internal partial class WMPlayer
     {
-        private WMPLib.WindowsMediaPlayer adiircplayer;
-        private WMPLib.WindowsMediaPlayer adiircplayer2;
-        private WMPLib.WindowsMediaPlayer adiircplayer3;
+        private WMPLib.WindowsMediaPlayer player1;
+        private WMPLib.WindowsMediaPlayer player2;
+        private WMPLib.WindowsMediaPlayer player3;
         private WMPLib.WindowsMediaPlayer highlights;
 
         internal void Resume(string player)

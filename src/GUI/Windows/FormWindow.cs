@@ -964,11 +964,12 @@ namespace ZensaLix.GUI
             WindowControl.RemoveDock(this, true);
             Logging.UnlockFile(this);
 
+            // The server quits first, so its channels close without parting one by one.
             if ((windowType == WindowType.Server || windowType == WindowType.Status) && server != null)
             {
-                CloseAssociatedWindows();
                 if (server.IsConnected || server.IsConnecting || server.IsReconnecting)
-                    Options.Options.MainForm.IrcCore.Disconnect(Name, true, ServerOptions.DefaultQuitMsg);
+                    Options.Options.MainForm.IrcCore.Disconnect(Name, true, Options.Options.GetQuitMessage(server));
+                CloseAssociatedWindows();
                 Options.Options.MainForm.IrcCore.Remove(Name);
             }
         }

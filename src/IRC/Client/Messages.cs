@@ -685,7 +685,7 @@ namespace ZensaLix.IRC.Client
             }
         }
 
-        internal static bool TimestampStatus(FormWindow formWindow, string nick)
+        internal static bool TimestampStatus(FormWindow formWindow, string nick = null)
         {
             if (formWindow == null) return UseTimestamp;
             // IgnoreTimestamp

@@ -189,14 +189,15 @@ namespace ZensaLix.IRC.Client
         }
 
         /// <summary>
-        /// Position of the window's button among the switchbar buttons, or -1 when it has none.
+        /// Position of the window's button among the shown switchbar buttons, or -1 when it has
+        /// none.
         /// </summary>
         internal static int GetSwitchbarIndex(string window)
         {
             int index = 0;
             foreach (ToolStripItem item in Options.Options.MainForm.Switchbar.Items)
             {
-                if (!(item is SwitchbarButton))
+                if (!(item is SwitchbarButton) || !item.Available)
                     continue;
                 if (string.Equals(item.Name, window, StringComparison.OrdinalIgnoreCase))
                     return index;
@@ -276,12 +277,14 @@ namespace ZensaLix.IRC.Client
                     break;
             }
 
-            // Showing an MDI child activates it, so without focus the previous window is selected
-            // again.
-            if (focus || string.IsNullOrEmpty(previous) || !CheckWindow(previous))
-                SetSelectedWindow(formWindow.Name);
-            else
-                SetSelectedWindow(previous);
+            // Showing an MDI child activates it, so without focus the previous window is made
+            // the active one again.
+            FormWindow previousWindow = GetFormWindow(previous);
+            if (!focus && previousWindow != null && previousWindow != formWindow)
+                formWindow = previousWindow;
+            if (formWindow.IsMdiChild)
+                formWindow.Activate();
+            SetSelectedGlobally(formWindow.Name);
         }
 
         /// <summary>
@@ -673,7 +676,7 @@ namespace ZensaLix.IRC.Client
         }
 
         /// <summary>
-        /// Activates the window with this 1-based position on the switchbar.
+        /// Activates the window with this 1-based position among the shown switchbar buttons.
         /// </summary>
         internal static void SetSelectedWin(int number)
         {
@@ -682,7 +685,7 @@ namespace ZensaLix.IRC.Client
             int count = 0;
             foreach (ToolStripItem item in Options.Options.MainForm.Switchbar.Items)
             {
-                if (!(item is SwitchbarButton) || !item.Visible)
+                if (!(item is SwitchbarButton) || !item.Available)
                     continue;
                 count++;
                 if (count == number)
@@ -713,18 +716,16 @@ namespace ZensaLix.IRC.Client
         }
 
         /// <summary>
-        /// Brings the window up, restoring it when minimized. With showMain a docked window also
-        /// brings the main window up.
+        /// Brings the window up, with restore also out of the minimized state, and makes it the
+        /// selected one. A docked window needs the main window shown; callers do that first.
         /// </summary>
-        internal static void ActivateWindow(FormWindow formWindow, bool showMain)
+        internal static void ActivateWindow(FormWindow formWindow, bool restore)
         {
             if (formWindow == null || formWindow.IsDisposed)
                 return;
-            if (showMain && formWindow.IsMdiChild)
-                Options.Options.MainForm.RealMainFormToggleDisplay(true, false);
             if (!formWindow.Visible)
                 formWindow.Show();
-            if (formWindow.WindowState == FormWindowState.Minimized)
+            if (restore && formWindow.WindowState == FormWindowState.Minimized)
                 formWindow.WindowState = formWindow.LastWindowState;
             formWindow.Activate();
             SetSelectedGlobally(formWindow.Name);
@@ -1167,9 +1168,8 @@ namespace ZensaLix.IRC.Client
             Channel channel = GetChannel(formWindow);
             string title = WindowOptions.ChannelTitleText
                 .Replace("$usercount", channel != null ? channel.Users.Count.ToString() : "0")
-                .Replace("$chanmodes", channel != null ? channel.ChannelModes : string.Empty)
-                .Replace("$topic", channel != null ? Strings.StripAll(channel.Topic) : string.Empty);
-            SetTitle(formWindow, title);
+                .Replace("$chanmodes", channel != null ? channel.ChannelModes : string.Empty);
+            SetTitle(formWindow, title, channel != null ? Strings.StripAll(channel.Topic) : string.Empty);
         }
 
         /// <summary>
@@ -1194,9 +1194,10 @@ namespace ZensaLix.IRC.Client
 
         /// <summary>
         /// Fills in the variables every title has: $chan (the window), $network, $serveruptime,
-        /// $server, $port, $nick, $usermodes and $lag.
+        /// $server, $port, $nick, $usermodes and $lag, and last $topic, so a topic's own text is
+        /// left as it is.
         /// </summary>
-        private static void SetTitle(FormWindow formWindow, string title)
+        private static void SetTitle(FormWindow formWindow, string title, string topic = "")
         {
             Server server = formWindow.Server;
             bool connected = server != null && server.IsConnected;
@@ -1208,7 +1209,8 @@ namespace ZensaLix.IRC.Client
                 .Replace("$port", server != null ? server.Port.ToString() : string.Empty)
                 .Replace("$nick", server != null ? server.Nick : string.Empty)
                 .Replace("$usermodes", server != null && !string.IsNullOrEmpty(server.UserModes) ? "+" + server.SortedUserModes : string.Empty)
-                .Replace("$lag", connected ? (int)server.Lag.TotalMilliseconds + "ms" : string.Empty);
+                .Replace("$lag", connected ? (int)server.Lag.TotalMilliseconds + "ms" : string.Empty)
+                .Replace("$topic", topic);
             if (formWindow.Text != title)
                 formWindow.Text = title;
         }

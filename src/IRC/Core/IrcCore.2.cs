@@ -1428,8 +1428,8 @@ namespace ZensaLix.IRC.Core
                         case "WALLOPS":
                             Options.Options.MainForm.Invoke(new MethodInvoker(delegate
                             {
-                                AllEvents.RunWithReturn(string.Concat(Data.RawEvent.Wallops), user != null ? user.WindowName : e.Server.WindowName,
-                                                        from, RemoveFormatting(message));
+                                OnWallops.IRCCore_OnWallops(e.Server, user, message, serverLine, e.RawLine,
+                                                        localTime, serverTime, serverStamp, messageTags);
                             }));
                             break;
 
@@ -1505,9 +1505,8 @@ namespace ZensaLix.IRC.Core
                                             {
                                                 Options.Options.MainForm.Invoke(new MethodInvoker(delegate
                                                 {
-                                                    AllEvents.RunWithReturn(Data.RawEvent.Action,
-                                                        c2.WindowName, newTarget, message.Substring(8, message.Length - 8 - 1),
-                                                        user != null ? user.HasOp ? "@" : user.HasVoice ? "+" : string.Empty : string.Empty);
+                                                    OnChannelAction.IRCCore_OnChannelAction(e.Server, c2, user, message.Substring(8, message.Length - 8 - 1),
+                                                        serverLine, e.RawLine, e.Fake, localTime, serverTime, serverStamp, messageTags);
                                                 }));
                                             }
                                         }
@@ -1520,18 +1519,16 @@ namespace ZensaLix.IRC.Core
                                             user = e.Server.Users.ContainsKey(privmsg_target) ? e.Server.Users[privmsg_target] : new User(privmsg_target, e.Server);
                                             Options.Options.MainForm.Invoke(new MethodInvoker(delegate
                                             {
-                                                AllEvents.RunWithReturn(string.Concat("EVENT_PRIVMSG_ACTION_", newTarget.ToUpper()),
-                                                                               user != null ? user.WindowName : e.Server.WindowName,
-                                                                               newTarget, RemoveFormatting(message.Substring(8, message.Length - 8 - 1)), e.Server.Nick);
+                                                OnEchoMessagePrivateAction.IRCCore_OnEchoMessagePrivateAction(e.Server, user, message.Substring(8, message.Length - 8 - 1),
+                                                                               serverLine, e.RawLine, e.Fake, localTime, serverTime, serverStamp, messageTags);
                                             }));
                                         }
                                         else
                                         {
                                             Options.Options.MainForm.Invoke(new MethodInvoker(delegate
                                             {
-                                                AllEvents.RunWithReturn(string.Concat("EVENT_PRIVMSG_ACTION_", user.Nick.ToUpper()),
-                                                                               user != null ? user.WindowName : e.Server.WindowName,
-                                                                               from, RemoveFormatting(message.Substring(8, message.Length - 8 - 1)), e.Server.Nick);
+                                                OnPrivateAction.IRCCore_OnPrivateAction(e.Server, user, privmsg_target, message.Substring(8, message.Length - 8 - 1),
+                                                                               serverLine, e.RawLine, e.Fake, localTime, serverTime, serverStamp, messageTags);
                                             }));
                                         }
                                     }
@@ -1543,13 +1540,24 @@ namespace ZensaLix.IRC.Core
                                         bool isEcho = (e.Server.UsingEchoMessage && Strings.Compare(user.Nick, e.Server.Nick, true) && iterationLabel);
                                         bool isDCC = Strings.Compare(tempx.args[0], "DCC", true);
                                         var eatData = EatData.EatNone;
+                                        // Set by the CTCP handler to the folder a DCC offer goes to.
+                                        var dccFolder = string.Empty;
+                                        var ctcpArgs = tempx.args.Length > 1 ? string.Join(" ", tempx.args, 1, tempx.args.Length - 1) : string.Empty;
                                         // A DCC request is never raised as an echo.
                                         if (!isDCC && isEcho)
                                         {
                                             Options.Options.MainForm.Invoke(new MethodInvoker(delegate
                                             {
-                                                AllEvents.RunWithReturn(string.Concat("EVENT_PRIVMSG_ECHO_", newTarget.ToUpper()), user.WindowName, newTarget,
-                                                                   RemoveFormatting(text), e.Server.Nick);
+                                                OnEchoMessageCtcpRequest.IRCCore_OnEchoMessageCtcpRequest(e.Server, c2, user, newTarget, tempx.args[0].ToUpper(), ctcpArgs,
+                                                                   serverLine, e.RawLine, localTime, serverStamp, messageTags);
+                                            }));
+                                        }
+                                        else if (isEcho)
+                                        {
+                                            Options.Options.MainForm.Invoke(new MethodInvoker(delegate
+                                            {
+                                                OnEchoMessageDccRequest.IRCCore_OnEchoMessageDccRequest(e.Server, c2, user, tempx.args[0].ToUpper(), ctcpArgs,
+                                                                   serverLine, serverTime, messageTags);
                                             }));
                                         }
                                         else if (isChannelMsg)
@@ -1559,9 +1567,8 @@ namespace ZensaLix.IRC.Core
                                             {
                                                 Options.Options.MainForm.Invoke(new MethodInvoker(delegate
                                                 {
-                                                    AllEvents.RunWithReturn(Data.RawEvent.PrivMsg,
-                                                        c2.WindowName, from, newTarget, text,
-                                                        user != null ? user.HasOp ? "@" : user.HasVoice ? "+" : string.Empty : string.Empty);
+                                                    OnCtcpRequest.IRCCore_OnCtcpRequest(e.Server, c2, user, tempx.args[0].ToUpper(), ctcpArgs,
+                                                        serverLine, e.RawLine, localTime, serverTime, serverStamp, messageTags, ignore, false, ref eatData, ref dccFolder);
                                                 }));
                                             }
                                         }
@@ -1569,8 +1576,8 @@ namespace ZensaLix.IRC.Core
                                         {
                                             Options.Options.MainForm.Invoke(new MethodInvoker(delegate
                                             {
-                                                AllEvents.RunWithReturn(string.Concat("EVENT_PRIVMSG_", user.Nick.ToUpper()), user != null ? user.WindowName : e.Server.WindowName,
-                                                                   from, RemoveFormatting(text), e.Server.Nick);
+                                                OnCtcpRequest.IRCCore_OnCtcpRequest(e.Server, null, user, tempx.args[0].ToUpper(), ctcpArgs,
+                                                                   serverLine, e.RawLine, localTime, serverTime, serverStamp, messageTags, ignore, false, ref eatData, ref dccFolder);
                                             }));
                                         }
 
@@ -1582,7 +1589,7 @@ namespace ZensaLix.IRC.Core
                                             {
                                                 Options.Options.MainForm.Invoke(new MethodInvoker(delegate
                                                 {
-                                                    AllEvents.RunWithReturn(Data.RawEvent.PrivMsgDCC, user != null ? user.WindowName : "Active", from, privmsg_target, message);
+                                                    OnDccRequest.IRCCore_OnDccRequest(e.Server, c2, user, tempx.args[0].ToUpper(), ctcpArgs, serverLine, localTime, messageTags, dccFolder);
                                                 }));
                                             }
                                         }
@@ -1597,9 +1604,9 @@ namespace ZensaLix.IRC.Core
                                         {
                                             Options.Options.MainForm.Invoke(new MethodInvoker(delegate
                                             {
-                                                AllEvents.RunWithReturn(Data.RawEvent.PrivMsg,
-                                                    c2.WindowName, from, newTarget, text,
-                                                    user != null ? user.HasOp ? "@" : user.HasVoice ? "+" : string.Empty : string.Empty);
+                                                OnChannelMessage.IRCCore_OnChannelMessage(e.Server, c2, user, text,
+                                                    serverLine, e.RawLine, e.Fake, localTime, serverTime, serverStamp, messageTags,
+                                                    e.Server.UsingEchoMessage && Strings.Compare(user.Nick, e.Server.Nick, true) && iterationLabel);
                                             }));
                                         }
                                     }
@@ -1614,17 +1621,16 @@ namespace ZensaLix.IRC.Core
 
                                             Options.Options.MainForm.Invoke(new MethodInvoker(delegate
                                             {
-                                                AllEvents.RunWithReturn(string.Concat("EVENT_PRIVMSG_ECHO_", newTarget.ToUpper()),
-                                                                   userTarget.WindowName, newTarget,
-                                                                   RemoveFormatting(text), e.Server.Nick);
+                                                OnEchoMessagePrivate.IRCCore_OnEchoMessagePrivate(e.Server, user, userTarget, text,
+                                                                   serverLine, e.RawLine, e.Fake, localTime, serverTime, serverStamp, messageTags);
                                             }));
                                         }
                                         else
                                         {
                                             Options.Options.MainForm.Invoke(new MethodInvoker(delegate
                                             {
-                                                AllEvents.RunWithReturn(string.Concat("EVENT_PRIVMSG_", user.Nick.ToUpper()), user != null ? user.WindowName : e.Server.WindowName,
-                                                                   from, RemoveFormatting(text), e.Server.Nick);
+                                                OnPrivateMessage.IRCCore_OnPrivateMessage(e.Server, user, privmsg_target, text,
+                                                                   serverLine, e.RawLine, e.Fake, localTime, serverTime, serverStamp, messageTags);
                                             }));
                                         }
                                     }
@@ -1655,15 +1661,10 @@ namespace ZensaLix.IRC.Core
                                 Options.Options.MainForm.Invoke(new MethodInvoker(delegate
                                 {
                                     var mode = param.Length > 3 ? TrimColon(param[3]) : string.Empty;
-                                    var info =
-                                        AllEvents.RunWithReturn(string.Concat(Data.RawEvent.Mode), e.Server.WindowName,
-                                                                from, serverLine.TrimEnd('\r', '\n'), localTime);
-                                    // Halt stops only the UserMode event; the modes were already
-                                    // parsed above.
-                                    if (info.GroupsHashCode == AllEvents.Halt.GetHashCode())
-                                        return;
-                                    AllEvents.RunWithReturn(string.Concat(Data.RawEvent.UserMode), e.Server.WindowName,
-                                                            mode);
+                                    // The modes were already parsed above; the handler only shows
+                                    // and reports them.
+                                    OnUserMode.IRCCore_OnUserMode(e.Server, user, mode, serverLine, e.RawLine,
+                                                            localTime, serverTime, serverStamp, messageTags);
                                 }));
                             }
                             else
@@ -1688,7 +1689,8 @@ namespace ZensaLix.IRC.Core
 
                                 Options.Options.MainForm.Invoke(new MethodInvoker(delegate
                                 {
-                                    AllEvents.RunWithReturn(string.Concat(Data.RawEvent.Mode), c2.WindowName, from, target, message, localTime);
+                                    ModeParser.Parse(e.Server, c2, user, from, message, serverLine, e.RawLine, param,
+                                                     localTime, serverTime, serverStamp, messageTags);
                                 }));
                             }
                             break;
@@ -1702,21 +1704,17 @@ namespace ZensaLix.IRC.Core
                             {
                                 Options.Options.MainForm.Invoke(new MethodInvoker(delegate
                                 {
-                                    AllEvents.RunWithReturn(Data.RawEvent.InviteSelf,
-                                                         user != null ? user.WindowName : e.Server.WindowName, from,
-                                                         TrimColon(param[2]), message);
+                                    OnUserInvite.IRCCore_OnUserInvite(e.Server, user, param.Length > 3 ? TrimColon(param[3]) : message,
+                                                         serverLine, e.RawLine, localTime, serverTime, serverStamp, messageTags);
                                 }));
                             }
                             else
                             {
                                 Options.Options.MainForm.Invoke(new MethodInvoker(delegate
                                 {
-                                    // The event name ends with the channel in upper case. Example:
-                                    // "#chan" gives "_#CHAN".
-                                    AllEvents.RunWithReturn(string.Concat(Data.RawEvent.Invite, string.Concat("_", param[3].ToUpper())),
-                                                         user != null ? user.WindowName : e.Server.WindowName, param[2],
-                                                         from,
-                                                         message);
+                                    // param[2] is the invited nick and param[3] the channel.
+                                    OnInvite.IRCCore_OnInvite(e.Server, TrimColon(param[3]), user, param[2],
+                                                         serverLine, e.RawLine, localTime, serverTime, serverStamp, messageTags);
                                 }));
                             }
                             break;
@@ -1803,14 +1801,13 @@ namespace ZensaLix.IRC.Core
                                 e.Server.SendRaw("MODE " + join_channel, false, true);
                                 Options.Options.MainForm.Invoke(new MethodInvoker(delegate
                                     {
-                                        AllEvents.RunWithReturn(Data.RawEvent.SOJoin, c3.WindowName,
-                                                            user.Nick, c3.Name);
+                                        OnUserJoin.IRCCore_OnUserJoin(e.Server, c3);
                                     }));
                             }
                             Options.Options.MainForm.Invoke(new MethodInvoker(delegate
                             {
-                                AllEvents.RunWithReturn(Data.RawEvent.Join, c3.WindowName,
-                                                    user.Nick, c3.Name);
+                                OnJoin.IRCCore_OnJoin(e.Server, c3, channelUser, user, serverLine, e.RawLine,
+                                                    localTime, serverTime, serverStamp, messageTags);
                             }));
 
                             break;
@@ -1835,8 +1832,8 @@ namespace ZensaLix.IRC.Core
                             // handlers still see the memberships.
                             Options.Options.MainForm.Invoke(new MethodInvoker(delegate
                             {
-                                AllEvents.RunWithReturn(Data.RawEvent.Quit, user.WindowName, from, user.HostMask,
-                                                    message);
+                                OnQuit.IRCCore_OnQuit(e.Server, user, message, channelNicks, serverLine, e.RawLine,
+                                                    localTime, serverTime, serverStamp, messageTags);
                             }));
 
                             if (e.Server.Users.ContainsKey(from))
@@ -1853,12 +1850,6 @@ namespace ZensaLix.IRC.Core
                             // The user is dropped from Users even when the lookup above did not
                             // find them.
                             e.Server.Users.Remove(from);
-
-                            Options.Options.MainForm.Invoke(new MethodInvoker(delegate
-                            {
-                                // PMQuit runs last, after every removal.
-                                AllEvents.RunWithReturn(Data.RawEvent.PMQuit, user.WindowName);
-                            }));
                             break;
                         }
 
@@ -1866,18 +1857,13 @@ namespace ZensaLix.IRC.Core
                         case "NICK":
                         {
                             var newnick = param.Length > 2 ? TrimColon(param[2]) : string.Empty;
-                            // Script handlers can halt NICK. That only skips the PMNick and
-                            // PMRename events at the end; the nick change is still applied
-                            // everywhere.
+                            // Plugins can eat NICK. EatAll only skips the Nick event at the
+                            // end; the nick change is still applied everywhere.
                             var eatData = (EatData) Options.Options.MainForm.Invoke(
-                                new CallBackDelegate(delegate
+                                new Func<EatData>(delegate
                                 {
-                                    var info =
-                                        AllEvents.RunWithReturn(Data.RawEvent.Server.NICK, e.Server.WindowName, from,
-                                                                newnick, message);
-                                    return (info.GroupsHashCode == AllEvents.Halt.GetHashCode())
-                                               ? EatData.EatAll
-                                               : EatData.EatNone;
+                                    return OnNick.IRCCore_OnBeforeNick(e.Server, user, from, newnick, serverLine, e.RawLine,
+                                                                localTime, serverTime, serverStamp, messageTags);
                                 }));
 
                             // Each channel's member is renamed and re-keyed under the new nick.
@@ -1923,10 +1909,7 @@ namespace ZensaLix.IRC.Core
                                 e.Server.Nick = newnick;
                                 Options.Options.MainForm.Invoke(new MethodInvoker(delegate
                                 {
-                                    AllEvents.RunWithReturn(Data.RawEvent.Nick, e.Server.WindowName, from, newnick, from, newnick);
-                                    AllEvents.RunWithReturn(Data.RawEvent.Server.NICK + '_' + from, e.Server.WindowName, from, newnick, from, newnick);
-                                    AllEvents.RunWithReturn(Data.RawEvent.Server.NICK + '_' + '*', e.Server.WindowName, from, newnick, from, newnick);
-                                    AllEvents.RunWithReturn(Data.RawEvent.Server.NickSelf, e.Server.WindowName, from, newnick, from, newnick);
+                                    OnUserNickChanged.IRCCore_OnUserNickChanged(e.Server, newnick, localTime, serverTime, messageTags);
                                 }));
                             }
 
@@ -1940,17 +1923,15 @@ namespace ZensaLix.IRC.Core
                                 }
                             }
 
-                            // Halt only skips the private window events; all state above is
-                            // already changed.
+                            // EatAll only skips the Nick event; all state above is already
+                            // changed.
                             if (eatData == EatData.EatAll)
                                 break;
 
                             Options.Options.MainForm.Invoke(new MethodInvoker(delegate
                             {
-                                AllEvents.RunWithReturn(Data.RawEvent.PMNick, user.WindowName,
-                                                    from, newnick);
-                                AllEvents.RunWithReturn(Data.RawEvent.PMRename, user.WindowName,
-                                                    from, newnick);
+                                OnNick.IRCCore_OnNick(e.Server, user, from, newnick, channelPrefix, serverLine, e.RawLine,
+                                                    localTime, serverTime, serverStamp, messageTags, eatData);
                             }));
 
                             break;
@@ -1963,14 +1944,7 @@ namespace ZensaLix.IRC.Core
                             // The topic text is taken from param[3] on, with the colon trimmed.
                             var topic = param.Length > 3 ? TrimColon(string.Join(" ", param, 3, param.Length - 3)) : string.Empty;
 
-                            Options.Options.MainForm.Invoke(new MethodInvoker(delegate
-                            {
-                                AllEvents.RunWithReturn(string.Concat("RAW ", Data.RawEvent.Topic), user != null ? user.WindowName : e.Server.WindowName, from, topic_channel,
-                                                             RemoveFormatting(topic));
-                            }));
-
-                            // The raw event comes first, then the stored topic changes, and the
-                            // TOPIC event comes last.
+                            // The stored topic changes first, and the TOPIC event comes last.
                             if (!e.Server.Channels.ContainsKey(topic_channel))
                             {
                                 WriteLine(e.Server, string.Format("TOPIC - channel doesn't exist {0}", topic_channel));
@@ -1982,7 +1956,8 @@ namespace ZensaLix.IRC.Core
 
                             Options.Options.MainForm.Invoke(new MethodInvoker(delegate
                             {
-                                AllEvents.RunWithReturn(Data.RawEvent.Server.TOPIC, topic_channel, RemoveFormatting(topic));
+                                OnTopic.IRCCore_OnTopic(e.Server, topic_channel, user, topic, serverLine, e.RawLine,
+                                                        localTime, serverTime, serverStamp, messageTags);
                             }));
 
                             break;
@@ -2030,17 +2005,16 @@ namespace ZensaLix.IRC.Core
                             {
                                 Options.Options.MainForm.Invoke(new MethodInvoker(delegate
                                 {
-                                    AllEvents.RunWithReturn(Data.RawEvent.KickSelf,
-                                                        u.WindowName,
-                                                        from, kick_channel, message);
+                                    OnUserKick.IRCCore_OnUserKick(e.Server, c, user, message, serverLine, e.RawLine,
+                                                        localTime, serverTime, serverStamp, messageTags);
                                 }));
                             }
                             else
                             {
                                 Options.Options.MainForm.Invoke(new MethodInvoker(delegate
                                 {
-                                    AllEvents.RunWithReturn(Data.RawEvent.Kick, u.WindowName,
-                                                        from, kick_channel, message);
+                                    OnKick.IRCCore_OnKick(e.Server, c, user, u, message, serverLine, e.RawLine,
+                                                        localTime, serverTime, serverStamp, messageTags);
                                 }));
                             }
 
@@ -2071,8 +2045,8 @@ namespace ZensaLix.IRC.Core
                             e.Server.SendRaw("PONG " + (param.Length > 2 ? param[2] : string.Empty), false, true);
                             Options.Options.MainForm.Invoke(new MethodInvoker(delegate
                             {
-                                AllEvents.RunWithReturn(string.Concat("RAW ", Data.RawEvent.Ping), e.Server.WindowName,
-                                                        message);
+                                OnPing.IRCCore_OnPing(e.Server, message, serverLine, e.RawLine, localTime, serverTime,
+                                                        messageTags);
                             }));
                             break;
 
@@ -2090,8 +2064,8 @@ namespace ZensaLix.IRC.Core
                             }
                             Options.Options.MainForm.Invoke(new MethodInvoker(delegate
                             {
-                                AllEvents.RunWithReturn(string.Concat("RAW ", Data.RawEvent.Pong), e.Server.WindowName,
-                                                        message);
+                                OnPong.IRCCore_OnPong(e.Server, message, serverLine, e.RawLine, localTime, serverTime,
+                                                        messageTags);
                             }));
                             break;
 
@@ -2099,7 +2073,8 @@ namespace ZensaLix.IRC.Core
                         case "ERROR":
                             Options.Options.MainForm.Invoke(new MethodInvoker(delegate
                             {
-                                AllEvents.RunWithReturn(string.Concat("RAW ", Data.RawEvent.Error.ToLower()), e.Server.WindowName, message);
+                                OnError.IRCCore_OnError(e.Server, user, "ERROR", message, serverLine, e.RawLine, ignore,
+                                                        localTime, serverTime, serverStamp, messageTags);
                             }));
 
                             if (e.Server.IsConnected && e.Server.IsQutting)
@@ -2447,8 +2422,8 @@ namespace ZensaLix.IRC.Core
                             UserModeParser.ParseModes(e.Server, param.Length > 3 ? TrimColon(param[3]) : string.Empty);
                             Options.Options.MainForm.Invoke(new MethodInvoker(delegate
                             {
-                                AllEvents.RunWithReturn(string.Concat(Data.RawEvent.UserMode), e.Server.WindowName,
-                                                        param.Length > 3 ? TrimColon(param[3]) : string.Empty);
+                                OnUserModes.IRCCore_OnUserModes(e.Server, user, param.Length > 3 ? TrimColon(param[3]) : string.Empty,
+                                                        serverLine, e.RawLine, localTime, serverTime, serverStamp, messageTags);
                             }));
                             break;
 
@@ -2501,14 +2476,10 @@ namespace ZensaLix.IRC.Core
                                 }
                             }
 
-                            // Halt here only ends the delegate.
                             Options.Options.MainForm.Invoke(new MethodInvoker(delegate
                             {
-                                var info = AllEvents.RunWithReturn(string.Concat("RAW ", Data.RawEvent.Userhost),
-                                                                   "Active",
-                                                                   string.Join(" ", param, 3, param.Length - 3));
-                                if (info.GroupsHashCode == AllEvents.Halt.GetHashCode())
-                                    return;
+                                OnUserHost.IRCCore_OnUserHost(e.Server, user, nick, host, message,
+                                                                   serverLine, e.RawLine, localTime, serverTime, serverStamp, messageTags);
                             }));
 
                             break;
@@ -2516,12 +2487,11 @@ namespace ZensaLix.IRC.Core
 
                         // RPL_UNAWAY (305)
                         case "305":
-                            // Halt ends only the delegate; the away state is cleared regardless.
+                            // The handler runs first; the away state is cleared regardless.
                             Options.Options.MainForm.Invoke(new MethodInvoker(delegate
                             {
-                                var info = AllEvents.RunWithReturn(string.Concat("RAW ", Data.RawEvent.UnAway), "Active");
-                                if (info.GroupsHashCode == AllEvents.Halt.GetHashCode())
-                                    return;
+                                OnUserAway.IRCCore_OnUserAway(e.Server, user, message, serverLine, e.RawLine,
+                                                    localTime, serverTime, serverStamp, messageTags);
                             }));
                             e.Server.AwayMessage = string.Empty;
                             e.Server.Away = false;
@@ -2551,7 +2521,8 @@ namespace ZensaLix.IRC.Core
                             e.Server.AwayTime = DateTime.Now;
                             Options.Options.MainForm.Invoke(new MethodInvoker(delegate
                             {
-                                AllEvents.RunWithReturn(Data.RawEvent.NowAway, "Active");
+                                OnUserAway.IRCCore_OnUserAway(e.Server, user, message, serverLine, e.RawLine,
+                                                    localTime, serverTime, serverStamp, messageTags);
                             }));
                             break;
 
@@ -2561,12 +2532,11 @@ namespace ZensaLix.IRC.Core
                             // ISON replies are handled only when ISON is the notify method and a
                             // notify check was sent. Nicks are compared case-insensitive against
                             // the list that was asked for. A nick first seen offline raises
-                            // nothing, while a new online nick or a changed status raises
-                            // NOTIFY_ADD or NOTIFY_REMOVE. NOTIFY_UPDATE follows once per reply.
+                            // nothing, while a new online nick or a changed status raises the
+                            // online status event. The reply then goes on to the raw handler.
                             if (!e.Server.UseWatch && !e.Server.UseMonitor && e.Server.NotifySent)
                             {
                                 ignore = true;
-                                var hideoffline = e.Server.NotifyHideOffline;
                                 foreach (var notifyNick in e.Server.LastIsOnNicks)
                                 {
                                     var found = false;
@@ -2600,17 +2570,11 @@ namespace ZensaLix.IRC.Core
                                     {
                                         Options.Options.MainForm.Invoke(new MethodInvoker(delegate
                                         {
-                                            AllEvents.RunWithReturn(string.Concat("NOTIFY_",
-                                                                                    (found ? Data.RawEvent.Add : Data.RawEvent.Remove).ToUpper()),
-                                                                        "Notify", notifyNick,
-                                                                        e.Server.Network);
+                                            OnOnlineStatus.IRCCore_OnlineStatus(e.Server, user, notifyNick, string.Empty, found, string.Empty,
+                                                                        serverLine, e.RawLine, localTime, serverTime, serverStamp, ignore, messageTags);
                                         }));
                                     }
                                 }
-                                Options.Options.MainForm.Invoke(new MethodInvoker(delegate
-                                {
-                                    AllEvents.RunWithReturn("NOTIFY_UPDATE", "Notify", e.Server.Network, hideoffline.ToString());
-                                }));
                             }
                             InsertRaw(param, raw, serverLine, e, user, ignore,
                                           localTime, serverTime, serverStamp, messageTags, address, fulladdress, 3);
@@ -2719,7 +2683,8 @@ namespace ZensaLix.IRC.Core
                             }
                             Options.Options.MainForm.Invoke(new MethodInvoker(delegate
                             {
-                                AllEvents.RunWithReturn(string.Concat(Data.RawEvent.Wholist, string.Concat("_", Data.Server.ChannelModeIs)), channelName, channelName);
+                                OnModes.IRCCore_OnModes(e.Server, user, channelName, TrimColon(string.Join(" ", param, 4, param.Length - 4)),
+                                                        serverLine, e.RawLine, localTime, serverTime, serverStamp, messageTags);
                             }));
                             break;
                         }
@@ -2734,7 +2699,10 @@ namespace ZensaLix.IRC.Core
                             }
                             Options.Options.MainForm.Invoke(new MethodInvoker(delegate
                             {
-                                AllEvents.RunWithReturn(string.Concat(Data.RawEvent.Wholist, string.Concat("_", Data.Server.ChannelCreationTime)), e.Server.Channels[channelNameCreation].WindowName, channelNameCreation);
+                                // param[4] is the creation time in Unix seconds, shown in local time.
+                                OnCreatedOn.IRCCore_OnCreatedOn(e.Server, user, channelNameCreation,
+                                    Date.FixTime("%ddd %mmm %dd %HH:%ii:%ss %yyyy", Date.UnixTimeToDate(Num.ToDouble(param.Length > 4 ? TrimColon(param[4]) : "0", 0)).ToLocalTime()),
+                                    serverLine, e.RawLine, localTime, serverTime, serverStamp, messageTags);
                             }));
                             break;
                         }
@@ -2752,10 +2720,8 @@ namespace ZensaLix.IRC.Core
                                          unick.IsAway, unick.IsBot, serverLine, e.RawLine,
                                          messageTags, serverTime, serverStamp, unick.AwayMessage);
                             }
-                            Options.Options.MainForm.Invoke(new MethodInvoker(delegate
-                            {
-                                AllEvents.RunWithReturn(string.Concat(Data.RawEvent.Wholist, string.Concat("_", Data.Server.ChannelModeSetBy)), "Active", param[3]);
-                            }));
+                            InsertRaw(param, raw, serverLine, e, user, ignore,
+                                          localTime, serverTime, serverStamp, messageTags, address, fulladdress, 3);
                            
                             break;
                         }
@@ -2778,7 +2744,8 @@ namespace ZensaLix.IRC.Core
 
                             Options.Options.MainForm.Invoke(new MethodInvoker(delegate
                             {
-                                AllEvents.RunWithReturn(Data.RawEvent.ChannelRaw, channelNameRaw, topic);
+                                OnTopics.IRCCore_OnTopics(e.Server, user, channelNameRaw, topic, serverLine, e.RawLine,
+                                                          localTime, serverTime, serverStamp, messageTags);
                             }));
 
                             break;
@@ -2810,7 +2777,9 @@ namespace ZensaLix.IRC.Core
                             }
                             Options.Options.MainForm.Invoke(new MethodInvoker(delegate
                             {
-                                AllEvents.RunWithReturn(string.Concat(Data.RawEvent.Wholist, string.Concat("_", Data.Server.ChannelRawTopic)), "Active", channelNameTopic);
+                                OnTopicSet.IRCCore_OnTopicSet(e.Server, user, channelNameTopic, setat,
+                                                          param.Length > 4 ? TrimColon(param[4]) : e.Server.HostFromServ,
+                                                          serverLine, e.RawLine, localTime, serverTime, serverStamp, messageTags);
                             }));
                             break;
                         }
@@ -2835,12 +2804,8 @@ namespace ZensaLix.IRC.Core
                                 bool isbot = !(string.IsNullOrEmpty(e.Server.BotMode) || param[8].IndexOf(e.Server.BotMode, StringComparison.Ordinal) == -1);
                                 bool isaway = (param[8].IndexOf("G", StringComparison.Ordinal) > -1);
 
-                                if (u.IsAway != isaway)
-                                    Options.Options.MainForm.Invoke(new MethodInvoker(delegate
-                                    {
-                                        AllEvents.RunWithReturn((isaway ? Data.RawEvent.Away : Data.RawEvent.NoAway),
-                                                                u.WindowName, u.Nick);
-                                    }));
+                                // Read before ChangeIal stores the new state.
+                                var awayChanged = u.IsAway != isaway;
 
                                 // Real Name (after the hop count)
                                 var words = message.Split(' ');
@@ -2852,13 +2817,10 @@ namespace ZensaLix.IRC.Core
                                         isaway, isbot, serverLine, e.RawLine,
                                         messageTags, serverTime, serverStamp, u.AwayMessage);
 
-                                if (u.IsAway != isaway)
+                                if (awayChanged)
                                     Options.Options.MainForm.Invoke(new MethodInvoker(delegate
                                     {
-                                        AllEvents.RunWithReturn(
-                                            (isaway ? string.Concat(Data.RawEvent.Away, '2') : string.Concat(Data.RawEvent.NoAway, '2')), u.WindowName,
-                                            "", u.Nick, 0,
-                                            localTime);
+                                        OnAway.IRCCore_OnAway(e.Server, u, u.Nick, isaway, serverLine);
                                     }));
 
                                 Channel.Channel c = null;
@@ -2896,21 +2858,15 @@ namespace ZensaLix.IRC.Core
 
                                         Options.Options.MainForm.Invoke(new MethodInvoker(delegate
                                         {
-                                            AllEvents.RunWithReturn(Data.RawEvent.Change, c.WindowName,
-                                                                    u.Ident, u.Host,
-                                                                    prevChannelNick, channelUser.ChannelNick, param[3],
-                                                                    "HALFOP");
+                                            OnPrefixChanged.IRCCore_OnPrefixChanged(e.Server, c, channelUser, prevChannelNick);
                                         }));
                                     }
                                 }
 
                                 ignore = (c != null) && c.SyncWho;
 
-                                Options.Options.MainForm.Invoke(new MethodInvoker(delegate
-                                {
-                                    AllEvents.RunWithReturn(string.Concat(Data.RawEvent.Wholist, string.Concat("_", Data.Server.WhoReply)),
-                                                        "Active", TrimColon(string.Join(" ", param, 3, param.Length - 3)));
-                                }));
+                                InsertRaw(param, raw, serverLine, e, user, ignore,
+                                          localTime, serverTime, serverStamp, messageTags, address, fulladdress, 3);
                                 break;
                             }
 
@@ -2946,16 +2902,9 @@ namespace ZensaLix.IRC.Core
                             // WhoSent is cleared on every end of WHO.
                             e.Server.WhoSent = false;
 
-                            Options.Options.MainForm.Invoke(new MethodInvoker(delegate
-                            {
-                                var info =
-                                        AllEvents.RunWithReturn(string.Concat(Data.RawEvent.Wholist, string.Concat("_", Data.Server.WhoEndOfWho)),
-                                                                "Active", (param.Length > 3 ? param[3] : "*"));
-                                // Halt skips the WHO event.
-                                if (info.GroupsHashCode == AllEvents.Halt.GetHashCode())
-                                    return;
-                                AllEvents.RunWithReturn(Data.RawEvent.Server.WHO, param[3]);
-                            }));
+                            // The end of a sync is shown when the sync asked for it.
+                            InsertRaw(param, raw, serverLine, e, user, ignore && !showEndSync,
+                                          localTime, serverTime, serverStamp, messageTags, address, fulladdress, 3);
 
                             break;
                         }
@@ -2964,7 +2913,8 @@ namespace ZensaLix.IRC.Core
                         case "321":
                             Options.Options.MainForm.Invoke(new MethodInvoker(delegate
                             {
-                                AllEvents.RunWithReturn("RAW 321", "List Start");
+                                OnList.IRCCore_OnList(e.Server, user, string.Empty, 0, string.Empty, ListType.ListStart,
+                                                      serverLine, e.RawLine, localTime, serverTime, serverStamp, messageTags);
                             }));
                             break;
 
@@ -2973,7 +2923,9 @@ namespace ZensaLix.IRC.Core
                         case "322":
                             Options.Options.MainForm.Invoke(new MethodInvoker(delegate
                             {
-                                AllEvents.RunWithReturn(Data.RawEvent.List);
+                                OnList.IRCCore_OnList(e.Server, user, param.Length > 3 ? param[3] : string.Empty,
+                                                      param.Length > 4 ? Num.ToInt(param[4], 0) : 0, message, ListType.ListLine,
+                                                      serverLine, e.RawLine, localTime, serverTime, serverStamp, messageTags);
                             }));
                             break;
 
@@ -2981,7 +2933,8 @@ namespace ZensaLix.IRC.Core
                         case "323":
                             Options.Options.MainForm.Invoke(new MethodInvoker(delegate
                             {
-                                AllEvents.RunWithReturn(Data.RawEvent.ListEnd, localTime);
+                                OnList.IRCCore_OnList(e.Server, user, string.Empty, 0, string.Empty, ListType.ListEnd,
+                                                      serverLine, e.RawLine, localTime, serverTime, serverStamp, messageTags);
                             }));
                             break;
 

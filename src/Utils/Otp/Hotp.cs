@@ -14,13 +14,13 @@ namespace ZensaLix.Utils.Otp
 
 
         /// <summary>
-        /// hotpSize is the number of digits in the result.
+        /// totpSize is the number of digits in the result.
         /// </summary>
-        internal Hotp(byte[] secretKey, OtpHashMode mode = OtpHashMode.Sha1, int hotpSize = 6)
+        internal Hotp(byte[] secretKey, OtpHashMode mode = OtpHashMode.Sha1, int totpSize = 6)
             : base(secretKey, mode)
         {
 
-            this.hotpSize = hotpSize;
+            this.hotpSize = totpSize;
         }
 
         /// <summary>
