@@ -3003,22 +3003,14 @@ namespace ZensaLix.IRC.Core
                                             // NOTE: needs to go before .SetFlags!
                                             SetFlags(val, channelUser, false);
 
-                                            // Change fires only when the shown nick with its
-                                            // prefix changed. Rejoin fires for every member
-                                            // already known.
+                                            // The prefix change is raised only when the shown
+                                            // nick with its prefix changed.
                                             Options.Options.MainForm.Invoke(new MethodInvoker(delegate
                                             {
                                                 if (prevChannelNick != channelUser.ChannelNick)
                                                 {
-                                                    AllEvents.RunWithReturn(Data.RawEvent.Change, c.WindowName,
-                                                                            u.Ident, u.Host,
-                                                                            prevChannelNick, channelUser.ChannelNick,
-                                                                            param[3],
-                                                                            "HALFOP");
+                                                    OnPrefixChanged.IRCCore_OnPrefixChanged(e.Server, c, channelUser, prevChannelNick);
                                                 }
-
-                                                AllEvents.RunWithReturn(Data.RawEvent.Rejoin,
-                                                                    c.WindowName, u.Nick, u.Host, param[4], channelUser.ChannelPrefix);
                                             }));
 
                                             stringBuilder.Append(channelUser.ChannelNick);
@@ -3043,8 +3035,8 @@ namespace ZensaLix.IRC.Core
 
                                 Options.Options.MainForm.Invoke(new MethodInvoker(delegate
                                 {
-                                    AllEvents.RunWithReturn(Data.RawEvent.Rallychup, c.WindowName,
-                                                    param[4] ?? "*", stringBuilder.ToString().TrimEnd());
+                                    OnNames.IRCCore_OnNames(e.Server, user, c, stringBuilder.ToString().TrimEnd(),
+                                                    serverLine, serverTime, serverStamp, messageTags);
                                 }));
 
                                 // The NAMES reply is hidden while the channel is syncing.
@@ -3110,17 +3102,16 @@ namespace ZensaLix.IRC.Core
                                     }
                                 }
 
+                                // Read before ChangeIal stores the new state.
+                                var awayChanged = u.IsAway != isaway;
                                 ChangeIal(u, param[5], param[6], realname, accountname,
                                         isaway, isbot, serverLine, e.RawLine, messageTags,
                                         serverTime, serverStamp, u.AwayMessage);
 
-                                if (u.IsAway != isaway)
+                                if (awayChanged)
                                     Options.Options.MainForm.Invoke(new MethodInvoker(delegate
                                     {
-                                        AllEvents.RunWithReturn(
-                                            (isaway ? Data.RawEvent.Away : string.Concat(Data.RawEvent.Away, '2')), u.WindowName,
-                                            "", u.Nick, 0,
-                                            localTime);
+                                        OnAway.IRCCore_OnAway(e.Server, u, u.Nick, isaway, serverLine);
                                     }));
 
                                 // For an unknown channel handling stops here, after the user entry
@@ -3152,23 +3143,15 @@ namespace ZensaLix.IRC.Core
 
                                         Options.Options.MainForm.Invoke(new MethodInvoker(delegate
                                         {
-                                            AllEvents.RunWithReturn(Data.RawEvent.Change, c.WindowName,
-                                                                    u.Ident, u.Host,
-                                                                    prevChannelNick, channelUser.ChannelNick,
-                                                                    param[3],
-                                                                    "HALFOP");
+                                            OnPrefixChanged.IRCCore_OnPrefixChanged(e.Server, c, channelUser, prevChannelNick);
                                         }));
                                     }
                                 }
 
                                 ignore = c.SyncWho;
 
-                                Options.Options.MainForm.Invoke(new MethodInvoker(delegate
-                                {
-                                    AllEvents.RunWithReturn(string.Concat(Data.RawEvent.Wholist, string.Concat("_", Data.Server.WhoReply)),
-                                                        "Active", TrimColon(string.Join(" ", param, 3, param.Length - 3)));
-
-                                }));
+                                InsertRaw(param, raw, serverLine, e, user, ignore,
+                                          localTime, serverTime, serverStamp, messageTags, address, fulladdress, 3);
 
                                 break;
                             }
