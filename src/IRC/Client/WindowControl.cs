@@ -215,6 +215,8 @@ namespace ZensaLix.IRC.Client
         /// id; the window becomes "\u0001" + name and its server is created in IrcCore. Other
         /// windows become name + "¦" + server. A state queued in Options.WindowState and the
         /// window's saved settings are applied before it is shown. focus selects the new window.
+        /// host is what a new server window shows until its network is known. connect tells that
+        /// the caller connects the new server at once; the connection itself is the caller's.
         /// </summary>
         internal static void AddWindow(string name, string server, string windowText, bool focus, WindowType windowType, string host, bool connect = false)
         {

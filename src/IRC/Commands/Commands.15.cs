@@ -12,6 +12,7 @@ using ZensaLix.IRC.Core;
 using ZensaLix.IRC.Scripting.Classes;
 using ZensaLix.Options;
 using static ZensaLix.Utils.Enums;
+using Sysinfo = ZensaLix.Utils.Sysinfo;
 
 namespace ZensaLix.IRC.Commands
 {

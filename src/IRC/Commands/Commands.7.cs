@@ -719,7 +719,7 @@ namespace ZensaLix.IRC.Commands
                 return;
             }
 
-            string message = "is using AdiIRC v" + Constants.FullVersion + ". Download latest at https://www.chatclient.example";
+            string message = "is using ZensaLix v" + Constants.FullVersion + ". Download latest at https://www.chatclient.example";
 
             EatData eat = SendMessages.PreSendMsg(formWindow.Server, formWindow.WindowName, message, "/advertise", ZensaLix.Plugins.ApiV2.Enumerators.MessageType.PRIVMSG, out message);
             // Sent as an emote, so the text reads as an action by the user's nick.

@@ -15,6 +15,7 @@ using static ZensaLix.Utils.Enums;
 using ZensaLix.Options;
 using AutoUserControl = ZensaLix.IRC.Scripting.Classes.AutoUserControl;
 using Dcc = ZensaLix.IRC.DCC.Dcc;
+using Sysinfo = ZensaLix.Utils.Sysinfo;
 
 namespace ZensaLix.IRC.Commands
 {

@@ -489,7 +489,7 @@ namespace ZensaLix.IRC.Core
                                 && user != null && Strings.Compare(user.Nick, e.Server.Nick, true)) && labelit;
 
                             // A CTCP reply is wrapped in \x01. Example: "\x01PING 123\x01" gives
-                            // args ["PING", "123"] and raises EVENT_NOTICE_CTCP_PING with "123".
+                            // args ["PING", "123"], a CTCP reply PING with "123".
                             // Split always returns at least one item, so args[0] exists even for a
                             // lone "\x01".
                             if (message.StartsWith('\x01'.ToString(), StringComparison.Ordinal))
@@ -1797,7 +1797,7 @@ namespace ZensaLix.IRC.Core
                             if (Strings.Compare(from, e.Server.Nick, true))
                             {
                                 // After the client's own JOIN, the channel modes are queried; the
-                                // 324 reply fills them in. SOJoin fires before Join.
+                                // 324 reply fills them in. OnUserJoin runs before OnJoin.
                                 e.Server.SendRaw("MODE " + join_channel, false, true);
                                 Options.Options.MainForm.Invoke(new MethodInvoker(delegate
                                     {
@@ -1999,8 +1999,8 @@ namespace ZensaLix.IRC.Core
 
                             var u = c.Users[kickee];
 
-                            // A kick of the client's own nick raises KickSelf and any other kick
-                            // raises Kick. Both fire before the removal.
+                            // A kick of the client's own nick goes to OnUserKick and any other
+                            // kick to OnKick. Both run before the removal.
                             if (Strings.Compare(kickee, e.Server.Nick, true))
                             {
                                 Options.Options.MainForm.Invoke(new MethodInvoker(delegate
@@ -3425,11 +3425,9 @@ namespace ZensaLix.IRC.Core
                                     Abook.Name = realname.StartsWith(":", StringComparison.Ordinal) ? realname.Substring(1) : realname;
                                 }
                             }
-                            Options.Options.MainForm.Invoke(new MethodInvoker(delegate
-                            {
-                                AllEvents.RunWithReturn(string.Concat(Data.RawEvent.Whois, string.Concat("_", Data.Server.Whois.RplWhoisUser)),
-                                                        e.Server.UwhoSent ? "UWHO" : "WHOIS", username);
-                            }));
+                            // Replies to a UWHO only fill the address book.
+                            InsertRaw(param, raw, serverLine, e, user, ignore || e.Server.UwhoSent,
+                                          localTime, serverTime, serverStamp, messageTags, address, fulladdress, 3);
                             break;
                         }
 
@@ -3441,14 +3439,8 @@ namespace ZensaLix.IRC.Core
                                 // address book.
                                 Abook.Server = string.Join(" ", param, 4, param.Length - 4).Replace(":", string.Empty);
                             }
-                            Options.Options.MainForm.Invoke(new MethodInvoker(delegate
-                            {
-                                AllEvents.RunWithReturn(string.Concat(Data.RawEvent.Whois, string.Concat("_", Data.Server.Whois.RplWhoisServer)),
-                                                        e.Server.UwhoSent ? "UWHO" : "WHOIS", (param.Length > 3 ? param[3] : string.Empty),
-                                                         "Online Via Server:", (param.Length > 4 ? param[4] : string.Empty),
-                                                         "Server Info:",
-                                                         (param.Length > 5 ? TrimColon(string.Join(" ", param, 5, param.Length - 5)) : string.Empty));
-                            }));
+                            InsertRaw(param, raw, serverLine, e, user, ignore || e.Server.UwhoSent,
+                                          localTime, serverTime, serverStamp, messageTags, address, fulladdress, 3);
                             break;
 
                         // RPL_WHOISCHANNELS (319) <nick> <user> :<channels>
@@ -3458,13 +3450,8 @@ namespace ZensaLix.IRC.Core
                             {
                                 Abook.Channels = message;
                             }
-                            Options.Options.MainForm.Invoke(new MethodInvoker(delegate
-                            {
-                                AllEvents.RunWithReturn(string.Concat(Data.RawEvent.Whois, string.Concat("_", Data.Server.Whois.RplWhoisChannels)),
-                                                        "Active",
-                                                        (param.Length > 3 ? param[3] : string.Empty),
-                                                        "is on Channels:", message);
-                            }));
+                            InsertRaw(param, raw, serverLine, e, user, ignore,
+                                          localTime, serverTime, serverStamp, messageTags, address, fulladdress, 3);
 
                             break;
 
@@ -3492,31 +3479,22 @@ namespace ZensaLix.IRC.Core
                             }
                             Options.Options.MainForm.Invoke(new MethodInvoker(delegate
                             {
-                                AllEvents.RunWithReturn(string.Concat(Data.RawEvent.Whois, string.Concat("_", Data.Server.Whois.RplWhoisLChannels)),
-                                                        "Active", (param.Length > 3 ? param[3] : string.Empty), temp);
+                                OnRaw.IRCCore_OnRaw(e.Server, user, param[1], (param.Length > 3 ? param[3] : string.Empty) + " " + temp, serverLine, e.RawLine,
+                                                        ignore, localTime, serverTime, serverStamp, messageTags, address, fulladdress);
                             }));
                             break;
                         }
 
                         // RPL_WHOWASUSER (314)
                         case "314":
-                            Options.Options.MainForm.Invoke(new MethodInvoker(delegate
-                            {
-                                AllEvents.RunWithReturn(string.Concat(Data.RawEvent.Whois, string.Concat("_", Data.Server.Whois.RplSuffix)),
-                                                        "Active", (param.Length > 3 ? param[3] : string.Empty),
-                                                        (param.Length > 4 ? TrimColon(string.Join(" ", param, 4, param.Length - 4)) : string.Empty),
-                                                        "connected.");
-                            }));
+                            InsertRaw(param, raw, serverLine, e, user, ignore,
+                                          localTime, serverTime, serverStamp, messageTags, address, fulladdress, 3);
                             break;
 
                         // RPL_AWAY (301)
                         case "301":
-                            Options.Options.MainForm.Invoke(new MethodInvoker(delegate
-                            {
-                                AllEvents.RunWithReturn(string.Concat(Data.RawEvent.Whois, string.Concat("_", Data.Server.Whois.RplAway)), 
-                                                        "Active", param[3],
-                                                        "is away");
-                            }));
+                            InsertRaw(param, raw, serverLine, e, user, ignore,
+                                          localTime, serverTime, serverStamp, messageTags, address, fulladdress, 3);
 
                             if (e.Server.UwhoSent)
                             {
@@ -3532,14 +3510,8 @@ namespace ZensaLix.IRC.Core
                                 Abook.Status = "IRC Operator (" + TrimColon(message) + ')';
                             }
 
-                            Options.Options.MainForm.Invoke(new MethodInvoker(delegate
-                            {
-                                AllEvents.RunWithReturn(string.Concat(Data.RawEvent.Whois, string.Concat("_", Data.Server.Whois.RplWhoisIrcOp)),
-                                                        "Active",
-                                                        (param.Length > 3 ? param[3] : string.Empty),
-                                                        TrimColon(string.Join(" ", param, 4, param.Length - 4)))
-                                                        ;
-                            }));
+                            InsertRaw(param, raw, serverLine, e, user, ignore,
+                                          localTime, serverTime, serverStamp, messageTags, address, fulladdress, 3);
                             break;
 
                         // Other whois replies
@@ -3577,36 +3549,23 @@ namespace ZensaLix.IRC.Core
                                                  serverStamp, us1.AwayMessage);
                                 }
                             }
-                            Options.Options.MainForm.Invoke(new MethodInvoker(delegate
-                            {
-                                var stringy = TrimColon(string.Join(" ", param, 3, param.Length - 3));
-                                // The event name ends with the numeric, so each of these replies
-                                // has its own script event.
-                                AllEvents.RunWithReturn(string.Concat(Data.RawEvent.Whois, string.Concat("_", param[1])),
-                                                        e.Server.UwhoSent ? "UWHO" : "WHOIS",
-                                                        param.Length > 3 ? param[3] : string.Empty, /*nick*/
-                                                        stringy);
-                            }));
+                            InsertRaw(param, raw, serverLine, e, user, ignore || e.Server.UwhoSent,
+                                          localTime, serverTime, serverStamp, messageTags, address, fulladdress, 3);
                             break;
 
                         // RPL_ENDOFWHOIS (318)
                         case "318":
                             {
-                                Options.Options.MainForm.Invoke(new MethodInvoker(delegate
-                                {
-                                    AllEvents.RunWithReturn(string.Concat(Data.RawEvent.Whois, string.Concat("_", Data.Server.Whois.RplWhoisEnd)),
-                                                            e.Server.UwhoSent ? "UWHO" : "WHOIS",
-                                                            (param.Length > 3 ? param[3] : string.Empty),
-                                                            "End of Whois");
-                                }));
+                                InsertRaw(param, raw, serverLine, e, user, ignore || e.Server.UwhoSent,
+                                              localTime, serverTime, serverStamp, messageTags, address, fulladdress, 3);
 
-                                // At the end of a UWHO, the collected address book data is printed
-                                // through /PRINTUWHO.
+                                // At the end of a UWHO, the collected data is shown on the address
+                                // book's whois page.
                                 if (e.Server.UwhoSent)
                                 {
                                     Options.Options.MainForm.Invoke(new MethodInvoker(delegate
                                     {
-                                        e.SendText(string.Concat("/PRINTUWHO ", param[3]), "Active", false);
+                                        Abook.AbookCmd(new[] { "/abook", "-w", param.Length > 3 ? param[3] : string.Empty }, e.Server, Abook.Window);
                                     }));
                                 }
                                 // Both WHOIS flags are cleared at the end of any WHOIS.
@@ -3633,9 +3592,8 @@ namespace ZensaLix.IRC.Core
                             }
                             Options.Options.MainForm.Invoke(new MethodInvoker(delegate
                             {
-                                AllEvents.RunWithReturn(string.Concat(Data.RawEvent.Whois, string.Concat("_", Data.Server.Whois.RplActualHost)),
-                                                        "Active", (param.Length > 3 ? param[3] : string.Empty),
-                                                        RemoveFormatting(message));
+                                OnRaw.IRCCore_OnRaw(e.Server, user, param[1], (param.Length > 3 ? param[3] : string.Empty) + " " + message, serverLine, e.RawLine,
+                                                        ignore, localTime, serverTime, serverStamp, messageTags, address, fulladdress);
                             }));
                             break;
 
@@ -3675,8 +3633,8 @@ namespace ZensaLix.IRC.Core
                             }
                             Options.Options.MainForm.Invoke(new MethodInvoker(delegate
                             {
-                                AllEvents.RunWithReturn(string.Concat(Data.RawEvent.Whois, string.Concat("_", Data.Server.Whois.RplWhoisIdle))
-                                                            , "Active", param[3], message);
+                                OnRaw.IRCCore_OnRaw(e.Server, user, param[1], (param.Length > 3 ? param[3] : string.Empty) + " " + message, serverLine, e.RawLine,
+                                                        ignore, localTime, serverTime, serverStamp, messageTags, address, fulladdress);
                             }));
                             break;
 
@@ -3685,7 +3643,7 @@ namespace ZensaLix.IRC.Core
                         // ERR_NOSUCHNICK (401)
                         case "401":
                             // During UWHO or a user CTCP, the no-such-nick reply is hidden. The
-                            // CTCP case also raises USERTCP_NOTARGET.
+                            // CTCP case puts the reply in the address book instead.
                             if (e.Server.UwhoSent)
                                 ignore = true;
 
@@ -3695,7 +3653,8 @@ namespace ZensaLix.IRC.Core
                                 e.Server.UctcpSent = false;
                                 Options.Options.MainForm.Invoke(new MethodInvoker(delegate
                                 {
-                                    AllEvents.RunWithReturn("USERTCP_NOTARGET");
+                                    Abook.CtcpReply = TrimColon(message);
+                                    if (Options.Options.MainForm.AddressBook != null) Options.Options.MainForm.AddressBook.SetCtcp();
                                 }));
                             }
 
@@ -3709,13 +3668,14 @@ namespace ZensaLix.IRC.Core
                             raw = true;
                             InsertRaw(param, raw, serverLine, e, user, ignore,
                                           localTime, serverTime, serverStamp, messageTags, address, fulladdress, 3);
-                            // TRYAGAIN ends a pending address book listing and raises USERS_END.
+                            // TRYAGAIN ends a pending channel listing.
                             if (e.Server.RecieveList)
                             {
                                 e.Server.RecieveList = e.Server.BlockList = false;
                                 Options.Options.MainForm.Invoke(new MethodInvoker(delegate
                                 {
-                                    AllEvents.RunWithReturn("USERS_END", "AddressBook");
+                                    OnList.IRCCore_OnList(e.Server, user, string.Empty, 0, string.Empty, ListType.ListEnd,
+                                                          serverLine, e.RawLine, localTime, serverTime, serverStamp, messageTags);
                                 }));
                             }
                             break;
@@ -3895,22 +3855,27 @@ namespace ZensaLix.IRC.Core
                             message = string.Format("{0} {1}", param.Length > 3 ? param[3] : string.Empty, message);
                             Options.Options.MainForm.Invoke(new MethodInvoker(delegate
                             {
-                                AllEvents.RunWithReturn(string.Concat("RAW ", param[1]), e.Server.WindowName, message);
+                                OnRaw.IRCCore_OnRaw(e.Server, user, param[1], message, serverLine, e.RawLine, ignore,
+                                                    localTime, serverTime, serverStamp, messageTags, address, fulladdress);
                             }));
                             // After registration, a bad nick is only reported. Before it, the next
                             // nick from NickList is tried. Example: NickList ["a", "b"] with
-                            // NickIndex 0 sends "NICK :b", and a second failure raises _NONICK.
+                            // NickIndex 0 sends "NICK :b", and a second failure asks for a nick.
                             if (e.Server.IsRegistered)
                                 break;
                             if (e.Server.NickIndex < e.Server.NickList.Count - 1)
                             {
                                 e.Server.NickIndex++;
                                 e.Server.SendRaw(string.Format("NICK :{0}", e.Server.NickList[e.Server.NickIndex]), false, true);
+                                Options.Options.MainForm.Invoke(new MethodInvoker(delegate
+                                {
+                                    OnNickRetry.IRCCore_OnNickRetry(e.Server, param.Length > 3 ? param[3] : string.Empty, e.Server.NickList[e.Server.NickIndex], serverLine);
+                                }));
                                 break;
                             }
                             Options.Options.MainForm.Invoke(new MethodInvoker(delegate
                             {
-                                AllEvents.RunWithReturn(string.Concat("RAW ", param[1], "_NONICK"), e.Server.WindowName, message);
+                                OnNickRetry.IRCCore_OnNickRetry(e.Server, param.Length > 3 ? param[3] : string.Empty, string.Empty, serverLine);
                             }));
                             break;
 
@@ -3937,7 +3902,8 @@ namespace ZensaLix.IRC.Core
                             message = string.Format("{0} {1}", param.Length > 3 ? param[3] : string.Empty, message);
                             Options.Options.MainForm.Invoke(new MethodInvoker(delegate
                             {
-                                AllEvents.RunWithReturn(string.Concat("RAW ", param[1]), e.Server.WindowName, message);
+                                OnRaw.IRCCore_OnRaw(e.Server, user, param[1], message, serverLine, e.RawLine, ignore,
+                                                    localTime, serverTime, serverStamp, messageTags, address, fulladdress);
                             }));
                             if (e.Server.IsRegistered)
                                 break;
@@ -3945,11 +3911,15 @@ namespace ZensaLix.IRC.Core
                             {
                                 e.Server.NickIndex++;
                                 e.Server.SendRaw(string.Format("NICK :{0}", e.Server.NickList[e.Server.NickIndex]), false, true);
+                                Options.Options.MainForm.Invoke(new MethodInvoker(delegate
+                                {
+                                    OnNickRetry.IRCCore_OnNickRetry(e.Server, param.Length > 3 ? param[3] : string.Empty, e.Server.NickList[e.Server.NickIndex], serverLine);
+                                }));
                                 break;
                             }
                             Options.Options.MainForm.Invoke(new MethodInvoker(delegate
                             {
-                                AllEvents.RunWithReturn(string.Concat("RAW ", param[1], "_NONICK"), e.Server.WindowName, message);
+                                OnNickRetry.IRCCore_OnNickRetry(e.Server, param.Length > 3 ? param[3] : string.Empty, string.Empty, serverLine);
                             }));
                             break;
 
@@ -3957,7 +3927,8 @@ namespace ZensaLix.IRC.Core
                         case "464":
                             Options.Options.MainForm.Invoke(new MethodInvoker(delegate
                             {
-                                AllEvents.RunWithReturn(string.Concat("RAW ", param[1]), e.Server.WindowName, message);
+                                OnRaw.IRCCore_OnRaw(e.Server, user, param[1], message, serverLine, e.RawLine, ignore,
+                                                    localTime, serverTime, serverStamp, messageTags, address, fulladdress);
                             }));
                             break;
 
@@ -4055,11 +4026,9 @@ namespace ZensaLix.IRC.Core
 
                                 Options.Options.MainForm.Invoke(new MethodInvoker(delegate
                                 {
-                                    AllEvents.RunWithReturn(string.Concat("NOTIFY_",
-                                                                    status ? Data.RawEvent.Add.ToUpper() : Data.RawEvent.Remove.ToUpper()),
-                                                        "Notify", nick,
+                                    OnOnlineStatus.IRCCore_OnlineStatus(e.Server, user, nick, mask, status,
                                                         isoffline ? string.Empty : msg,
-                                                        e.Server.Network);
+                                                        serverLine, e.RawLine, localTime, serverTime, serverStamp, ignore, messageTags);
                                 }));
                             }
                             break;
@@ -4069,7 +4038,8 @@ namespace ZensaLix.IRC.Core
                         {
                             Options.Options.MainForm.Invoke(new MethodInvoker(delegate
                             {
-                                AllEvents.RunWithReturn(string.Concat("RAW ", param[1]), e.Server.WindowName, message);
+                                OnRaw.IRCCore_OnRaw(e.Server, user, param[1], message, serverLine, e.RawLine, ignore,
+                                                    localTime, serverTime, serverStamp, messageTags, address, fulladdress);
                             }));
                             // A 670 that does not answer a STARTTLS from this client is only
                             // shown.
@@ -4133,7 +4103,8 @@ namespace ZensaLix.IRC.Core
                         case "691":
                             Options.Options.MainForm.Invoke(new MethodInvoker(delegate
                             {
-                                AllEvents.RunWithReturn(string.Concat("RAW ", param[1]), e.Server.WindowName, message);
+                                OnRaw.IRCCore_OnRaw(e.Server, user, param[1], message, serverLine, e.RawLine, ignore,
+                                                    localTime, serverTime, serverStamp, messageTags, address, fulladdress);
                             }));
                             if (!e.Server.TlsSent)
                                 break;
@@ -4150,7 +4121,8 @@ namespace ZensaLix.IRC.Core
                             message = param.Length > 4 ? TrimColon(string.Join(" ", param, 4, param.Length - 4)) : message;
                             Options.Options.MainForm.Invoke(new MethodInvoker(delegate
                             {
-                                AllEvents.RunWithReturn(string.Concat("RAW ", param[1]), e.Server.WindowName, message);
+                                OnRaw.IRCCore_OnRaw(e.Server, user, param[1], message, serverLine, e.RawLine, ignore,
+                                                    localTime, serverTime, serverStamp, messageTags, address, fulladdress);
                             }));
                             break;
 
@@ -4218,15 +4190,13 @@ namespace ZensaLix.IRC.Core
 
                                         // An event fires for a nick seen for the first time or one
                                         // whose status changed. A first-seen offline nick raises
-                                        // NOTIFY_REMOVE here, unlike on the ISON path.
+                                        // the offline event here, unlike on the ISON path.
                                         if (!found2 | statusChanged)
                                         {
                                             Options.Options.MainForm.Invoke(new MethodInvoker(delegate
                                             {
-                                                AllEvents.RunWithReturn(string.Concat("NOTIFY_",
-                                                                        found ? Data.RawEvent.Add.ToUpper() : Data.RawEvent.Remove.ToUpper()),
-                                                                    "Notify", onick.nick,
-                                                                    e.Server.Network);
+                                                OnOnlineStatus.IRCCore_OnlineStatus(e.Server, user, onick.nick, onick.mask, found, string.Empty,
+                                                                    serverLine, e.RawLine, localTime, serverTime, serverStamp, ignore, messageTags);
                                             }));
                                         }
 
@@ -4244,7 +4214,8 @@ namespace ZensaLix.IRC.Core
                         case "900":
                             Options.Options.MainForm.Invoke(new MethodInvoker(delegate
                             {
-                                AllEvents.RunWithReturn(string.Concat("RAW ", param[1]), e.Server.WindowName, message);
+                                OnRaw.IRCCore_OnRaw(e.Server, user, param[1], message, serverLine, e.RawLine, ignore,
+                                                    localTime, serverTime, serverStamp, messageTags, address, fulladdress);
                             }));
                             // 900 marks SASL as done only while an exchange from this client is
                             // running.
@@ -4379,7 +4350,8 @@ namespace ZensaLix.IRC.Core
                             message = TrimColon(stringBuilder.ToString());
                             Options.Options.MainForm.Invoke(new MethodInvoker(delegate
                             {
-                                AllEvents.RunWithReturn(string.Concat("RAW ", rawCommand), e.Server.WindowName, rawCommand, stringBuilder.ToString());
+                                OnRaw.IRCCore_OnRaw(e.Server, user, rawCommand, message, serverLine, e.RawLine, ignore,
+                                                    localTime, serverTime, serverStamp, messageTags, address, fulladdress);
                             }));
                         }
                     }

@@ -23,6 +23,7 @@ using ZensaLix.IRC.Core.Proxy;
 using System.Net;
 using static ZensaLix.Utils.Notify;
 using ZensaLix.IRC.Identd;
+using Sysinfo = ZensaLix.Utils.Sysinfo;
 
 namespace ZensaLix.IRC.Core
 {

@@ -22,6 +22,7 @@ using ZensaLix.Options;
 using ZensaLix.Utils;
 using static ZensaLix.Utils.Enums;
 using ZensaLix.Utils.RegexExt;
+using Sysinfo = ZensaLix.Utils.Sysinfo;
 
 namespace ZensaLix.IRC.DCC
 {

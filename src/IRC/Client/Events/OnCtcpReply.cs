@@ -13,6 +13,7 @@ namespace ZensaLix.IRC.Client.Events {
     using UserWrapper = ZensaLix.Plugins.InterfacesV2.UserWrapper;
     using static ZensaLix.Plugins.PluginControl;
     using ZensaLix.Utils;
+    using Sysinfo = ZensaLix.Utils.Sysinfo;
     using static ZensaLix.Utils.Enums;
     using System;
     using System.Collections.Generic;

@@ -14,6 +14,7 @@ using ZensaLix.Utils;
 using static ZensaLix.Utils.Enums;
 using ZensaLix.Utils.RegexExt;
 using ZensaLix.Plugins;
+using Sysinfo = ZensaLix.Utils.Sysinfo;
 
 namespace ZensaLix.IRC.Client.Events
 {

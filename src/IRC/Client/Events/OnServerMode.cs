@@ -11,7 +11,6 @@ using static ZensaLix.Plugins.PluginControl;
 using ZensaLix.Utils;
 using static ZensaLix.Utils.Enums;
 using ZensaLix.Utils.RegexExt;
-using ZensaLix.Utils.TreeViewExt;
 using System;
 using System.Collections.Generic;
 using System.Text.RegularExpressions;
