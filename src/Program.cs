@@ -25,7 +25,7 @@ namespace ZensaLix
 
         /// <summary>
         /// Defaults to the program folder. Main may replace it with -ConfigFolder or
-        /// LocalApplicationData\AdiIRC.
+        /// LocalApplicationData\ZensaLix.
         /// </summary>
         private static string confDir = Application.StartupPath;
         internal static string ConfDir
@@ -78,17 +78,17 @@ namespace ZensaLix
                 }
             }
 
-            // Started as upp.exe, this process is the downloaded update. It replaces AdiIRC.exe
+            // Started as upp.exe, this process is the downloaded update. It replaces ZensaLix.exe
             // with a copy of itself, relaunches it and exits. If replacement fails, startup
             // continues as upp.exe.
             if (Path.GetFileName(Environment.GetCommandLineArgs()[0]).Compare("upp.exe", true))
             {
                 Sysinfo.SetVersion();
-                string oldFile = Files.Combine(Application.StartupPath, "AdiIRC.exe");
+                string oldFile = Files.Combine(Application.StartupPath, "ZensaLix.exe");
                 // Every command-line argument is later registered with Restart Manager as a file,
-                // so element 0 must name AdiIRC.exe to find the processes holding that executable
+                // so element 0 must name ZensaLix.exe to find the processes holding that executable
                 // open.
-                cmdArgs[0] = cmdArgs[0].Replace("upp.exe", "AdiIRC.exe");
+                cmdArgs[0] = cmdArgs[0].Replace("upp.exe", "ZensaLix.exe");
 
                 Process currentProcess = Process.GetCurrentProcess();
                 try
@@ -112,7 +112,7 @@ namespace ZensaLix
                     catch (Exception)
                     {
                         // Fallback when Restart Manager fails: scan every process and match its
-                        // main module path to AdiIRC.exe.
+                        // main module path to ZensaLix.exe.
                         try
                         {
                             Process[] processes = Process.GetProcesses();
@@ -151,7 +151,7 @@ namespace ZensaLix
                             if (File.Exists(oldFile)) File.Delete(oldFile);
 
                             File.Copy(Files.Combine(Application.StartupPath, "upp.exe"),
-                                Files.Combine(Application.StartupPath, "AdiIRC.exe"));
+                                Files.Combine(Application.StartupPath, "ZensaLix.exe"));
                             updateComplete = true;
                             break;
                         }
@@ -176,7 +176,7 @@ namespace ZensaLix
                     ProcessStartInfo startInfo = new ProcessStartInfo();
                     startInfo.UseShellExecute = true;
                     startInfo.WorkingDirectory = Application.StartupPath;
-                    startInfo.FileName = "AdiIRC.exe";
+                    startInfo.FileName = "ZensaLix.exe";
                     // Forwards the original arguments without the upp.exe path.
                     startInfo.Arguments = FormatArgs().Trim(new[] { ' ' });
                     Process.Start(startInfo);
@@ -219,7 +219,7 @@ namespace ZensaLix
                             List<IntPtr> windowsToSend = new List<IntPtr>();
                             IntPtr mainHandle = t.MainWindowHandle;
                             // A zero main window handle means no main window was found. The
-                            // process's thread windows whose titles start with "AdiIRC" are used
+                            // process's thread windows whose titles start with "ZensaLix" are used
                             // instead.
                             if (mainHandle.ToInt32() == 0)
                             {
@@ -293,12 +293,12 @@ namespace ZensaLix
                 hasWriteAccess = false;
             }
 
-            // Without write access, settings move to LocalApplicationData\AdiIRC. If that cannot
+            // Without write access, settings move to LocalApplicationData\ZensaLix. If that cannot
             // be created, startup stops with an error.
             if (!hasWriteAccess)
             {
                 confDir = Files.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData),
-                    "AdiIRC");
+                    "ZensaLix");
                 if (!Directory.Exists(ConfDir))
                 {
                     try
@@ -362,7 +362,7 @@ namespace ZensaLix
                     }
                     catch (Exception delEx)
                     {
-                        MessageBox.Show("AdiIRC was unable to update the API file, please try restart AdiIRC, if that doesn't help, please close AdiIRC and manually delete the file " + apiFile + Environment.NewLine + Environment.NewLine + delEx.Message, Language.Error, MessageBoxButtons.OK, MessageBoxIcon.Error);
+                        MessageBox.Show("ZensaLix was unable to update the API file, please try restart ZensaLix, if that doesn't help, please close ZensaLix and manually delete the file " + apiFile + Environment.NewLine + Environment.NewLine + delEx.Message, Language.Error, MessageBoxButtons.OK, MessageBoxIcon.Error);
                         Application.Exit();
                         return;
                     }
@@ -386,7 +386,7 @@ namespace ZensaLix
                     }
                     catch (Exception delEx)
                     {
-                        MessageBox.Show("AdiIRC was unable to update the API file, please try restart AdiIRC, if that doesn't help, please close AdiIRC and manually delete the file " + apiFile + Environment.NewLine + Environment.NewLine + delEx.Message, Language.Error, MessageBoxButtons.OK, MessageBoxIcon.Error);
+                        MessageBox.Show("ZensaLix was unable to update the API file, please try restart ZensaLix, if that doesn't help, please close ZensaLix and manually delete the file " + apiFile + Environment.NewLine + Environment.NewLine + delEx.Message, Language.Error, MessageBoxButtons.OK, MessageBoxIcon.Error);
                         Application.Exit();
                         return;
                     }
@@ -480,7 +480,7 @@ namespace ZensaLix
         }
 
         /// <summary>
-        /// Collects windows of the process's threads whose titles start with "AdiIRC", reading at
+        /// Collects windows of the process's threads whose titles start with "ZensaLix", reading at
         /// most 256 characters of each title. If the process exits mid-scan, the handles found so
         /// far are returned.
         /// </summary>
@@ -497,7 +497,7 @@ namespace ZensaLix
                     {
                         string windowTitle = new string('\0', 256);
                         NativeMethods.GetWindowText(hWnd, windowTitle, windowTitle.Length);
-                        if (windowTitle.StartsWith("AdiIRC", StringComparison.OrdinalIgnoreCase)) handles.Add(hWnd);
+                        if (windowTitle.StartsWith("ZensaLix", StringComparison.OrdinalIgnoreCase)) handles.Add(hWnd);
                         // Returning true keeps EnumThreadWindows going through every window of the
                         // thread.
                         return true;
@@ -513,10 +513,10 @@ namespace ZensaLix
 
         private static Assembly CurrentDomainAssemblyResolve(object sender, ResolveEventArgs args)
         {
-            // Resource names follow "AdiIRC.DLL." + simple assembly name + ".dll"; for example
-            // PCRE.NET becomes AdiIRC.DLL.PCRE.NET.dll.
-            string resourceName = "AdiIRC.DLL." + new AssemblyName(args.Name).Name + ".dll";
-            if (resourceName.Compare("AdiIRC.DLL.ADIIRCAPI.dll", true))
+            // Resource names follow "ZensaLix.DLL." + simple assembly name + ".dll"; for example
+            // PCRE.NET becomes ZensaLix.DLL.PCRE.NET.dll.
+            string resourceName = "ZensaLix.DLL." + new AssemblyName(args.Name).Name + ".dll";
+            if (resourceName.Compare("ZensaLix.DLL.ZensaLix.Plugins.Api.dll", true))
             {
                 // The interface assemblies are extracted into ConfDir only when absent and loaded
                 // from disk by path. A stale copy stays in use unless Main removed it.
@@ -542,7 +542,7 @@ namespace ZensaLix
                 return Assembly.LoadFrom(tempFile1);
             }
 
-            if (resourceName.Compare("AdiIRC.DLL.ADIIRCAPIv2.dll", true))
+            if (resourceName.Compare("ZensaLix.DLL.ZensaLix.Plugins.ApiV2.dll", true))
             {
                 string tempFile2 = Path.Combine(confDir, "ZensaLix.Plugins.ApiV2.dll");
                 if (!File.Exists(tempFile2))
@@ -571,7 +571,7 @@ namespace ZensaLix
             using (var resource = Assembly.GetExecutingAssembly().GetManifestResourceStream(resourceName))
             {
                 if (resource == null) return null;
-                if (resourceName.Compare("AdiIRC.DLL.PCRE.NET.dll", true))
+                if (resourceName.Compare("ZensaLix.DLL.PCRE.NET.dll", true))
                 {
                     // Records that the bundled PCRE.NET was loaded, before its bytes are read.
                     MetaRegexExt.PcreInstalled = true;
@@ -598,7 +598,7 @@ namespace ZensaLix
                 ex = ex.InnerException;
             }
 
-            if (!e.Exception.Source.Compare("AdiIRC", true) &&
+            if (!e.Exception.Source.Compare("ZensaLix", true) &&
                 PluginControl.FindPlugin(e.Exception.Source + ".dll") != null)
             {
                PluginHost.ShowPluginError(e.Exception);
@@ -661,7 +661,7 @@ namespace ZensaLix
                 ex2 = ex2.InnerException;
             }
 
-            if (!ex.Source.Compare("AdiIRC", true) && PluginControl.FindPlugin(ex.Source + ".dll") != null)
+            if (!ex.Source.Compare("ZensaLix", true) && PluginControl.FindPlugin(ex.Source + ".dll") != null)
             {
                 PluginHost.ShowPluginError(ex);
                 return;

@@ -8,9 +8,9 @@ using ZensaLix.Utils;
 namespace ZensaLix.EventHandlers
 {
 	/// <summary>
-	/// The open and save file dialogs. The filter is a code ("0" all files, "1" script files, "2"
-	/// sound files, "3" programs, "4" text and log files, "5" pictures) or a dialog filter string
-	/// such as "Theme files (*.ini)|*.ini".
+	/// The open and save file dialogs. The filter is a code ("0" all files, "3" programs, "4" text
+	/// and log files, "5" pictures, "7" sounds) or a dialog filter string such as
+	/// "Theme files (*.ini)|*.ini".
 	/// </summary>
 	internal static class Choose
 	{
@@ -67,6 +67,18 @@ namespace ZensaLix.EventHandlers
 			}
 		}
 
+		/// <summary>
+		/// Click handler of a Browse button: the button's Tag is the box that takes the chosen
+		/// file, the box's Tag its filter, and the dialog opens at the file the box names.
+		/// </summary>
+		internal static void File(object sender, EventArgs e)
+		{
+			var box = (sender as Control)?.Tag as Control;
+			if (box == null) return;
+			var file = SelectFile((sender as Control).FindForm(), box.Text, box.Tag?.ToString() ?? "0");
+			if (!string.IsNullOrEmpty(file)) box.Text = file;
+		}
+
 		private static string[] Open(Form owner, string path, string title, string filter, bool multi, Script script)
 		{
 			try
@@ -119,22 +131,20 @@ namespace ZensaLix.EventHandlers
 			var all = Language.AllFiles + " (*.*)|*.*";
 			switch (filter)
 			{
-				case "1":
-					return Language.ScriptFiles + " (*.ini;*.mrc;*.txt)|*.ini;*.mrc;*.txt|" + all;
-				case "2":
-					return Language.SoundFiles + " (*.wav;*.mp3;*.mid;*.wma;*.ogg)|*.wav;*.mp3;*.mid;*.midi;*.wma;*.ogg|" + all;
 				case "3":
 					return Language.ExecutableFiles + " (*.exe)|*.exe|" + all;
 				case "4":
 					return Language.TextFiles + " (*.txt;*.log)|*.txt;*.log|" + all;
 				case "5":
 					return Language.PictureFiles + " (*.png;*.jpg;*.jpeg;*.gif;*.bmp;*.ico)|*.png;*.jpg;*.jpeg;*.gif;*.bmp;*.ico|" + all;
+				case "7":
+					return Language.SoundFiles + " (*.wav;*.mp3;*.mid;*.wma;*.ogg)|*.wav;*.mp3;*.mid;*.midi;*.wma;*.ogg|" + all;
 				case null:
 				case "":
 				case "0":
 					return all;
 				default:
-					return filter;
+					return filter.IsIntNumeric() ? all : filter;
 			}
 		}
 	}

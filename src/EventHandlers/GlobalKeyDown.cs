@@ -9,6 +9,7 @@ using ZensaLix.IRC.Client;
 using ZensaLix.IRC.Scripting;
 using ZensaLix.Options;
 using ZensaLix.Utils;
+using Shortcuts = ZensaLix.Options.Shortcuts;
 
 namespace ZensaLix.EventHandlers
 {

@@ -395,7 +395,7 @@ namespace ZensaLix.GUI
 
         internal void ToggleNowPlayingThread()
         {
-            if (NowPlaying.MyMediaPlayer == MyMediaPlayers.None)
+            if (NowPlaying.MyMediaPlayer == (int)NowPlaying.MediaPlayerType.None)
             {
                 // Change(-1, -1) stops the timer without disposing it, so selecting a player later
                 // resumes the same timer through Change(5000, 5000).
@@ -425,7 +425,7 @@ namespace ZensaLix.GUI
                 song = string.Empty;
                 try
                 {
-                    if (NowPlaying.MyMediaPlayer > MyMediaPlayers.None)
+                    if (NowPlaying.MyMediaPlayer > (int)NowPlaying.MediaPlayerType.None)
                     {
                         var checkParts = true;
                         var hwnd = nowPlaying.Gethandle(); // your window handle

@@ -77,6 +77,14 @@ namespace ZensaLix.Utils
             HashSizeValue = 64;
         }
 
+        /// <summary>
+        /// The checksum of the text's UTF-8 bytes.
+        /// </summary>
+        internal byte[] ComputeHash2(string text)
+        {
+            return ComputeHash(Encoding.UTF8.GetBytes(text ?? string.Empty));
+        }
+
         public override void Initialize()
         {
             crc = ulong.MaxValue;

@@ -355,7 +355,7 @@ namespace ZensaLix.Utils
         /// </summary>
         internal static void DrawString(IntPtr hdc, Graphics g, string text, string font, float size,
                                         FontStyle fontStyle,
-                                        Color color, Color backcolor, float x, float y, bool script, bool antialias)
+                                        Color color, Color backcolor, float x, float y, bool script, bool antialias = true)
         {
             // Major version 5 and above draws through GDI. Older systems use GDI+ with a font
             // created per call.

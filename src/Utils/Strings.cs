@@ -473,8 +473,18 @@ namespace ZensaLix.Utils
         /// <summary>
         /// Replace with a chosen comparison.
         /// </summary>
-        internal static string Replace(string text, string oldValue, string newValue, StringComparison comparison)
+        internal static string Replace(this string text, string oldValue, string newValue, StringComparison comparison)
         {
+            int count;
+            return Replace(text, oldValue, newValue, comparison, out count);
+        }
+
+        /// <summary>
+        /// Replace with a chosen comparison; count is the number of replacements.
+        /// </summary>
+        internal static string Replace(string text, string oldValue, string newValue, StringComparison comparison, out int count)
+        {
+            count = 0;
             if (string.IsNullOrEmpty(text) || string.IsNullOrEmpty(oldValue)) return text;
             var sb = new StringBuilder();
             var previous = 0;
@@ -483,6 +493,7 @@ namespace ZensaLix.Utils
             {
                 sb.Append(text, previous, index - previous);
                 sb.Append(newValue);
+                count++;
                 previous = index + oldValue.Length;
                 index = text.IndexOf(oldValue, previous, comparison);
             }
@@ -948,6 +959,42 @@ namespace ZensaLix.Utils
                 sb.Append(c);
             }
             return sb.ToString();
+        }
+
+        /// <summary>
+        /// Like StripAll; stripped is the number of formatting codes removed (a colour code with
+        /// its numbers counts once).
+        /// </summary>
+        internal static string StripAll(this string text, out int stripped)
+        {
+            stripped = 0;
+            if (string.IsNullOrEmpty(text)) return text ?? string.Empty;
+            foreach (var c in text)
+            {
+                switch (c)
+                {
+                    case Constants.ColorChar:
+                    case Constants.ColorChar3:
+                    case Constants.BoldChar:
+                    case Constants.UnderLineChar:
+                    case Constants.ItalicChar:
+                    case Constants.StrikeChar:
+                    case Constants.ReverseChar:
+                    case Constants.StopTags:
+                    case '\u0011':
+                        stripped++;
+                        break;
+                }
+            }
+            return StripAll(text);
+        }
+
+        /// <summary>
+        /// string.Format called on the format text, e.g. Language.X.Format(value).
+        /// </summary>
+        internal static string Format(this string format, params object[] args)
+        {
+            return string.Format(format, args);
         }
 
         /// <summary>

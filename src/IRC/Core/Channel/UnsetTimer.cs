@@ -1,6 +1,5 @@
 using System;
 using System.Windows.Forms;
-using ZensaLix.Utils;
 
 namespace ZensaLix.IRC.Core.Channel
 {
@@ -46,8 +45,7 @@ namespace ZensaLix.IRC.Core.Channel
             if (Channel != null)
             {
                 Channel.GetBanTimers(BanType).Remove(this);
-                if (Channel.Server != null && Channel.Server.IsConnected)
-                    Scripting.Scripting.ExecuteAlias(Command, Channel.Server.Name, null, 0, false, false, false);
+                Scripting.Scripting.ExecuteAlias(Command, Channel.Server.Name, null, 0, false, false, false);
             }
             Dispose();
         }

@@ -10,6 +10,7 @@ using ZensaLix.IRC.Core;
 using ZensaLix.Options;
 using ZensaLix.Utils;
 using static ZensaLix.Utils.Enums;
+using Color = System.Drawing.Color;
 using ZensaLix.Utils.RegexExt;
 
 namespace ZensaLix.IRC.Scripting.Classes

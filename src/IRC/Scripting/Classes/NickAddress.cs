@@ -12,6 +12,7 @@ using ZensaLix.IRC.Core.Channel;
 using ZensaLix.Options;
 using ZensaLix.Utils;
 using static ZensaLix.Utils.Enums;
+using Color = System.Drawing.Color;
 using ZensaLix.Utils.RegexExt;
 using MetaMgr = ZensaLix.Utils.RegexExt.MetaRegexExt;
 using Notify2 = ZensaLix.Utils.Notify;

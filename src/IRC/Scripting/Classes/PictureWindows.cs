@@ -6,6 +6,7 @@ using System.Drawing.Imaging;
 using System.Windows.Forms;
 using ZensaLix.Utils;
 using static ZensaLix.Utils.Enums;
+using Color = System.Drawing.Color;
 using ZensaLix.Options;
 using ZensaLix.IRC.Client;
 using ZensaLix.GUI;
