@@ -35,7 +35,7 @@ namespace ZensaLix.GUI
 
             Icon = Icons.MainIcon;
             Name = "\u0003lock|";
-            Text = setPassword ? Language.SetPassword : Language.Locked;
+            Text = setPassword ? Language.Password : Language.Locked;
             label1.Text = Language.Password + ":";
             button1.Text = Language.OK;
             button2.Text = Language.Cancel;

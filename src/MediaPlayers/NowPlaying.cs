@@ -12,6 +12,15 @@ namespace ZensaLix.MediaPlayers
 {
     internal sealed class NowPlaying
     {
+        /// <summary>
+        /// Player ids as MyMediaPlayer holds them; Player gives the name of each id.
+        /// </summary>
+        internal enum MediaPlayerType
+        {
+            None = 0,
+            Winamp = 1
+        }
+
         // Supported Media Players
         #region Winamp Paths and Info
         // For Winamp Support

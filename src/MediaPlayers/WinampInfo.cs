@@ -1,5 +1,7 @@
 using System;
 using System.Collections.Generic;
+using System.IO;
+using System.Threading;
 using ActiveWinamp;
 using ZensaLix.Utils;
 
@@ -140,6 +142,41 @@ namespace ZensaLix.MediaPlayers
             nowPlaying.PlaylistPos = playList.Position;
             MediaItem mediaItem = playList[playList.Position];
             if (mediaItem == null) return;
+
+            // The MPEG details are read from the file on a background thread, once per new file,
+            // so for a short time they can still belong to the previous track.
+            if (nowPlaying.LastSong != mediaItem.Filename)
+            {
+                var file = mediaItem.Filename;
+                new Thread(() =>
+                    {
+                        try
+                        {
+                            var mpeg = new Mpeg();
+                            if (File.Exists(file)) mpeg.ReadMp3(file);
+                            nowPlaying.Bitrate = mpeg.Bitrate;
+                            nowPlaying.MpegVersion = mpeg.Version;
+                            nowPlaying.MpegLayer = mpeg.Layer;
+                            nowPlaying.Mode = mpeg.Mode;
+                            nowPlaying.Frequency = mpeg.Frequency.ToString();
+                            nowPlaying.Filesize = mpeg.FileSize;
+                        }
+                        catch (Exception ex)
+                        {
+                            Tools.SDebug("ChangedTrack: " + ex.Message);
+                            nowPlaying.Bitrate = 0;
+                            nowPlaying.MpegVersion = string.Empty;
+                            nowPlaying.MpegLayer = string.Empty;
+                            nowPlaying.Mode = string.Empty;
+                            nowPlaying.Frequency = string.Empty;
+                            nowPlaying.Filesize = 0;
+                        }
+                    })
+                {
+                    IsBackground = true,
+                    Name = "ChangedTrack"
+                }.Start();
+            }
 
             // Winamp gives the length in seconds and the display wants milliseconds.
             nowPlaying.Length = mediaItem.Length * 1000;

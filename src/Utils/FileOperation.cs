@@ -12,13 +12,17 @@ namespace ZensaLix.Utils
     internal static class FileOperation
     {
         /// <summary>
-        /// Moves a file or folder to the Recycle Bin or trash. Throws when it cannot.
+        /// Moves a file or folder to the Recycle Bin or trash. Returns false when it cannot.
         /// </summary>
-        internal static void MoveToRecycleBin(string path)
+        internal static bool MoveToRecycleBin(string path)
         {
-            if (Environment.OSVersion.Platform == PlatformID.Win32NT)
+            try
             {
-                if (Directory.Exists(path))
+                if (Environment.OSVersion.Platform != PlatformID.Win32NT)
+                {
+                    MoveToTrash(path);
+                }
+                else if (Directory.Exists(path))
                 {
                     FileSystem.DeleteDirectory(path, UIOption.OnlyErrorDialogs, RecycleOption.SendToRecycleBin);
                 }
@@ -26,9 +30,13 @@ namespace ZensaLix.Utils
                 {
                     FileSystem.DeleteFile(path, UIOption.OnlyErrorDialogs, RecycleOption.SendToRecycleBin);
                 }
-                return;
+                return true;
             }
-            MoveToTrash(path);
+            catch (Exception e)
+            {
+                Tools.SDebug("MoveToRecycleBin: " + e.Message);
+                return false;
+            }
         }
 
         private static void MoveToTrash(string path)

@@ -56,7 +56,7 @@ namespace ZensaLix.Utils
         /// Black", Size 12. "Tahoma,10,1" gives Name "Tahoma", Size 10, Bold. An unparsable size
         /// falls back to 9.
         /// </summary>
-        internal static FontItem ParseFont(string font)
+        internal static FontItem ParseFont(this string font)
         {
             var result = new FontItem {Name = string.Empty, Size = 9};
             if (font.IndexOf(',') == -1)

@@ -104,6 +104,23 @@ namespace ZensaLix.Utils
         }
 
         /// <summary>
+        /// Number of times search occurs in the text, the occurrences not overlapping.
+        /// </summary>
+        internal static int Count(string text, string search, bool ignoreCase)
+        {
+            if (string.IsNullOrEmpty(text) || string.IsNullOrEmpty(search)) return 0;
+            var comparison = ignoreCase ? StringComparison.OrdinalIgnoreCase : StringComparison.Ordinal;
+            var count = 0;
+            var index = text.IndexOf(search, comparison);
+            while (index > -1)
+            {
+                count++;
+                index = text.IndexOf(search, index + search.Length, comparison);
+            }
+            return count;
+        }
+
+        /// <summary>
         /// Number of times c occurs at the start of the text, e.g. 2 for "..item".
         /// </summary>
         internal static int CountStart(string text, char c)
@@ -123,13 +140,15 @@ namespace ZensaLix.Utils
         }
 
         /// <summary>
-        /// Splits on spaces, keeping text inside double quotes as one item. With keepQuotes the
-        /// quotes stay on the item, otherwise they are removed. Empty items are dropped.
+        /// Splits on spaces, keeping text inside double quotes as one item; empty items are
+        /// dropped. With commas it splits on commas instead and keeps empty items (fields). With
+        /// keepQuotes the quotes stay on the item, otherwise they are removed.
         /// </summary>
-        internal static List<string> SplitQuotes(this string text, bool keepQuotes)
+        internal static List<string> SplitQuotes(this string text, bool keepQuotes, bool commas = false)
         {
             var list = new List<string>();
             if (string.IsNullOrEmpty(text)) return list;
+            var separator = commas ? ',' : ' ';
             var current = new StringBuilder();
             var inQuotes = false;
             for (var i = 0; i < text.Length; i++)
@@ -141,15 +160,15 @@ namespace ZensaLix.Utils
                     if (keepQuotes) current.Append(c);
                     continue;
                 }
-                if (c == ' ' && !inQuotes)
+                if (c == separator && !inQuotes)
                 {
-                    if (current.Length > 0) list.Add(current.ToString());
+                    if (commas || current.Length > 0) list.Add(current.ToString());
                     current.Clear();
                     continue;
                 }
                 current.Append(c);
             }
-            if (current.Length > 0) list.Add(current.ToString());
+            if (commas || current.Length > 0) list.Add(current.ToString());
             return list;
         }
 
