@@ -13,6 +13,7 @@ using ZensaLix.IRC.Scripting;
 using static ZensaLix.Utils.Enums;
 using ZensaLix.IRC.Scripting.Classes;
 using Color = System.Drawing.Color;
+using ColorType = ZensaLix.Utils.Enums.Color;
 
 namespace ZensaLix.GUI
 {

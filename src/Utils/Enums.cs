@@ -420,6 +420,28 @@ namespace ZensaLix.Utils
         }
 
         /// <summary>
+        /// What the word under the mouse in a text view is, which picks the menu it opens
+        /// (TextView, Menus). Nothing saves or casts it by number.
+        /// </summary>
+        internal enum MenuType
+        {
+            None,
+            Default,
+            Nick,
+            NickColumn,
+            Nicklist,
+            Link,
+            ChannelLink,
+            Channel,
+            Private,
+            Server,
+            Custom,
+            Menubar,
+            Editbox,
+            System
+        }
+
+        /// <summary>
         /// Which menu is being built. Cast by number to the plugin APIs' MenuType, which keep these
         /// numbers.
         /// </summary>

@@ -132,7 +132,7 @@ namespace ZensaLix.IRC.Commands
                     def = Language.Off;
                     WindowOptions.ShowTopic = VisibilityStyle.Off;
                 }
-                Files.SaveConfig("Windows", "ShowTopic", WindowOptions.ShowTopic.ToString());
+                Files.SaveConfig("Windows", "ShowTopic", ((int)WindowOptions.ShowTopic).ToString());
 
                 foreach (var win in Client.WindowControl.Windows)
                 {

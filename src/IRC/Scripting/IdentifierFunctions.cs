@@ -8,6 +8,7 @@ using ZensaLix.Options;
 using ZensaLix.IRC.Client;
 using ZensaLix.Plugins;
 using ZensaLix.IRC.Scripting.Classes;
+using Sysinfo = ZensaLix.IRC.Scripting.Classes.Sysinfo;
 
 namespace ZensaLix.IRC.Scripting
 {

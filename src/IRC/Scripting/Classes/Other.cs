@@ -14,6 +14,7 @@ using static ZensaLix.Utils.Enums;
 using ZensaLix.Utils.RegexExt;
 
 using ZensaLix.IRC.Core.IRCv3;
+using Otp = ZensaLix.Utils.Otp;
 
 namespace ZensaLix.IRC.Scripting.Classes
 {
