@@ -103,6 +103,10 @@ namespace ZensaLix.GUI
             controlTabs.TabPages[0].Text = "Auto-op";
             controlTabs.TabPages[1].Text = "Auto-voice";
             controlTabs.TabPages[2].Text = Language.Protect;
+            for (var i = 0; i < useLists.Length; i++)
+            {
+                useLists[i].Text = Language.Enabled;
+            }
             controlAddressLabel.Text = Language.Address + ":";
             controlChannelsLabel.Text = Language.Channels_ + ":";
             controlNetworksLabel.Text = Language.Networks + ":";
@@ -556,7 +560,7 @@ namespace ZensaLix.GUI
             for (var i = 0; i < controlLists.Length; i++)
             {
                 var page = new TabPage { Name = "controlTab" + (i + 1) };
-                useLists[i] = new CustomCheckBox { AutoSize = true, Location = new Point(6, 6), Name = "useList" + (i + 1), Text = "On", TabIndex = 0 };
+                useLists[i] = new CustomCheckBox { AutoSize = true, Location = new Point(6, 6), Name = "useList" + (i + 1), TabIndex = 0 };
                 useLists[i].CheckedChanged += UseListChanged;
                 controlLists[i] = new ListView
                 {

@@ -142,7 +142,7 @@ namespace ZensaLix.GUI
             if (!isScriptFile) LoadFile(selectedItem);
             // The plugin engine is told ReLoad if the file existed before this save, and Load if
             // the save created it.
-            if (editType == EditType.Plugins) Plugins.PluginControl.PluginHostv2.SendEngineScriptLoad(customRichTextBox.Name, isScriptFile ? ZensaLix.Plugins.ApiV2.Enumerators.PluginScriptLoadType.ReLoad : ZensaLix.Plugins.ApiV2.Enumerators.PluginScriptLoadType.Load);
+            if (editType == EditType.Plugins) Plugins.PluginControl.PluginHostv2.SendEngineScriptLoad(customRichTextBox.Name, isScriptFile ? ZensaLix.Plugins.ApiV2.Enumerators.PluginScriptLoadType.Reloading : ZensaLix.Plugins.ApiV2.Enumerators.PluginScriptLoadType.Loading);
             MonitorScripts.Resume();
         }
 

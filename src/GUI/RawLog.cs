@@ -316,7 +316,9 @@ namespace ZensaLix.GUI
                 Options.Options.MainForm.IrcCore.OnWriteLine -= writeLineHandler;
                 Tools.OnDebug -= debugHandler;
                 Options.Options.MainForm.RawLog = null;
-                Files.SaveConfig("Misc", "OpenRawlog", "False");
+                // Closed with the program, it opens again at the next start.
+                if (!MainForm.IsClosing)
+                    Files.SaveConfig("Misc", "OpenRawlog", "False");
             }
             else
                 Options.Options.MainForm.DebugScripts = null;
