@@ -1069,12 +1069,8 @@ namespace ZensaLix.GUI.Controls
         /// </summary>
         internal void SetState()
         {
-            winampMenuSeperator.Visible = NowPlaying.MyMediaPlayer == NowPlaying.MediaPlayers.Winamp_2_or_3 ||
-                                          NowPlaying.MyMediaPlayer == NowPlaying.MediaPlayers.Winamp_5 ||
-                                          NowPlaying.MyMediaPlayer == NowPlaying.MediaPlayers.AkelPad;
-            winampMenu.Visible = NowPlaying.MyMediaPlayer == NowPlaying.MediaPlayers.Winamp_2_or_3 ||
-                                 NowPlaying.MyMediaPlayer == NowPlaying.MediaPlayers.Winamp_5 ||
-                                 NowPlaying.MyMediaPlayer == NowPlaying.MediaPlayers.AkelPad;
+            winampMenuSeperator.Visible = NowPlaying.MyMediaPlayer == (int)NowPlaying.MediaPlayerType.Winamp;
+            winampMenu.Visible = NowPlaying.MyMediaPlayer == (int)NowPlaying.MediaPlayerType.Winamp;
             Visible = MetaShowMenubar;
         }
 
@@ -1779,8 +1775,8 @@ namespace ZensaLix.GUI.Controls
             channelList.Enabled = formWindow != null && formWindow.Server != null && formWindow.Server.IsConnected;
             receivedFiles.Enabled = Directory.Exists(Dcc.DccPath);
 
-            winampMenuSeperator.Visible = NowPlaying.MyMediaPlayer == NowPlaying.MediaPlayers.Winamp;
-            winampMenu.Visible = NowPlaying.MyMediaPlayer == NowPlaying.MediaPlayers.Winamp;
+            winampMenuSeperator.Visible = NowPlaying.MyMediaPlayer == (int)NowPlaying.MediaPlayerType.Winamp;
+            winampMenu.Visible = NowPlaying.MyMediaPlayer == (int)NowPlaying.MediaPlayerType.Winamp;
         }
 
         private void MdiIconItemOnDropDownOpening(object sender, EventArgs e)

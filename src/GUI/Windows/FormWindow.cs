@@ -63,7 +63,6 @@ namespace ZensaLix.GUI
         {
             InitializeComponent();
             KeyDown += EventHandlers.GlobalKeyDown.Down;
-            UseTimestamp = Messages.UseTimestamp;
             WindowFont = Messages.MessageFont;
             WindowFontSize = Messages.MessageFontSize;
             WindowFontStyle = Messages.MessageFontStyle;
@@ -318,7 +317,10 @@ namespace ZensaLix.GUI
         /// </summary>
         internal bool ScrollNicklist { get; set; }
 
-        internal bool UseTimestamp { get; set; }
+        /// <summary>
+        /// 0 follows the global timestamp option, 1 shows timestamps and 2 hides them.
+        /// </summary>
+        internal int UseTimestamp { get; set; }
 
         internal ChannelStatus ChannelStatus { get; set; } = ChannelStatus.Joined;
 

@@ -586,7 +586,7 @@ namespace ZensaLix.Plugins.Interfaces
             try
             {
                 // This cast relies on OnMenuType and MenuType having the same numeric values.
-                this.OnMenu(server != null ? server.ServerWrapper : null, window, (MenuType)menuType, text, menuItems);
+                this.OnMenu(server != null ? server.ServerWrapper : null, window, (ZensaLix.Plugins.Api.MenuType)menuType, text, menuItems);
             }
             catch (Exception e)
             {
