@@ -243,15 +243,15 @@ namespace ZensaLix.Utils
             int p = 0, t = 0, star = -1, mark = 0;
             while (t < text.Length)
             {
-                if (p < pattern.Length && (pattern[p] == '?' || char.ToLowerInvariant(pattern[p]) == char.ToLowerInvariant(text[t])))
-                {
-                    p++;
-                    t++;
-                }
-                else if (p < pattern.Length && pattern[p] == '*')
+                if (p < pattern.Length && pattern[p] == '*')
                 {
                     star = p++;
                     mark = t;
+                }
+                else if (p < pattern.Length && (pattern[p] == '?' || char.ToLowerInvariant(pattern[p]) == char.ToLowerInvariant(text[t])))
+                {
+                    p++;
+                    t++;
                 }
                 else if (star > -1)
                 {

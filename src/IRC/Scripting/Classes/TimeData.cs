@@ -105,7 +105,7 @@ namespace ZensaLix.IRC.Scripting.Classes
             }
 
             //strip of dayname if exist.
-            Strings.TrimStart(dateString, new[] { "Monday", "Tuesday", "Wednesday", "Thursday", "Friday", "Saturday", "Sunday", "Mon", "Tue", "Wed", "Thu", "Fri", "Sat", "Sun" });
+            dateString = Strings.TrimStart(dateString, new[] { "Monday", "Tuesday", "Wednesday", "Thursday", "Friday", "Saturday", "Sunday", "Mon", "Tue", "Wed", "Thu", "Fri", "Sat", "Sun" });
 
             if (DateTime.TryParse(dateString, provider, DateTimeStyles.None, out dateOutput))
             {
