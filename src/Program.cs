@@ -264,9 +264,10 @@ namespace ZensaLix
 
             try
             {
-                // GetAccessControl throws when the folder's security cannot be read. After that,
-                // writing and deleting a probe file tests actual write access.
-                Directory.GetAccessControl(confDir);
+                // GetAccessControl throws when the folder's security cannot be read (Mono has none
+                // to read: it is asked only on Windows). After that, writing and deleting a probe
+                // file tests actual write access.
+                if (Environment.OSVersion.Platform == PlatformID.Win32NT) Directory.GetAccessControl(confDir);
                 hasWriteAccess = true;
                 try
                 {
@@ -322,7 +323,7 @@ namespace ZensaLix
             {
                 try
                 {
-                    Directory.GetAccessControl(Application.StartupPath);
+                    if (Environment.OSVersion.Platform == PlatformID.Win32NT) Directory.GetAccessControl(Application.StartupPath);
                     hasWriteAccess = true;
                     try
                     {
@@ -611,7 +612,7 @@ namespace ZensaLix
             {
                 Options.Options.MainForm.Invoke((MethodInvoker)(() =>
                 {
-                    using (BugReports bugReports = new BugReports(e.Exception.TargetSite.ToString(),
+                    using (BugReports bugReports = new BugReports(e.Exception.TargetSite?.ToString(),
                                e.Exception.Message, e.Exception.StackTrace + Environment.NewLine, innerMessage,
                                e.Exception.Data.ToString()))
                     {
@@ -630,7 +631,7 @@ namespace ZensaLix
             }
             else
             {
-                using (BugReports bugReports = new BugReports(e.Exception.TargetSite.ToString(),
+                using (BugReports bugReports = new BugReports(e.Exception.TargetSite?.ToString(),
                            e.Exception.Message, e.Exception.StackTrace + Environment.NewLine, innerMessage,
                            e.Exception.Data.ToString()))
                 {
@@ -671,7 +672,7 @@ namespace ZensaLix
             {
                 Options.Options.MainForm.Invoke((MethodInvoker)(() =>
                 {
-                    using (BugReports bugReports = new BugReports(ex.TargetSite.ToString(),
+                    using (BugReports bugReports = new BugReports(ex.TargetSite?.ToString(),
                                ex.Message, ex.StackTrace + Environment.NewLine, innerMessage,
                                ex.Data.ToString()))
                     {
@@ -687,7 +688,7 @@ namespace ZensaLix
             }
             else
             {
-                using (BugReports bugReports = new BugReports(ex.TargetSite.ToString(),
+                using (BugReports bugReports = new BugReports(ex.TargetSite?.ToString(),
                            ex.Message, ex.StackTrace + Environment.NewLine, innerMessage,
                            ex.Data.ToString()))
                 {

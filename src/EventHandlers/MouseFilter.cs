@@ -248,9 +248,9 @@ namespace ZensaLix.EventHandlers
 
 		/// <summary>
 		/// Binds ToolStrip's non-public ScrollInternal once, so each wheel message calls a delegate
-		/// instead of using reflection.
+		/// instead of using reflection. Null where the runtime's ToolStrip has no such method (Mono).
 		/// </summary>
-		private static readonly Action<ToolStrip, int> ScrollInternal = (Action<ToolStrip, int>)Delegate.CreateDelegate(typeof(Action<ToolStrip, int>), typeof(ToolStrip).GetMethod("ScrollInternal", BindingFlags.NonPublic | BindingFlags.Instance));
+		private static readonly Action<ToolStrip, int> ScrollInternal = typeof(ToolStrip).GetMethod("ScrollInternal", BindingFlags.NonPublic | BindingFlags.Instance) is MethodInfo scroll ? (Action<ToolStrip, int>)Delegate.CreateDelegate(typeof(Action<ToolStrip, int>), scroll) : null;
 
 		/// <summary>
 		/// Scrolls a drop-down by a clamped wheel amount. It returns when every item already fits:

@@ -180,7 +180,7 @@ namespace ZensaLix.GUI
             if (General.OnlyOneCopy)
             {
                 Process current = Process.GetCurrentProcess();
-                Process[] procs = Process.GetProcesses();
+                Process[] procs = Process.GetProcessesByName(current.ProcessName);
                 for (int i = 0; i < procs.Length; i++)
                 {
                     // Another version is running, send activate message and die..
@@ -273,7 +273,9 @@ namespace ZensaLix.GUI
 
             Activated += MainFormActivate;
             Deactivate += MainFormDeactivate;
-            Shown += OnShown;
+            // Run from the message loop as .NET raises Shown. Mono raises it at once, and OnResize
+            // shows the form while this constructor still runs.
+            Shown += (sender, e) => BeginInvoke(new EventHandler(OnShown), sender, e);
             HandleCreated += OnHandleCreated;
             HandleDestroyed += OnHandleDestroyed;
             Load += OnLoad;
@@ -345,6 +347,20 @@ namespace ZensaLix.GUI
             Options.Options.LoadConfig();
             
             if (IsClosing) return;
+
+            // Spell checking is installed when the hunspell library is where the runtime loads the
+            // program's libraries from; the default language's dictionary is then loaded from the
+            // Dict folder.
+            try
+            {
+                Options.Options.SpellCheckInstalled = File.Exists(Files.Combine(AppDomain.CurrentDomain.BaseDirectory, "WeCantSpell.Hunspell.dll"));
+                if (Options.Options.SpellCheckInstalled)
+                    SpellCheck.SetLang();
+            }
+            catch (Exception ex)
+            {
+                Tools.SDebug("SpellCheck: " + ex.Message);
+            }
             Sysinfo.GetDarkMode();
 
             // Ok lets set up everything for our main tray icon...

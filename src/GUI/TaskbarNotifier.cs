@@ -726,7 +726,8 @@ namespace ZensaLix.GUI
             // Rounded corners with a 10 px ellipse. The region is rebuilt on every size change,
             // and the GDI handle is deleted right after use.
             IntPtr hrgn = NativeMethods.CreateRoundRectRgn(0, 0, this.Width, this.actualHeight, 10, 10);
-            this.Region = Region.FromHrgn(hrgn);
+            // Without a GDI region (as under Mono) the popup keeps square corners.
+            if (hrgn != IntPtr.Zero) this.Region = Region.FromHrgn(hrgn);
             NativeMethods.DeleteObject(hrgn);
 
             // Areas

@@ -894,7 +894,7 @@ namespace ZensaLix.Options
                         case "logremoveoldfiles":
                             Logging.RemoveOldFiles = Strings.IsBool(p[1]);
                             break;
-                        case "logremoveolddilesdays":
+                        case "logremoveoldfilesdays":
                             // A missing or unparsable value resets this to 31 days, not to the
                             // current setting.
                             Logging.RemoveOldFilesNum = Num.ToInt(p[1], 31);
@@ -1844,6 +1844,12 @@ namespace ZensaLix.Options
                         case "sounds_dccchat":
                             {
                                 SoundOptions.SetSound(p[1], Enums.SoundEvent.DccChat);
+                                break;
+                            }
+
+                        case "sounds_dccchatmsg":
+                            {
+                                SoundOptions.SetSound(p[1], Enums.SoundEvent.DccChatMsg);
                                 break;
                             }
 

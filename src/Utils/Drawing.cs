@@ -156,7 +156,8 @@ namespace ZensaLix.Utils
 
         /// <summary>
         /// The image laid out (center, tile, zoom...) over a background colour in a picture of
-        /// bounds' size, as a control with that background layout shows it in dest.
+        /// bounds' size, as a control with that background layout shows it in dest. No image (a
+        /// theme without one) gives the background colour alone.
         /// </summary>
         internal static Image ResizeImage(Image image, Color backColor, ImageLayout layout, Rectangle dest, Rectangle bounds)
         {
@@ -164,6 +165,7 @@ namespace ZensaLix.Utils
             using (var graphics = Graphics.FromImage(result))
             {
                 graphics.Clear(backColor);
+                if (image == null) return result;
                 graphics.InterpolationMode = InterpolationMode.HighQualityBicubic;
                 var area = new Rectangle(dest.X - bounds.X, dest.Y - bounds.Y, dest.Width, dest.Height);
                 switch (layout)

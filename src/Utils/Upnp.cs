@@ -58,7 +58,8 @@ namespace ZensaLix.Utils
         {
             get
             {
-                if (upnPNat == null)
+                // The COM object exists only on Windows; under Mono creating it aborts the runtime.
+                if (upnPNat == null && Environment.OSVersion.Platform == PlatformID.Win32NT)
                 {
                     Type t = Type.GetTypeFromCLSID(new Guid("AE1E00AA-3FD5-403C-8A27-2BBDC30CD0E1"));
                     upnPNat = (UPnPNAT) Activator.CreateInstance(t);

@@ -990,7 +990,7 @@ namespace ZensaLix.GUI.Controls
             return GetRowByIndex(GetRowIndexByPoint(y2));
         }
 
-        private int HScrollbarValue => hScrollBar.Value;
+        private int HScrollbarValue => hScrollBar?.Value ?? 0;
 
         /// <summary>
         /// "Forward" walks from the bottom row towards the top. lastSearchLine keeps the position

@@ -163,9 +163,10 @@ namespace ZensaLix.GUI.Controls
         {
             [DebuggerStepThrough] get
             {
-                // Under Wine the base property is returned; elsewhere the text is fetched with
-                // EM_GETTEXTEX in code page 1200.
-                if (Sysinfo.Wine)
+                // Under Wine, or before the handle exists (Mono reads Text while creating it), the
+                // base property is returned; elsewhere the text is fetched with EM_GETTEXTEX in
+                // code page 1200.
+                if (Sysinfo.Wine || !IsHandleCreated)
                     return base.Text;
                 var getTextLengthExS = new NativeMethods.GETTEXTLENGTHEX
                 {
@@ -1461,6 +1462,8 @@ namespace ZensaLix.GUI.Controls
             rect.Top = rect.Left = 0;
 
             var hdc = NativeMethods.GetWindowDC(Handle);
+            // No window DC (as under Mono): there is no border to paint.
+            if (hdc == IntPtr.Zero) return;
 
             // Create a NativeMethods.Rect that bounds our control, shrink it down and exclude it from the paint operation
             var exclusion = rect;

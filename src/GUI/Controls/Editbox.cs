@@ -1061,7 +1061,7 @@ namespace ZensaLix.GUI.Controls
 
             var rtf = this.Text;
             this.Text = string.Empty;
-            this.Rtf = null;
+            this.Rtf = string.Empty;
             // The text is written back as plain text, so it takes the current font. Existing
             // formatting, including spellcheck underlines, is dropped until the text change
             // triggers the next check.

@@ -37,6 +37,18 @@ namespace ZensaLix.GUI.Controls
         private const TextFormatFlags GdiTextFormatFlags =
             TextFormatFlags.NoPadding | TextFormatFlags.EndEllipsis;
 
+        /// <summary>
+        /// The size the text and image need, which the switchbar sizes its rows by. Mono answers
+        /// the explicit size instead while AutoSize is off (a height of 0 at first).
+        /// </summary>
+        public override Size GetPreferredSize(Size constrainingSize)
+        {
+            var size = base.GetPreferredSize(constrainingSize);
+            if (size.Height > 0) return size;
+            using (var measure = new ToolStripButton(Text, Image) { Padding = Padding, Font = Font })
+                return measure.GetPreferredSize(constrainingSize);
+        }
+
         protected override void OnPaint(PaintEventArgs e)
         {
             var textColor = ForeColor;

@@ -1777,6 +1777,8 @@ namespace ZensaLix.GUI.Docking
             var list = Ini.ReadIni(Options.Options.FirstRunOptions, "Docking", false, out found);
             for (var i = 0; i < list.Count; i++) {
                 var tmpoption = Strings.SplitOption(list[i]);
+                // The section's blank lines have no '=' and carry nothing.
+                if (tmpoption.Length < 2) continue;
                 LoadDock(tmpoption[0], tmpoption[1]);
             }
 

@@ -1284,6 +1284,9 @@ namespace ZensaLix.IRC.Client
         internal static void RefreshConnection(Server server)
         {
             var toolbar = Options.Options.MainForm.Toolbar;
+            // The toolbar's own SetDefaults calls this before MainForm holds it; those defaults
+            // already show the connect button.
+            if (toolbar == null) return;
             bool connected = server != null && server.IsConnected;
             bool connecting = server != null && !connected && (server.IsConnecting || server.IsReconnecting);
             toolbar.Tsb1.Visible = !connected && !connecting;

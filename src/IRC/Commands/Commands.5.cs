@@ -948,7 +948,7 @@ namespace ZensaLix.IRC.Commands
                         Directory.CreateDirectory(pluginPath);
                     }
 
-                    File.Copy(location, zensalixFolder);
+                    File.Copy(location, zensalixFolder, overwrite);
                 }
                 catch (Exception)
                 {

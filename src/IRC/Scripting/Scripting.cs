@@ -2139,6 +2139,8 @@ namespace ZensaLix.IRC.Scripting
                         calias, script != null ? script.ModeStructs : new List<ModesStruct>(),
                         script != null ? script.Socket : null, script != null ? script.Dns : null, script != null && script.BlockDebug, script == null, script != null ? script.ErrorMsg : string.Empty,
                         false, string.Empty);
+                    // $result gives what the alias called as a command returned.
+                    ReturnString = aliasResult;
                     // Halt, error and goto state from the alias is copied back so the caller stops
                     // or jumps accordingly.
                     if (script != null)

@@ -68,11 +68,13 @@ namespace ZensaLix.IRC.Core.Threads
                         else
                         {
                             // Readable with nothing available means the peer closed the
-                            // connection.
+                            // connection, or, after Stop, that our own disconnect shut it down,
+                            // which is not reported.
                             if (socket.Available == 0)
                             {
                                 IrcCore.WriteLine(server, "SocketRead error: 0 bytes available");
-                                server.Error = ServerError.ReadError;
+                                if (isRunning)
+                                    server.Error = ServerError.ReadError;
                                 break;
                             }
                             buffer = new byte[socket.Available];
