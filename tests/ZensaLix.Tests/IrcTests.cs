@@ -1,0 +1,448 @@
+using System;
+using System.Collections.Concurrent;
+using System.Diagnostics;
+using System.IO;
+using System.Linq;
+using System.Net;
+using System.Net.Sockets;
+using System.Reflection;
+using System.Text;
+using System.Threading;
+using System.Windows.Forms;
+using Xunit;
+using ZensaLix.GUI;
+using ZensaLix.IRC.Client;
+using ZensaLix.IRC.Core;
+
+namespace ZensaLix.Tests
+{
+    /// <summary>
+    /// The program's main window, started once on its own UI thread as Program.Main starts it,
+    /// with a config folder of its own. The IRC core raises its handlers through this form.
+    /// </summary>
+    internal static class ProgramHost
+    {
+        private static MainForm form;
+
+        internal static MainForm Form
+        {
+            get
+            {
+                if (form == null)
+                    Start();
+                // Other tests may have put another form here.
+                Options.Options.MainForm = form;
+                return form;
+            }
+        }
+
+        internal static T Ui<T>(Func<T> func)
+        {
+            return (T)Form.Invoke(func);
+        }
+
+        internal static void Ui(Action action)
+        {
+            Form.Invoke(action);
+        }
+
+        /// <summary>
+        /// Polls a condition on the UI thread until it holds.
+        /// </summary>
+        internal static void WaitFor(Func<bool> condition, string what, int seconds = 10)
+        {
+            var watch = Stopwatch.StartNew();
+            while (!Ui(condition))
+            {
+                if (watch.Elapsed.TotalSeconds > seconds)
+                    throw new TimeoutException("waited for " + what);
+                Thread.Sleep(20);
+            }
+        }
+
+        /// <summary>
+        /// The text a window shows, one line per shown line.
+        /// </summary>
+        internal static string WindowText(string window)
+        {
+            return Ui(() =>
+            {
+                var textView = WindowControl.GetFormWindow(window)?.TextView;
+                if (textView == null)
+                    return string.Empty;
+                return string.Join("\n", Enumerable.Range(0, textView.FormattedLines.Count).Select(i => textView.GetLine(i, false, false)));
+            });
+        }
+
+        private static void Start()
+        {
+            var dir = Path.Combine(Path.GetTempPath(), "zl-program-" + Guid.NewGuid().ToString("N"));
+            Directory.CreateDirectory(dir);
+            typeof(Program).GetField("confDir", BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, dir);
+            // Under Mono every process has mono as its main module, so the one-copy check would
+            // take any other Mono process for a running copy.
+            Options.General.OnlyOneCopy = false;
+            // The quick-connect dialog is modal and would hold the UI thread.
+            QuickConnect.ShowQuickConnect = false;
+
+            var ready = new ManualResetEvent(false);
+            Exception error = null;
+            var thread = new Thread(() =>
+            {
+                try
+                {
+                    form = new MainForm();
+                    EventHandler idle = null;
+                    idle = (s, e) =>
+                    {
+                        Application.Idle -= idle;
+                        ready.Set();
+                    };
+                    Application.Idle += idle;
+                    Application.Run(form);
+                }
+                catch (Exception e)
+                {
+                    error = e;
+                    ready.Set();
+                }
+            }) { IsBackground = true, Name = "UI" };
+            thread.SetApartmentState(ApartmentState.STA);
+            thread.Start();
+            if (!ready.WaitOne(60000))
+                throw new TimeoutException("MainForm did not show");
+            if (error != null)
+                throw new InvalidOperationException("MainForm failed", error);
+            // The UI thread waits in native code, so the test domain could not unload while its
+            // message loop runs.
+            AppDomain.CurrentDomain.DomainUnload += (s, e) =>
+            {
+                form.BeginInvoke(new MethodInvoker(Application.ExitThread));
+                thread.Join(10000);
+            };
+        }
+    }
+
+    /// <summary>
+    /// A line-based peer over 127.0.0.1: the test plays the IRC server (listening) or another
+    /// client (connecting), sends lines and reads what the other side wrote.
+    /// </summary>
+    internal sealed class IrcPeer : IDisposable
+    {
+        private readonly TcpListener listener;
+        private readonly BlockingCollection<string> received = new BlockingCollection<string>();
+        private TcpClient client;
+        private Stream stream;
+
+        private IrcPeer(TcpListener listener)
+        {
+            this.listener = listener;
+        }
+
+        internal int Port => ((IPEndPoint)listener.LocalEndpoint).Port;
+
+        internal static IrcPeer Listen()
+        {
+            var listener = new TcpListener(IPAddress.Loopback, 0);
+            listener.Start();
+            return new IrcPeer(listener);
+        }
+
+        internal static IrcPeer Connect(int port)
+        {
+            var peer = new IrcPeer(null);
+            peer.Open(new TcpClient("127.0.0.1", port));
+            return peer;
+        }
+
+        internal void Accept()
+        {
+            var task = listener.AcceptTcpClientAsync();
+            Assert.True(task.Wait(10000), "the client did not connect");
+            Open(task.Result);
+        }
+
+        internal void Send(string line)
+        {
+            var bytes = Encoding.UTF8.GetBytes(line + "\r\n");
+            stream.Write(bytes, 0, bytes.Length);
+        }
+
+        /// <summary>
+        /// Reads lines until one starts with the given text, and returns it.
+        /// </summary>
+        internal string Expect(string start, int seconds = 10)
+        {
+            var watch = Stopwatch.StartNew();
+            while (true)
+            {
+                var left = TimeSpan.FromSeconds(seconds) - watch.Elapsed;
+                if (left <= TimeSpan.Zero || !received.TryTake(out var line, left))
+                    throw new TimeoutException("no line starting with " + start);
+                if (line.StartsWith(start, StringComparison.Ordinal))
+                    return line;
+            }
+        }
+
+        public void Dispose()
+        {
+            client?.Close();
+            listener?.Stop();
+        }
+
+        private void Open(TcpClient tcpClient)
+        {
+            client = tcpClient;
+            stream = client.GetStream();
+            var reader = new StreamReader(stream, Encoding.UTF8);
+            new Thread(() =>
+            {
+                try
+                {
+                    string line;
+                    while ((line = reader.ReadLine()) != null)
+                        received.Add(line);
+                }
+                catch (Exception)
+                {
+                }
+            }) { IsBackground = true }.Start();
+        }
+    }
+
+    [Collection("Program")]
+    public class IrcTests
+    {
+        private static int nickCount;
+
+        /// <summary>
+        /// Connection job against a real server: /server as typed, registration, the auto-join,
+        /// a message out from the channel window and one in from another user.
+        /// </summary>
+        [Fact]
+        public void ConnectsRegistersJoinsAndTalksOnALocalServer()
+        {
+            var dir = Path.Combine(Path.GetTempPath(), "zl-ngircd-" + Guid.NewGuid().ToString("N"));
+            Directory.CreateDirectory(dir);
+            var port = FreePort();
+            var conf = Path.Combine(dir, "ngircd.conf");
+            File.WriteAllText(conf, "[Global]\nName = irc.test\nInfo = test\nListen = 127.0.0.1\nPorts = " + port +
+                "\nMotdPhrase = test\nPidFile = " + Path.Combine(dir, "pid") +
+                "\n[Options]\nPAM = no\nIdent = no\nDNS = no\n[Limits]\nMaxConnectionsIP = 0\n");
+            using (var ngircd = Process.Start(new ProcessStartInfo("ngircd", "-n -f " + conf)
+                   { UseShellExecute = false, RedirectStandardOutput = true, RedirectStandardError = true }))
+            {
+                ngircd.BeginOutputReadLine();
+                ngircd.BeginErrorReadLine();
+                try
+                {
+                    WaitForPort(port);
+                    var server = ConnectCommand(port, "zlnick", "-j #zl");
+                    ProgramHost.WaitFor(() => server.IsRegistered, "001");
+                    ProgramHost.WaitFor(() => server.Channels.ContainsKey("#zl"), "our JOIN");
+                    var window = "#zl¦" + server.Name;
+
+                    using (var peer = IrcPeer.Connect(port))
+                    {
+                        peer.Send("NICK peer");
+                        peer.Send("USER peer 0 * :Peer");
+                        peer.Expect(":irc.test 001 ");
+                        peer.Send("JOIN #zl");
+                        peer.Expect(":irc.test 366 ");
+                        ProgramHost.WaitFor(() => server.Channels["#zl"].Users.ContainsKey("peer"), "peer in the nick list");
+
+                        ProgramHost.Ui(() => IRC.Scripting.Scripting.ExecuteAlias("/msg #zl hello from the client", window));
+                        Assert.EndsWith(" PRIVMSG #zl :hello from the client", peer.Expect(":zlnick!"));
+
+                        peer.Send("PRIVMSG #zl :hello from peer");
+                        ProgramHost.WaitFor(() => ProgramHost.WindowText(window).Contains("hello from peer"), "peer's text in the channel window");
+                    }
+                    Disconnect(server);
+                }
+                finally
+                {
+                    ngircd.Kill();
+                    ngircd.WaitForExit(5000);
+                    Directory.Delete(dir, true);
+                }
+            }
+        }
+
+        [Fact]
+        public void JoinAddsChannelAndUsers()
+        {
+            using (var fake = IrcPeer.Listen())
+            {
+                var server = Register(fake, out var nick);
+                fake.Send(":" + nick + "!u@127.0.0.1 JOIN #jt");
+                ProgramHost.WaitFor(() => server.Channels.ContainsKey("#jt"), "channel");
+                // The client asks for the channel modes after its own join.
+                fake.Expect("MODE #jt");
+                var window = "#jt¦" + server.Name;
+                Assert.True(ProgramHost.Ui(() => WindowControl.GetFormWindow(window) != null), "channel window");
+
+                fake.Send(":bob!bobid@bob.host JOIN #jt");
+                ProgramHost.WaitFor(() => server.Channels["#jt"].Users.ContainsKey("bob"), "bob in the channel");
+                var bob = server.Users["bob"];
+                Assert.Equal("bobid", bob.Ident);
+                Assert.Equal("bob.host", bob.Host);
+                Assert.True(bob.Channels.ContainsKey("#jt"));
+                Assert.True(server.Users[nick].Channels.ContainsKey("#jt"));
+                ProgramHost.WaitFor(() => ProgramHost.WindowText(window).Contains("bob (bobid@bob.host) joins #jt"), "join line");
+                Disconnect(server);
+            }
+        }
+
+        [Fact]
+        public void PrivmsgGoesToTheChannelWindowAndToAQueryWindow()
+        {
+            using (var fake = IrcPeer.Listen())
+            {
+                var server = Register(fake, out var nick);
+                Join(fake, server, nick, "#pm");
+
+                fake.Send(":bob!b@bob.host PRIVMSG #pm :hello channel");
+                ProgramHost.WaitFor(() => ProgramHost.WindowText("#pm¦" + server.Name).Contains("hello channel"), "channel text");
+
+                fake.Send(":bob!b@bob.host PRIVMSG " + nick + " :hello you");
+                var query = "\u0002bob¦" + server.Name;
+                ProgramHost.WaitFor(() => ProgramHost.WindowText(query).Contains("hello you"), "query text");
+                Assert.DoesNotContain("hello you", ProgramHost.WindowText("#pm¦" + server.Name));
+                Disconnect(server);
+            }
+        }
+
+        [Fact]
+        public void ModeSetsAndTakesChannelStatus()
+        {
+            using (var fake = IrcPeer.Listen())
+            {
+                var server = Register(fake, out var nick);
+                Join(fake, server, nick, "#mt");
+                fake.Send(":bob!b@bob.host JOIN #mt");
+                ProgramHost.WaitFor(() => server.Channels["#mt"].Users.ContainsKey("bob"), "bob in the channel");
+                var bob = server.Channels["#mt"].Users["bob"];
+
+                fake.Send(":op!o@op.host MODE #mt +ov bob bob");
+                ProgramHost.WaitFor(() => bob.IsOperator && bob.HasVoice, "+ov");
+                ProgramHost.WaitFor(() => ProgramHost.WindowText("#mt¦" + server.Name).Contains("op sets mode +ov bob bob"), "mode line");
+                Assert.Equal("@bob", bob.ChannelNick);
+                Assert.False(ProgramHost.Ui(() => IrcCore.IsOperator(server.Channels["#mt"])));
+
+                fake.Send(":op!o@op.host MODE #mt -o+o bob " + nick);
+                ProgramHost.WaitFor(() => !bob.IsOperator, "-o");
+                Assert.True(bob.HasVoice);
+                Assert.Equal("+bob", bob.ChannelNick);
+                ProgramHost.WaitFor(() => IrcCore.IsOperator(server.Channels["#mt"]), "+o on us");
+                Disconnect(server);
+            }
+        }
+
+        [Fact]
+        public void CtcpVersionIsAnsweredWithANotice()
+        {
+            using (var fake = IrcPeer.Listen())
+            {
+                var server = Register(fake, out var nick);
+                fake.Send(":bob!b@bob.host PRIVMSG " + nick + " :\u0001VERSION\u0001");
+                var reply = fake.Expect("NOTICE bob :\u0001VERSION ");
+                Assert.Equal("NOTICE bob :\u0001VERSION ZensaLix " + Constants.FullVersion + "\u0001", reply);
+                Disconnect(server);
+            }
+        }
+
+        /// <summary>
+        /// A read thread stopped by a disconnect wakes when the socket shuts down; that is no read
+        /// error, or the server would reconnect after /quit.
+        /// </summary>
+        [Fact]
+        public void StoppedReadThreadReportsNoErrorWhenTheSocketShutsDown()
+        {
+            using (var fake = IrcPeer.Listen())
+            using (var socket = new Socket(AddressFamily.InterNetwork, SocketType.Stream, ProtocolType.Tcp))
+            {
+                socket.Connect(IPAddress.Loopback, fake.Port);
+                fake.Accept();
+                var server = new Server("\u0001read") { IsConnected = true };
+                var readThread = new IRC.Core.Threads.ReadThread(server, socket, null);
+                Thread.Sleep(200);
+                readThread.Stop();
+                socket.Shutdown(SocketShutdown.Both);
+                Thread.Sleep(200);
+                Assert.Equal(ServerError.None, server.Error);
+            }
+        }
+
+        /// <summary>
+        /// /server as typed in a window, opening a new server window; returns its server.
+        /// </summary>
+        private static Server ConnectCommand(int port, string nick, string extra)
+        {
+            return ProgramHost.Ui(() =>
+            {
+                IRC.Scripting.Scripting.ExecuteAlias(string.Format("/server -m 127.0.0.1:{0} -i {1} {1}_ zluser Zl Test {2}", port, nick, extra), string.Empty);
+                return Options.Options.MainForm.IrcCore.GetServer("\u0001" + WindowControl.ConnectionId);
+            });
+        }
+
+        /// <summary>
+        /// Connects to the fake server and answers the registration the client sends.
+        /// </summary>
+        private static Server Register(IrcPeer fake, out string nick)
+        {
+            nick = "me" + Interlocked.Increment(ref nickCount);
+            var server = ConnectCommand(fake.Port, nick, string.Empty);
+            fake.Accept();
+            fake.Expect("NICK " + nick);
+            fake.Expect("USER zluser 0 * :Zl Test");
+            fake.Send(":fake.srv CAP * LS :");
+            fake.Send(":fake.srv 001 " + nick + " :Welcome to the Fake IRC Network " + nick);
+            fake.Send(":fake.srv 005 " + nick + " PREFIX=(ov)@+ CHANTYPES=# CHANMODES=b,k,l,imnst :are supported");
+            fake.Send(":fake.srv 376 " + nick + " :End of MOTD");
+            ProgramHost.WaitFor(() => server.IsRegistered, "001");
+            return server;
+        }
+
+        private static void Join(IrcPeer fake, Server server, string nick, string channel)
+        {
+            fake.Send(":" + nick + "!u@127.0.0.1 JOIN " + channel);
+            fake.Send(":fake.srv 353 " + nick + " = " + channel + " :" + nick);
+            fake.Send(":fake.srv 366 " + nick + " " + channel + " :End of NAMES");
+            ProgramHost.WaitFor(() => server.Channels.ContainsKey(channel), "our JOIN");
+        }
+
+        private static void Disconnect(Server server)
+        {
+            ProgramHost.Ui(() => IRC.Scripting.Scripting.ExecuteAlias("/quit bye", server.Name));
+            Assert.False(server.IsConnected);
+        }
+
+        private static int FreePort()
+        {
+            var listener = new TcpListener(IPAddress.Loopback, 0);
+            listener.Start();
+            var port = ((IPEndPoint)listener.LocalEndpoint).Port;
+            listener.Stop();
+            return port;
+        }
+
+        private static void WaitForPort(int port)
+        {
+            var watch = Stopwatch.StartNew();
+            while (true)
+            {
+                try
+                {
+                    using (new TcpClient("127.0.0.1", port))
+                        return;
+                }
+                catch (SocketException)
+                {
+                    if (watch.Elapsed.TotalSeconds > 10)
+                        throw;
+                    Thread.Sleep(50);
+                }
+            }
+        }
+    }
+}
