@@ -1,10 +1,10 @@
 /*
- * Stand-in for the Windows DLLs that ZensaLix calls through P/Invoke (user32, gdi32, usp10,
- * uxtheme, dwmapi, kernel32, psapi, shell32, winmm, rstrtmgr, ...). They don't exist under Mono on
- * Linux, where Mono's own WinForms draws the windows. ZensaLix.exe.config (src/App.config) maps
- * each DLL to this library with a <dllmap>; the build compiles it with gcc next to ZensaLix.exe.
- * Only the entry points the program reaches are here. Each does nothing and answers what lets
- * the caller go on, as Windows does where there is nothing to find or do.
+ * Stand-in for the Windows DLLs user32, gdi32, usp10 and kernel32, which ZensaLix calls through
+ * P/Invoke (Utils/NativeMethods.cs). They don't exist under Mono on Linux, where Mono's own
+ * WinForms draws the windows. ZensaLix.exe.config (src/App.config) maps these DLLs to this library
+ * with a <dllmap>; the build compiles it with gcc next to ZensaLix.exe. Only the entry points the
+ * start and the program's jobs reach are here. Each does nothing and answers what lets the caller
+ * go on, as Windows does where there is nothing to find or do.
  * Strings passed with CharSet.Unicode arrive as UTF-16 (uint16_t *).
  */
 

@@ -163,10 +163,10 @@ namespace ZensaLix.GUI.Controls
         {
             [DebuggerStepThrough] get
             {
-                // Under Wine, or before the handle exists (Mono reads Text while creating it), the
-                // base property is returned; elsewhere the text is fetched with EM_GETTEXTEX in
-                // code page 1200.
-                if (Sysinfo.Wine || !IsHandleCreated)
+                // Under Wine, off Windows (Mono's control answers no EM_GETTEXTEX), or before the
+                // handle exists (Mono reads Text while creating it), the base property is returned;
+                // elsewhere the text is fetched with EM_GETTEXTEX in code page 1200.
+                if (Sysinfo.Wine || !IsHandleCreated || Environment.OSVersion.Platform != PlatformID.Win32NT)
                     return base.Text;
                 var getTextLengthExS = new NativeMethods.GETTEXTLENGTHEX
                 {
@@ -208,6 +208,9 @@ namespace ZensaLix.GUI.Controls
         {
             get
             {
+                // Off Windows Mono's control answers no EM_GETTEXTLENGTHEX, as for Text.
+                if (Environment.OSVersion.Platform != PlatformID.Win32NT)
+                    return base.TextLength;
                 var getTextLengthExS = new NativeMethods.GETTEXTLENGTHEX
                 {
                     flags = (uint)NativeMethods.GetTextLengthFlags.GTL_DEFAULT,

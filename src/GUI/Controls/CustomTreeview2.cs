@@ -1507,6 +1507,8 @@ namespace ZensaLix.GUI.Controls
             rc.Top = rc.Left = 0;
 
             IntPtr hWindowDC = NativeMethods.GetWindowDC(Handle);
+            // No window DC (as under Mono): there is no border to paint.
+            if (hWindowDC == IntPtr.Zero) return;
 
             NativeMethods.Rect rectangleClientCurrentBounds = rc;
             rectangleClientCurrentBounds.Left += borderRect.Left;

@@ -3711,6 +3711,8 @@ namespace ZensaLix.GUI.Controls
             windowRectangle.Top = windowRectangle.Left = 0;
 
             var hdc = NativeMethods.GetWindowDC(Handle);
+            // No window DC (as under Mono): there is no border to paint.
+            if (hdc == IntPtr.Zero) return;
             var innerrectangle = windowRectangle;
             innerrectangle.Left += borderRect.Left;
             innerrectangle.Top += borderRect.Top;

@@ -360,6 +360,8 @@ namespace ZensaLix.GUI.Docking
             NativeMethods.Rect bounds;
             NativeMethods.GetWindowRect(Handle, out bounds);
             var hdc = NativeMethods.GetWindowDC(Handle);
+            // No window DC (as under Mono): there is no border to paint.
+            if (hdc == IntPtr.Zero) return;
             var r = bounds;
             r.Left += borderRect.Left;
             r.Top += borderRect.Top;
