@@ -1,5 +1,5 @@
 /*
- * Stand-in for the Windows DLLs user32, gdi32, usp10 and kernel32, which ZensaLix calls through
+ * Stand-in for the Windows DLLs user32, gdi32, usp10, kernel32 and winmm, which ZensaLix calls through
  * P/Invoke (Utils/NativeMethods.cs). They don't exist under Mono on Linux, where Mono's own
  * WinForms draws the windows. ZensaLix.exe.config (src/App.config) maps these DLLs to this library
  * with a <dllmap>; the build compiles it with gcc next to ZensaLix.exe. Only the entry points the
@@ -152,6 +152,13 @@ BOOL RemoveMenu(HANDLE hMenu, uint32_t position, uint32_t flags)
     return 0;
 }
 
+/* No desktop settings to read or change: the call fails and the caller's buffer stays as it
+ * was (no wallpaper path). */
+BOOL SystemParametersInfo(int32_t action, int32_t param, uint16_t *value, int32_t winIni)
+{
+    return 0;
+}
+
 /* gdi32: the handles are tokens only; nothing is drawn. Text is measured as if every character
  * took one cell of a fixed size, so that layouts that divide by a line height or wrap at a width
  * go on. */
@@ -290,5 +297,17 @@ int32_t ScriptStringAnalyse(HANDLE hdc, const uint16_t *text, int32_t length, in
 /* Fails, as on a system that doesn't know the structure: the version stays 0.0. */
 BOOL GetVersionExW(void *versionInfo)
 {
+    return 0;
+}
+
+/* winmm */
+
+/* No MCI devices: every command succeeds with nothing to play, and the answer is empty. */
+int32_t mciSendString(const uint16_t *command, uint16_t *returnValue, int32_t returnLength, HANDLE callback)
+{
+    if (returnValue != 0 && returnLength > 0)
+    {
+        returnValue[0] = 0;
+    }
     return 0;
 }

@@ -75,13 +75,15 @@ namespace ZensaLix.IRC.Client
 
         /// <summary>
         /// Finds a window the way commands name it: its full name, "@name", a channel or query on
-        /// this server, "=nick" for a DCC chat, or the server's own name. Returns null when none
-        /// matches.
+        /// this server, "=nick" for a DCC chat, or "Status Window" (the name $active gives a
+        /// status window) for the server's own window. Returns null when none matches.
         /// </summary>
         internal static FormWindow FindWindow(string target, Server server)
         {
             if (string.IsNullOrEmpty(target))
                 return null;
+            if (server != null && Strings.Compare(target, "Status Window", true))
+                return GetFormWindow(server.Name);
             FormWindow formWindow = GetFormWindow(target);
             if (formWindow != null || server == null)
                 return formWindow;
