@@ -251,7 +251,7 @@ namespace ZensaLix {
         /// <summary>
         /// The application name
         /// </summary>
-        private static string appName = "AdiIRC";
+        private static string appName = "ZensaLix";
         /// <summary>
         /// The application title name
         /// </summary>
