@@ -20,7 +20,7 @@ using WindowType = ZensaLix.Utils.Enums.WindowType;
 namespace ZensaLix.Plugins.Interfaces
 {
     /// <summary>
-    /// Implements the ZensaLix.Plugins.Api.IPluginHost that is passed to AdiIRCAPI plugins
+    /// Implements the ZensaLix.Plugins.Api.IPluginHost that is passed to the plugins of the first (v1) API
     /// </summary>
     internal sealed class PluginHost : IPluginHost
     {
