@@ -198,6 +198,25 @@ namespace ZensaLix.GUI.Controls
             {
                 return;
             }
+            // Where there is no Windows GDI (Sysinfo.OSVersion below 5), the text is drawn with
+            // GDI+, as the text view and the nicklist do.
+            if (Sysinfo.OSVersion.Version.Major <= 4)
+            {
+                var bounds = new Rectangle(width, height, endwidth - width, LineHeight);
+                if (backColor != BackColor)
+                {
+                    using (var brush = new SolidBrush(backColor))
+                    {
+                        bufferedGraphics.Graphics.FillRectangle(brush, bounds);
+                    }
+                }
+                using (var font = new Font(Font, fontStyle))
+                {
+                    TextRenderer.DrawText(bufferedGraphics.Graphics, text, font, bounds, frontColor,
+                        TextFormatFlags.NoPrefix | TextFormatFlags.SingleLine | (drawText ? TextFormatFlags.EndEllipsis : TextFormatFlags.Default));
+                }
+                return;
+            }
             IntPtr hdc = bufferedGraphics.Graphics.GetHdc();
             IntPtr hFont = GetFontHandle(fontStyle);
             NativeMethods.SelectObject(hdc, hFont);
