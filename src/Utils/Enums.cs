@@ -25,7 +25,8 @@ namespace ZensaLix.Utils
 
         /// <summary>
         /// The kind of a FormWindow. Cast by number to the plugin APIs' WindowType
-        /// (Plugins/Interfaces/WindowWrapper.cs), which keep these numbers.
+        /// (Plugins/Interfaces/WindowWrapper.cs), which keep these numbers. Status and Console are
+        /// the other names the code reads the server's window by.
         /// </summary>
         internal enum WindowType
         {
@@ -34,9 +35,9 @@ namespace ZensaLix.Utils
             Custom = 2,
             Chat = 3,
             Server = 4,
-            Status = 5,
+            Status = 4,
             Tool = 6,
-            Console = 7,
+            Console = 4,
             Notify = 8,
             Panel = 9,
             Window = 10,

@@ -446,7 +446,6 @@ namespace ZensaLix.GUI
                     switch (windowType)
                     {
                         case WindowType.Server:
-                        case WindowType.Status:
                             windowWrapperv2 = new ZensaLix.Plugins.InterfacesV2.ServerWrapper(serverName, windowName, Name);
                             break;
                         case WindowType.Channel:

@@ -1,0 +1,223 @@
+using System;
+using System.IO;
+using System.Linq;
+using Xunit;
+using ZensaLix.IRC.Client;
+using ZensaLix.IRC.Scripting;
+using ZensaLix.IRC.Scripting.Classes;
+
+namespace ZensaLix.Tests
+{
+    /// <summary>
+    /// Runs the script engine in the running program (ProgramHost) through the entry points the
+    /// program uses: lines typed into a window's editbox (/load, aliases, /signal and "//" lines
+    /// that evaluate identifiers) and Scripts.Load as at start. Results are read from program
+    /// state: variables, hash tables and files in the program's config folder.
+    /// </summary>
+    [Collection("Program")]
+    public class ScriptingTests
+    {
+        public ScriptingTests()
+        {
+            // Scripts with on LOAD/START would otherwise ask first in a message box.
+            ProgramHost.Ui(() => Options.Options.InitScriptsWarning = false);
+        }
+
+        [Fact]
+        public void LoadedScriptRunsItsAliasAndIsLoadedAgainAtStart()
+        {
+            string file = WriteScript("greet.zs",
+                "; greeting",
+                "alias greet {",
+                "  set %greeting Hello $1 $+ !",
+                "}");
+
+            Type("/load -rs " + file);
+            Type("/greet world");
+            Assert.Equal("Hello world!", Var("%greeting"));
+
+            // /load saved the script in config.ini; the next start loads it from there.
+            ProgramHost.Ui(() =>
+            {
+                Scripting.UserCommands.Clear();
+                Scripts.Load(false);
+            });
+            Type("/greet again");
+            Assert.Equal("Hello again!", Var("%greeting"));
+        }
+
+        [Fact]
+        public void OnEventsRunForLoadAndSignal()
+        {
+            string file = WriteScript("events.zs",
+                "on *:LOAD:{ set %loaded $nopath($script) }",
+                "on *:SIGNAL:greet:{ set %signal $signal $1- }",
+                "on $*:SIGNAL:/^count(\\d+)$/:{ set %count $regml(1) }",
+                "on *:SIGNAL:other:{ set %other yes }");
+
+            ProgramHost.Ui(() => Scripting.GlobalVariables.Remove("%other"));
+            Type("/load -rs " + file);
+            Type("/signal -n greet hi there");
+            Type("/signal -n count42");
+
+            Assert.Equal("events.zs", Var("%loaded"));
+            Assert.Equal("greet hi there", Var("%signal"));
+            Assert.Equal("42", Var("%count"));
+            Assert.Null(Var("%other"));
+        }
+
+        [Theory]
+        [InlineData("$gettok(a.b.c,2,46) $gettok(a b c,2-,32) $numtok(a b c,32)", "b b c 3")]
+        [InlineData("$calc((2 + 3) * 4 / 8) $calc(2 ^ 10 - 7 % 3)", "2.5 1023")]
+        [InlineData("$iif(a* iswm abc && 2 isnum 1-3,yes,no) $iif(3 < 2,yes,no)", "yes no")]
+        [InlineData("$regex(a1b22,/(\\d+)/g) $regml(2) $regsubex(abc,/(b)/,$upper(\\t))", "2 22 aBc")]
+        [InlineData("$read(data.txt,n,2) $lines(data.txt) $read(data.txt,w,*hr*) $readn", "two 3 three 3")]
+        public void IdentifiersEvaluate(string identifiers, string expected)
+        {
+            // The data file is written by /write, relative to the config folder.
+            Type("/write -c data.txt one");
+            Type("/write data.txt two");
+            Type("/write data.txt three");
+
+            Assert.Equal(expected, Evaluate(identifiers));
+        }
+
+        [Fact]
+        public void VariablesAndHashTablesKeepTheirValues()
+        {
+            string table = Path.Combine(Program.ConfDir, "table.ini");
+            WriteScript("store.zs",
+                "alias vars {",
+                "  set %n 5 | inc %n 3 | dec %n",
+                "  set -e %session x",
+                "  var %local = inside",
+                "  set %pre.a 1 | set %pre.b 2",
+                "  set %vars %n %local $var(%pre.*,0)",
+                "  unset %pre.*",
+                "}",
+                "alias tables {",
+                "  hmake fruit 10",
+                "  hadd fruit apple red | hadd fruit pear green | hadd fruit n 5 | hinc fruit n 2",
+                "  set %fruit $hget(fruit,apple) $hget(fruit,0).item $hget(fruit,n) $hfind(fruit,p*,1,w)",
+                "  hsave -i fruit $1",
+                "  hfree fruit",
+                "  hmake again",
+                "  hload -i again $1",
+                "  set %again $hget(fruit) $hget(again,pear)",
+                "}");
+            Type("/load -rs " + Path.Combine(Program.ConfDir, "store.zs"));
+
+            Type("/vars");
+            Type("/tables " + table);
+
+            Assert.Equal("7 inside 2", Var("%vars"));
+            Assert.Null(Var("%local"));
+            Assert.Null(Var("%pre.a"));
+            Assert.Equal("red 3 7 pear", Var("%fruit"));
+            Assert.Equal("green", Var("%again"));
+
+            // At exit the variables are saved, those set with -e dropped; at start they are read
+            // back.
+            ProgramHost.Ui(() =>
+            {
+                UserVariables.SaveVars(true, false);
+                Scripting.GlobalVariables.Clear();
+                UserVariables.LoadScriptVariables(Scripting.VarFile);
+            });
+            Assert.Equal("7", Var("%n"));
+            Assert.Null(Var("%session"));
+        }
+
+        [Fact]
+        public void IfAndWhileBlocksChooseAndRepeat()
+        {
+            WriteScript("blocks.zs",
+                "alias count {",
+                "  var %i = 1",
+                "  set %seq start",
+                "  while (%i <= $1) {",
+                "    if (%i == 2) { set %seq %seq two }",
+                "    elseif ($calc(%i % 2) == 0) { set %seq %seq even }",
+                "    else { set %seq %seq %i }",
+                "    inc %i",
+                "  }",
+                "}",
+                "alias skip {",
+                "  var %i = 0",
+                "  set %skip",
+                "  while (%i < 10) {",
+                "    inc %i",
+                "    if (%i == 3) continue",
+                "    if (%i == 6) break",
+                "    set %skip %skip $+ %i",
+                "  }",
+                "  goto end",
+                "  set %skip never",
+                "  :end",
+                "}");
+            Type("/load -rs " + Path.Combine(Program.ConfDir, "blocks.zs"));
+
+            Type("/count 5");
+            Type("/skip");
+
+            Assert.Equal("start 1 two 3 even 5", Var("%seq"));
+            Assert.Equal("1245", Var("%skip"));
+        }
+
+        [Fact]
+        public void ResultGivesWhatAnAliasCalledAsACommandReturned()
+        {
+            WriteScript("result.zs",
+                "alias answer { return 42 }",
+                "alias ask { answer | set %result $result }");
+            Type("/load -rs " + Path.Combine(Program.ConfDir, "result.zs"));
+
+            Type("/ask");
+
+            Assert.Equal("42", Var("%result"));
+        }
+
+        [Fact]
+        public void TargetNamesTheServerWindowStatusWindow()
+        {
+            // Typed into the server's window: the program makes it as WindowType.Server, and the
+            // identifiers read it as WindowType.Status.
+            Assert.Equal("Status Window", Evaluate("$target"));
+        }
+
+        /// <summary>
+        /// A line typed into the server window's editbox and sent with Enter.
+        /// </summary>
+        private static void Type(string line)
+        {
+            ProgramHost.Ui(() =>
+            {
+                var editbox = WindowControl.Windows.First(w => w.WindowType == Utils.Enums.WindowType.Server && w.Editbox != null).Editbox;
+                editbox.Text = line;
+                editbox.DoSubmit();
+            });
+        }
+
+        /// <summary>
+        /// Evaluates identifiers as a typed "//" line does.
+        /// </summary>
+        private static string Evaluate(string identifiers)
+        {
+            ProgramHost.Ui(() => Scripting.GlobalVariables.Remove("%r"));
+            Type("//set %r " + identifiers);
+            return Var("%r");
+        }
+
+        private static string Var(string name)
+        {
+            return ProgramHost.Ui(() => Scripting.GlobalVariables.TryGetValue(name, out var variable) ? variable.Val : null);
+        }
+
+        private static string WriteScript(string name, params string[] lines)
+        {
+            string file = Path.Combine(Program.ConfDir, name);
+            File.WriteAllText(file, string.Join("\r\n", lines) + "\r\n");
+            return file;
+        }
+    }
+}
