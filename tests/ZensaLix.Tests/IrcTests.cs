@@ -141,6 +141,11 @@ namespace ZensaLix.Tests
 
         internal int Port => ((IPEndPoint)listener.LocalEndpoint).Port;
 
+        /// <summary>
+        /// The port the other side of the accepted connection uses.
+        /// </summary>
+        internal int RemotePort => ((IPEndPoint)client.Client.RemoteEndPoint).Port;
+
         internal static IrcPeer Listen()
         {
             var listener = new TcpListener(IPAddress.Loopback, 0);
@@ -210,6 +215,41 @@ namespace ZensaLix.Tests
         }
     }
 
+    /// <summary>
+    /// Debian's ngircd listening on 127.0.0.1 on a free port, with its config file in a folder of
+    /// its own; Dispose stops it and removes the folder.
+    /// </summary>
+    internal sealed class Ngircd : IDisposable
+    {
+        private readonly string dir = Path.Combine(Path.GetTempPath(), "zl-ngircd-" + Guid.NewGuid().ToString("N"));
+        private readonly Process process;
+
+        internal Ngircd()
+        {
+            Directory.CreateDirectory(dir);
+            Port = IrcTests.FreePort();
+            var conf = Path.Combine(dir, "ngircd.conf");
+            File.WriteAllText(conf, "[Global]\nName = irc.test\nInfo = test\nListen = 127.0.0.1\nPorts = " + Port +
+                "\nMotdPhrase = test\nPidFile = " + Path.Combine(dir, "pid") +
+                "\n[Options]\nPAM = no\nIdent = no\nDNS = no\n[Limits]\nMaxConnectionsIP = 0\n");
+            process = Process.Start(new ProcessStartInfo("ngircd", "-n -f " + conf)
+                { UseShellExecute = false, RedirectStandardOutput = true, RedirectStandardError = true });
+            process.BeginOutputReadLine();
+            process.BeginErrorReadLine();
+            IrcTests.WaitForPort(Port);
+        }
+
+        internal int Port { get; }
+
+        public void Dispose()
+        {
+            process.Kill();
+            process.WaitForExit(5000);
+            process.Dispose();
+            Directory.Delete(dir, true);
+        }
+    }
+
     [Collection("Program")]
     public class IrcTests
     {
@@ -222,49 +262,30 @@ namespace ZensaLix.Tests
         [Fact]
         public void ConnectsRegistersJoinsAndTalksOnALocalServer()
         {
-            var dir = Path.Combine(Path.GetTempPath(), "zl-ngircd-" + Guid.NewGuid().ToString("N"));
-            Directory.CreateDirectory(dir);
-            var port = FreePort();
-            var conf = Path.Combine(dir, "ngircd.conf");
-            File.WriteAllText(conf, "[Global]\nName = irc.test\nInfo = test\nListen = 127.0.0.1\nPorts = " + port +
-                "\nMotdPhrase = test\nPidFile = " + Path.Combine(dir, "pid") +
-                "\n[Options]\nPAM = no\nIdent = no\nDNS = no\n[Limits]\nMaxConnectionsIP = 0\n");
-            using (var ngircd = Process.Start(new ProcessStartInfo("ngircd", "-n -f " + conf)
-                   { UseShellExecute = false, RedirectStandardOutput = true, RedirectStandardError = true }))
+            using (var ngircd = new Ngircd())
             {
-                ngircd.BeginOutputReadLine();
-                ngircd.BeginErrorReadLine();
-                try
+                var port = ngircd.Port;
+                var server = ConnectCommand(port, "zlnick", "-j #zl");
+                ProgramHost.WaitFor(() => server.IsRegistered, "001");
+                ProgramHost.WaitFor(() => server.Channels.ContainsKey("#zl"), "our JOIN");
+                var window = "#zl¦" + server.Name;
+
+                using (var peer = IrcPeer.Connect(port))
                 {
-                    WaitForPort(port);
-                    var server = ConnectCommand(port, "zlnick", "-j #zl");
-                    ProgramHost.WaitFor(() => server.IsRegistered, "001");
-                    ProgramHost.WaitFor(() => server.Channels.ContainsKey("#zl"), "our JOIN");
-                    var window = "#zl¦" + server.Name;
+                    peer.Send("NICK peer");
+                    peer.Send("USER peer 0 * :Peer");
+                    peer.Expect(":irc.test 001 ");
+                    peer.Send("JOIN #zl");
+                    peer.Expect(":irc.test 366 ");
+                    ProgramHost.WaitFor(() => server.Channels["#zl"].Users.ContainsKey("peer"), "peer in the nick list");
 
-                    using (var peer = IrcPeer.Connect(port))
-                    {
-                        peer.Send("NICK peer");
-                        peer.Send("USER peer 0 * :Peer");
-                        peer.Expect(":irc.test 001 ");
-                        peer.Send("JOIN #zl");
-                        peer.Expect(":irc.test 366 ");
-                        ProgramHost.WaitFor(() => server.Channels["#zl"].Users.ContainsKey("peer"), "peer in the nick list");
+                    ProgramHost.Ui(() => IRC.Scripting.Scripting.ExecuteAlias("/msg #zl hello from the client", window));
+                    Assert.EndsWith(" PRIVMSG #zl :hello from the client", peer.Expect(":zlnick!"));
 
-                        ProgramHost.Ui(() => IRC.Scripting.Scripting.ExecuteAlias("/msg #zl hello from the client", window));
-                        Assert.EndsWith(" PRIVMSG #zl :hello from the client", peer.Expect(":zlnick!"));
-
-                        peer.Send("PRIVMSG #zl :hello from peer");
-                        ProgramHost.WaitFor(() => ProgramHost.WindowText(window).Contains("hello from peer"), "peer's text in the channel window");
-                    }
-                    Disconnect(server);
+                    peer.Send("PRIVMSG #zl :hello from peer");
+                    ProgramHost.WaitFor(() => ProgramHost.WindowText(window).Contains("hello from peer"), "peer's text in the channel window");
                 }
-                finally
-                {
-                    ngircd.Kill();
-                    ngircd.WaitForExit(5000);
-                    Directory.Delete(dir, true);
-                }
+                Disconnect(server);
             }
         }
 
@@ -376,7 +397,7 @@ namespace ZensaLix.Tests
         /// <summary>
         /// /server as typed in a window, opening a new server window; returns its server.
         /// </summary>
-        private static Server ConnectCommand(int port, string nick, string extra)
+        internal static Server ConnectCommand(int port, string nick, string extra)
         {
             return ProgramHost.Ui(() =>
             {
@@ -411,13 +432,13 @@ namespace ZensaLix.Tests
             ProgramHost.WaitFor(() => server.Channels.ContainsKey(channel), "our JOIN");
         }
 
-        private static void Disconnect(Server server)
+        internal static void Disconnect(Server server)
         {
             ProgramHost.Ui(() => IRC.Scripting.Scripting.ExecuteAlias("/quit bye", server.Name));
             Assert.False(server.IsConnected);
         }
 
-        private static int FreePort()
+        internal static int FreePort()
         {
             var listener = new TcpListener(IPAddress.Loopback, 0);
             listener.Start();
@@ -426,7 +447,7 @@ namespace ZensaLix.Tests
             return port;
         }
 
-        private static void WaitForPort(int port)
+        internal static void WaitForPort(int port)
         {
             var watch = Stopwatch.StartNew();
             while (true)
@@ -442,6 +463,55 @@ namespace ZensaLix.Tests
                         throw;
                     Thread.Sleep(50);
                 }
+            }
+        }
+        /// <summary>
+        /// While the client connects, identd answers a query for the connection's local port and
+        /// the server's port with the user name given to /server.
+        /// </summary>
+        [Fact]
+        public void IdentdAnswersTheUserOfTheConnectionBeingMade()
+        {
+            IRC.Identd.Identd.IdentPort = FreePort();
+            using (var fake = IrcPeer.Listen())
+            {
+                var server = ConnectCommand(fake.Port, "meident", string.Empty);
+                fake.Accept();
+                fake.Expect("NICK meident");
+                WaitForPort(IRC.Identd.Identd.IdentPort);
+                using (var ident = IrcPeer.Connect(IRC.Identd.Identd.IdentPort))
+                {
+                    ident.Send(fake.RemotePort + " , " + fake.Port);
+                    Assert.Equal(fake.RemotePort + ", " + fake.Port + " : USERID : UNIX : zluser", ident.Expect(fake.RemotePort + ","));
+                }
+                fake.Send(":fake.srv 001 meident :Welcome");
+                ProgramHost.WaitFor(() => server.IsRegistered, "001");
+                Disconnect(server);
+            }
+        }
+
+        /// <summary>
+        /// /away with a message and /away alone send AWAY; the server's 306 and 305 replies set
+        /// and clear the away state and message.
+        /// </summary>
+        [Fact]
+        public void AwayFollowsTheServersNowAwayAndUnawayReplies()
+        {
+            using (var fake = IrcPeer.Listen())
+            {
+                var server = Register(fake, out var nick);
+                ProgramHost.Ui(() => IRC.Scripting.Scripting.ExecuteAlias("/away gone to lunch", server.Name));
+                Assert.Equal("AWAY :gone to lunch", fake.Expect("AWAY"));
+                fake.Send(":fake.srv 306 " + nick + " :You have been marked as being away");
+                ProgramHost.WaitFor(() => server.Away, "306");
+                Assert.Equal("gone to lunch", server.AwayMessage);
+
+                ProgramHost.Ui(() => IRC.Scripting.Scripting.ExecuteAlias("/away", server.Name));
+                Assert.Equal("AWAY :", fake.Expect("AWAY"));
+                fake.Send(":fake.srv 305 " + nick + " :You are no longer marked as being away");
+                ProgramHost.WaitFor(() => !server.Away, "305");
+                Assert.Equal(string.Empty, server.AwayMessage);
+                Disconnect(server);
             }
         }
     }

@@ -142,7 +142,7 @@ namespace ZensaLix.IRC.Identd
                     Server server = null;
                     foreach (var srv in Options.Options.MainForm.IrcCore.Servers.Values)
                     {
-                        if (srv.HostIp.Equals(remote.Address))
+                        if (remote.Address.Equals(srv.HostIp))
                         {
                             server = srv;
                             break;
