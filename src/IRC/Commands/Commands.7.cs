@@ -919,7 +919,7 @@ namespace ZensaLix.IRC.Commands
             // Non-numeric input reads as -1 and is rejected with negatives; 0 is accepted.
             if (jump <= -1)
             {
-                Scripting.Scripting.ShowScriptError(script, "/wjump: " + Language.NotAValidPosition0, line);
+                Scripting.Scripting.ShowScriptError(script, "/wjump: " + string.Format(Language.NotAValidPosition0, param[1]), line);
                 return;
             }
 

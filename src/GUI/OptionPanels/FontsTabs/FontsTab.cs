@@ -60,9 +60,9 @@ namespace ZensaLix.GUI.OptionPanels.FontsTabs
                 {
                     dialog.Font = new Font(fontItem.Name, fontItem.Size, fontItem.FontStyle);
                 }
-                catch (Exception)
+                catch (Exception ex)
                 {
-                    RtlAwareBox.Show(FindForm(), Language.ThereWasAProblemCreatingTheFont, Language.Error, MessageBoxButtons.OK, MessageBoxIcon.Error);
+                    RtlAwareBox.Show(FindForm(), string.Format(Language.ThereWasAProblemCreatingTheFont, fontItem.Name, fontItem.Size, ex.Message), Language.Error, MessageBoxButtons.OK, MessageBoxIcon.Error);
                 }
                 if (dialog.ShowDialog(FindForm()) != DialogResult.OK)
                 {
