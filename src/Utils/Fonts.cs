@@ -357,9 +357,9 @@ namespace ZensaLix.Utils
                                         FontStyle fontStyle,
                                         Color color, Color backcolor, float x, float y, bool script, bool antialias = true)
         {
-            // Major version 5 and above draws through GDI. Older systems use GDI+ with a font
-            // created per call.
-            if (Sysinfo.OSVersion.Version.Major > 4)
+            // Major version 5 and above draws through GDI, as does a call with no Graphics (only
+            // an hdc). Older systems use GDI+ with a font created per call.
+            if (Sysinfo.OSVersion.Version.Major > 4 || g == null)
             {
                 if (hdc.Equals(IntPtr.Zero))
                 {
@@ -396,7 +396,7 @@ namespace ZensaLix.Utils
                                            FontStyle fontStyle, int width, int heigh, out int chars, bool script)
         {
             Size measured;
-            if (Sysinfo.OSVersion.Version.Major > 4)
+            if (Sysinfo.OSVersion.Version.Major > 4 || g == null)
             {
                 if (hdc.Equals(IntPtr.Zero))
                 {
