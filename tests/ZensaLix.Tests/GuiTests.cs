@@ -2,6 +2,8 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using System.Net;
+using System.Net.Sockets;
 using System.Reflection;
 using System.Threading;
 using System.Windows.Forms;
@@ -120,6 +122,98 @@ namespace ZensaLix.Tests
                 if (server != null)
                     ProgramHost.Ui(() => Main.IrcCore.Disconnect(server.Name, true, "bye"));
                 fake?.Dispose();
+            }
+        }
+
+        /// <summary>
+        /// /update builds the update dialog, whose check starts at once. It goes through a proxy
+        /// on a closed port of 127.0.0.1, so no server answers.
+        /// </summary>
+        [Fact]
+        public void UpdateOpensTheUpdateDialog()
+        {
+            var proxy = WebRequest.DefaultWebProxy;
+            var closed = new TcpListener(IPAddress.Loopback, 0);
+            closed.Start();
+            WebRequest.DefaultWebProxy = new WebProxy("127.0.0.1", ((IPEndPoint)closed.LocalEndpoint).Port);
+            closed.Stop();
+            try
+            {
+                Assert.IsType<UpdateForm>(OpenAndClose(typeof(UpdateForm), () => Command("/update")));
+            }
+            finally
+            {
+                WebRequest.DefaultWebProxy = proxy;
+            }
+        }
+
+        /// <summary>
+        /// A picture window's drawing commands run through (drawing nothing under Mono) and the
+        /// script goes on after them.
+        /// </summary>
+        [Fact]
+        public void PictureWindowDrawingCommandsLetTheScriptGoOn()
+        {
+            UiErrors.Clear();
+            try
+            {
+                ProgramHost.Ui(() =>
+                {
+                    Scripting.GlobalVariables.Remove("%drawn");
+                    Script("window -p @pic | drawrect -f @pic 4 2 10 10 50 50 | drawtext @pic 4 Arial 12 10 80 hello | drawfill @pic 4 1 30 30 | set %drawn yes");
+                });
+                Assert.Equal("yes", ProgramHost.Ui(() => Scripting.GlobalVariables.TryGetValue("%drawn", out var drawn) ? drawn.Val : null));
+                Assert.Empty(UiErrors);
+            }
+            finally
+            {
+                ProgramHost.Ui(() => Command("/window -c @pic"));
+            }
+        }
+
+        /// <summary>
+        /// /edit -s with line numbers on shows a loaded script's text; what is typed into it is
+        /// written by Save and takes effect.
+        /// </summary>
+        [Fact]
+        public void ScriptEditorShowsALoadedScriptAndSavesTheChange()
+        {
+            var file = Path.Combine(Program.ConfDir, "edited.zs");
+            File.WriteAllText(file, "alias edited { set %edited one }\r\n");
+            UiErrors.Clear();
+            ProgramHost.Ui(() =>
+            {
+                Options.Options.InitScriptsWarning = false;
+                Options.Options.SaveScriptsWarning = false;
+                Options.Options.LineNumbers = true;
+                Command("/load -rs " + file);
+                Command("/edit -s");
+            });
+            var form = ProgramHost.Ui(() => (EditForm)Field(Main, "editScripts"));
+            try
+            {
+                var shown = ProgramHost.Ui(() =>
+                {
+                    var tree = (CustomTreeview2)Field(form, "treeView1");
+                    tree.SelectedNode = tree.Nodes[file];
+                    var page = (MetaCustomRichTextBox)tree.SelectedNode.Tag;
+                    page.Controls.OfType<LineNumbers>().Single().Refresh();
+                    var box = (CustomRichTextBox)Field(page, "customRichTextBox");
+                    var text = box.Text;
+                    box.Select(text.IndexOf("one", StringComparison.Ordinal), 3);
+                    box.SelectedText = "two";
+                    Handler(typeof(EditForm), form, "SaveMenuItemClick");
+                    Command("/edited");
+                    return text;
+                });
+                Assert.Equal("alias edited { set %edited one }", shown.TrimEnd());
+                Assert.Equal("alias edited { set %edited two }", File.ReadAllText(file).TrimEnd());
+                Assert.Equal("two", ProgramHost.Ui(() => Scripting.GlobalVariables["%edited"].Val));
+                Assert.Empty(UiErrors);
+            }
+            finally
+            {
+                ProgramHost.Ui(() => form.Close());
             }
         }
 

@@ -178,6 +178,36 @@ namespace ZensaLix.Tests
         }
 
         [Fact]
+        public void DialogTableOpensWithItsControlsAndRunsInit()
+        {
+            WriteScript("dialog.zs",
+                "dialog ask {",
+                "  title \"Ask\"",
+                "  size -1 -1 120 60",
+                "  option dbu",
+                "  edit \"typed\", 2, 5 5 100 12",
+                "  button \"OK\", 1, 5 40 40 12, ok",
+                "}",
+                "on *:DIALOG:ask:init:0:{ set %init $did(ask,2) }");
+            ProgramHost.Ui(() => Scripting.GlobalVariables.Remove("%init"));
+            Type("/load -rs " + Path.Combine(Program.ConfDir, "dialog.zs"));
+
+            Type("/dialog -m ask ask");
+            try
+            {
+                // 100 dialog units across are 200 pixels with the default dialog font.
+                var edit = ProgramHost.Ui(() => Dialogs.DialogForms["ask"].Controls.Cast<System.Windows.Forms.Control>().Single(c => c.Text == "typed"));
+                Assert.True(ProgramHost.Ui(() => edit.Visible));
+                Assert.Equal(200, ProgramHost.Ui(() => edit.Width));
+                Assert.Equal("typed", Var("%init"));
+            }
+            finally
+            {
+                Type("/dialog -x ask");
+            }
+        }
+
+        [Fact]
         public void TargetNamesTheServerWindowStatusWindow()
         {
             // Typed into the server's window: the program makes it as WindowType.Server, and the
