@@ -500,11 +500,7 @@ namespace ZensaLix.GUI
             SuspendLayout();
             BackColor = ColorOptions.GetRealEventColor(EventNameColors.Background);
 
-            textView = new TextView(windowType == WindowType.Channel
-                                        ? TextView.TextViewType.IsChannel
-                                        : windowType == WindowType.Server || windowType == WindowType.Status
-                                              ? TextView.TextViewType.IsServer
-                                              : TextView.TextViewType.Normal, this);
+            textView = new TextView(TextView.TextViewType.Normal, this);
             textView.Name = string.Format("rtb{0}{1}", '¦', Name);
             textView.CreateFont(Messages.MessageFont, Messages.MessageFontSize, Messages.MessageFontStyle);
             textView.NickColumnWidth = Messages.NickColumnWidth;
