@@ -35,6 +35,8 @@ namespace ZensaLix.IRC.Client.Events
                 WindowControl.ToggleActive(windowTitle);
                 if (!remain)
                 {
+                    // Parted first, so closing the window sends no second PART.
+                    fWin.ChannelStatus = ChannelStatus.Parted;
                     WindowControl.RemoveWindow(windowTitle);
                     // Return, since the removed window must not be cleared or logged below.
                     return;
