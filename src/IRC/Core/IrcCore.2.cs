@@ -2571,7 +2571,7 @@ namespace ZensaLix.IRC.Core
                                         Options.Options.MainForm.Invoke(new MethodInvoker(delegate
                                         {
                                             OnOnlineStatus.IRCCore_OnlineStatus(e.Server, user, notifyNick, string.Empty, found, string.Empty,
-                                                                        serverLine, e.RawLine, localTime, serverTime, serverStamp, ignore, messageTags);
+                                                                        serverLine, e.RawLine, localTime, serverTime, serverStamp, false, messageTags);
                                         }));
                                     }
                                 }
