@@ -242,14 +242,15 @@ namespace ZensaLix.IRC.Client.Events
             var displayCommand = Options.Options.BoldiFyText(command.ToUpperInvariant());
 
 
-            // Only VERSION, TIME and PING are answered, and each reply is sent after its display
-            // line.
+            // Only VERSION, TIME and PING are answered, unless CTCP replies are disabled, and each
+            // reply is sent after its display line.
             switch (command.ToLowerInvariant())
             {
                 case "version":
                     Messages.Insert(from, string.Empty, string.Empty,
                         String.Format(Language.CTCP0From1, displayCommand, displayFrom),
                         currentWindow, MessageType.MsgCtcp, -1, localTime);
+                    if (!General.DisableCtcp)
                         Scripting.ExecuteAlias("/.ctcpreply " + user.Nick + " VERSION ZensaLix " + Constants.FullVersion, currentWindow);
                     break;
                 case "time":
@@ -257,6 +258,7 @@ namespace ZensaLix.IRC.Client.Events
                         String.Format(Language.CTCP0From1, displayCommand, displayFrom),
                         currentWindow, MessageType.MsgCtcp, -1, localTime);
                         // The reply uses the local clock, not the server time.
+                    if (!General.DisableCtcp)
                         Scripting.ExecuteAlias("/.ctcpreply " + user.Nick + " TIME " + Date.FixTime("%ddd %mmm %dd %HH:%ii:%ss %yyyy", DateTime.Now), currentWindow);
                     break;
                 case "ping":
@@ -265,6 +267,7 @@ namespace ZensaLix.IRC.Client.Events
                         currentWindow, MessageType.MsgCtcp, -1, localTime);
                         // PING echoes msg, which has lost its control codes whenever stripping
                         // applied above.
+                    if (!General.DisableCtcp)
                         Scripting.ExecuteAlias("/.ctcpreply " + user.Nick + " " + msg, currentWindow);
                     break;
                 default:
