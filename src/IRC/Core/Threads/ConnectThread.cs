@@ -217,6 +217,7 @@ namespace ZensaLix.IRC.Core.Threads
 
             server.LocalPort = ((IPEndPoint)socket.LocalEndPoint).Port;
             server.Retrys = 0;
+            server.IsReconnecting = false;
             server.ConnectionSuccess = true;
             server.ConnectedAt = DateTime.UtcNow;
             server.IsConnected = true;
