@@ -316,6 +316,8 @@ namespace ZensaLix.IRC.Core.Threads
             IrcCore.WriteLine(server, text);
             Stop();
             server.IsConnecting = false;
+            // A retry goes on to the network's next server.
+            server.ServerIndex = server.ServerIndex + 1 < server.Servers.Count ? server.ServerIndex + 1 : 0;
             server.Error = error;
         }
 
