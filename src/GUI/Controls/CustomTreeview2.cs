@@ -1507,8 +1507,13 @@ namespace ZensaLix.GUI.Controls
             rc.Top = rc.Left = 0;
 
             IntPtr hWindowDC = NativeMethods.GetWindowDC(Handle);
-            // No window DC (as under Mono): there is no border to paint.
-            if (hWindowDC == IntPtr.Zero) return;
+            // No window DC (as under Mono): there is no border to paint, and the default handling
+            // ends the paint, or the control gets no further paints.
+            if (hWindowDC == IntPtr.Zero)
+            {
+                base.WndProc(ref m);
+                return;
+            }
 
             NativeMethods.Rect rectangleClientCurrentBounds = rc;
             rectangleClientCurrentBounds.Left += borderRect.Left;
