@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Concurrent;
+using System.ComponentModel;
 using System.Diagnostics;
 using System.IO;
 using System.Linq;
@@ -7,6 +8,7 @@ using System.Net;
 using System.Net.Sockets;
 using System.Reflection;
 using System.Text;
+using System.Text.RegularExpressions;
 using System.Threading;
 using System.Windows.Forms;
 using Xunit;
@@ -184,6 +186,14 @@ namespace ZensaLix.Tests
             }
         }
 
+        /// <summary>
+        /// Closes the accepted connection; the listener stays open for the next one.
+        /// </summary>
+        internal void Drop()
+        {
+            client.Close();
+        }
+
         public void Dispose()
         {
             client?.Close();
@@ -338,8 +348,11 @@ namespace ZensaLix.Tests
             }
         }
 
+        /// <summary>
+        /// CTCP VERSION gets a notice with the version, and none while "Disable CTCP reply" is on.
+        /// </summary>
         [Fact]
-        public void CtcpVersionIsAnsweredWithANotice()
+        public void CtcpVersionIsAnsweredWithANoticeUnlessRepliesAreDisabled()
         {
             using (var fake = IrcPeer.Listen())
             {
@@ -347,6 +360,160 @@ namespace ZensaLix.Tests
                 fake.Send(":bob!b@bob.host PRIVMSG " + nick + " :\u0001VERSION\u0001");
                 var reply = fake.Expect("NOTICE bob :\u0001VERSION ");
                 Assert.Equal("NOTICE bob :\u0001VERSION ZensaLix " + Constants.FullVersion + "\u0001", reply);
+
+                Options.General.DisableCtcp = true;
+                try
+                {
+                    fake.Send(":bob!b@bob.host PRIVMSG " + nick + " :\u0001VERSION\u0001");
+                    // The request is shown before its reply would go out.
+                    ProgramHost.WaitFor(() => WindowControl.Windows.Sum(w => Regex.Matches(ProgramHost.WindowText(w.Name), "CTCP VERSION from bob").Count) == 2, "the second request shown");
+                    ProgramHost.Ui(() => IRC.Scripting.Scripting.ExecuteAlias("/raw NOTICE bob :after", server.Name));
+                    Assert.Equal("NOTICE bob :after", fake.Expect("NOTICE bob :"));
+                }
+                finally
+                {
+                    Options.General.DisableCtcp = false;
+                }
+                Disconnect(server);
+            }
+        }
+
+        /// <summary>
+        /// /part in a channel window: the server's PART closes the window, and no second PART
+        /// follows.
+        /// </summary>
+        [Fact]
+        public void PartSendsOnePart()
+        {
+            using (var fake = IrcPeer.Listen())
+            {
+                var server = Register(fake, out var nick);
+                Join(fake, server, nick, "#pa");
+                var window = "#pa¦" + server.Name;
+                ProgramHost.Ui(() => IRC.Scripting.Scripting.ExecuteAlias("/part #pa", window));
+                fake.Expect("PART #pa");
+                fake.Send(":" + nick + "!u@127.0.0.1 PART #pa :Leaving");
+                ProgramHost.WaitFor(() => WindowControl.GetFormWindow(window) == null, "the window closed");
+                ProgramHost.Ui(() => IRC.Scripting.Scripting.ExecuteAlias("/raw PART #after", server.Name));
+                Assert.Equal("PART #after", fake.Expect("PART "));
+                Disconnect(server);
+            }
+        }
+
+        /// <summary>
+        /// Notify through ISON: a 303 reply naming the nick shows its online line in the server
+        /// window, and the next one without it shows its offline line.
+        /// </summary>
+        [Fact]
+        public void NotifyShowsOnlineAndOfflineLinesFromIson()
+        {
+            using (var fake = IrcPeer.Listen())
+            {
+                var server = Register(fake, out var nick);
+                var pal = "pal" + Interlocked.Increment(ref nickCount);
+                Func<bool> lines(int count) => () => ProgramHost.WindowText(server.Name).Split('\n').Count(l => l.TrimEnd().EndsWith(" " + pal)) == count;
+                try
+                {
+                    ProgramHost.Ui(() => IRC.Scripting.Scripting.ExecuteAlias("/notify " + pal, server.Name));
+                    fake.Expect("ISON " + pal);
+                    fake.Send(":fake.srv 303 " + nick + " :" + pal);
+                    ProgramHost.WaitFor(lines(1), "the online line");
+
+                    // The ping thread asks again each minute.
+                    ProgramHost.Ui(() => Utils.Notify.Start(server, false, true));
+                    fake.Expect("ISON " + pal);
+                    fake.Send(":fake.srv 303 " + nick + " :");
+                    ProgramHost.WaitFor(lines(2), "the offline line");
+                }
+                finally
+                {
+                    ProgramHost.Ui(() => IRC.Scripting.Scripting.ExecuteAlias("/notify -r " + pal, server.Name));
+                }
+                Disconnect(server);
+            }
+        }
+
+        /// <summary>
+        /// After the link drops and the automatic reconnect registers again, /quit sends QUIT
+        /// with its reason.
+        /// </summary>
+        [Fact]
+        public void QuitAfterAReconnectSendsQuitWithTheReason()
+        {
+            var retryTime = IrcCore.AutoRetryTime;
+            IrcCore.AutoRetryTime = 1;
+            try
+            {
+                using (var fake = IrcPeer.Listen())
+                {
+                    var server = Register(fake, out var nick);
+                    fake.Drop();
+                    Welcome(fake, server, nick);
+                    Disconnect(server);
+                    Assert.Equal("QUIT :bye", fake.Expect("QUIT"));
+                }
+            }
+            finally
+            {
+                IrcCore.AutoRetryTime = retryTime;
+            }
+        }
+
+        /// <summary>
+        /// A network whose first server refuses the connection: the retry goes to its second.
+        /// </summary>
+        [Fact]
+        public void NetworkRetryConnectsToItsNextServer()
+        {
+            var retryTime = IrcCore.AutoRetryTime;
+            IrcCore.AutoRetryTime = 1;
+            try
+            {
+                using (var fake = IrcPeer.Listen())
+                {
+                    var nick = "me" + Interlocked.Increment(ref nickCount);
+                    var network = new Options.Networks.Network("zlnet") { Nick = nick, Username = "zluser", Fullname = "Zl Test" };
+                    network.Servers.Add(new Options.Networks.NetworkServer { Hostname = "127.0.0.1", Ports = FreePort().ToString() });
+                    network.Servers.Add(new Options.Networks.NetworkServer { Hostname = "127.0.0.1", Ports = fake.Port.ToString() });
+                    var server = ProgramHost.Ui(() => Options.Networks.Connect(network, string.Empty, true));
+                    Welcome(fake, server, nick);
+                    Disconnect(server);
+                }
+            }
+            finally
+            {
+                IrcCore.AutoRetryTime = retryTime;
+            }
+        }
+
+        /// <summary>
+        /// A right-click menu of a channel window's text carries a loaded script's "menu channel"
+        /// items, and a click runs the item.
+        /// </summary>
+        [Fact]
+        public void ChannelWindowTextMenuShowsTheScriptsChannelMenu()
+        {
+            var file = Path.Combine(Program.ConfDir, "chanmenu.zs");
+            File.WriteAllText(file, "menu channel {\r\n  Mark channel:set %menuchan $chan\r\n}\r\n");
+            using (var fake = IrcPeer.Listen())
+            {
+                var server = Register(fake, out var nick);
+                Join(fake, server, nick, "#me");
+                ProgramHost.Ui(() => IRC.Scripting.Scripting.ExecuteAlias("/load -rs " + file, server.Name));
+                try
+                {
+                    ProgramHost.Ui(() =>
+                    {
+                        var menu = WindowControl.GetFormWindow("#me¦" + server.Name).TextView.ContextMenuStrip;
+                        typeof(ToolStripDropDown).GetMethod("OnOpening", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(menu, new object[] { new CancelEventArgs() });
+                        menu.Items.OfType<ToolStripItem>().Single(i => i.Text == "Mark channel").PerformClick();
+                    });
+                    Assert.Equal("#me", ProgramHost.Ui(() => IRC.Scripting.Scripting.GlobalVariables["%menuchan"].Val));
+                }
+                finally
+                {
+                    ProgramHost.Ui(() => IRC.Scripting.Scripting.ExecuteAlias("/unload -rs " + file, server.Name));
+                }
                 Disconnect(server);
             }
         }
@@ -392,6 +559,15 @@ namespace ZensaLix.Tests
         {
             nick = "me" + Interlocked.Increment(ref nickCount);
             var server = ConnectCommand(fake.Port, nick, string.Empty);
+            Welcome(fake, server, nick);
+            return server;
+        }
+
+        /// <summary>
+        /// Accepts the client's connection and answers the registration it sends.
+        /// </summary>
+        private static void Welcome(IrcPeer fake, Server server, string nick)
+        {
             fake.Accept();
             fake.Expect("NICK " + nick);
             fake.Expect("USER zluser 0 * :Zl Test");
@@ -400,7 +576,6 @@ namespace ZensaLix.Tests
             fake.Send(":fake.srv 005 " + nick + " PREFIX=(ov)@+ CHANTYPES=# CHANMODES=b,k,l,imnst :are supported");
             fake.Send(":fake.srv 376 " + nick + " :End of MOTD");
             ProgramHost.WaitFor(() => server.IsRegistered, "001");
-            return server;
         }
 
         private static void Join(IrcPeer fake, Server server, string nick, string channel)
