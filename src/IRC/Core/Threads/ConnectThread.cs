@@ -217,6 +217,7 @@ namespace ZensaLix.IRC.Core.Threads
 
             server.LocalPort = ((IPEndPoint)socket.LocalEndPoint).Port;
             server.Retrys = 0;
+            server.IsReconnecting = false;
             server.ConnectionSuccess = true;
             server.ConnectedAt = DateTime.UtcNow;
             server.IsConnected = true;
@@ -315,6 +316,8 @@ namespace ZensaLix.IRC.Core.Threads
             IrcCore.WriteLine(server, text);
             Stop();
             server.IsConnecting = false;
+            // A retry goes on to the network's next server.
+            server.ServerIndex = server.ServerIndex + 1 < server.Servers.Count ? server.ServerIndex + 1 : 0;
             server.Error = error;
         }
 
