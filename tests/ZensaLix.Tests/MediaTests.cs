@@ -77,8 +77,10 @@ namespace ZensaLix.Tests
                     // Typed into the server window, where the client's messages go.
                     var window = ProgramHost.Ui(() => IRC.Client.WindowControl.Windows.First(w => w.WindowType == Utils.Enums.WindowType.Server).Name);
                     ProgramHost.Ui(() => WindowsTests.Command("/wsearch tune", window));
-                    Func<string[]> found = () => ProgramHost.WindowText(window).Split('\n').Where(l => l.Contains("Tune")).ToArray();
-                    ProgramHost.WaitFor(() => found().Length == 2, "two entries found");
+                    Func<string[]> found = () => ProgramHost.WindowText(window).Split('\n').Where(l => l.Contains("#:")).ToArray();
+                    ProgramHost.WaitFor(() => found().Length >= 2, "entries found");
+                    // Titles of #EXTINF lines and bare file names, numbered by entry; not Gamma.
+                    Assert.Equal(2, found().Length);
                     Assert.EndsWith("#:1 : Alpha Band - Morning Tune", found()[0]);
                     Assert.EndsWith("#:2 : Night Tune", found()[1]);
                 });

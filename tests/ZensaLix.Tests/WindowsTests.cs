@@ -41,8 +41,11 @@ namespace ZensaLix.Tests
             using (var fake = IrcPeer.Listen())
             {
                 var server = JoinChannel(fake, "#logw");
+                // Channel logging on, with the default file name (other tests change it).
                 var logChannels = Logging.LogChannels;
+                var logFileName = Logging.LogFileName;
                 Logging.LogChannels = true;
+                Logging.LogFileName = "$channel.$network";
                 try
                 {
                     fake.Send(":bob!b@bob.host PRIVMSG #logw :a line for the log");
@@ -67,6 +70,7 @@ namespace ZensaLix.Tests
                 finally
                 {
                     Logging.LogChannels = logChannels;
+                    Logging.LogFileName = logFileName;
                 }
                 Disconnect(server);
             }
@@ -77,6 +81,8 @@ namespace ZensaLix.Tests
         {
             var config = Path.Combine(Program.ConfDir, "config.ini");
             var saved = File.ReadAllText(config);
+            var prefixes = new[] { Messages.PrefixUser, Messages.PrefixSys, Messages.PrefixCtcp, Messages.PrefixEmote, Messages.TimeFormat };
+            var useTimestamp = Messages.UseTimestamp;
             var themes = Path.Combine(Program.ConfDir, "Themes");
             Directory.CreateDirectory(themes);
             File.WriteAllText(Path.Combine(themes, "Braces.ini"), "#ZensaLix Theme\r\n#v2.0\r\n\r\n[Theme]\r\nThemeName=Braces\r\nPrefixUser={$nick}\r\n");
@@ -99,8 +105,18 @@ namespace ZensaLix.Tests
                 }
                 finally
                 {
+                    // The theme's prefixes and timestamp would otherwise stay in the config and the program.
                     File.WriteAllText(config, saved);
-                    ProgramHost.Ui(() => Options.Options.LoadConfig());
+                    ProgramHost.Ui(() =>
+                    {
+                        Options.Options.LoadConfig();
+                        Messages.PrefixUser = prefixes[0];
+                        Messages.PrefixSys = prefixes[1];
+                        Messages.PrefixCtcp = prefixes[2];
+                        Messages.PrefixEmote = prefixes[3];
+                        Messages.TimeFormat = prefixes[4];
+                        Messages.UseTimestamp = useTimestamp;
+                    });
                 }
                 Disconnect(server);
             }
