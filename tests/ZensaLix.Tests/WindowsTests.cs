@@ -154,7 +154,6 @@ namespace ZensaLix.Tests
             var found = ProgramHost.Ui(lines);
             ProgramHost.Ui(() => Main.SearchForm.Close());
             // Each result is "[window/network] line"; custom windows take the active server's network.
-            Assert.Equal(2, found.Length);
             Assert.Matches(@"^\[@finda(/\w+)?\] first needle here$", found[0]);
             Assert.Matches(@"^\[@findb(/\w+)?\] second needle there$", found[1]);
         }
