@@ -161,7 +161,7 @@ namespace ZensaLix.Tests
         [Fact]
         public void DownloadWritesTheFileFromAnHttpUrl()
         {
-            var port = FreePort();
+            var port = IrcTests.FreePort();
             var file = Path.Combine(Program.ConfDir, "downloaded.txt");
             using (var http = new HttpListener())
             {
@@ -246,15 +246,6 @@ namespace ZensaLix.Tests
                     return field.GetValue(target);
             }
             throw new MissingFieldException(target.GetType().Name, name);
-        }
-
-        private static int FreePort()
-        {
-            var listener = new System.Net.Sockets.TcpListener(IPAddress.Loopback, 0);
-            listener.Start();
-            var port = ((IPEndPoint)listener.LocalEndpoint).Port;
-            listener.Stop();
-            return port;
         }
     }
 }
