@@ -463,7 +463,7 @@ namespace ZensaLix.Tests
             return found;
         }
 
-        private static void Command(string line, string window = null)
+        internal static void Command(string line, string window = null)
         {
             Scripting.ExecuteAlias(line, window ?? WindowControl.SelectedWindow);
         }
@@ -564,7 +564,7 @@ namespace ZensaLix.Tests
             }
         }
 
-        private static object Field(object target, string name)
+        internal static object Field(object target, string name)
         {
             for (var type = target.GetType(); type != null; type = type.BaseType)
             {
@@ -581,10 +581,10 @@ namespace ZensaLix.Tests
         }
 
         /// <summary>
-        /// Connects to a fake server with /server, registers and joins a channel, so its window is
+        /// Connects to a fake server (network ZlNet) with /server, registers and joins a channel, so its window is
         /// there.
         /// </summary>
-        private static Server JoinChannel(IrcPeer fake, string channel)
+        internal static Server JoinChannel(IrcPeer fake, string channel)
         {
             var nick = "gui" + Interlocked.Increment(ref nickCount);
             var server = ProgramHost.Ui(() =>
@@ -595,7 +595,7 @@ namespace ZensaLix.Tests
             fake.Accept();
             fake.Expect("USER ");
             fake.Send(":fake.srv 001 " + nick + " :Welcome " + nick);
-            fake.Send(":fake.srv 005 " + nick + " PREFIX=(ov)@+ CHANTYPES=# CHANMODES=b,k,l,imnst :are supported");
+            fake.Send(":fake.srv 005 " + nick + " NETWORK=ZlNet PREFIX=(ov)@+ CHANTYPES=# CHANMODES=b,k,l,imnst :are supported");
             fake.Send(":fake.srv 376 " + nick + " :End of MOTD");
             ProgramHost.WaitFor(() => server.IsRegistered, "001");
             fake.Send(":" + nick + "!u@127.0.0.1 JOIN " + channel);

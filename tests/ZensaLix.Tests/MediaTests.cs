@@ -28,14 +28,14 @@ namespace ZensaLix.Tests
         {
             using (var fake = IrcPeer.Listen())
             {
-                var server = WindowsTests.JoinChannel(fake, "#npw");
+                var server = GuiTests.JoinChannel(fake, "#npw");
                 var window = "#npw¦" + server.Name;
                 WithWinamp(() =>
                 {
-                    ProgramHost.Ui(() => WindowsTests.Command("/np", window));
+                    ProgramHost.Ui(() => GuiTests.Command("/np", window));
                     ProgramHost.WaitFor(() => ProgramHost.WindowText(window).Contains("/np: " + Language.YourMediaPlayerIsNotRunning), "/np's message");
                 });
-                WindowsTests.Disconnect(server);
+                IrcTests.Disconnect(server);
             }
         }
 
@@ -59,7 +59,7 @@ namespace ZensaLix.Tests
                     writer.Write(new byte[413]);
                 }
             }
-            Assert.Equal("Tiny Song 128", WindowsTests.Evaluate("$mp3(" + file + ").title $mp3(" + file + ").bitrate"));
+            Assert.Equal("Tiny Song 128", ScriptingTests.Evaluate("$mp3(" + file + ").title $mp3(" + file + ").bitrate"));
         }
 
         [Fact]
@@ -76,7 +76,7 @@ namespace ZensaLix.Tests
                 {
                     // Typed into the server window, where the client's messages go.
                     var window = ProgramHost.Ui(() => IRC.Client.WindowControl.Windows.First(w => w.WindowType == Utils.Enums.WindowType.Server).Name);
-                    ProgramHost.Ui(() => WindowsTests.Command("/wsearch tune", window));
+                    ProgramHost.Ui(() => GuiTests.Command("/wsearch tune", window));
                     Func<string[]> found = () => ProgramHost.WindowText(window).Split('\n').Where(l => l.Contains("#:")).ToArray();
                     ProgramHost.WaitFor(() => found().Length >= 2, "entries found");
                     // Titles of #EXTINF lines and bare file names, numbered by entry; not Gamma.

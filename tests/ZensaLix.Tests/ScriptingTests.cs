@@ -231,7 +231,7 @@ namespace ZensaLix.Tests
         /// <summary>
         /// Evaluates identifiers as a typed "//" line does.
         /// </summary>
-        private static string Evaluate(string identifiers)
+        internal static string Evaluate(string identifiers)
         {
             ProgramHost.Ui(() => Scripting.GlobalVariables.Remove("%r"));
             Type("//set %r " + identifiers);

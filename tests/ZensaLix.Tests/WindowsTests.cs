@@ -2,16 +2,12 @@ using System;
 using System.IO;
 using System.Linq;
 using System.Net;
-using System.Reflection;
 using System.Text;
-using System.Threading;
 using System.Windows.Forms;
 using Xunit;
 using ZensaLix.GUI;
 using ZensaLix.GUI.Controls;
 using ZensaLix.IRC.Client;
-using ZensaLix.IRC.Core;
-using ZensaLix.IRC.Scripting;
 using ZensaLix.Utils;
 
 namespace ZensaLix.Tests
@@ -24,9 +20,6 @@ namespace ZensaLix.Tests
     [Collection("Program")]
     public class WindowsTests
     {
-        private const BindingFlags Any = BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic;
-        private static int nickCount;
-
         private static MainForm Main => ProgramHost.Form;
 
         public WindowsTests()
@@ -40,7 +33,7 @@ namespace ZensaLix.Tests
         {
             using (var fake = IrcPeer.Listen())
             {
-                var server = JoinChannel(fake, "#logw");
+                var server = GuiTests.JoinChannel(fake, "#logw");
                 // Channel logging on, with the default file name (other tests change it).
                 var logChannels = Logging.LogChannels;
                 var logFileName = Logging.LogFileName;
@@ -50,14 +43,8 @@ namespace ZensaLix.Tests
                 {
                     fake.Send(":bob!b@bob.host PRIVMSG #logw :a line for the log");
                     var file = Path.Combine(Program.ConfDir, "Logs", "#logw.ZlNet.log");
-                    var watch = System.Diagnostics.Stopwatch.StartNew();
-                    while (!(File.Exists(file) && ReadShared(file).Contains("a line for the log")))
-                    {
-                        Assert.True(watch.Elapsed.TotalSeconds < 10, "the line in " + file);
-                        Thread.Sleep(50);
-                    }
-
-                    ProgramHost.Ui(() => Command("/viewlog " + file));
+                    ProgramHost.WaitFor(() => File.Exists(file) && ReadShared(file).Contains("a line for the log"), "the line in " + file);
+                    ProgramHost.Ui(() => GuiTests.Command("/viewlog " + file));
                     var lines = ProgramHost.Ui(() =>
                     {
                         var viewer = Application.OpenForms.OfType<ViewLogForm>().Single(f => f.Filename == file);
@@ -72,7 +59,7 @@ namespace ZensaLix.Tests
                     Logging.LogChannels = logChannels;
                     Logging.LogFileName = logFileName;
                 }
-                Disconnect(server);
+                IrcTests.Disconnect(server);
             }
         }
 
@@ -88,13 +75,13 @@ namespace ZensaLix.Tests
             File.WriteAllText(Path.Combine(themes, "Braces.ini"), "#ZensaLix Theme\r\n#v2.0\r\n\r\n[Theme]\r\nThemeName=Braces\r\nPrefixUser={$nick}\r\n");
             using (var fake = IrcPeer.Listen())
             {
-                var server = JoinChannel(fake, "#themew");
+                var server = GuiTests.JoinChannel(fake, "#themew");
                 try
                 {
                     ProgramHost.Ui(() =>
                     {
-                        Command("/themes");
-                        var tree = (CustomTreeview2)Field(Main.ThemeManager, "treeView1");
+                        GuiTests.Command("/themes");
+                        var tree = (CustomTreeview2)GuiTests.Field(Main.ThemeManager, "treeView1");
                         tree.SelectedNode = tree.Nodes[Language.ZensaLixThemes].Nodes["Braces"];
                         // What the apply dialog's OK does with only "prefix" checked.
                         Main.ThemeManager.ApplyTheme(false, false, true, false, false, false, false, false, false, false);
@@ -118,7 +105,7 @@ namespace ZensaLix.Tests
                         Messages.UseTimestamp = useTimestamp;
                     });
                 }
-                Disconnect(server);
+                IrcTests.Disconnect(server);
             }
         }
 
@@ -130,10 +117,10 @@ namespace ZensaLix.Tests
         [InlineData("treebar")]
         public void BarCommandsHideAndShowTheirBar(string bar)
         {
-            ProgramHost.Ui(() => Command("/" + bar + " off"));
-            Assert.Equal("$false", Evaluate("$" + bar));
-            ProgramHost.Ui(() => Command("/" + bar + " on"));
-            Assert.Equal("$true", Evaluate("$" + bar));
+            ProgramHost.Ui(() => GuiTests.Command("/" + bar + " off"));
+            Assert.Equal("$false", ScriptingTests.Evaluate("$" + bar));
+            ProgramHost.Ui(() => GuiTests.Command("/" + bar + " on"));
+            Assert.Equal("$true", ScriptingTests.Evaluate("$" + bar));
         }
 
         [Fact]
@@ -141,14 +128,14 @@ namespace ZensaLix.Tests
         {
             ProgramHost.Ui(() =>
             {
-                Command("/window @finda");
-                Command("/window @findb");
-                Command("/echo @finda first needle here");
-                Command("/echo @findb second needle there");
-                Command("/echo @findb no match");
-                Command("/search needle");
+                GuiTests.Command("/window @finda");
+                GuiTests.Command("/window @findb");
+                GuiTests.Command("/echo @finda first needle here");
+                GuiTests.Command("/echo @findb second needle there");
+                GuiTests.Command("/echo @findb no match");
+                GuiTests.Command("/search needle");
             });
-            var results = (TextView)ProgramHost.Ui(() => Field(Main.SearchForm, "textView"));
+            var results = (TextView)ProgramHost.Ui(() => GuiTests.Field(Main.SearchForm, "textView"));
             Func<string[]> lines = () => Enumerable.Range(0, results.FormattedLines.Count).Select(i => results.GetLine(i, false, false)).ToArray();
             ProgramHost.WaitFor(() => lines().Length == 2, "two results");
             var found = ProgramHost.Ui(lines);
@@ -167,7 +154,7 @@ namespace ZensaLix.Tests
             {
                 http.Prefixes.Add("http://127.0.0.1:" + port + "/");
                 http.Start();
-                ProgramHost.Ui(() => Command(string.Format("/download dlw http://127.0.0.1:{0}/file.txt {1}", port, file)));
+                ProgramHost.Ui(() => GuiTests.Command(string.Format("/download dlw http://127.0.0.1:{0}/file.txt {1}", port, file)));
                 var task = http.GetContextAsync();
                 Assert.True(task.Wait(10000), "the download's request");
                 Assert.Equal("/file.txt", task.Result.Request.Url.AbsolutePath);
@@ -180,72 +167,11 @@ namespace ZensaLix.Tests
             Assert.Equal("the downloaded bytes", File.ReadAllText(file));
         }
 
-        /// <summary>
-        /// Connects to a fake server (network ZlNet) with /server, registers and joins a channel,
-        /// so its window is there.
-        /// </summary>
-        internal static Server JoinChannel(IrcPeer fake, string channel)
-        {
-            var nick = "win" + Interlocked.Increment(ref nickCount);
-            var server = ProgramHost.Ui(() =>
-            {
-                Command(string.Format("/server -m 127.0.0.1:{0} -i {1} {1}_ winuser Win Test", fake.Port, nick), string.Empty);
-                return Main.IrcCore.GetServer("\u0001" + WindowControl.ConnectionId);
-            });
-            fake.Accept();
-            fake.Expect("USER ");
-            fake.Send(":fake.srv 001 " + nick + " :Welcome " + nick);
-            fake.Send(":fake.srv 005 " + nick + " NETWORK=ZlNet PREFIX=(ov)@+ CHANTYPES=# CHANMODES=b,k,l,imnst :are supported");
-            fake.Send(":fake.srv 376 " + nick + " :End of MOTD");
-            ProgramHost.WaitFor(() => server.IsRegistered, "001");
-            fake.Send(":" + nick + "!u@127.0.0.1 JOIN " + channel);
-            fake.Send(":fake.srv 353 " + nick + " = " + channel + " :@" + nick);
-            fake.Send(":fake.srv 366 " + nick + " " + channel + " :End of NAMES");
-            ProgramHost.WaitFor(() => WindowControl.GetFormWindow(channel + "¦" + server.Name) != null, "channel window");
-            return server;
-        }
-
-        internal static void Disconnect(Server server)
-        {
-            ProgramHost.Ui(() => Command("/quit bye", server.Name));
-        }
-
-        internal static void Command(string line, string window = null)
-        {
-            Scripting.ExecuteAlias(line, window ?? WindowControl.SelectedWindow);
-        }
-
-        /// <summary>
-        /// Evaluates identifiers as a typed "//" line does.
-        /// </summary>
-        internal static string Evaluate(string identifiers)
-        {
-            return ProgramHost.Ui(() =>
-            {
-                Scripting.GlobalVariables.Remove("%r");
-                var editbox = WindowControl.Windows.First(w => w.WindowType == Enums.WindowType.Server && w.Editbox != null).Editbox;
-                editbox.Text = "//set %r " + identifiers;
-                editbox.DoSubmit();
-                return Scripting.GlobalVariables.TryGetValue("%r", out var variable) ? variable.Val : null;
-            });
-        }
-
         private static string ReadShared(string file)
         {
             using (var stream = new FileStream(file, FileMode.Open, FileAccess.Read, FileShare.ReadWrite))
             using (var reader = new StreamReader(stream))
                 return reader.ReadToEnd();
-        }
-
-        private static object Field(object target, string name)
-        {
-            for (var type = target.GetType(); type != null; type = type.BaseType)
-            {
-                var field = type.GetField(name, Any);
-                if (field != null)
-                    return field.GetValue(target);
-            }
-            throw new MissingFieldException(target.GetType().Name, name);
         }
     }
 }
