@@ -160,7 +160,7 @@ namespace ZensaLix
 
         public void CheckAway()
         {
-            if (!useAway || !useAutoAway) return;
+            if (!useAway || !useAutoAway || isAway) return;
             int idletime = (int) (DateTime.Now - awayTimer).TotalSeconds;
             // Integer division floors the idle minutes and the test is strict: with AutoAwayMin
             // 15, away starts only once 16 full minutes have passed (960 seconds).
