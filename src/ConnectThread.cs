@@ -147,6 +147,7 @@ namespace ZensaLix
         {
             NetworkStream networkStream = null;
             bool connectHost = true;
+            Server server = this.server;
 
             Tools.SDebug("ConnectLoop started");
 
@@ -168,8 +169,8 @@ namespace ZensaLix
             try
             {
                 var ipHost = System.Net.Dns.GetHostEntry(host);
-                // Takes the first resolved address; an IPv6-only result fails here because the
-                // socket below is always created for InterNetwork (IPv4).
+                // Takes the first resolved address; the socket below is created for that
+                // address's family (IPv4 or IPv6).
                 server.HostIP = ipHost.AddressList[0];
                 server.Host = ipHost.HostName;
             }
@@ -198,7 +199,7 @@ namespace ZensaLix
                 {
                     Tools.SDebug("ConnectLoop socket init");
                     var endPoint = new System.Net.IPEndPoint(server.HostIP, port);
-                    socket = new Socket(System.Net.Sockets.AddressFamily.InterNetwork, SocketType.Stream,
+                    socket = new Socket(endPoint.AddressFamily, SocketType.Stream,
                                         ProtocolType.Tcp);
                     socket.NoDelay = true;
                     // 600000 ms is 10 minutes; blocking reads and writes fail after that long
@@ -219,10 +220,9 @@ namespace ZensaLix
                             // all; any name mismatch or chain problem makes AuthenticateAsClient
                             // throw and lands in the catch below.
                             sslStream = new SslStream(networkStream, false, (sender, certificate, chain, policyErrors) => policyErrors == SslPolicyErrors.None);
-                            // Authenticates against server.Host, which was replaced by the
-                            // DNS-resolved host name, so the certificate must match that name
-                            // rather than the one the user typed.
-                            sslStream.AuthenticateAsClient(server.Host);
+                            // Authenticates against the host name the user typed, not the
+                            // DNS-resolved name stored in server.Host.
+                            sslStream.AuthenticateAsClient(host);
 
                             if (sslStream.IsAuthenticated && sslStream.IsEncrypted)
                             {
