@@ -86,6 +86,8 @@ namespace ZensaLix
                             WriteLine(dccData.FileName, "GET", dccData.Usernick, Language.ConnectionFailedCouldNotConnect);
                             this.WriteNotify(string.Format(Language.DCCSENDFrom0ConnectionFailedCouldNotConnect, dccData.Usernick), dccData.Server);
                             startTransfer = false;
+                            socket.Close();
+                            threads.Remove(dccData.FileName);
                         }
                         if (!startTransfer)
                             return;
@@ -178,6 +180,8 @@ namespace ZensaLix
                         catch (Exception e)
                         {
                             Tools.SDebug("Recive dcc 3: " + e.Message);
+                            socket.Close();
+                            threads.Remove(dccData.FileName);
                             if (e.Message.IndexOf("refused") > 0)
                             {
                                 this.WriteNotify(string.Format(Language.DCCSENDFrom0ConnectionRefused, dccData.Usernick), dccData.Server);
@@ -190,6 +194,7 @@ namespace ZensaLix
                             }
                         }
                     }) { IsBackground = true, Name = "DCC Recive" };
+            thread.SetApartmentState(ApartmentState.STA);
             thread.Start();
         }
 
