@@ -33,10 +33,9 @@ namespace ZensaLix.EventHandlers
 			if (m.Msg == 257 || m.Msg == 261) // WM_KEYUP, WM_SYSKEYUP
 			{
 				// The key LParam is stored as an unsigned decimal. A value with bit 31 set, such
-				// as int -1073741823, becomes 3221225473. In a 64-bit process the (int) cast
-				// throws OverflowException for larger values; the catch then keeps the previous
-				// string.
-				try { LastLparamUp = ((uint)(int)m.LParam).ToString(); }
+				// as int -1073741823, becomes 3221225473. The value is read as 64 bits and
+				// truncated, so the same result holds in a 64-bit process.
+				try { LastLparamUp = ((uint)m.LParam.ToInt64()).ToString(); }
 				catch { /* ignore errors in casts*/ }
 			}
 
