@@ -149,8 +149,8 @@ namespace ZensaLix
                     {
                         // The trailing space lets IndexOf find an end for the last word.
                         string text = this.Text + " ";
-                        int findStart = text.LastIndexOf(' ', index - 1);
-                        int findEnd = text.IndexOf(' ', index);
+                        int findStart = text.LastIndexOfAny(new char[] { ' ', '\n', '\r' }, index - 1);
+                        int findEnd = text.IndexOfAny(new char[] { ' ', '\n', '\r' }, index);
 
                         // A word starting at position 0 has no space before it and is skipped,
                         // since findStart must be above 0.
