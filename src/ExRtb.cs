@@ -719,7 +719,7 @@ namespace ZensaLix
             {
                 // link
                 wordUnderMouseCursor = mc[0].Value;
-                if (lastMenu != "4")
+                if (lastMenu != "4" || String.Compare(wordUnderMouseCursor, lastWord) != 0)
                 {
                     Cursor = Cursors.Hand;
                     lastMenu = "4";
@@ -729,7 +729,7 @@ namespace ZensaLix
             else if (wordUnderMouseCursor.StartsWith("#"))
             {
                 wordUnderMouseCursor = wordUnderMouseCursor.Replace(":", string.Empty);
-                if (String.Compare(lastMenu, "1") != 0)
+                if (String.Compare(lastMenu, "1") != 0 || String.Compare(wordUnderMouseCursor, lastWord) != 0)
                 {
                     Cursor = Cursors.Hand;
                     lastMenu = "1";
@@ -778,6 +778,8 @@ namespace ZensaLix
             try
             {
                 var menuItem = (MenuItem)sender;
+                while (menuItem.MenuItems.Count > 1)
+                    menuItem.MenuItems.RemoveAt(1);
 
                 // DriveType 2 is removable and 3 is a local disk, as defined by Win32_LogicalDisk.
                 ObjectQuery objectQuery = new ObjectQuery("SELECT * FROM Win32_LogicalDisk WHERE DriveType = 2 or DriveType = 3");
