@@ -316,14 +316,14 @@ namespace ZensaLix.GUI {
 
             // A new rule is appended and selected at Count - 1; an edit replaces the item in place
             // at id.
-            if (id == -1) {
+            if (id <= -1) {
                 highlights.HighlightItems.Add(item);
             }
             else {
                 highlights.HighlightItems[id] = item;
             }
 
-            highlights.UpdateItems(id == -1 ? highlights.HighlightItems.Count - 1 : id);
+            highlights.UpdateItems(id <= -1 ? highlights.HighlightItems.Count - 1 : id);
 
             Close();
         }
