@@ -255,17 +255,10 @@ namespace ZensaLix.GUI
 
             // The stored type must be 0 to 2, or setting SelectedIndex throws.
             onlineSoundType.SelectedIndex = _notifyList.NotifyItems[_id].OnlineSoundType;
-            // The path is shown only if File.Exists finds it as stored. Otherwise the box stays
-            // empty, and saving writes that empty text back.
-            if (File.Exists(_notifyList.NotifyItems[_id].OnlineSound))
-            {
-                onlineSound.Text = _notifyList.NotifyItems[_id].OnlineSound;
-            }
+            // The stored path is shown as it is, found or not, so saving writes it back unchanged.
+            onlineSound.Text = _notifyList.NotifyItems[_id].OnlineSound;
             offlineSoundType.SelectedIndex = _notifyList.NotifyItems[_id].OfflineSoundType;
-            if (File.Exists(_notifyList.NotifyItems[_id].OfflineSound))
-            {
-                offlineSound.Text = _notifyList.NotifyItems[_id].OfflineSound;
-            }
+            offlineSound.Text = _notifyList.NotifyItems[_id].OfflineSound;
 
             useDefaultSound.Checked = _notifyList.NotifyItems[_id].UseGlobalSound;
             performWhois.Checked = _notifyList.NotifyItems[_id].Whois;
