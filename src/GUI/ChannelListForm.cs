@@ -482,7 +482,7 @@ namespace ZensaLix.GUI
                                              {
                                                  string error;
                                                  if (LinkWarnings.LinkWarning(url, this, out error))
-                                                     Files.OpenLink(error);
+                                                     Files.OpenLink(url);
                                              };
                         item.DropDownItems.Add(subItem);
                     }
