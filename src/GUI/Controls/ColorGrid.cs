@@ -564,11 +564,16 @@ namespace ZensaLix.GUI.Controls {
                         if (j == 0) {
                             // The band covers all four columns and the three inner gaps, so it is
                             // 200 + leftWidth + rightWidth + 6 pixels wide.
-                            e.Graphics.FillRectangle(new SolidBrush(backColor), x, y, 200 + leftWidth + rightWidth + 6, rowHeight);                            
-                            TextRenderer.DrawText(e.Graphics, item.Text, new Font(Font.Name, Font.Size, FontStyle.Bold), new Point(x, y), color);
+                            using (var brush = new SolidBrush(backColor))
+                            using (var boldFont = new Font(Font.Name, Font.Size, FontStyle.Bold)) {
+                                e.Graphics.FillRectangle(brush, x, y, 200 + leftWidth + rightWidth + 6, rowHeight);
+                                TextRenderer.DrawText(e.Graphics, item.Text, boldFont, new Point(x, y), color);
+                            }
                         }                        
                     } else {
-                        e.Graphics.FillRectangle(new SolidBrush(backColor), x, y, item.Width, rowHeight);
+                        using (var brush = new SolidBrush(backColor)) {
+                            e.Graphics.FillRectangle(brush, x, y, item.Width, rowHeight);
+                        }
                         TextRenderer.DrawText(e.Graphics, item.Text, Font, new Point(x, y), color);
                     }
                     if (i == selectedRow && j == selectedColumn) {
