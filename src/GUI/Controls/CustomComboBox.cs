@@ -21,12 +21,17 @@ namespace ZensaLix.GUI.Controls
         private bool readOnly;
         private ComboboxTextbox comboboxTextbox;
         private bool isCustomDrawn;
+        private IntPtr backBrush;
+        private int backBrushColor;
 
         [DllImport("gdi32.dll")]
         internal static extern IntPtr CreateSolidBrush(int color);
 
         [DllImport("gdi32.dll")]
         internal static extern int SetBkColor(IntPtr hdc, int color);
+
+        [DllImport("gdi32.dll")]
+        internal static extern bool DeleteObject(IntPtr hObject);
 
         internal CustomComboBox()
         {
@@ -204,8 +209,19 @@ namespace ZensaLix.GUI.Controls
             if (m.Msg == 0x138 && ThemeColors.DarkModeEnabled)
             {
                 SetBkColor(m.WParam, ColorTranslator.ToWin32(BackColor));
-                var hBrush = CreateSolidBrush(ColorTranslator.ToWin32(BackColor));
-                m.Result = hBrush;
+                var color = ColorTranslator.ToWin32(BackColor);
+                if (backBrush == IntPtr.Zero || backBrushColor != color)
+                {
+                    if (backBrush != IntPtr.Zero)
+                    {
+                        DeleteObject(backBrush);
+                    }
+
+                    backBrush = CreateSolidBrush(color);
+                    backBrushColor = color;
+                }
+
+                m.Result = backBrush;
                 return;
             }
 
@@ -259,6 +275,17 @@ namespace ZensaLix.GUI.Controls
             }
 
             base.OnKeyDown(e);
+        }
+
+        protected override void Dispose(bool disposing)
+        {
+            if (backBrush != IntPtr.Zero)
+            {
+                DeleteObject(backBrush);
+                backBrush = IntPtr.Zero;
+            }
+
+            base.Dispose(disposing);
         }
 
         private bool EnumChildWindowsCallBackFunction(IntPtr hwnd, IntPtr lparam)
