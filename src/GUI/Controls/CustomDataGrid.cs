@@ -1428,9 +1428,10 @@ namespace ZensaLix.GUI.Controls
                         }
                         e.Handled = true;
                         e.SuppressKeyPress = true;
-                        for (var a = 0; a < selectedRows.Count; a++)
+                        var rowsToDelete = selectedRows.ToArray();
+                        for (var a = 0; a < rowsToDelete.Length; a++)
                         {
-                            this.RemoveRow(selectedRows[a]);
+                            this.RemoveRow(rowsToDelete[a]);
                         }
                         break;
                     }
