@@ -11,15 +11,27 @@ namespace ZensaLix.GUI.Controls {
     /// </summary>
     internal class CustomDatePicker : DateTimePicker {
         private bool userPaint;
+        private IntPtr bkBrush = IntPtr.Zero;
+        private int bkBrushColor;
 
         [DllImport("gdi32.dll")]
         internal static extern IntPtr CreateSolidBrush( int color );
         [DllImport("gdi32.dll")]
         internal static extern int SetBkColor( IntPtr hdc, int color );
+        [DllImport("gdi32.dll")]
+        internal static extern bool DeleteObject( IntPtr hObject );
 
         internal CustomDatePicker()
             : base() {
 
+        }
+
+        protected override void Dispose( bool disposing ) {
+            if( bkBrush != IntPtr.Zero ) {
+                DeleteObject( bkBrush );
+                bkBrush = IntPtr.Zero;
+            }
+            base.Dispose( disposing );
         }
 
         /// <summary>
@@ -58,10 +70,17 @@ namespace ZensaLix.GUI.Controls {
                 NativeMethods.SendMessage(Options.Options.MainForm.OptionsForm.Panel2.Handle, m.Msg, m.WParam, m.LParam);
             } else if (m.Msg == 0x138 && ThemeColors.DarkModeEnabled) {
                 // In dark mode the device context in WParam gets BackColor as its background, and
-                // a new BackColor brush is returned as the result.
+                // a cached BackColor brush is returned as the result.
                 SetBkColor(m.WParam, ColorTranslator.ToWin32( BackColor ) );
-                IntPtr brush = CreateSolidBrush( ColorTranslator.ToWin32( BackColor ) );
-                m.Result = brush;
+                int color = ColorTranslator.ToWin32( BackColor );
+                if( bkBrush == IntPtr.Zero || bkBrushColor != color ) {
+                    if( bkBrush != IntPtr.Zero ) {
+                        DeleteObject( bkBrush );
+                    }
+                    bkBrush = CreateSolidBrush( color );
+                    bkBrushColor = color;
+                }
+                m.Result = bkBrush;
             } else {
                 base.WndProc( ref m );
                 // After native painting, the edges are overdrawn with BackColor and then outlined
