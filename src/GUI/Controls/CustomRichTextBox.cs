@@ -178,7 +178,7 @@ namespace ZensaLix.GUI.Controls
 
                 var getTextExS = new NativeMethods.GETTEXTEX
                 {
-                    cb = stringLength + 2,
+                    cb = (stringLength + 1) * 2,
                     flags = (uint) NativeMethods.GetTextModes.GT_DEFAULT,
                     codepage = 1200  //Unicode Codepage
                 };
@@ -1084,8 +1084,8 @@ namespace ZensaLix.GUI.Controls
                         {
                             if (arrlength > 1 && Strings.Compare(Text.Substring(startIndex, 2), "  ", false))
                             {
-                                Select(startIndex, arrlength - 1);
-                                SelectedText = Lines[lineStart].Substring(2, arrlength - 3);
+                                Select(startIndex, arrlength);
+                                SelectedText = Lines[lineStart].Substring(2, arrlength - 2);
                                 Select(startIndex, 0);
                             }
                         }
