@@ -850,7 +850,7 @@ namespace ZensaLix.GUI.Controls
             {
                 if (keyHoverNode != null && Nodes.Contains(keyHoverNode))
                 {
-                    AddSelection(keyHoverNode);
+                    AddSelection(new[] { keyHoverNode }, false);
                     Invalidate();
                 }
                 else if (ContextMenuStrip != null)
@@ -1114,15 +1114,15 @@ namespace ZensaLix.GUI.Controls
 
         private int GetNodeIndex(TreebarNode node)
         {
-            int index = -1;
+            int index = 0;
             bool nodefound = false;
             GetNodeIndex(Nodes, node, ref index, ref nodefound);
             return index;
         }
 
         /// <summary>
-        /// index starts at -1 and grows by one for each expanded row passed before the target, so
-        /// the first row yields -1 and the second 0.
+        /// index starts at 0 and grows by one for each expanded row passed before the target, so
+        /// the first row yields 0 and the second 1.
         /// </summary>
         private void GetNodeIndex(IList<TreebarNode> nodes, TreebarNode target, ref int index, ref bool nodefound)
         {
