@@ -22,9 +22,10 @@ namespace ZensaLix.GUI.Controls {
         protected override void OnMeasureItem(MeasureItemEventArgs e) {
             var hdc = e.Graphics.GetHdc();
             IntPtr style = Fonts.CreateFontObject(Items[e.Index].ToString(), false, false, false, false, 0);
-            NativeMethods.SelectObject(hdc, style);
+            var previous = NativeMethods.SelectObject(hdc, style);
             NativeMethods.GetTextMetrics(hdc, out var tm);
             e.ItemHeight = tm.tmHeight;
+            NativeMethods.SelectObject(hdc, previous);
             NativeMethods.DeleteObject(style);
             e.Graphics.ReleaseHdc();
         }
@@ -35,9 +36,12 @@ namespace ZensaLix.GUI.Controls {
         /// </summary>
         protected override void OnDrawItem(DrawItemEventArgs e) {
             e.DrawBackground();
+            if (e.Index < 0) {
+                return;
+            }
             var hdc = e.Graphics.GetHdc(); 
             IntPtr style = Fonts.CreateFontObject(Items[e.Index].ToString(), false, false, false, false, 0);
-            NativeMethods.SelectObject(hdc, style);
+            var previous = NativeMethods.SelectObject(hdc, style);
             if ((e.State & DrawItemState.Selected) != 0) {
                 NativeMethods.SetBkColor(hdc, (uint)ColorTranslator.ToWin32(ThemeColors.Highlight));
                 NativeMethods.SetTextColor(hdc, (uint)ColorTranslator.ToWin32(ThemeColors.HighlightText));
@@ -48,6 +52,7 @@ namespace ZensaLix.GUI.Controls {
             }
 
             NativeMethods.TextOut(hdc, e.Bounds.X, e.Bounds.Y, Items[e.Index].ToString(), Items[e.Index].ToString().Length);
+            NativeMethods.SelectObject(hdc, previous);
             NativeMethods.DeleteObject(style);
             e.Graphics.ReleaseHdc();
         }
