@@ -1906,10 +1906,10 @@ namespace ZensaLix.GUI.Controls
           if (i < lineStartIndex)
           {
             // only check hidden lines for brackets
-            if (!multiComment && (editType == EditType.Menu || editType == EditType.Command))
+            if (!multiComment && (editType == EditType.Menu || editType == EditType.Command || editType == EditType.Script))
             {
-              // For menu and command editors, hidden lines update bracket depth with the same
-              // rules ParseLine applies to visible lines.
+              // For menu, command and script editors, hidden lines update bracket depth with the
+              // same rules ParseLine applies to visible lines.
               ParseHiddenLine(text, ref brackets, ref keyword);
             }
           }
