@@ -224,7 +224,7 @@ namespace ZensaLix.GUI.Controls
                 {
                     var length = box.TextLength;
                     pos = regex.Checked
-                        ? RegexSearch(lastSearch, 0, length, exact.Checked, true)
+                        ? RegexSearchIn(box, lastSearch, 0, length, exact.Checked, true)
                         : box.Find(lastSearch, 0, length, exact.Checked ? RichTextBoxFinds.MatchCase : RichTextBoxFinds.None);
 
                     if (pos > -1)
@@ -286,7 +286,7 @@ namespace ZensaLix.GUI.Controls
                 while (box != null)
                 {
                     pos = regex.Checked
-                        ? RegexSearch(lastSearch, 0, box.TextLength, exact.Checked, false)
+                        ? RegexSearchIn(box, lastSearch, 0, box.TextLength, exact.Checked, false)
                         : box.Find(lastSearch, 0, box.TextLength,
                             RichTextBoxFinds.Reverse | (exact.Checked ? RichTextBoxFinds.MatchCase : RichTextBoxFinds.None));
 
@@ -516,20 +516,25 @@ namespace ZensaLix.GUI.Controls
         /// </summary>
         private int RegexSearch(string pattern, int start, int end, bool exact, bool direction)
         {
-            if (editForm == null || editForm.CustomRichTextBox == null) return -1;
+            return RegexSearchIn(editForm?.CustomRichTextBox, pattern, start, end, exact, direction);
+        }
+
+        private int RegexSearchIn(MetaCustomRichTextBox box, string pattern, int start, int end, bool exact, bool direction)
+        {
+            if (box == null) return -1;
             customComboBox1.UpdateHistory(SearchHistory, customComboBox1.Text);
             try
             {
                 // Pattern wrapped as /.../: (*UTF8) plus the s flag, so a dot also matches
                 // newlines. The i flag is added unless exact match is on.
                 var regex = new MetaRegexExt("/(*UTF8)" + pattern + "/s" + (exact ? string.Empty : "i"));
-                var matches = regex.Matches(editForm.CustomRichTextBox.RealText.Substring(start, end - start));
+                var matches = regex.Matches(box.RealText.Substring(start, end - start));
                 if (direction)
                 {
                     for (int i = 0; i < matches.Count; i++)
                     {
                         if (!matches[i].Success) continue;
-                        editForm.CustomRichTextBox.Select(start + matches[i].Index, matches[i].Length);
+                        box.Select(start + matches[i].Index, matches[i].Length);
                         return start + matches[i].Index;
                     }
                 }
@@ -538,7 +543,7 @@ namespace ZensaLix.GUI.Controls
                     for (int i = matches.Count - 1; i > -1; i--)
                     {
                         if (!matches[i].Success) continue;
-                        editForm.CustomRichTextBox.Select(start + matches[i].Index, matches[i].Length);
+                        box.Select(start + matches[i].Index, matches[i].Length);
                         return start + matches[i].Index;
                     }
                 }
