@@ -355,7 +355,7 @@ namespace ZensaLix.GUI.Controls
             }
             else
             {
-                text += string.Join(Environment.NewLine, lines);
+                text = string.Join(Environment.NewLine, lines) + text;
             }
 
             // The "\r" separator is matched before "\r\n", so a CRLF leaves an empty piece between
