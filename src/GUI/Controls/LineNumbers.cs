@@ -172,8 +172,9 @@ namespace ZensaLix.GUI.Controls {
                 int firstLine = customRichTextBox.GetLineFromCharIndex(firstIndex);
 
                 int lines = customRichTextBox.Lines.Length;
-                if (lines > 0 && firstLine < lines) {
-                    customRichTextBox.Select(firstIndex, customRichTextBox.Lines[firstLine].Length + 1);
+                if (lines > 0) {
+                    int nextLineStart = customRichTextBox.GetFirstCharIndexFromLine(firstLine + 1);
+                    customRichTextBox.Select(firstIndex, (nextLineStart < 0 ? customRichTextBox.TextLength + 1 : nextLineStart) - firstIndex);
                 }
             }
             catch {
