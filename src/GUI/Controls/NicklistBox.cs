@@ -1681,8 +1681,10 @@ namespace ZensaLix.GUI.Controls
                     break;
 
                 case Keys.C:
-                    // C, with any modifiers, copies the selected nicks with prefixes stripped,
-                    // separated by spaces.
+                    // Ctrl+C copies the selected nicks with prefixes stripped, separated by
+                    // spaces.
+                    if (e.Modifiers != Keys.Control)
+                        break;
                     var sb = new StringBuilder();
                     for (var i = 0; i < selectedIndices.Count; i++)
                     {
@@ -1933,7 +1935,7 @@ namespace ZensaLix.GUI.Controls
                     nickColorFound = true;
                     changeText = nicklistItem.RgbNickColor;
                 }
-                else if (nicklistItem.NickColor > -1)
+                else if (nicklistItem.NickColor > -1 && nicklistItem.NickColor < NickListColors.Count)
                 {
                     nickColorFound = true;
                     changeText = NickListColors[nicklistItem.NickColor];
