@@ -50,7 +50,8 @@ namespace ZensaLix.GUI.Controls
                 Tab tab = TabControl.Tabs[i];
                 for (int j = 0; j < tab.Controls.Count; j++)
                 {
-                    if (RecursiveScanControls(tab.Controls[j], text))
+                    Control child = tab.Controls[j];
+                    if (((child is Label || child is CustomCheckBox || child is RadioButton) && child.Text.IndexOf(text, StringComparison.OrdinalIgnoreCase) > -1) || RecursiveScanControls(child, text))
                     {
                         TabControl.HighligthTabs.Add(i);
                         // One match is enough to mark a tab, and each tab is added only once.
