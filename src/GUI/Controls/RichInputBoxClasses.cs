@@ -390,7 +390,7 @@ namespace ZensaLix.GUI.Controls {
 			int index = RowToItem(emo.Y) + emo.X;
 			if (emo.X > -1 && emo.Y > -1 && ItemDoubleClick != null) {
 				if (index > -1 && index < items.Count) {
-					ItemDoubleClick(this, new EmoticonItemClickedEventArgs(items[index], emo.X, emo.Y, e.Location));
+					ItemDoubleClick(this, new EmoticonItemClickedEventArgs(items[index], emo.Y, emo.X, e.Location));
 				}
 			}
 		}
@@ -401,7 +401,7 @@ namespace ZensaLix.GUI.Controls {
 			int index = RowToItem(emo.Y) + emo.X;
 			if (emo.X > -1 && emo.Y > -1 && ItemClick != null) {
 				if (index > -1 && index < items.Count) {
-					ItemClick(this, new EmoticonItemClickedEventArgs(items[index], emo.X, emo.Y, e.Location));
+					ItemClick(this, new EmoticonItemClickedEventArgs(items[index], emo.Y, emo.X, e.Location));
 				}
 			}
 		}
@@ -559,7 +559,7 @@ namespace ZensaLix.GUI.Controls {
 				case Keys.Down:
 					e.Handled = true;
 					e.SuppressKeyPress = true;
-					if (selectedItem.Y < RowCount - 1) {
+					if (RowToItem(selectedItem.Y + 1) + selectedItem.X < items.Count) {
 						AddSelection(new Point[] { new Point(selectedItem.X, selectedItem.Y + 1) }, true, true);
 					}
 					break;
@@ -579,7 +579,7 @@ namespace ZensaLix.GUI.Controls {
 					e.SuppressKeyPress = true;
 					if (selectedItem.X < 2) {
 						AddSelection(new Point[] { new Point(selectedItem.X + 1, selectedItem.Y) }, true, true);
-					} else if (selectedItem.Y < RowCount - 1) {
+					} else if (RowToItem(selectedItem.Y + 1) < items.Count) {
 						AddSelection(new Point[] { new Point(0, selectedItem.Y + 1) }, true, true);
 					}
 					break;
@@ -618,7 +618,7 @@ namespace ZensaLix.GUI.Controls {
 			var ctrl = ((Control.ModifierKeys & Keys.Control) != 0);
 			var p = GetItemAt(e.Location);
 			if (p.X > -1 && p.Y > -1) {
-				if (!shift && !ctrl) {
+				if (!shift && !ctrl && e.Button != MouseButtons.Right) {
 					lastClick = p;
 					AddSelection(new Point[] { p }, true, true);
 				}
@@ -662,7 +662,11 @@ namespace ZensaLix.GUI.Controls {
 								for (int i = sy; i < ey + 1; i++) {
 									//We have first row, last row, or a middle row
 									if (i == sy) { //first row
-										if (p.Y == sy) {
+										if (sy == ey) {
+											for (int j = Math.Min(p.X, lastClick.X); j < Math.Max(p.X, lastClick.X) + 1; j++) {
+												selPoints.Add(new Point(j, i));
+											}
+										} else if (p.Y == sy) {
 											for (int j = p.X; j < 3; j++) {
 												selPoints.Add(new Point(j, i));
 											}
