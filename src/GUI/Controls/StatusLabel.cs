@@ -54,7 +54,7 @@ namespace ZensaLix.GUI.Controls
                 // The tooltip appears 20 pixels above the cursor, in the parent's client
                 // coordinates.
                 var point = new System.Drawing.Point(Control.MousePosition.X, Control.MousePosition.Y - 20);
-                toolTip.Show(ToolTipText, Parent, Parent.PointToClient(point), 2);
+                toolTip.Show(ToolTipText, Parent, Parent.PointToClient(point));
             }
         }
 
