@@ -265,7 +265,7 @@ namespace ZensaLix.GUI.Controls
                     }
                     else
                     {
-                        r.Y = 0;
+                        r.X = 0;
                         r.Width = ClientSize.Width;
                     }
                     if (point.X >= r.X && point.X <= r.X + r.Width
