@@ -1063,14 +1063,14 @@ namespace ZensaLix.GUI.Controls {
                 if (item is SwitchbarButton) {
                     buttonCount++;
                     contentWidth += item.Margin.Horizontal;
-                    availableWidth -= contentWidth;
+                    availableWidth -= item.Margin.Horizontal;
                     if (lastSeparatorHeight == -1)
                         lastSeparatorHeight = item.GetPreferredSize(new Size(1000, 1000)).Height;
                 }
                 // Remove the width of all of the other items.
                 else {
                     contentWidth += item.Width + item.Margin.Horizontal;
-                    availableWidth -= contentWidth;
+                    availableWidth -= item.Width + item.Margin.Horizontal;
                 }
                 // Figure out the height of the Buttons...
                 if (buttonHeight == -1 && item is ToolStripSeparator) buttonHeight = item.GetPreferredSize(new Size(1000, 1000)).Height;
