@@ -362,13 +362,13 @@ namespace ZensaLix.GUI.Controls
                         i2 = 0;
                         for (int i = 0; i < formattedLines.Count; i++)
                         {
-                            if (formattedLines[i].Length == 0)
+                            if (formattedLines[i].Length == 0 && i == formattedLines.Count - 1)
                                 continue;
-                            i2 += formattedLines[i][0].Lines;
+                            i2 += GetLineCount(i);
                         }
-                        // After each removal, wrappedLineCount must equal the sum of the
-                        // first-token row counts of the remaining lines. Otherwise an exception is
-                        // thrown here.
+                        // After each removal, wrappedLineCount must equal the sum of the row
+                        // counts of the remaining lines, one for a line without tokens, leaving out
+                        // the new line, not measured yet. Otherwise an exception is thrown here.
                         if (wrappedLineCount != i2)
                             throw new Exception("fail");
 
