@@ -355,6 +355,7 @@ namespace ZensaLix.GUI.Controls
                             var matches = metaRegexExt.Matches(lineText);
                             if (matches.Count != 0)
                             {
+                                resultFound = true;
                                 for (var j = 0; j < matches.Count; j++)
                                 {
                                     var metaMatch = matches[j];
@@ -377,6 +378,7 @@ namespace ZensaLix.GUI.Controls
                             var wildcardMatches = wildcardRegex.Matches(lineText);
                             if (wildcardMatches.Count != 0)
                             {
+                                resultFound = true;
                                 for (var j = 0; j < wildcardMatches.Count; j++)
                                 {
                                     var match = wildcardMatches[j];
@@ -408,9 +410,9 @@ namespace ZensaLix.GUI.Controls
                                 var matchStart = GetMatchOffSet(offsets, lineText, position);
                                 matchEnd = text.Length + (matchEndOffset - matchEnd);
                                 var wrapMatchEnd = WrappedLineFromChar(matchStart + matchEnd, lastLine);
-                                position = matchStart;
+                                resultFound = true;
                                 length = matchEnd;
-                                AddSearchMatch(position, length, wrapMatchEnd, lineText, lastLine, offsets, selectAll);
+                                AddSearchMatch(matchStart, length, wrapMatchEnd, lineText, lastLine, offsets, selectAll);
                             }
                         }
                     }
