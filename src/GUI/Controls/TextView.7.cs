@@ -107,7 +107,7 @@ namespace ZensaLix.GUI.Controls
                 if (drawUnreadLine && i <= tmpUnreadline) yPos -= lineHeight;
                 // Icons sit half the pixel spacing lower than text. Stretched emoticons, nick
                 // icons and picture previews set this to the text row instead.
-                var yIcon = rect.Y + (Messages.PixelSpacing > 1 ? Messages.PixelSpacing / 2 : 0);
+                var yIcon = yPos + (Messages.PixelSpacing > 1 ? Messages.PixelSpacing / 2 : 0);
 
                 List<WrappedToken> tokenList = lines[i];
                 for (var j = 0; j < tokenList.Count; j++)
@@ -949,7 +949,7 @@ namespace ZensaLix.GUI.Controls
         /// </summary>
         private int FindLogicalChar(int num, int line, out int wrappedLine)
         {
-            if (line < 0 || line >= lines.Count || lines.Count == 0)
+            if (line < 0 || line >= lines.Count || lines.Count == 0 || lines[line].Count == 0)
             {
                 wrappedLine = -1;
                 return -1;
