@@ -210,7 +210,7 @@ namespace ZensaLix.GUI.Controls {
                     for (var k = 0; k < InlineImages.DownloadImageItems[j].DownloadImageWindows.Count; k++) {
                         if (ReferenceEquals(InlineImages.DownloadImageItems[j].DownloadImageWindows[k].FormWindow, formWindow) &&
                             startIndex <= InlineImages.DownloadImageItems[j].DownloadImageWindows[k].Index) {
-                            InlineImages.DownloadImageItems[j].DownloadImageWindows[k].Index = InlineImages.DownloadImageItems[j].DownloadImageWindows[k].Index - startIndex;
+                            InlineImages.DownloadImageItems[j].DownloadImageWindows[k].Index = InlineImages.DownloadImageItems[j].DownloadImageWindows[k].Index - 1;
                         }
                     }
                 }
