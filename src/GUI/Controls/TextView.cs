@@ -829,15 +829,15 @@ namespace ZensaLix.GUI.Controls
 
             if (end < 0)
             {
-                end = formattedLines.Count;
+                end = formattedLines.Count - 1;
             }
 
-            if (end > formattedLines.Count)
+            if (end > formattedLines.Count - 1)
             {
-                end = formattedLines.Count;
+                end = formattedLines.Count - 1;
             }
 
-            RemoveLines(start, end - start, false);
+            RemoveLines(start, end - start + 1, false);
             ResizeMessages();
         }
 
