@@ -12,7 +12,7 @@ namespace ZensaLix.GUI.Controls
         protected override void OnMouseHover(System.EventArgs e)
         {
             var loc = new System.Drawing.Point(Cursor.Position.X, Cursor.Position.Y - 20);
-            toolTip.Show(ToolTipText,Parent, Parent.PointToClient(loc), 2);
+            toolTip.Show(ToolTipText,Parent, Parent.PointToClient(loc));
         }
 
         protected override void OnMouseLeave(System.EventArgs e)
