@@ -139,6 +139,7 @@ namespace ZensaLix.GUI.Controls
 
             tsb19.DropDownItems.Add(customMenuItem2);
             
+            customMenuItem2 = new CustomMenuItem();
             customMenuItem2.Image = Resources.bing;
             customMenuItem2.ImageScaling = ToolStripItemImageScaling.None;
             customMenuItem2.Name = "customMenuItem3";
@@ -147,6 +148,7 @@ namespace ZensaLix.GUI.Controls
 
             tsb19.DropDownItems.Add(customMenuItem2);
 
+            customMenuItem2 = new CustomMenuItem();
             customMenuItem2.Image = Resources.wikipedia;
             customMenuItem2.ImageScaling = ToolStripItemImageScaling.None;
             customMenuItem2.Name = "customMenuItem4";
@@ -155,6 +157,7 @@ namespace ZensaLix.GUI.Controls
 
             tsb19.DropDownItems.Add(customMenuItem2);
 
+            customMenuItem2 = new CustomMenuItem();
             customMenuItem2.Image = Resources.duckduckgo;
             customMenuItem2.ImageScaling = ToolStripItemImageScaling.None;
             customMenuItem2.Name = "customMenuItem3";
