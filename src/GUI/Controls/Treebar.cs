@@ -465,7 +465,14 @@ namespace ZensaLix.GUI.Controls
       {
         return;
       }
-      Nodes.Remove(tn);
+      if (tn.Parent != null)
+      {
+        tn.Parent.Nodes.Remove(tn);
+      }
+      else
+      {
+        Nodes.Remove(tn);
+      }
       InsertNodeSorted(formWindow, tn.Text, tn, true);
     }
 
