@@ -698,6 +698,7 @@ namespace ZensaLix.GUI.Docking
                 if (tc != null)
                 {
                     customTabControl = tc;
+                    customTabControl.MouseClick -= CustomTabControlOnMouseClick;
                     customTabControl.MouseClick += CustomTabControlOnMouseClick;
                 }
             }
