@@ -1611,7 +1611,7 @@ namespace ZensaLix.GUI.Docking
                 if (frm == null || frm.IsMdiChild) {
                     continue;
                 }
-                frm.Visible = !frm.Visible;
+                frm.Visible = on;
                 FormDocks[tabPage].Visible = on;
             }
         }
@@ -2870,16 +2870,16 @@ namespace ZensaLix.GUI.Docking
 
                 switch (dockStyle) {
                     case DockStyle.Left:
-                        LeftDocks.Add(dockContainer);
+                        if (!LeftDocks.Contains(dockContainer)) LeftDocks.Add(dockContainer);
                         break;
                     case DockStyle.Right:
-                        RightDocks.Add(dockContainer);
+                        if (!RightDocks.Contains(dockContainer)) RightDocks.Add(dockContainer);
                         break;
                     case DockStyle.Top:
-                        TopDocks.Add(dockContainer);
+                        if (!TopDocks.Contains(dockContainer)) TopDocks.Add(dockContainer);
                         break;
                     case DockStyle.Bottom:
-                        BottomDocks.Add(dockContainer);
+                        if (!BottomDocks.Contains(dockContainer)) BottomDocks.Add(dockContainer);
                         break;
                 }
                 dockContainer.Visible = true;
@@ -2935,7 +2935,7 @@ namespace ZensaLix.GUI.Docking
                 else {
                     pt.Height = s.Height < 1 ? 150 : s.Height;
                 }
-                if (docks.Count == 0 || container >= docks.Count) {
+                if (docks.Count == 0 || container < 0 || container >= docks.Count) {
                     docks.Add(pt);
                 }
                 else {
