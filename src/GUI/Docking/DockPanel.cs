@@ -197,10 +197,13 @@ namespace ZensaLix.GUI.Docking
                         {
                             // This panel grows or shrinks by the pointer movement and the next
                             // panel in the list changes by the opposite amount, so their total
-                            // stays constant. Example: X moving from 100 to 104 adds 4 to this
-                            // width and removes 4 from the next. The last panel has no next one.
+                            // stays constant. Example: for a left-docked panel, X moving from 100
+                            // to 104 adds 4 to this width and removes 4 from the next. A
+                            // right-docked panel's grip is its left edge, so the sign is reversed.
+                            // The last panel has no next one.
                             var xdif = Math.Max(e.X, lastPoint.X) - Math.Min(e.X, lastPoint.X);
-                            if (e.X > lastPoint.X)
+                            var growsX = Dock == DockStyle.Left ? e.X > lastPoint.X : lastPoint.X > e.X;
+                            if (growsX)
                             {
                                 Width += xdif;
                                 var point = dockContainer.FindPanelIndex(this);
@@ -209,7 +212,7 @@ namespace ZensaLix.GUI.Docking
                                     dockContainer.Panels[point + 1].Width -= xdif;
                                 }
                             }
-                            else if (lastPoint.X > e.X)
+                            else if (e.X != lastPoint.X)
                             {
                                 Width -= xdif;
                                 var point = dockContainer.FindPanelIndex(this);
@@ -219,6 +222,14 @@ namespace ZensaLix.GUI.Docking
                                 }
                             }
 
+                            // The left edge of a right-docked panel follows the pointer, so the
+                            // pointer's client position stays at lastPoint.
+                            if (Dock == DockStyle.Right)
+                            {
+                                base.OnMouseMove(e);
+                                return;
+                            }
+
                             break;
                         }
 
@@ -226,7 +237,8 @@ namespace ZensaLix.GUI.Docking
                     case DockStyle.Bottom:
                         {
                             var ydif = Math.Max(e.Y, lastPoint.Y) - Math.Min(e.Y, lastPoint.Y);
-                            if (e.Y > lastPoint.Y)
+                            var growsY = Dock == DockStyle.Top ? e.Y > lastPoint.Y : lastPoint.Y > e.Y;
+                            if (growsY)
                             {
                                 Height += ydif;
                                 var point = dockContainer.FindPanelIndex(this);
@@ -235,7 +247,7 @@ namespace ZensaLix.GUI.Docking
                                     dockContainer.Panels[point + 1].Height -= ydif;
                                 }
                             }
-                            else if (lastPoint.Y > e.Y)
+                            else if (e.Y != lastPoint.Y)
                             {
                                 Height -= ydif;
                                 var point = dockContainer.FindPanelIndex(this);
@@ -243,6 +255,14 @@ namespace ZensaLix.GUI.Docking
                                 {
                                     dockContainer.Panels[point + 1].Height += ydif;
                                 }
+                            }
+
+                            // The top edge of a bottom-docked panel follows the pointer, so the
+                            // pointer's client position stays at lastPoint.
+                            if (Dock == DockStyle.Bottom)
+                            {
+                                base.OnMouseMove(e);
+                                return;
                             }
 
                             break;
