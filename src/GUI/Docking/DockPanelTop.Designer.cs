@@ -46,11 +46,11 @@ namespace ZensaLix.GUI.Docking
             this.tableLayoutPanel1.ColumnStyles.Add(new System.Windows.Forms.ColumnStyle());
             this.tableLayoutPanel1.ColumnStyles.Add(new System.Windows.Forms.ColumnStyle());
             this.tableLayoutPanel1.ColumnStyles.Add(new System.Windows.Forms.ColumnStyle());
-            this.tableLayoutPanel1.Controls.Add(this.optionsButton, 0, 0);
-            this.tableLayoutPanel1.Controls.Add(this.closeButton, 3, 0);
-            this.tableLayoutPanel1.Controls.Add(this.lockButton, 2, 0);
+            this.tableLayoutPanel1.Controls.Add(this.optionsButton, 1, 0);
+            this.tableLayoutPanel1.Controls.Add(this.closeButton, 4, 0);
+            this.tableLayoutPanel1.Controls.Add(this.lockButton, 3, 0);
             this.tableLayoutPanel1.Controls.Add(this.label1, 0, 0);
-            this.tableLayoutPanel1.Controls.Add(this.pinButton, 1, 0);
+            this.tableLayoutPanel1.Controls.Add(this.pinButton, 2, 0);
             this.tableLayoutPanel1.Dock = System.Windows.Forms.DockStyle.Fill;
             this.tableLayoutPanel1.Location = new System.Drawing.Point(0, 0);
             this.tableLayoutPanel1.Margin = new System.Windows.Forms.Padding(0, 0, 0, 1);
