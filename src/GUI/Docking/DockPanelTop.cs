@@ -470,32 +470,34 @@ namespace ZensaLix.GUI.Docking
             // order the recolored glyph would vanish.
             closeImage.MakeTransparent(Color.White);
             if (ThemeColors.DarkModeEnabled)
-                closeImage = Drawing.ReplaceColor(closeImage, Color.FromArgb(0, 0, 0), Color.White);
+                closeImage = ToWhite(closeImage);
 
             var lockedImage = (Bitmap)HighDpiHelper.ScaleImage(Resources.docklocked, scale);
             lockedImage.MakeTransparent(Color.White);
             if (ThemeColors.DarkModeEnabled)
-                lockedImage = Drawing.ReplaceColor(lockedImage, Color.FromArgb(0, 0, 0), Color.White);
+                lockedImage = ToWhite(lockedImage);
 
             var unlockedImage = (Bitmap)HighDpiHelper.ScaleImage(Resources.dockunlocked, scale);
             unlockedImage.MakeTransparent(Color.White);
             if (ThemeColors.DarkModeEnabled)
-                unlockedImage = Drawing.ReplaceColor(unlockedImage, Color.FromArgb(0, 0, 0), Color.White);
+                unlockedImage = ToWhite(unlockedImage);
 
             var pinnedImage = (Bitmap)HighDpiHelper.ScaleImage(Resources.dockunpin, scale);
             pinnedImage.MakeTransparent(Color.White);
             if (ThemeColors.DarkModeEnabled)
-                pinnedImage = Drawing.ReplaceColor(pinnedImage, Color.FromArgb(0, 0, 0), Color.White);
+                pinnedImage = ToWhite(pinnedImage);
 
             var unpinnedImage = (Bitmap)HighDpiHelper.ScaleImage(Resources.dockpin, scale);
             unpinnedImage.MakeTransparent(Color.White);
             if (ThemeColors.DarkModeEnabled)
-                unpinnedImage = Drawing.ReplaceColor(unpinnedImage, Color.FromArgb(0, 0, 0), Color.White);
+                unpinnedImage = ToWhite(unpinnedImage);
 
             var arrowImage = (Bitmap)HighDpiHelper.ScaleImage(Resources.dockarrow, scale);
             arrowImage.MakeTransparent(Color.White);
             if (ThemeColors.DarkModeEnabled)
-                arrowImage = Drawing.ReplaceColor(arrowImage, Color.FromArgb(0, 0, 0), Color.White);
+                arrowImage = ToWhite(arrowImage);
+
+            var oldImages = new[] { optionsButton.Image, pinButton.Image, lockButton.Image, closeButton.Image };
 
             // A hovered button shows its icon drawn at half opacity onto a fresh bitmap.
             if (hoverOptions)
@@ -598,6 +600,27 @@ namespace ZensaLix.GUI.Docking
             else
             {
                 closeButton.Image = closeImage;
+            }
+
+            DisposeUnused(oldImages);
+            DisposeUnused(closeImage, lockedImage, unlockedImage, pinnedImage, unpinnedImage, arrowImage);
+        }
+
+        private static Bitmap ToWhite(Bitmap image)
+        {
+            var recolored = Drawing.ReplaceColor(image, Color.FromArgb(0, 0, 0), Color.White);
+            if (!ReferenceEquals(recolored, image))
+                image.Dispose();
+            return recolored;
+        }
+
+        private void DisposeUnused(params Image[] images)
+        {
+            foreach (var image in images)
+            {
+                if (image != null && image != optionsButton.Image && image != pinButton.Image &&
+                    image != lockButton.Image && image != closeButton.Image)
+                    image.Dispose();
             }
         }
 
