@@ -158,7 +158,7 @@ namespace ZensaLix.GUI.Docking
                         }
                         if (dockStyle == DockStyle.Top)
                         {
-                            if (p.Y > ClientRectangle.Top - 6)
+                            if (p.Y > ClientRectangle.Bottom - 6)
                             {
                                 m.Result = (IntPtr) NativeMethods.HTBOTTOM;
                                 break;
@@ -346,7 +346,10 @@ namespace ZensaLix.GUI.Docking
                     }
                 }
             }
-            Console.WriteLine(customTabControl.PreferredPanelSize[tabpage.Tag]);
+            if (customTabControl != null && customTabControl.PreferredPanelSize.ContainsKey(tabpage.Tag))
+            {
+                Console.WriteLine(customTabControl.PreferredPanelSize[tabpage.Tag]);
+            }
 
         }
 
@@ -367,7 +370,7 @@ namespace ZensaLix.GUI.Docking
             r.Top += borderRect.Top;
             r.Right -= borderRect.Right;
             r.Bottom -= borderRect.Bottom;
-            NativeMethods.ExcludeClipRect(hdc, r.Left, r.Top, r.Right, r.Bottom);
+            NativeMethods.ExcludeClipRect(hdc, r.Left - bounds.Left, r.Top - bounds.Top, r.Right - bounds.Left, r.Bottom - bounds.Top);
             using (var g = Graphics.FromHdc(hdc))
             {
                 try
