@@ -10,8 +10,7 @@ namespace ZensaLix.GUI
         {
             public int Compare(TreebarNode left, TreebarNode right)
             {
-                if (left.Index <= right.Index) return 1;
-                return 0;
+                return right.Index.CompareTo(left.Index);
             }
         }
 
