@@ -42,7 +42,7 @@ namespace ZensaLix.GUI
                                 // and aliases are keyed by their full path in Name.
                                 string s = treeView1.Nodes[i].Text;
                                 var mcrtb = FindPage(s);
-                                if (mcrtb != null)
+                                if (mcrtb != null && !mcrtb.IsEdited)
                                 {
                                     GetCheckBrackets(mcrtb, false, out _, out _, out bool @checked);
                                     if (!@checked) SaveMenu(s);
@@ -204,6 +204,7 @@ namespace ZensaLix.GUI
             }
 
             base.OnClosing(e);
+            if (e.Cancel) return;
 
             // Clears the main form's reference for this editor type, so the main form creates a
             // new editor the next time one is opened.
@@ -404,7 +405,7 @@ namespace ZensaLix.GUI
             {
                 // Reload, unload and ignore are offered only for items that are in the loaded
                 // list.
-                if (LoadedList.Contains(treeView1.SelectedNode.Name))
+                if (treeView1.SelectedNode != null && LoadedList.Contains(treeView1.SelectedNode.Name))
                 {
                     CustomMenuItem reload = new CustomMenuItem();
                     reload.Text = Language.Reload;
@@ -453,7 +454,7 @@ namespace ZensaLix.GUI
 
                 // Menu files always get the folder and path actions, even when they are not in the
                 // loaded list.
-                if (LoadedList.Contains(treeView1.SelectedNode.Name) || editType == EditType.Menu)
+                if ((treeView1.SelectedNode != null && LoadedList.Contains(treeView1.SelectedNode.Name)) || editType == EditType.Menu)
                 {
                     CustomMenuItem open = new CustomMenuItem();
                     open.Text = Language.OpenFolder;
