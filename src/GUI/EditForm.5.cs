@@ -106,8 +106,16 @@ namespace ZensaLix.GUI
                     var fp = Files.Combine(pp, Path.GetFileNameWithoutExtension(customRichTextBox.Name) + ".bak");
                     // File.Copy without overwrite throws if the target exists, so the old backup
                     // is removed first.
-                    if (File.Exists(fp)) Files.DeleteFile(fp);
-                    File.Copy(customRichTextBox.Name, fp);
+                    try
+                    {
+                        if (File.Exists(fp)) Files.DeleteFile(fp);
+                        File.Copy(customRichTextBox.Name, fp);
+                    }
+                    catch
+                    {
+                        MonitorScripts.Resume();
+                        throw;
+                    }
                 }
             }
             // Every line gets a trailing newline, so the saved text always ends with one.
@@ -137,9 +145,9 @@ namespace ZensaLix.GUI
                 RtlAwareBox.Show(this, string.Format("There was an error saving the file: {0}", customRichTextBox.Name), Language.Error, MessageBoxButtons.OK, MessageBoxIcon.Error);
                 return;
             }
-            // A file that did not exist before is read back into the selected editor after its
+            // A file that did not exist before is read back into its own editor after its
             // first write.
-            if (!isScriptFile) LoadFile(selectedItem);
+            if (!isScriptFile) LoadFile(customRichTextBox);
             // The plugin engine is told ReLoad if the file existed before this save, and Load if
             // the save created it.
             if (editType == EditType.Plugins) Plugins.PluginControl.PluginHostv2.SendEngineScriptLoad(customRichTextBox.Name, isScriptFile ? ZensaLix.Plugins.ApiV2.Enumerators.PluginScriptLoadType.Reloading : ZensaLix.Plugins.ApiV2.Enumerators.PluginScriptLoadType.Loading);
