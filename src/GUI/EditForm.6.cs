@@ -391,11 +391,11 @@ namespace ZensaLix.GUI
                 initFiles.Add(newFile);
             }
 
-            index = history.GetIndex(oldFile);
-            if (index > -1)
+            var historyIndex = history.GetIndex(oldFile);
+            if (historyIndex > -1)
             {
                 history.Remove(oldFile);
-                history.Insert(index, newFile);
+                history.Insert(historyIndex, newFile);
             }
 
             switch (editType)
