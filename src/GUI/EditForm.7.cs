@@ -136,7 +136,7 @@ namespace ZensaLix.GUI {
                 // set when depth leaves zero and cleared when depth returns to zero.
                 if (!ismenu && !onlyonce) {
                     if (lastunbalance == 0 && brackets != 0) {
-                        lastunbalance = lines;
+                        lastunbalance = lines + 1;
                     }
                     if (lastunbalance > 0 && brackets == 0) {
                         lastunbalance = 0;
