@@ -670,10 +670,12 @@ namespace ZensaLix.GUI {
                         base.WndProc(ref m);
                     break;
                 case WmClose:
-                    // Dispose background render bmp
-                    if (this.renderBmp != null)
-                        this.renderBmp.Dispose();
                     base.WndProc(ref m);
+                    // Dispose background render bmp
+                    if (this.IsDisposed && this.renderBmp != null) {
+                        this.renderBmp.Dispose();
+                        this.renderBmp = null;
+                    }
                     break;
                 default:
                     base.WndProc(ref m);
