@@ -360,9 +360,9 @@ namespace ZensaLix.GUI
             {
                 if (server == null) continue;
                 if (string.Compare(server.Network, network, true) != 0) continue;
-                // The indexer throws when the key is absent, and the null check only covers a
-                // registered null entry.
-                FormWindow window = MainForm.WindowControl.Windows[chanPrefix + '¦' + server.Window.ToLower()];
+                // An absent key is treated the same as a registered null entry.
+                string windowKey = chanPrefix + '¦' + server.Window.ToLower();
+                FormWindow window = MainForm.WindowControl.Windows.ContainsKey(windowKey) ? MainForm.WindowControl.Windows[windowKey] : null;
                 // The first server on the matching network settles the result; no later server is
                 // tried.
                 if (window == null) break;
