@@ -1177,7 +1177,9 @@ namespace ZensaLix.GUI
                 bufferedGraphicsContext.MaximumBuffer = new Size(rect.Width, rect.Height);
                 using (var g = CreateGraphics())
                 {
-                    bufferedGraphics = bufferedGraphicsContext.Allocate(g, rect);
+                    var newGraphics = bufferedGraphicsContext.Allocate(g, rect);
+                    bufferedGraphics?.Dispose();
+                    bufferedGraphics = newGraphics;
                 }
             }
             catch (Exception ex)
