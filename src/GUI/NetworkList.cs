@@ -482,15 +482,15 @@ namespace ZensaLix.GUI
             TreebarNode node = treeView1.SelectedNode;
             if (node == null || node.Index + 1 >= treeView1.Nodes.Count)
                 return;
-            // After reinsertion node.Index is the new position. The network moves to that same
-            // index so networks keeps the tree's order.
+            // The network moves right after the network of the node it passed, so networks keeps
+            // the tree's order.
             int index = node.Index;
             treeView1.Nodes.Remove(node);
             treeView1.Nodes.Insert(index + 1, node);
             Network network = GetNetwork(node.Name);
             if (network == null)
                 return;
-            int oldIndex = node.Index;
+            int oldIndex = networks.IndexOf(GetNetwork(treeView1.Nodes[index].Name));
             if (oldIndex > -1)
             {
                 networks.Remove(network);
@@ -504,14 +504,14 @@ namespace ZensaLix.GUI
             TreebarNode node = treeView1.SelectedNode;
             if (node == null || node.Index - 1 < 0)
                 return;
-            // Same as MoveDown: the network follows its node's new index.
+            // Same as MoveDown: the network moves right before the network of the node it passed.
             int index = node.Index;
             treeView1.Nodes.Remove(node);
             treeView1.Nodes.Insert(index - 1, node);
             Network network = GetNetwork(node.Name);
             if (network == null)
                 return;
-            int oldIndex = node.Index;
+            int oldIndex = networks.IndexOf(GetNetwork(treeView1.Nodes[index].Name));
             if (oldIndex > -1)
             {
                 networks.Remove(network);
@@ -527,7 +527,8 @@ namespace ZensaLix.GUI
             treeView1.Nodes.Sort();
             treeView1.RefreshLayout();
 
-            // Walk the sorted tree and move each network to its node's index. For example, tree
+            // Walk the sorted tree and move each network to the first list position held by a
+            // network of this or a later node. For example, tree
             // b,a,c sorted to a,b,c puts a at 0, b at 1 and c at 2 in networks.
             for (int i = 0; i < treeView1.Nodes.Count; i++)
             {
@@ -535,7 +536,7 @@ namespace ZensaLix.GUI
                 Network network = GetNetwork(node.Name);
                 if (network == null)
                     return;
-                int index = node.Index;
+                int index = FirstListIndex(i);
                 if (index > -1)
                 {
                     networks.Remove(network);
@@ -543,6 +544,18 @@ namespace ZensaLix.GUI
                 }
             }
             treeView1.SelectedNode = item;
+        }
+
+        private int FirstListIndex(int from)
+        {
+            int first = -1;
+            for (int j = from; j < treeView1.Nodes.Count; j++)
+            {
+                int index = networks.IndexOf(GetNetwork(treeView1.Nodes[j].Name));
+                if (index > -1 && (first == -1 || index < first))
+                    first = index;
+            }
+            return first;
         }
 
         private void Clone(object sender, EventArgs e)
@@ -585,6 +598,7 @@ namespace ZensaLix.GUI
         {
             // Cleared so that the reload's selection of the first node is not skipped as the same
             // network, and the panels are loaded again.
+            SaveNetwork();
             currentNetwork = string.Empty;
             showfavorites = false;
             LoadListbox();
@@ -593,6 +607,7 @@ namespace ZensaLix.GUI
 
         private void ShowFavorites(object sender, EventArgs e)
         {
+            SaveNetwork();
             currentNetwork = string.Empty;
             showfavorites = true;
             LoadListbox();
