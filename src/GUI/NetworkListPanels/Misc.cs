@@ -55,9 +55,9 @@ namespace ZensaLix.GUI.NetworkListPanels
             awayStatus.Items.Add(Language.Off);
             awayStatus.SelectedIndex = 0;
 
-            // Starts disabled while the checkbox starts unchecked. The first CheckedChanged brings
+            // Starts in line with the checkbox. Each CheckedChanged keeps
             // it in line with the checkbox.
-            quitMessage.Enabled = false;
+            quitMessage.Enabled = !useGlobalQuitMessage.Checked;
         }
 
         internal Controls.CustomComboBox TrackAwayStatus => awayStatus;
