@@ -52,7 +52,6 @@ namespace ZensaLix.GUI.NetworkListPanels
             sslProtocol.Items.Add("TLS1.2");
             if (Environment.Version.Build >= 22000)
                 sslProtocol.Items.Add("TLS1.3");
-            sslProtocol.Items.Add("TLS1.3");
             sslProtocol.SelectedIndex = 0;
             // New settings start with the global certificate in use.
             useGlobalCertificate.Checked = true;
