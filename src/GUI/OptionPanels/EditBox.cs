@@ -100,7 +100,7 @@ namespace ZensaLix.GUI.OptionPanels
             editBoxHistoryTab.EditboxHistory.Value = History.MaxHistory;
             editBoxHistoryTab.SaveRestoreHistory.Checked = History.SaveRestoreHistory;
 
-            editBoxTabcompleteTab.CycleEmptyTabcomplete.Checked = Options.General.UseTabcomplete;
+            editBoxTabcompleteTab.CycleEmptyTabcomplete.Checked = Options.General.CycleEmptyTabcomplete;
             editBoxTabcompleteTab.UseTabcomplete.Checked = Options.General.UseTabcomplete;
             editBoxTabcompleteTab.TabcompleteVariables.Checked = Options.General.TabcompleteVariables;
             editBoxTabcompleteTab.FirstWordPrefix.Text = Options.General.FirstWordPrefix;
