@@ -83,6 +83,7 @@ namespace ZensaLix.GUI.OptionPanels
             quickConnectServerInfoTab.Password.Text = ZensaLix.GUI.QuickConnect.Password;
             quickConnectServerInfoTab.EnableSsl.Checked = ZensaLix.GUI.QuickConnect.EnableSsl;
             // Each stored command becomes one line, and each line is followed by a newline.
+            quickConnectCommandsTab.QuickAutoCommands.Clear();
             for (var i = 0; i < ZensaLix.GUI.QuickConnect.QuickCommands.Count; i++)
                 quickConnectCommandsTab.QuickAutoCommands.AppendText(ZensaLix.GUI.QuickConnect.QuickCommands[i] + Environment.NewLine);
             // AutoChannels is one comma-separated string. Each part is trimmed and added once. For
