@@ -63,6 +63,7 @@ namespace ZensaLix.GUI.OptionPanels {
             InitShortcuts(_defaultShortcuts);
 
             ZensaLix.Options.Shortcuts.InitMouseShortcuts(_defaultMouseShortcuts);
+            InitMouseShortcuts(_defaultMouseShortcuts);
             _customShortcutsTab.DataTable2.Clear();
         }
 
