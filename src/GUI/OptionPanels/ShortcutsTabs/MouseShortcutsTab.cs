@@ -161,7 +161,9 @@ namespace ZensaLix.GUI.OptionPanels.ShortcutsTabs
             // The text goes inside a single-quoted LIKE pattern. A quote would end the literal and
             // % is a wildcard, so both are stripped. For example, typing ctrl' gives Name LIKE
             // '%ctrl%' OR Shortcut LIKE '%ctrl%' OR Context LIKE '%ctrl%'.
-            string txt = textBoxFix1.Text.Replace("'", string.Empty).Replace("%", string.Empty);
+            // * and [ are wrapped in brackets so they match literally.
+            string txt = textBoxFix1.Text.Replace("'", string.Empty).Replace("%", string.Empty)
+                                    .Replace("[", "[[]").Replace("*", "[*]");
 
             // Input made only of stripped characters, such as "%%", clears the filter and shows
             // every row.
