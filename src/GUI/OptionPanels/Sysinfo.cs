@@ -68,6 +68,8 @@ namespace ZensaLix.GUI.OptionPanels
                 if (sysinfoTab.SysInfo.ContainsKey(trigger))
                     sysinfoTab.SysInfo.Remove(trigger);
                 sysinfoTab.SysInfo.Add(trigger, Options.Options.SysinfoTriggers[trigger]);
+                if (!sysinfoTab.ComboTriggers.Items.Contains(trigger))
+                    sysinfoTab.ComboTriggers.Items.Add(trigger);
             }
 
             if (sysinfoTab.SysinfoIndex > -1)
