@@ -31,6 +31,7 @@ namespace ZensaLix.GUI.OptionPanels.TrayIconTabs {
             // Wired after InitializeComponent, so the handler does not run while the controls are
             // being created.
             this.useTray.CheckedChanged += this.UseTrayCheckedChanged;
+            this.UseTrayCheckedChanged(this.useTray, EventArgs.Empty);
         }
 
         internal Controls.CustomCheckBox TrayClose => this.trayClose;
