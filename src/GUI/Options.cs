@@ -77,6 +77,7 @@ namespace ZensaLix.GUI {
                 // false.
                 Tools.SDebug("CheckRegUrl: " + ex.Message);
             }
+            general.ConfRegircurl.Checked = isRegged;
         }
 
         /// <summary>
