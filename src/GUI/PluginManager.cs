@@ -152,11 +152,12 @@ namespace ZensaLix.GUI
             if (MainForm.PluginHost == null)
                 return;
 
-            // The grid is refreshed before LoadPlugin, so the new row shows its state from before
+            var loaded = MainForm.PluginHost.LoadPlugin(MainForm.RunDir + Path.DirectorySeparatorChar + "plugins" + Path.DirectorySeparatorChar + fileName);
+            // The grid is refreshed after LoadPlugin, so the new row shows its state after
             // the load.
             LoadPlugins();
             // A message appears only when loading succeeds. A false result shows nothing.
-            if (MainForm.PluginHost.LoadPlugin(MainForm.RunDir + Path.DirectorySeparatorChar + "plugins" + Path.DirectorySeparatorChar + fileName))
+            if (loaded)
                 RtlAwareMessageBox.Show(Language.PluginWasInstalledAndLoaded, Language.Info, MessageBoxButtons.OK, MessageBoxIcon.Information);
         }
 
