@@ -352,7 +352,8 @@ namespace ZensaLix.GUI
 
         private void Button2Click(object sender, EventArgs e)
         {
-            DialogResult = DialogResult.Cancel;
+            // In YesNo mode this button is labelled No.
+            DialogResult = messageBoxButtons == MessageBoxButtons.YesNo ? DialogResult.No : DialogResult.Cancel;
             buttonClicked = true;
             Close();
         }
