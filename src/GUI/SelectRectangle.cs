@@ -520,6 +520,8 @@ namespace ZensaLix.GUI
             Cursor = Cursors.Arrow;
             // On the first move both corners are still (0,0), so this erases nothing visible.
             g.DrawRectangle(eraserPen, currentTopLeft.X, currentTopLeft.Y, currentBottomRight.X - currentTopLeft.X, currentBottomRight.Y - currentTopLeft.Y);
+            if (isThemed)
+                g.FillRectangle(Brushes.White, currentTopLeft.X, currentTopLeft.Y, currentBottomRight.X - currentTopLeft.X, currentBottomRight.Y - currentTopLeft.Y);
 
             if (Cursor.Position.X < clickPoint.X)
             {
