@@ -61,7 +61,9 @@ namespace ZensaLix.GUI
             }
 
             // Querying WMI can take a while, so adapters are listed on a background thread that
-            // does not keep the process alive at exit.
+            // does not keep the process alive at exit. The handle is created first on this thread
+            // so the worker can marshal its changes to it.
+            IntPtr handle = Handle;
             new Thread(() =>
             {
                 try
@@ -82,18 +84,17 @@ namespace ZensaLix.GUI
                             confBw.Items.Add(name);
                         }
                     }
-                    // Contains runs on the worker thread while the queued adds may not have
-                    // happened yet, so a saved adapter can be missed and stay unselected.
-                    if (confBw.Items.Contains(bandwidth))
+                    // Contains is queued after the adds, so a saved adapter is already listed.
+                    if (InvokeRequired)
                     {
-                        if (InvokeRequired)
+                        BeginInvoke((MethodInvoker)(() =>
                         {
-                            BeginInvoke((MethodInvoker)(() => confBw.SelectedItem = bandwidth));
-                        }
-                        else
-                        {
-                            confBw.SelectedItem = bandwidth;
-                        }
+                            if (confBw.Items.Contains(bandwidth)) confBw.SelectedItem = bandwidth;
+                        }));
+                    }
+                    else if (confBw.Items.Contains(bandwidth))
+                    {
+                        confBw.SelectedItem = bandwidth;
                     }
                 }
                 catch (Exception ex)
