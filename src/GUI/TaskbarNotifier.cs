@@ -1328,7 +1328,7 @@ namespace ZensaLix.GUI
             { // not win 2000 or XP
                 IntPtr hFont = Fonts.CreateFontObject(fontName, (fontStyle & FontStyle.Bold) == FontStyle.Bold, (fontStyle & FontStyle.Italic) == FontStyle.Italic, (fontStyle & FontStyle.Underline) == FontStyle.Underline, (fontStyle & FontStyle.Strikeout) == FontStyle.Strikeout, -fontSize);
 
-                NativeMethods.SelectObject(hdc, hFont);
+                IntPtr oldFont = NativeMethods.SelectObject(hdc, hFont);
 
 
                 int bk = -1;
@@ -1344,6 +1344,7 @@ namespace ZensaLix.GUI
                 var myRect = new NativeMethods.Rect { Left = optionY, Right = endwidth, Top = height, Bottom = height + lineHeight };
                 NativeMethods.ExtTextOut(hdc, width, height, drawingOptions, ref myRect, text, (uint)text.Length, null);
 
+                NativeMethods.SelectObject(hdc, oldFont);
                 NativeMethods.DeleteObject(hFont);
             }
             else
@@ -1359,11 +1360,12 @@ namespace ZensaLix.GUI
         {
             var font = Fonts.CreateFontObject(fontName, (fontStyle & FontStyle.Bold) == FontStyle.Bold, (fontStyle & FontStyle.Italic) == FontStyle.Italic, (fontStyle & FontStyle.Underline) == FontStyle.Underline, (fontStyle & FontStyle.Strikeout) == FontStyle.Strikeout, -fontSize);
             var hdc = g.GetHdc();
-            NativeMethods.SelectObject(hdc, font);
+            var oldFont = NativeMethods.SelectObject(hdc, font);
             Size stringSize;
             // chars receives how many characters fit within width; the returned size is the extent
             // of the whole text.
             NativeMethods.GetTextExtentExPointW(hdc, text, text.Length, width, out chars, null, out stringSize);
+            NativeMethods.SelectObject(hdc, oldFont);
             NativeMethods.DeleteObject(font);
             g.ReleaseHdc();
             return stringSize;
