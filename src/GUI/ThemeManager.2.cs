@@ -247,10 +247,9 @@ namespace ZensaLix.GUI
                 // Button1Click writes changes back only through Options.ToggleOption.
                 colors = (Hashtable) Options.Colors.Clone();
             } else if (File.Exists(remotePath + Path.DirectorySeparatorChar + theme + ".ini")) {
-                // A file theme starts from an empty table, so any colour id the file omits is
-                // missing, and the casts from Colors[27], [52] and so on below then fail on a null
-                // entry.
-                colors = new Hashtable();
+                // A file theme starts from the current colours, so any colour id the file omits
+                // keeps its current value for the casts from Colors[27], [52] and so on below.
+                colors = (Hashtable) Options.Colors.Clone();
                 using (StreamReader sr = new StreamReader(remotePath + Path.DirectorySeparatorChar + theme + ".ini")) {
                     while (sr.Peek() >= 0) {
                         string line = sr.ReadLine();
@@ -665,15 +664,13 @@ namespace ZensaLix.GUI
                     }
                 }
                 try {
-                    // Any existing theme with that name is deleted after the user confirms, before
-                    // the new file is checked; if the check or copy then fails, the old theme is
-                    // already gone.
+                    // Any existing theme with that name is overwritten only after the user confirms
+                    // and the new file passes the header check.
                     if (File.Exists(remotePath + Path.DirectorySeparatorChar + Path.GetFileName(theDialog.FileName))) {
                         if (RtlAwareMessageBox.Show("There is allready a theme called: " + Path.GetFileName(theDialog.FileName) + " installed, overwrite?", "Warning", 
                             MessageBoxButtons.OKCancel, MessageBoxIcon.Warning) == DialogResult.Cancel) {
                             return;
                         }
-                        File.Delete(remotePath + Path.DirectorySeparatorChar + Path.GetFileName(theDialog.FileName));
                     }
                 } catch (Exception ex) {
                     RtlAwareMessageBox.Show("There was an error installing the theme: " + ex.Message, "Error", MessageBoxButtons.OK, MessageBoxIcon.Error);
@@ -685,7 +682,7 @@ namespace ZensaLix.GUI
                     if (pastebinRtfcontrol != null && pastebinRtfcontrol.IndexOf("#AdiIRC Theme") > -1) {
                         try {
                             File.Copy(theDialog.FileName,
-                                         remotePath + Path.DirectorySeparatorChar + Path.GetFileName(theDialog.FileName));
+                                         remotePath + Path.DirectorySeparatorChar + Path.GetFileName(theDialog.FileName), true);
                             // The list entry is the file name with ".ini" removed, the same form
                             // LoadThemes uses and LoadTheme appends ".ini" back to.
                             string lb = Path.GetFileName(theDialog.FileName).Replace(".ini", string.Empty);                                
