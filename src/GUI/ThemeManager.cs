@@ -354,7 +354,7 @@ namespace ZensaLix.GUI
         internal ImageItem GetImage(string imageKey, short lineHeight)
         {
             var bits = imageKey.Split('£');
-            if (bits.Length > 0)
+            if (bits.Length > 1)
             {
                 var bitmap = Image.FromStream(new MemoryStream(Convert.FromBase64String(bits[1])));
                 var image = new ImageItem { Image = bitmap, FixedAspect = true, LineHeight = lineHeight };
@@ -2309,7 +2309,7 @@ namespace ZensaLix.GUI
                                 ni.NickItemMethod = NickItemMethod.Nicklist; //Default to current method if unset
                             }
 
-                            if (nickIconInfo.Length > 11)
+                            if (nickIconInfo.Length > 13)
                             {
                                 ni.Aop = Strings.IsBool(nickIconInfo[11]);
                                 ni.Vop = Strings.IsBool(nickIconInfo[12]);
