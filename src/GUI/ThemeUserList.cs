@@ -239,6 +239,8 @@ namespace ZensaLix.GUI {
             colourBrush.Dispose();
             itemFont.Dispose();
             myFontPrefix.Dispose();
+            if (g != e.Graphics)
+                g.Dispose();
         }
 
         protected override void OnMouseDown(MouseEventArgs e) {
