@@ -191,7 +191,7 @@ namespace IRC
 
 		public bool AddUser(string _User) {
 			bool ret = false;
-			if (!_UserList.ContainsKey(_User)) {
+			if (_User != "" && !_UserList.ContainsKey(_User)) {
 				// user doesnt exist
 				User NewUser = new User(_User);
 				// Keys are lowercased nicks, so the same nick with different letter case is
