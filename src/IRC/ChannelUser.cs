@@ -515,17 +515,17 @@ namespace ZensaLix.IRC
 
                 /// <summary>
                 /// userModes is cleared first, so prefixes are gone before the role flags reset.
-                /// Owner, operator and voice go through the counting setters. Admin and half-op are
-                /// written directly, and cop is also set without counting.
+                /// Owner, admin, operator, half-op and voice go through the counting setters. Cop is
+                /// set without counting.
                 /// </summary>
                 internal void ClearFlags()
                 {
                     UserModes = string.Empty;
                     IsCop = false;
                     IsOwner = false;
-                    IsAdmin = false;
+                    IsPOperator = false;
                     IsOperator = false;
-                    IsHalfOp = false;
+                    IsHalfOperator = false;
                     HasVoice = false;
                 }
             }
