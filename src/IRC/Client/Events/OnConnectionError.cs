@@ -7,6 +7,7 @@ namespace ZensaLix.IRC.Client.Events {
       internal static void IRCCore_OnConnectionError(object sender, EventArgs e) {
 
         // Join to main thread
+        if(Options.Options.MainForm == null || Options.Options.MainForm.IsDisposed || Options.Options.MainForm.Disposing) { return; }
         if(Options.Options.MainForm.InvokeRequired) {
           // Re-enter on the UI thread.
           Options.Options.MainForm.Invoke((MethodInvoker)delegate {
