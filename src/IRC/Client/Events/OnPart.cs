@@ -192,9 +192,8 @@ namespace ZensaLix.IRC.Client.Events
                     if (!Grouping.CheckGroup(ev))
                         continue;
                     if (!UserAccessLevels.CheckAccessLevel(ev.TriggerParams[0], netName, out var userLevel)) continue;
-                    // Here NotHalted events are skipped only for our own part, not whenever halt
-                    // is set as in the before-events.
-                    if ((Strings.Compare(user.Nick, server.Nick, true) && ev.NotHalted) ||
+                    // As in the before-events, NotHalted events are skipped whenever halt is set.
+                    if ((ev.NotHalted && halt != EatData.EatNone) ||
                         (ev.NotMe && Strings.Compare(user.Nick, server.Nick, true)) ||
                         (ev.Me && !Strings.Compare(user.Nick, server.Nick, true)) ||
                         (ev.OnlyOps && !(channel.Users.ContainsKey(server.Nick) && channel.Users[server.Nick].IsOp)))
