@@ -286,6 +286,7 @@ namespace ZensaLix.IRC.Client.Events
                     {
                         if (Options.Options.LastWhois[user.Nick].AddMinutes(10) < DateTime.UtcNow)
                         {
+                            Options.Options.LastWhois[user.Nick] = DateTime.UtcNow;
                             server.WhoisSent = true;
                             // Giving the nick twice sends the query to the user's own server,
                             // whose reply includes idle details.
