@@ -315,6 +315,10 @@ namespace ZensaLix.IRC.Client
                 {
                     manualSort = true;
                     lastCheck = lastCheck.Substring(1);
+                    if (lastTabMatch.StartsWith("=", StringComparison.Ordinal))
+                    {
+                        lastTabMatch = lastTabMatch.Substring(1);
+                    }
                 }
                 if (formWindow.Nicklist != null)
                 {
