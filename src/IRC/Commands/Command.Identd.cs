@@ -317,9 +317,9 @@ namespace ZensaLix.IRC.Commands {
                     param1++;
                 }
 
-                if(WindowControl.CheckWindow(param[param1] + '¦' + server.Name)) {
+                if(server != null && WindowControl.CheckWindow(param[param1] + '¦' + server.Name)) {
                     WindowControl.SelectedWindow = param[param1] + '¦' + server.Name;
-                } else if(WindowControl.CheckWindow("\u0002" + param[param1] + '¦' + server.Name)) {
+                } else if(server != null && WindowControl.CheckWindow("\u0002" + param[param1] + '¦' + server.Name)) {
                     WindowControl.SelectedWindow = "\u0002" + param[param1] + '¦' + server.Name;
                 } else {
                     Scripting.Scripting.ShowScriptError(script, string.Format("/tab: "+Language.UnknownWindow0, param[param1]), line);
