@@ -1029,6 +1029,11 @@ namespace ZensaLix.IRC.Commands
                         Options.Options.WindowState.Add(param[i], FormWindowState.Maximized);
                     }
                 }
+                if (keyTemp.Length > 1 && param.Length > 1)
+                {
+                    SplitJoin(new List<string> { param[i] }, server, !openMinimized);
+                    continue;
+                }
                 chans.Add(param[i]);
             }
 
@@ -1107,7 +1112,7 @@ namespace ZensaLix.IRC.Commands
                 // Drops channels from the end of the batch until its encoded byte length fits.
                 // Bytes are counted with the server's encoding, so multi-byte channel names take
                 // up more of the limit than their character count.
-                while (j > 0 && cBytes > max)
+                while (j > 1 && cBytes > max)
                 {
                     j--;
                     sendJoin = string.Join(",", chans.ToArray(), 0, j);
