@@ -47,7 +47,7 @@ namespace ZensaLix.IRC.Commands
                     // is set, otherwise the global one.
                     if (Strings.Compare(command, "SSEND", true))
                     {
-                        var ccert = server.CustomCert ? server.ClientCertificate : ServerOptions.Certificate;
+                        var ccert = server != null && server.CustomCert ? server.ClientCertificate : ServerOptions.Certificate;
                         if (string.IsNullOrEmpty(ccert) || !File.Exists(ccert))
                         {
                             Scripting.ShowScriptError(script, "/dcc: no client ssl certificate found", line);
@@ -112,7 +112,7 @@ namespace ZensaLix.IRC.Commands
                 case "chat":
                     if (Strings.Compare(command, "SCHAT", true))
                     {
-                        var ccert = server.CustomCert ? server.ClientCertificate : ServerOptions.Certificate;
+                        var ccert = server != null && server.CustomCert ? server.ClientCertificate : ServerOptions.Certificate;
                         if (string.IsNullOrEmpty(ccert) || !File.Exists(ccert))
                         {
                             Scripting.ShowScriptError(script, "/dcc: no client ssl certificate found", line);
@@ -394,6 +394,11 @@ namespace ZensaLix.IRC.Commands
                 // list redraw.
                 if (ignoredlevel > -1)
                 {
+                    if (server == null)
+                    {
+                        Scripting.ShowScriptError(script, "/ignore: " + Language.NotConnectedToAServer, line);
+                        return;
+                    }
                     if (!server.Users.ContainsKey(mask) || string.IsNullOrEmpty(server.Users[mask].Host))
                     {
                         server.Userhosts.Add(new Server.UserHostStruct { Nick = mask, Command = "ignore", Parameters = string.Join(" ", param, 1, param.Length - 1), Quiet = quiet });
