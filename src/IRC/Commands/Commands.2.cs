@@ -410,7 +410,7 @@ namespace ZensaLix.IRC.Commands {
           }
 
           Toolbar.ToolbarFont = fontName;
-          Toolbar.ToolbarFontSize = 8;
+          Toolbar.ToolbarFontSize = fontSize;
           Toolbar.ToolbarFontStyle = style;
 
           Files.SaveConfig("Fonts", "ToolbarFont", Toolbar.ToolbarFont + "," + Toolbar.ToolbarFontSize.ToString() + "," + ((int)Toolbar.ToolbarFontStyle).ToString());
@@ -597,7 +597,7 @@ namespace ZensaLix.IRC.Commands {
               // without a name or size, the nicklist branch below receives the text area's values
               // rather than its own.
               fontName = string.IsNullOrEmpty(fontName) ? fwindow.TextView.MessageFont : fontName;
-              fontSize = fontSize < 1 ? fwindow.TextView.MessageFontSize : fontSize;
+              fontSize = !hasSize || fontSize < 1 ? fwindow.TextView.MessageFontSize : fontSize;
               fwindow.TextView.CreateFont(fontName, fontSize, style);
             } else {
               fwindow.TextView.CreateFont(Messages.MessageFont, Messages.MessageFontSize, Messages.MessageFontStyle);
