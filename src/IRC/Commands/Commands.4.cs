@@ -455,7 +455,7 @@ namespace ZensaLix.IRC.Commands
                     switch (matches.Length)
                     {
                         case 1:
-                            end = Num.ToInt(matches[0], 1);
+                            end = Num.ToInt(matches[0], 1) + 1;
                             break;
                         case 2:
                             start = Num.ToInt(matches[0], 1);
@@ -662,7 +662,7 @@ namespace ZensaLix.IRC.Commands
                         var nck = filtered[j];
                         var v = new Dictionary<string, string>(StringComparer.OrdinalIgnoreCase);
                         var s = new Scripting.Script(cs);
-                        Scripting.Scripting.OnEvent(s, string.Empty, 0, string.Empty, null, null, server, server.Name, new[] { nck.Text }, new string[0], new[] { nck.Text }, new string[0], new string[0], new[] { nck.Text }, v, new Dictionary<string, UserVariable>(StringComparer.OrdinalIgnoreCase), script != null ? script.BinaryVariables : new Dictionary<string, UserVariable>(StringComparer.OrdinalIgnoreCase), new List<string>(), new List<Scripting.Scripting.Calias>(), new List<ModeParser.ModesStruct>(), null, null, false, true, string.Empty, false, string.Empty);
+                        Scripting.Scripting.OnEvent(s, string.Empty, 0, string.Empty, null, null, server, server != null ? server.Name : string.Empty, new[] { nck.Text }, new string[0], new[] { nck.Text }, new string[0], new string[0], new[] { nck.Text }, v, new Dictionary<string, UserVariable>(StringComparer.OrdinalIgnoreCase), script != null ? script.BinaryVariables : new Dictionary<string, UserVariable>(StringComparer.OrdinalIgnoreCase), new List<string>(), new List<Scripting.Scripting.Calias>(), new List<ModeParser.ModesStruct>(), null, null, false, true, string.Empty, false, string.Empty);
 
                         if (s.Error)
                         {
