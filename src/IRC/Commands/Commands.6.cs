@@ -334,7 +334,7 @@ namespace ZensaLix.IRC.Commands
                 // SelectionStart 2 and SelectionLength 7 - 3 = 4. -e is ignored unless -b is above
                 // 0.
                 fw.TopicBox.SelectionStart = start - 1;
-                if (len > 0)
+                if (len >= start)
                 {
                     fw.TopicBox.SelectionLength = len - start;
                 }
