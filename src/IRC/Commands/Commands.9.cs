@@ -54,7 +54,7 @@ namespace ZensaLix.IRC.Commands {
 
             var win = WindowControl.GetFormWindow(window);
             // Silently does nothing in a status window or an unknown window.
-            if (win == null || win.WindowType == Utils.Enums.WindowType.Window) return;
+            if (win == null || win.WindowType == Utils.Enums.WindowType.Status) return;
 
             if (NowPlaying.MyMediaPlayer == 0) {
                 Scripting.Scripting.ShowScriptError(script, "/np: " + Language.YouHaveNotChosenAMediaPlayer, line);
