@@ -425,7 +425,7 @@ namespace ZensaLix.IRC.Core
                                     {
                                         if (e.Server.SaslMechanism != null)
                                         {
-                                            if (param.Length > 1 && param[1].StartsWith("+", StringComparison.Ordinal))
+                                            if (param.Length > 2 && param[2].StartsWith("+", StringComparison.Ordinal))
                                             {
                                                 try
                                                 {
@@ -436,11 +436,11 @@ namespace ZensaLix.IRC.Core
                                                     Tools.SDebug("SASL SCRAM error: " + ex.Message);
                                                 }
                                             }
-                                            else if (param.Length > 1 && e.Server.SaslMechanism != null)
+                                            else if (param.Length > 2 && e.Server.SaslMechanism != null)
                                             {
                                                 try
                                                 {
-                                                    data = e.Server.SaslMechanism.Challenge(param[1]);
+                                                    data = e.Server.SaslMechanism.Challenge(param[2]);
                                                 }
                                                 catch (Exception ex)
                                                 {
@@ -1020,7 +1020,7 @@ namespace ZensaLix.IRC.Core
                                                     var login = new LoginInfo(e.Server.LoginUsername, e.Server.LoginPassword);
                                                     // SCRAM-SHA-256 is checked before SCRAM-SHA-1, so a
                                                     // text naming both picks SHA-256.
-                                                    if (item.IndexOf("SCRAM-SHA-256",
+                                                    if (value.IndexOf("SCRAM-SHA-256",
                                                         StringComparison.OrdinalIgnoreCase) >
                                                         -1)
                                                     {
@@ -1032,7 +1032,7 @@ namespace ZensaLix.IRC.Core
                                                                                                   login.
                                                                                                       Password));
                                                     }
-                                                    else if (item.IndexOf("SCRAM-SHA-1",
+                                                    else if (value.IndexOf("SCRAM-SHA-1",
                                                         StringComparison.OrdinalIgnoreCase) >
                                                              -1)
                                                     {
@@ -1043,7 +1043,7 @@ namespace ZensaLix.IRC.Core
                                                                                                  login.Password));
                                                     }
                                                     else if (e.Server.LoginMethod == LoginMethod.Scram &&
-                                                            item.IndexOf('=') < 0)
+                                                            string.IsNullOrEmpty(value))
                                                     {
                                                         // server did not list its mechanisms, assume SCRAM-SHA-256
                                                         e.Server.SaslScram = "SCRAM-SHA-256";
