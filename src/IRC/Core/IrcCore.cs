@@ -998,6 +998,7 @@ namespace ZensaLix.IRC.Core
             if (Strings.Compare(user.Nick, from, false))
                 return;
 
+            var oldNick = user.Nick;
             var channelPrefix = new SafeDictionary<string, string>();
             lock (user.Channels.SyncRoot)
             {
@@ -1018,7 +1019,7 @@ namespace ZensaLix.IRC.Core
             user.Nick = from;
             user.Server.Users.Change(user.Nick, from);
 
-            Options.Options.MainForm.Invoke((MethodInvoker) (() => Client.Events.OnNickChanged.IRCCore_OnNickChanged(user.Server, from, from,
+            Options.Options.MainForm.Invoke((MethodInvoker) (() => Client.Events.OnNickChanged.IRCCore_OnNickChanged(user.Server, oldNick, from,
                                           channelPrefix)));
         }
 
