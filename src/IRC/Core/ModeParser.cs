@@ -410,8 +410,8 @@ namespace ZensaLix.IRC.Core
                             break;
                         case 'l': // channel limit
                             callAllEvent = true;
-                            if (!argUsed) idx++;
-                            if (idx >= param.Length)
+                            if (plus && !argUsed) idx++;
+                            if (plus && idx >= param.Length)
                                 continue;
                             // Removal sets the limit to 0. Convert.ToInt32 throws on a non-numeric
                             // or out-of-range argument.
