@@ -69,21 +69,20 @@ namespace ZensaLix.IRC.Core.Threads
                     int pongSecs = (int)(now - server.PongRec).TotalSeconds;
 
                     // PingSent moves forward each time a PING goes out below, so this fires only
-                    // when PingTime seconds pass with no new PING sent.
-                    if (pingSecs >= server.PingTime)
+                    // when PingTime seconds pass after a PING with no reply received since.
+                    if (server.PingSent > server.PongRec && pingSecs >= server.PingTime)
                     {
                         Tools.SDebug("No response from server (" + pingSecs + " - " + pongSecs + " - " + now + ")");
                         server.Error = ServerError.PingTimeout;
                         break;
                     }
                     
-                    if (pongSecs > ServerOptions.NoPingSecs)
+                    if (pongSecs > ServerOptions.NoPingSecs && server.PingSent <= server.PongRec)
                     {
-                        // PongRec is reset with PingSent; otherwise pongSecs would stay above
-                        // NoPingSecs and a PING would go out on every pass.
+                        // No new PING goes out while one is still awaiting a reply; otherwise
+                        // a PING would go out on every pass.
                         server.HasSentPing = true;
                         server.PingSent = now;
-                        server.PongRec = now;
                         server.SendForcedRaw("PING :" + server.HostFromServ);
                     }
 
