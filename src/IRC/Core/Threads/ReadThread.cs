@@ -64,6 +64,15 @@ namespace ZensaLix.IRC.Core.Threads
                                 break;
                             buffer = new byte[1024 * 4]; //4k buffer
                             rcount = sslStream.Read(buffer, 0, buffer.Length);
+                            // Zero bytes means the peer closed the connection, or, after
+                            // Stop, that our own disconnect shut it down, which is not reported.
+                            if (rcount == 0)
+                            {
+                                IrcCore.WriteLine(server, "SocketRead error: 0 bytes read");
+                                if (isRunning)
+                                    server.Error = ServerError.ReadError;
+                                break;
+                            }
                         }
                         else
                         {
