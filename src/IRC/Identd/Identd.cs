@@ -137,6 +137,8 @@ namespace ZensaLix.IRC.Identd
                 do
                 {
                     var incoming = tcpListener.AcceptTcpClient();
+                    try
+                    {
                     var remote = (IPEndPoint)incoming.Client.RemoteEndPoint;
 
                     Server server = null;
@@ -238,8 +240,16 @@ namespace ZensaLix.IRC.Identd
                             }));
                         }
                     }
-                    // Each connection gets at most one reply and is then closed.
-                    incoming.Close();
+                    }
+                    catch (Exception ex) when (ex is IOException || ex is SocketException)
+                    {
+                        Tools.SDebug($"Identd :{ex.Message}");
+                    }
+                    finally
+                    {
+                        // Each connection gets at most one reply and is then closed.
+                        incoming.Close();
+                    }
 
                 } while (true);
             }
