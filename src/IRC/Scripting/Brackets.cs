@@ -422,10 +422,13 @@ namespace ZensaLix.IRC.Scripting
                             continue;
                         }
                         
-                        // Any buffered block text is flushed to the output before this ']' is
-                        // handled as plain text.
-                        evalSb.Append(sb);
-                        sb.Length = 0;
+                        // Outside a group, any buffered text is flushed to the output before this
+                        // ']' is handled as plain text; inside a group it stays buffered.
+                        if (depth == 0)
+                        {
+                            evalSb.Append(sb);
+                            sb.Length = 0;
+                        }
 
                         //Logic to ignore stray ] flat [] can occur if scripts are loosely written, we allow ] to became valid if surrounded by spaces or empty ones
                         //e.g echo -a [] [test]. Same goes for end strings
