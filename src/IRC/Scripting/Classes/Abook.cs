@@ -80,6 +80,7 @@ namespace ZensaLix.IRC.Scripting.Classes
             }
             else
             {
+                usepos = true;
                 pattern = parameters[0];
                 position = Num.ToInt(parameters[1], 0);
             }
@@ -133,10 +134,10 @@ namespace ZensaLix.IRC.Scripting.Classes
                             p = Num.ToInt(property.Substring(5), -1);
                             p--;
                             if (p == -1)
-                                return notes.Length.ToString();
+                                return (notes.Length - 1).ToString();
                             return (p > -1 && notes.Length != 0 && p < notes.Length ? notes[p] : (position == 0 ? j.ToString() : String.Empty));
                         }
-                        return notes.Length.ToString();
+                        return (notes.Length - 1).ToString();
                 }
             }
             return position == 0 ? j.ToString() : String.Empty;
