@@ -316,7 +316,7 @@ namespace ZensaLix.IRC.Scripting.Classes
                 paramCounter++;
             }
 
-            string variable = param[paramCounter++];
+            string variable = paramCounter < param.Length ? param[paramCounter++] : null;
 
             if ( string.IsNullOrEmpty( variable ) || variable[0] != '&' || !( binglobal || paramCounter + 1 < param.Length ) )
             {
@@ -687,7 +687,7 @@ namespace ZensaLix.IRC.Scripting.Classes
                         // point is not beyond the current end.
                         if ( cut )
                         {
-                            long len = writeAt + ( writeLen == -1L || writeLen > parsedParams.Length ? parsedParams.Length : writeLen );
+                            long len = writeAt == -1L ? stream.Position : writeAt + ( writeLen == -1L || writeLen > parsedParams.Length ? parsedParams.Length : writeLen );
                             if ( len <= stream.Length )
                                 stream.SetLength( len );
                         }
@@ -1124,6 +1124,8 @@ namespace ZensaLix.IRC.Scripting.Classes
             {
                 // Only the bytes from the start position onward are decoded, each byte at most
                 // once.
+                if ( startPos > binvar.Bvalue.Count )
+                    return "0";
                 string binin = Strings.DecodeStringNull( binvar.Bvalue.GetRange( startPos, binvar.Bvalue.Count - startPos ).ToArray() );
 
                 var metaRegexExt = new MetaRegexExt( parameters[2] );
