@@ -13,7 +13,7 @@ namespace ZensaLix.IRC.Scripting.Classes
 
         /// <summary>
         /// Open objects keyed by script-chosen name, ignoring case. ExecuteCom also adds entries
-        /// from the $comcall worker thread.
+        /// for a $comcall, through the UI thread.
         /// </summary>
         private static readonly Dictionary<string, ComClass> Objects = new Dictionary<string, ComClass>(StringComparer.OrdinalIgnoreCase);
 
@@ -36,7 +36,7 @@ namespace ZensaLix.IRC.Scripting.Classes
             /// </summary>
             internal readonly Dictionary<string, object> Variables = new Dictionary<string, object>(StringComparer.OrdinalIgnoreCase);
             /// <summary>
-            /// Raw bytes of the last array result, reset to null before every call.
+            /// Raw bytes of the last byte array result, reset to null before every call.
             /// </summary>
             internal byte[] bytearr;
         }
@@ -448,6 +448,9 @@ namespace ZensaLix.IRC.Scripting.Classes
                 com = parameters[0];
             }
 
+            if (!Objects.ContainsKey(com))
+                return string.Empty;
+
             // A second parameter starting with "&" copies the chosen property into that binary
             // variable and returns the byte count. The bytes are appended, so repeated calls make
             // the variable grow.
@@ -478,7 +481,7 @@ namespace ZensaLix.IRC.Scripting.Classes
                         return string.Empty;
                 }
 
-                // bytearr is set only when the last call returned an array. When set, it takes
+                // bytearr is set only when the last call returned a byte array. When set, it takes
                 // precedence over the property text.
                 var array = Objects[com].bytearr ?? System.Text.Encoding.UTF8.GetBytes(val);
 
@@ -911,6 +914,7 @@ namespace ZensaLix.IRC.Scripting.Classes
                         }
                         break;
                     case "curreny":
+                    case "currency":
                     case "cy":
                         {
                             if (y + 1 < parameters.Count)
@@ -1143,9 +1147,9 @@ namespace ZensaLix.IRC.Scripting.Classes
                         comClass.Result = ((Char)result).ToString();
                     else if (result is byte)
                         comClass.Result = ((Byte)result).ToString();
-                    else if (result is Array)
+                    else if (result is byte[])
                     {
-                        // Any array result is treated as bytes. Result keeps the text up to the
+                        // A byte array result is treated as bytes. Result keeps the text up to the
                         // first zero byte, while bytearr keeps the whole array. For example,
                         // {0x41, 0x42, 0x00, 0x43} gives Result "AB" and a bytearr of 4 bytes.
                         var array = (byte[])result;
@@ -1168,12 +1172,12 @@ namespace ZensaLix.IRC.Scripting.Classes
                 if (result != null && !string.IsNullOrEmpty(dispatch))
                 {
                     var obj = new ComClass { Dispatch = true, ComObject = result };
-                    Objects.Add(dispatch, obj);
+                    AddObject(comcall, dispatch, obj);
                 }
                 if (result != null && !string.IsNullOrEmpty(unknown))
                 {
                     var obj = new ComClass { Unknown = true, ComObject = result };
-                    Objects.Add(unknown, obj);
+                    AddObject(comcall, unknown, obj);
                 }
             }
             catch (COMException e)
@@ -1219,6 +1223,14 @@ namespace ZensaLix.IRC.Scripting.Classes
             }
 
             return "1";
+        }
+
+        private static void AddObject(bool comcall, string name, ComClass obj)
+        {
+            if (comcall)
+                Options.MainForm.Invoke((System.Windows.Forms.MethodInvoker)delegate { Objects.Add(name, obj); });
+            else
+                Objects.Add(name, obj);
         }
 
         private static string GetParameter(Script script, bool bvar, string parameter)
