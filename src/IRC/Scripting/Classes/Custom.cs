@@ -63,6 +63,7 @@ namespace ZensaLix.IRC.Scripting.Classes
             try
             {
                 process.Start();
+                process.BeginErrorReadLine();
             }
             catch
             {
@@ -1619,7 +1620,7 @@ namespace ZensaLix.IRC.Scripting.Classes
             if (!Num.IsNumeric(parameters[0])) return string.Empty;
 
             // An empty target defaults to the script's own nick.
-            if (string.IsNullOrEmpty(parameters[1]) && script.Server != null) parameters[1] = script.Server.Nick;
+            if (parameters.Count > 1 && string.IsNullOrEmpty(parameters[1]) && script.Server != null) parameters[1] = script.Server.Nick;
 
             int pos = Num.ToInt(parameters[0], 0);
             int actual = 0;
