@@ -344,7 +344,7 @@ namespace ZensaLix.IRC.Scripting.Classes
                     // name as its file name.
                     if (History.UseGlobalHistory) return Files.Combine(Files.Combine(Files.Combine(Program.ConfDir, "Cache"), "History"), "global.log");
                     return Files.Combine(Files.Combine(Files.Combine(Files.Combine(Program.ConfDir, "Cache"), "History"),
-                        Logging.FixLogChars(window.Server.Network)), Logging.FixLogChars((window.WindowType == WindowType.Server) ? window.Server.Network : window.WindowName) + ".log");
+                        Logging.FixLogChars(window.Server?.Network ?? string.Empty)), Logging.FixLogChars((window.WindowType == WindowType.Server) ? window.Server.Network : window.WindowName) + ".log");
                 case ".stamp":
                     if (!Messages.TimestampStatus(window, string.Empty)) return "$false";
                     return "$true";
@@ -632,7 +632,7 @@ namespace ZensaLix.IRC.Scripting.Classes
             var fileFlag = parameters.Count > 3 ? Num.ToInt(Num.ExtractNumber(parameters[3]), 0) : 0;
             // A start line given as n becomes index n - 1, and non-numeric text becomes 0; the
             // value is clamped to the item or line count before the loop.
-            var endLine = parameters.Count > 4 ? Num.ToInt(Num.ExtractNumber(parameters[4]), 1) - 1 : 0;
+            var endLine = parameters.Count > 4 ? Math.Max(0, Num.ToInt(Num.ExtractNumber(parameters[4]), 1) - 1) : 0;
             var index = parameters.Count > 2 ? Num.ToInt(Num.ExtractNumber(parameters[2]), 0) : 1;
 
             var wildFlag = fileFlag > 1;
