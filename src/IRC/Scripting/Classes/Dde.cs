@@ -291,10 +291,10 @@ namespace ZensaLix.IRC.Scripting.Classes
             {
                 case (int)NativeMethods.TransactionTypes.XTYP_EXECUTE:
                     {
-                        byte[] ddeData = Enc.GetBytes(data);
+                        byte[] ddeData = Enc.GetBytes(data + '\0');
 
                         int result = 0;
-                        IntPtr status = NativeMethods.DdeClientTransaction(ddeData, ddeData.Length+1, ddeConversation, IntPtr.Zero, (int)NativeMethods.ClipboardFormats.CF_TEXT, (int)NativeMethods.TransactionTypes.XTYP_EXECUTE, DdeDelay, ref result);
+                        IntPtr status = NativeMethods.DdeClientTransaction(ddeData, ddeData.Length, ddeConversation, IntPtr.Zero, (int)NativeMethods.ClipboardFormats.CF_TEXT, (int)NativeMethods.TransactionTypes.XTYP_EXECUTE, DdeDelay, ref result);
                         if (status == IntPtr.Zero)
                         {
                             Tools.SDebug("DdeClientTransaction XTYP_EXECUTE: " + NativeMethods.DdeGetLastError(ddeInstance).ToString());
