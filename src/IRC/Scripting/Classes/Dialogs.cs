@@ -364,6 +364,8 @@ namespace ZensaLix.IRC.Scripting.Classes
                 dialog.Name = param[pIndex];
                 DialogForms.Remove(dname);
                 DialogForms.Add(param[pIndex], dialog);
+                dname = param[pIndex];
+                pIndex++;
             }
 
             if (bForceDimension)
@@ -507,7 +509,7 @@ namespace ZensaLix.IRC.Scripting.Classes
                 }
             }
 
-            // After -g the old name is no longer a key, so -x does nothing in the same call.
+            // After -g, dname holds the new name, so -x closes the renamed dialog.
             if (bClose && DialogForms.ContainsKey(dname))
             {
                 // BlockEvents is set before Close, so the flag is already in effect while the form
@@ -1153,7 +1155,7 @@ namespace ZensaLix.IRC.Scripting.Classes
                                 rtextbox.Text = diditem;
                             }
                         }
-                        else
+                        else if (textbox == null && combo == null && listbox == null && clistbox == null)
                         {
                             item.Text = diditem;
                         }
@@ -1673,10 +1675,12 @@ namespace ZensaLix.IRC.Scripting.Classes
                                             listbox.SelectedIndex = listbox.Items.Count - 1;
                                         }
                                     }
-
-                                    listbox.IgnoreSelection = false;
                                 }
                                 catch { }
+                                finally
+                                {
+                                    listbox.IgnoreSelection = false;
+                                }
                             }
                         }
                         DialogCheckedListBox clistbox = item as DialogCheckedListBox;
@@ -1711,7 +1715,7 @@ namespace ZensaLix.IRC.Scripting.Classes
                         TextBoxFix textbox = item as TextBoxFix;
                         if (textbox != null)
                         {
-                            int linenumber = Num.ToInt(Num.ExtractNumber(param[pIndex]), 0) - 1;
+                            int linenumber = pIndex < param.Length ? Num.ToInt(Num.ExtractNumber(param[pIndex]), 0) - 1 : -1;
                             if (linenumber > -1 && linenumber < textbox.Lines.Length)
                             {
                                 int start = textbox.GetFirstCharIndexFromLine(linenumber);
@@ -1723,7 +1727,7 @@ namespace ZensaLix.IRC.Scripting.Classes
                                         start += Num.ToInt(Num.ExtractNumber(param[pIndex + 1]), 0);
                                         if ((pIndex + 2) < param.Length)
                                         {
-                                            start += Num.ToInt(Num.ExtractNumber(param[pIndex + 2]), 0);
+                                            length = Num.ToInt(Num.ExtractNumber(param[pIndex + 2]), 0);
                                         }
                                     }
                                     textbox.Select(start, length);
@@ -2483,6 +2487,7 @@ namespace ZensaLix.IRC.Scripting.Classes
                         }
                         if (item is DialogListBox list)
                         {
+                            itemIndex--;
                             if (itemIndex > -1 && list.Items.Count > 0 && itemIndex < list.Items.Count)
                             {
                                 return list.Items[itemIndex].ToString().Length.ToString();
