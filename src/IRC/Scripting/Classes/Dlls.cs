@@ -554,15 +554,13 @@ namespace ZensaLix.IRC.Scripting.Classes
             if (unicode)
             {
                 int filepos = bytes.Length - 1;
-                // Walks back over the trailing run of zero bytes and keeps the lowest even index
-                // in it, so the cut never splits a UTF-16 unit. Example: 41 00 42 00 00 00 stops
-                // at index 2 with filepos 4, leaving 41 00 42 00, "AB". An all-zero buffer gives
-                // filepos 0 and an empty result.
+                // Walks back over the buffer and keeps the lowest even index that starts a zero
+                // UTF-16 unit, so the text ends at the first null terminator and the cut never
+                // splits a unit. Example: 41 00 42 00 00 00 43 00 gives filepos 4, leaving
+                // 41 00 42 00, "AB". An all-zero buffer gives filepos 0 and an empty result.
                 for (int i = bytes.Length - 1; i > -1; i--)
                 {
-                    if (bytes[i] != 0)
-                        break;
-                    if (i%2 == 0)
+                    if (i%2 == 0 && i + 1 < bytes.Length && bytes[i] == 0 && bytes[i + 1] == 0)
                         filepos = i;
                 }
                 if (filepos < 0)
