@@ -221,7 +221,7 @@ namespace ZensaLix.IRC.Scripting.Classes
                             var lastChar = i + 1;
                             while (lastChar < param[p].Length && char.IsDigit(param[p][lastChar]))
                                 lastChar++;
-                            maxSize = Num.ToInt(param[p].Substring(i + 1, lastChar - (i + 1)), -1);
+                            maxSize = Num.ToInt(param[p].Substring(i + 1, lastChar - (i + 1)), maxSize);
                             break;
                         case 's':
                             s = true;
