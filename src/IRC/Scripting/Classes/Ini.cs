@@ -300,6 +300,8 @@ namespace ZensaLix.IRC.Scripting.Classes
 
                                     l++;
                                 }
+
+                                return string.Empty;
                             }
                         }
 
