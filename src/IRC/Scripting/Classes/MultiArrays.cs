@@ -108,9 +108,14 @@ namespace ZensaLix.IRC.Scripting.Classes
             // result in braces. Table "t" with Number n=5 and Text s=hi gives {"t": {"n": 5,"s":
             // "hi"}}.
             stringBuilder.Append("\"" + EscapeJson(table) + "\": {");
+            var written = false;
             for (var i = 0; i < items.Count; i++)
             {
                 var item = items[i];
+                // Bvar entries are not written; a comma separates the entries that are.
+                if (item.ItemType == ItemType.Bvar) continue;
+                if (written) stringBuilder.Append(",");
+                written = true;
                 switch (item.ItemType)
                 {
                     case ItemType.Array:
@@ -132,8 +137,6 @@ namespace ZensaLix.IRC.Scripting.Classes
                         break;
                 }
 
-                // A comma follows every entry except the one at the last index.
-                if (i < items.Count - 1) stringBuilder.Append(",");
             }
             stringBuilder.Append("}");
         }
@@ -192,6 +195,44 @@ namespace ZensaLix.IRC.Scripting.Classes
                             sb.Append(c);
                         }
                         break;
+                }
+            }
+            return sb.ToString();
+        }
+
+        /// <summary>
+        /// Decodes the escapes of a json string.
+        /// </summary>
+        private static string UnescapeJson(string text)
+        {
+            var sb = new StringBuilder(text.Length);
+            for (var i = 0; i < text.Length; i++)
+            {
+                var c = text[i];
+                if (c != '\\' || i + 1 >= text.Length)
+                {
+                    sb.Append(c);
+                    continue;
+                }
+                i++;
+                c = text[i];
+                switch (c)
+                {
+                    case 'b': sb.Append('\b'); break;
+                    case 't': sb.Append('\t'); break;
+                    case 'n': sb.Append('\n'); break;
+                    case 'f': sb.Append('\f'); break;
+                    case 'r': sb.Append('\r'); break;
+                    case 'u':
+                        int code;
+                        if (i + 4 < text.Length && int.TryParse(text.Substring(i + 1, 4), System.Globalization.NumberStyles.HexNumber, null, out code))
+                        {
+                            sb.Append((char)code);
+                            i += 4;
+                        }
+                        else sb.Append(c);
+                        break;
+                    default: sb.Append(c); break;
                 }
             }
             return sb.ToString();
@@ -257,6 +298,7 @@ namespace ZensaLix.IRC.Scripting.Classes
             }
 
             // now get item we're after from array table
+            if (parameters.Count < 2) return string.Empty;
             var levels = parameters.Count - 2;
             var level = 1;
 
@@ -279,7 +321,7 @@ namespace ZensaLix.IRC.Scripting.Classes
             if (itemNumber == 0) return items.Count.ToString();
             itemNumber--;
 
-            if (items.Count > 0 && itemNumber < items.Count)
+            if (items.Count > 0 && itemNumber >= 0 && itemNumber < items.Count)
             {
                 switch (property)
                 {
@@ -793,13 +835,13 @@ namespace ZensaLix.IRC.Scripting.Classes
                         var str2 = ExtractJsonItem(json, i);
                         if (str)
                         {
-                            // Text between the quotes is taken as is and escapes are not decoded,
-                            // so "a\"b" is stored as a\"b.
-                            item.Item = json.Substring(i + 1, str2 - i - 1);
+                            // Text between the quotes has its escapes decoded, so "a\"b" is
+                            // stored as a"b.
+                            item.Item = UnescapeJson(json.Substring(i + 1, str2 - i - 1));
                         }
                         else
                         {
-                            ParseValue(item, json.Substring(i + 1, str2 - i - 1), true);
+                            ParseValue(item, UnescapeJson(json.Substring(i + 1, str2 - i - 1)), true);
                         }
                         // Parsing resumes after the closing quote, because the loop increments i.
                         i = str2;
