@@ -772,6 +772,7 @@ namespace ZensaLix.IRC.Scripting.Classes
             string chan = parameters[0];
             FormWindow wRef = WindowControl.FindWindow(chan, script.Server);
             if (wRef == null || wRef.Nicklist == null) return string.Empty;
+            chan = wRef.WindowName; //accommodate for @id in the channel name
             int nickNumber = parameters[1].ToInt(-1);
             if (nickNumber < 0) return string.Empty;
             int count = 0;
