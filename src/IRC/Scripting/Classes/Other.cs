@@ -2508,7 +2508,7 @@ namespace ZensaLix.IRC.Scripting.Classes
                     case ".encoding":
                         return server.Encoding.ToString();
                     default:
-                        return string.IsNullOrEmpty(property) ? networkServer.Hostname : string.Empty;
+                        return string.IsNullOrEmpty(property) ? server.Host : string.Empty;
                 }
             }
 
