@@ -964,6 +964,11 @@ namespace ZensaLix.IRC.Scripting.Classes
 
             var colorReplace = param[m];
             m++;
+            if (m >= param.Length)
+            {
+                Scripting.ShowScriptError(script, "/drawreplace: " + Language.InsufficientParameters, line);
+                return;
+            }
             var colorFill = param[m];
             m++;
             var colorReplace2 = GetColor(colorReplace, mirc);
@@ -973,7 +978,7 @@ namespace ZensaLix.IRC.Scripting.Classes
             var W = pw.BitmapSize.Width;
             var H = pw.BitmapSize.Height;
 
-            if (m + 4 < param.Length)
+            if (m + 3 < param.Length)
             {
                 X = Num.ToInt(Num.ExtractNumber(param[m]), X); m++;
                 Y = Num.ToInt(Num.ExtractNumber(param[m]), Y); m++;
@@ -1555,7 +1560,11 @@ namespace ZensaLix.IRC.Scripting.Classes
 
                                     // ^O returns style, colours and reverse to their starting
                                     // values.
-                                    fs = FontStyle.Regular;
+                                    fs = bold ? FontStyle.Bold : FontStyle.Regular;
+                                    bBold = false;
+                                    bItalic = false;
+                                    bUnderline = false;
+                                    bStrikethrough = false;
                                     textColor = defaultTextColor;
                                     backColor = cachedBackColor;
                                     bExtendedColor = false;
@@ -1721,11 +1730,11 @@ namespace ZensaLix.IRC.Scripting.Classes
                                         }
                                     }
 
-                                    // A foreground sets both textColor and backColor; a
-                                    // background, if given, then replaces backColor.
+                                    // A foreground sets textColor; a background, if given,
+                                    // also sets backColor.
                                     if (foreIndex > -1)
                                     {
-                                        textColor = backColor =
+                                        textColor =
                                             Messages.OrgMessageColors[foreIndex];
 
                                         if (backIndex > -1)
