@@ -121,6 +121,7 @@ namespace ZensaLix.IRC.Scripting.Classes
                 {
                     Pos++;
                     CheckExit();
+                    PlayEnd(WindowControl.FindWindow(Window, Server));
                     return;
                 }
                 var formWindow = WindowControl.FindWindow(Window, Server);
@@ -156,7 +157,15 @@ namespace ZensaLix.IRC.Scripting.Classes
                 // CheckExit runs before the PLAYEND handlers. On the last line it has already
                 // stopped this item and may have started the next one.
                 CheckExit();
-                if (Scripting.Events)
+                PlayEnd(formWindow);
+            }
+
+            /// <summary>
+            /// Runs the PLAYEND handlers once the last line, sent or empty, has been played.
+            /// </summary>
+            private void PlayEnd(FormWindow formWindow)
+            {
+                if (Scripting.Events && Pos >= Lines.Count)
                 {
                     var serverNick = formWindow != null && formWindow.Server != null ? formWindow.Server.Nick : QuickConnect.Nick;
                     var userInfo = serverNick + "!*@*";
