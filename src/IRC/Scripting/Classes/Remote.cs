@@ -100,6 +100,7 @@ namespace ZensaLix.IRC.Scripting.Classes
             {
                 fileExists = true;
                 c++;
+                fn = c < param.Length ? param[c] : String.Empty;
             }
             else
             {
@@ -204,7 +205,7 @@ namespace ZensaLix.IRC.Scripting.Classes
                 // Counts lines from the match until the braces balance. A one-line alias with no
                 // braces removes exactly one line.
                 if (delfrom <= -1) continue;
-                deletenum++;
+                deletenum = i - delfrom + 1;
                 if (bracketcount == 0)
                     break;
             }
