@@ -57,6 +57,7 @@ namespace ZensaLix.IRC.Scripting.Classes
                     tempind += 1;
                     timerind = tempind.ToString();
                 }
+                timervb = timerind;
             }
 
             // Names are stored lower-cased.
