@@ -543,9 +543,9 @@ namespace ZensaLix.IRC.Scripting.Classes
                     return;
                 }
                 // Set buffer size if default passed ($null).
-                if (!byteArray || maxBytes > script.BinaryVariables[data].Bvalue.Count)
-                    maxBytes = script.BinaryVariables[data].Bvalue.Count;
-                outgoing = script.BinaryVariables[data].Bvalue.GetRange(0, maxBytes).ToArray();
+                if (!byteArray || maxBytes > script.BinaryVariables[param[i]].Bvalue.Count)
+                    maxBytes = script.BinaryVariables[param[i]].Bvalue.Count;
+                outgoing = script.BinaryVariables[param[i]].Bvalue.GetRange(0, maxBytes).ToArray();
             }
             else
             {
@@ -1274,7 +1274,7 @@ namespace ZensaLix.IRC.Scripting.Classes
                             if (t.Address.AddressFamily == AddressFamily.InterNetwork)
                             {
                                 IPAddress mofocuntipaddress;
-                                IPAddress.TryParse(t.ToString(), out mofocuntipaddress);
+                                IPAddress.TryParse(t.Address.ToString(), out mofocuntipaddress);
                                 return mofocuntipaddress != null && IPAddress.IsLoopback(mofocuntipaddress) ? "$true" : "$false";
                             }
                         }
@@ -2147,7 +2147,7 @@ namespace ZensaLix.IRC.Scripting.Classes
                             {
                                 ssl = new SslStream(new NetworkStream(clientSocket));
 #pragma warning disable 618
-                                if (Environment.Version.Build >= 22000)
+                                if (Environment.OSVersion.Version.Build >= 22000)
                                     ssl.AuthenticateAsServer(orgSock.Certificate, false, SslProtocols.Tls13 | SslProtocols.Tls12 | SslProtocols.Tls11 | SslProtocols.Default, false);
                                 else ssl.AuthenticateAsServer(orgSock.Certificate, false, SslProtocols.Tls12 | SslProtocols.Tls11 | SslProtocols.Default, false);
 #pragma warning restore 618
