@@ -166,13 +166,13 @@ namespace ZensaLix.IRC.Scripting.Classes
             {
                 case "wave":
                     // A player whose volume was never set reports full scale, 65535.
-                    return SongVolumes.ContainsKey("adiircplayer3") ? SongVolumes["adiircplayer3"].ToString() : "65535";
+                    return SongVolumes.ContainsKey("adiircplayer3") ? (SongVolumes["adiircplayer3"] * 65535 / 1000).ToString() : "65535";
                 case "mid":
                 case "midi":
-                    return SongVolumes.ContainsKey("adiircplayer2") ? SongVolumes["adiircplayer2"].ToString() : "65535";
+                    return SongVolumes.ContainsKey("adiircplayer2") ? (SongVolumes["adiircplayer2"] * 65535 / 1000).ToString() : "65535";
                 case "mp3":
                 case "song":
-                    return SongVolumes.ContainsKey("adiircplayer") ? SongVolumes["adiircplayer"].ToString() : "65535";
+                    return SongVolumes.ContainsKey("adiircplayer") ? (SongVolumes["adiircplayer"] * 65535 / 1000).ToString() : "65535";
                 case "master":
                     var volume = MasterVolume.GetMasterVolume();
                     // Master volume is a 0..1 fraction; 0.5 gives 32767.
@@ -625,7 +625,7 @@ namespace ZensaLix.IRC.Scripting.Classes
                 {
                     // With no stored volume the player starts at 1000, the top of the range
                     // GetVolume produces.
-                    var volume = SongVolumes.ContainsKey(player) ? GetVolume(SongVolumes[player]).ToString() : "1000";
+                    var volume = SongVolumes.ContainsKey(player) ? SongVolumes[player].ToString() : "1000";
                     code = NativeMethods.mciSendString("setaudio " + player + " volume to " + volume, null, 0, IntPtr.Zero);
                     if (code != 0)
                     {
