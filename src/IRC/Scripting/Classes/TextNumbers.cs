@@ -1081,7 +1081,7 @@ namespace ZensaLix.IRC.Scripting.Classes
             {
                 using (var fs = File.Open(file, FileMode.Open, FileAccess.Read, FileShare.Read))
                 {
-                    using (var compressedFs = File.Open(tmpFile, FileMode.OpenOrCreate, FileAccess.ReadWrite, FileShare.Read))
+                    using (var compressedFs = File.Open(tmpFile, FileMode.Create, FileAccess.ReadWrite, FileShare.Read))
                     {
                         if (gZip)
                         {
@@ -1101,7 +1101,7 @@ namespace ZensaLix.IRC.Scripting.Classes
                             var header = new byte[] { 0x78, 0x9c };
                             var bufferList = new List<byte>();
                             compressedFs.Write(header, 0, header.Length);
-                            using (var deflateStream = new DeflateStream(compressedFs, CompressionMode.Compress, false))
+                            using (var deflateStream = new DeflateStream(compressedFs, CompressionMode.Compress, true))
                             {
                                 using (var sr = new StreamReader(fs))
                                 {
@@ -1118,9 +1118,9 @@ namespace ZensaLix.IRC.Scripting.Classes
                                 // checksum bytes.
                                 header = BitConverter.GetBytes(adlerSum.Checksum);
                                 Array.Reverse(header);
-                                bufferList.AddRange(header);
                                 deflateStream.Write(bufferList.ToArray(), 0, bufferList.Count);
                             }
+                            compressedFs.Write(header, 0, header.Length);
                         }
                         else
                         {
