@@ -197,7 +197,7 @@ static class Tips
             if (t.TipItem == Enums.TipsItem.Custom)
             {
                 ++idx;
-                break;
+                continue;
             }
 
         return idx.ToString();
