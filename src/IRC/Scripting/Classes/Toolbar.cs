@@ -77,7 +77,7 @@ namespace ZensaLix.IRC.Scripting.Classes {
                         case ".visible":
                             return Options.Options.MainForm.Toolbar.Items[toolbarIndex].Visible ? "$true" : "$false";
                         case ".checked":
-                            return Options.Options.MainForm.Toolbar.Items[toolbarIndex].Selected ? "$true" : "$false";
+                            return (Options.Options.MainForm.Toolbar.Items[toolbarIndex] is ToolStripButton && ((ToolStripButton)Options.Options.MainForm.Toolbar.Items[toolbarIndex]).Checked) ? "$true" : "$false";
                         case ".alpha":
                             return "0";
                         default:
@@ -351,7 +351,7 @@ namespace ZensaLix.IRC.Scripting.Classes {
                 // Positions are 1-based. If the number is out of range, tn is tried as a label,
                 // and tn is empty when a number was given, so an out-of-range number ends in an
                 // error.
-                if (pos > -1 && pos <= Options.Options.MainForm.Toolbar.Items.Count)
+                if (pos > 0 && pos <= Options.Options.MainForm.Toolbar.Items.Count)
                 {
                     pos--;
                     Options.Options.MainForm.Toolbar.Items.RemoveAt(pos);
@@ -393,7 +393,7 @@ namespace ZensaLix.IRC.Scripting.Classes {
                 }
 
                 ToolStripItem tsItem = null;
-                if (matchI > -1 && matchI <= Options.Options.MainForm.Toolbar.Items.Count)
+                if (matchI > 0 && matchI <= Options.Options.MainForm.Toolbar.Items.Count)
                 {
                     matchI--;
                     tsItem = Options.Options.MainForm.Toolbar.Items[matchI];
@@ -482,7 +482,7 @@ namespace ZensaLix.IRC.Scripting.Classes {
                         return;
                     }
                     if (pos > Options.Options.MainForm.Toolbar.Items.Count)
-                        pos = Options.Options.MainForm.Toolbar.Items.Count;
+                        pos = Math.Max(Options.Options.MainForm.Toolbar.Items.Count, 1);
                     pos--;
                     tn = split[i];
                     //We inserted label, increase position counter
@@ -722,7 +722,7 @@ namespace ZensaLix.IRC.Scripting.Classes {
             if (pos > -1)
             {
                 pos--;
-                if (Options.Options.MainForm.Toolbar.Items.Count > 0 && pos < Options.Options.MainForm.Toolbar.Items.Count)
+                if (Options.Options.MainForm.Toolbar.Items.Count > 0 && pos > -1 && pos < Options.Options.MainForm.Toolbar.Items.Count)
                 {
                     item = Options.Options.MainForm.Toolbar.Items[pos];
                 }
@@ -922,7 +922,6 @@ namespace ZensaLix.IRC.Scripting.Classes {
 
                 // required to refresh the image
                 item.Invalidate();
-                i++;
             }
 
 
