@@ -317,6 +317,7 @@ static class UrlGetSocket
             {
                 var request = (HttpWebRequest)WebRequest.Create(urlRequest.Url);
                 request.MaximumAutomaticRedirections = urlRequest.UseRedirect ? 50 : 1;
+                request.AllowAutoRedirect = urlRequest.UseRedirect;
 
                 try
                 {
@@ -386,6 +387,18 @@ static class UrlGetSocket
                         if (Strings.Compare(header, "User-Agent", true))
                         {
                             request.UserAgent = value;
+                        }
+                        else if (Strings.Compare(header, "Content-Type", true))
+                        {
+                            request.ContentType = value;
+                        }
+                        else if (Strings.Compare(header, "Accept", true))
+                        {
+                            request.Accept = value;
+                        }
+                        else if (Strings.Compare(header, "Referer", true))
+                        {
+                            request.Referer = value;
                         }
                         else
                         {
@@ -544,14 +557,19 @@ static class UrlGetSocket
                     }
                     else
                     {
-                        // OpenOrCreate keeps existing bytes, so a resumed download writes from the
-                        // old length onward.
+                        // OpenOrCreate keeps existing bytes, so a resumed download answered with
+                        // partial content writes from the old length onward.
                         using (var fstream = new FileStream(targetPath, FileMode.OpenOrCreate, FileAccess.Write,
                                    FileShare.Read))
                         {
-                            if (urlRequest.Resume > 0)
+                            if (urlRequest.Resume > 0 &&
+                                ((HttpWebResponse)response).StatusCode == HttpStatusCode.PartialContent)
                             {
                                 fstream.Position = urlRequest.Resume;
+                            }
+                            else
+                            {
+                                fstream.SetLength(0);
                             }
                             int k;
                             while ((k = stream.Read(buffer, 0, buffer.Length)) > 0 && !urlRequest.Cancel)
