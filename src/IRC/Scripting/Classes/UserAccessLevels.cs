@@ -219,6 +219,7 @@ namespace ZensaLix.IRC.Scripting.Classes
                     if (string.IsNullOrEmpty(info)) {
                         info = item.Info;
                     }
+                    item.Info = info;
                     // The stored address changes, but the entry keeps its existing key.
                     item.Address = address;
 
