@@ -761,6 +761,7 @@ namespace ZensaLix.IRC.Scripting.Classes {
                                 return Scripting.GlobalVariables[key].Val;
                             case ".local":
                                 return "$false";
+                            case ".unset":
                             case ".secs":
                                 return Scripting.GlobalVariables[key].AutoRemove ? Math.Round((Scripting.GlobalVariables[key].UnsetAt - DateTime.Now).TotalSeconds).ToString() : "0";
                             default:
