@@ -2811,6 +2811,11 @@ namespace ZensaLix.IRC.Scripting.Classes
 				hasChanges = true;
 				// By number, the icon is keyed by the nick with its prefix stripped.
 				string ci = IrcCore.StripPrefixfromNick(formWindow.Nicklist.Items[lineno].Text,formWindow.Server);
+				formWindow.Nicklist.RemoveIcon(ci);
+				if (hasNicks)
+				{
+					Options.Options.MainForm.DockManager.NicklistBox.RemoveIcon(ci);
+				}
 				if (!remove)
 				{
 					formWindow.Nicklist.AddIcon(ci, img);
@@ -3609,9 +3614,9 @@ namespace ZensaLix.IRC.Scripting.Classes
 				{
 					string[] data = new[]{ 
 						Date.FormatTime(true, DockManager.TimeFormat, DateTime.Now).StripAll().Trim(' '),
-						fw.Server.Network,
+						fw.Server == null ? "Status" : fw.Server.Network,
 						fw.WindowName, param3, param4.StripAll()};
-					Options.Options.MainForm.DockManager.AddHighlight(data,fw.Server.Network, Date.DateToUnixTime(DateTime.Now));
+					Options.Options.MainForm.DockManager.AddHighlight(data,fw.Server == null ? String.Empty : fw.Server.Network, Date.DateToUnixTime(DateTime.Now));
 
 					if (!isSelected)
 					{
