@@ -95,7 +95,7 @@ namespace ZensaLix.IRC.Scripting.Dialogs
                 while (t.Length > 0)
                 {
                     int charFitted;
-                    Size siz = ZensaLix.Utils.Fonts.MeasureString(IntPtr.Zero, e.Graphics, t, Font.Name, ZensaLix.Utils.Fonts.FontSize((int)Font.Size, e.Graphics), FontStyle.Regular, e.ClipRectangle.Width, e.ClipRectangle.Height, out charFitted, true);
+                    Size siz = ZensaLix.Utils.Fonts.MeasureString(IntPtr.Zero, e.Graphics, t, Font.Name, ZensaLix.Utils.Fonts.FontSize((int)Font.Size, e.Graphics), FontStyle.Regular, Bounds.Width, Bounds.Height, out charFitted, true);
                     // With nothing fitted, t would never shrink and the loop would not end.
                     if (charFitted == 0)
                         break; // avoid infinite loop
@@ -136,7 +136,7 @@ namespace ZensaLix.IRC.Scripting.Dialogs
             {
                 var ox = txts[i];
                 int charFitted;
-                Size siz = ZensaLix.Utils.Fonts.MeasureString(IntPtr.Zero, e.Graphics, ox, Font.Name, ZensaLix.Utils.Fonts.FontSize((int)Font.Size, e.Graphics), FontStyle.Regular, e.ClipRectangle.Width, e.ClipRectangle.Height, out charFitted, true);
+                Size siz = ZensaLix.Utils.Fonts.MeasureString(IntPtr.Zero, e.Graphics, ox, Font.Name, ZensaLix.Utils.Fonts.FontSize((int)Font.Size, e.Graphics), FontStyle.Regular, Bounds.Width, Bounds.Height, out charFitted, true);
                 // Each line is centred on its own measured width.
                 p.X = (Bounds.Width - siz.Width) / 2;
                 ZensaLix.Utils.Fonts.DrawString(IntPtr.Zero, e.Graphics, ox, Font.Name, fs, FontStyle.Regular, Enabled ? ForeColor : SystemColors.GrayText, Color.Empty, p.X, p.Y, true, true);
