@@ -49,11 +49,11 @@ namespace ZensaLix.IRC.Scripting.Dialogs
             // Calc the size of the text so we can position it nicely
             int charFitted;
             int fs = ZensaLix.Utils.Fonts.FontSize((int)Font.Size, e.Graphics);
-            Size siz = ZensaLix.Utils.Fonts.MeasureString(IntPtr.Zero, e.Graphics, Text.Replace("&", string.Empty), Font.Name, ZensaLix.Utils.Fonts.FontSize((int)Font.Size, e.Graphics), FontStyle.Regular, e.ClipRectangle.Width - xoffset, e.ClipRectangle.Height, out charFitted, true);
+            Size siz = ZensaLix.Utils.Fonts.MeasureString(IntPtr.Zero, e.Graphics, Text.Replace("&", string.Empty), Font.Name, ZensaLix.Utils.Fonts.FontSize((int)Font.Size, e.Graphics), FontStyle.Regular, ClientRectangle.Width - xoffset, ClientRectangle.Height, out charFitted, true);
             // Normal appearance places text just after the glyph; button appearance centres it
             // horizontally. Both centre vertically, e.g. a height of 24 and text of 15 give an
             // offset of (24 - 15 - 1) / 2 = 4.
-            var point = new Point(Appearance == Appearance.Normal ? (int)e.Graphics.ClipBounds.X + CheckBoxOffset : e.ClipRectangle.X + ((e.ClipRectangle.Width - siz.Width - 1) / 2), e.ClipRectangle.Y + ((e.ClipRectangle.Height - siz.Height - 1) / 2));
+            var point = new Point(Appearance == Appearance.Normal ? ClientRectangle.X + CheckBoxOffset : ClientRectangle.X + ((ClientRectangle.Width - siz.Width - 1) / 2), ClientRectangle.Y + ((ClientRectangle.Height - siz.Height - 1) / 2));
 
             var t = Text.Replace("&&", "\uF001").Replace("&", string.Empty).Replace("\uF001", "&");
             ZensaLix.Utils.Fonts.DrawString(IntPtr.Zero, e.Graphics, t, Font.Name, fs, FontStyle.Regular, Enabled ? ForeColor : SystemColors.GrayText, Color.Empty, point.X, point.Y, true, true);
