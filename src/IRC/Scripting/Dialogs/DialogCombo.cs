@@ -78,8 +78,10 @@ namespace ZensaLix.IRC.Scripting.Dialogs
                 var cp = base.CreateParams;
                 cp.Style &= ~WS_HSCROLL;
                 cp.Style &= ~WS_VSCROLL;
-                cp.Style |= WS_HSCROLL;
-                cp.Style |= WS_VSCROLL;
+                if (hscroll)
+                    cp.Style |= WS_HSCROLL;
+                if (vscroll)
+                    cp.Style |= WS_VSCROLL;
                 return cp;
             }
         }
