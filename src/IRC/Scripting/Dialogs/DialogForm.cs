@@ -105,6 +105,7 @@ namespace ZensaLix.IRC.Scripting.Dialogs
                 isClosing = true;
                 Options.Options.MainForm.DockManager.RemoveWindow(this);
             }
+            else isClosing = false;
         }
 
         internal IRC.Core.Server Server
