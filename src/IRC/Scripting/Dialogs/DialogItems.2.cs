@@ -105,7 +105,7 @@ namespace ZensaLix.IRC.Scripting.Dialogs
             // The width is only needed for right and center alignment. Left draws at X 0 whatever
             // the width.
             Size txtsize = Utils.Fonts.MeasureString(hdc, e.Graphics, text.TrimStart(), Font.Name, fontsize, fs, 
-                e.ClipRectangle.Width, e.ClipRectangle.Height, out charFit, true);
+                ClientSize.Width, ClientSize.Height, out charFit, true);
            
             switch (align)
             {
@@ -117,12 +117,12 @@ namespace ZensaLix.IRC.Scripting.Dialogs
                 case AlignStyle.Right:
                     Utils.Fonts.DrawString(hdc, e.Graphics, text.TrimStart(), Font.Name, fontsize, fs, 
                         Enabled ? Color.Blue : SystemColors.GrayText, 
-                        Color.Empty, e.ClipRectangle.Width - txtsize.Width, location.Y, true, true);
+                        Color.Empty, ClientSize.Width - txtsize.Width, location.Y, true, true);
                     break;
                 case AlignStyle.Center:
                     Utils.Fonts.DrawString(hdc, e.Graphics, text.TrimStart(), Font.Name, fontsize, fs, 
                         Enabled ? Color.Blue : SystemColors.GrayText,
-                        Color.Empty, (e.ClipRectangle.Width - txtsize.Width) / 2, location.Y, true, true);
+                        Color.Empty, (ClientSize.Width - txtsize.Width) / 2, location.Y, true, true);
                     break;
             }
             // Must pair with GetHdc above, or later drawing on this Graphics fails.
@@ -212,7 +212,7 @@ namespace ZensaLix.IRC.Scripting.Dialogs
             {
                 // Draw The border
                 Image img;
-                if (Border)
+                if (Border && paintImage != null)
                 {
                     // Add extra width / height for the border
                     img = new Bitmap(paintImage.Width + 4, paintImage.Height + 4);
@@ -475,7 +475,7 @@ namespace ZensaLix.IRC.Scripting.Dialogs
                 while (currentText.Length > 0)
                 {
                     int charFit;
-                    Utils.Fonts.MeasureString(hdc, e.Graphics, currentText, Font.Name, fontsize, FontStyle.Regular, e.ClipRectangle.Width + 1, e.ClipRectangle.Height, out charFit, true);
+                    Utils.Fonts.MeasureString(hdc, e.Graphics, currentText, Font.Name, fontsize, FontStyle.Regular, ClientSize.Width + 1, ClientSize.Height, out charFit, true);
                     // Nothing fits, so the rest of the line is dropped. This also stops the loop
                     // from never shrinking currentText.
                     if (charFit == 0)
@@ -500,7 +500,7 @@ namespace ZensaLix.IRC.Scripting.Dialogs
                     Size txtsize =
                         Utils.Fonts.MeasureString(hdc, e.Graphics, currentText.Substring(0, charFit),
                                             Font.Name, fontsize, FontStyle.Regular,
-                                            e.ClipRectangle.Width, e.ClipRectangle.Height, out lineFit, true);
+                                            ClientSize.Width, ClientSize.Height, out lineFit, true);
 
                     switch (align)
                     {
@@ -514,13 +514,13 @@ namespace ZensaLix.IRC.Scripting.Dialogs
                             Utils.Fonts.DrawString(hdc, e.Graphics, currentText.Substring(0, charFit),
                                                     Font.Name, fontsize, FontStyle.Regular,
                                                     enabled ? ForeColor : SystemColors.GrayText, Color.Empty,
-                                                    e.ClipRectangle.Width - txtsize.Width, location.Y, true, true);
+                                                    ClientSize.Width - txtsize.Width, location.Y, true, true);
                             break;
                         case AlignStyle.Center:
                             Utils.Fonts.DrawString(hdc, e.Graphics, currentText.Substring(0, charFit),
                                                     Font.Name, fontsize, FontStyle.Regular,
                                                     enabled ? ForeColor : SystemColors.GrayText, Color.Empty,
-                                                    (e.ClipRectangle.Width - txtsize.Width) / 2, location.Y, true, true);
+                                                    (ClientSize.Width - txtsize.Width) / 2, location.Y, true, true);
                             break;
                     }
                     // Lines stack by measured height, so mixed content keeps its own line heights.
