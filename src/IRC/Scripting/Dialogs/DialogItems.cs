@@ -121,7 +121,7 @@ namespace ZensaLix.IRC.Scripting.Dialogs
       }
       var tabpage = new TabPage();
       tabpage.Text = ParseText(Strings.NoQt(comss[0].Trim()), script, line);
-      tabpage.Name = comss[1];
+      tabpage.Name = comss[1].Trim();
       tabpage.TabIndex = Num.ToInt(Num.ExtractNumber(comss[1].Trim()), 0);
       tabpage.BackColor = SystemColors.Control;
 
@@ -311,19 +311,19 @@ namespace ZensaLix.IRC.Scripting.Dialogs
           case MouseButtons.Left:
             // Clicks counts the second press of a double click, so that press sends the double
             // form instead of a second single click.
-            SendEvent("0", form.Name, args.Clicks < 2 ? "sclick" : "dclick");
+            SendEvent(text.Name, form.Name, args.Clicks < 2 ? "sclick" : "dclick");
             break;
           case MouseButtons.Right:
-            SendEvent("0", form.Name, args.Clicks < 2 ? "rclick" : "drclick");
+            SendEvent(text.Name, form.Name, args.Clicks < 2 ? "rclick" : "drclick");
             break;
           case MouseButtons.Middle:
-            SendEvent("0", form.Name, args.Clicks < 2 ? "mclick" : "dmclick");
+            SendEvent(text.Name, form.Name, args.Clicks < 2 ? "mclick" : "dmclick");
             break;
         }
       };
       text.MouseUp += delegate
       {
-        SendEvent("0", form.Name, "uclick");
+        SendEvent(text.Name, form.Name, "uclick");
       };
       text.MouseMove += delegate (object sender, MouseEventArgs args)
       {
@@ -1472,7 +1472,7 @@ namespace ZensaLix.IRC.Scripting.Dialogs
       box.TabStop = false;
       box.MouseMove += ControlMouseMove;
 
-      param = comss[2].Trim().Split(new string[] { " " }, StringSplitOptions.RemoveEmptyEntries);
+      param = comss.Count > 2 ? comss[2].Trim().Split(new string[] { " " }, StringSplitOptions.RemoveEmptyEntries) : new string[0];
       if (param.Length > 3)
       {
         box.Location = new Point(Num.ToInt(Num.ExtractNumber(param[0]), 0), Num.ToInt(Num.ExtractNumber(param[1]), 0));
@@ -1721,6 +1721,7 @@ namespace ZensaLix.IRC.Scripting.Dialogs
               return;
             }
             menuItemCollection.Add(menu);
+            menuItemCollection = menu.MenuItems;
             return;
           }
           Scripting.ShowScriptError(script, string.Format("/dialog: '{0}' invalid table in 'menu'", form.Table), line);
