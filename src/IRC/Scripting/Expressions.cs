@@ -108,10 +108,6 @@ namespace ZensaLix.IRC.Scripting
                         filterFirstSet = false;
                         break;
                     case Parser.TokenIdent.And:
-                        if (!state)
-                        {
-                            return false;
-                        }
                         if (!filterFirstSet)
                         {
                             returnValue = PrepareExpression(script, line, filter, firstToken, isIf);
@@ -121,6 +117,10 @@ namespace ZensaLix.IRC.Scripting
                             {
                                 return false;
                             }
+                        }
+                        if (!state)
+                        {
+                            return false;
                         }
                         filterFirstSet = false;
                         filterState = State.And;
@@ -785,7 +785,8 @@ namespace ZensaLix.IRC.Scripting
                     {
                         if (script.Server.Channels[var2].Users.ContainsKey(var1))
                         {
-                            return !script.Server.Channels[var2].Users[var1].IsAdmin;
+                            var adminUser = script.Server.Channels[var2].Users[var1];
+                            return !(adminUser.IsAdmin || adminUser.IsOwner || adminUser.IsCop);
                         }
                     }
                     return true;
