@@ -1897,7 +1897,7 @@ namespace ZensaLix.IRC.Scripting
                     Language.Disconnect : Language.Connect);
                 connectItem.Click += delegate
                 {
-                    if (formWindow.Server.IsConnected || formWindow.Server.IsConnecting)
+                    if (formWindow.Server.IsConnected || formWindow.Server.IsConnecting || formWindow.Server.IsReconnecting)
                     {
                         Options.Options.MainForm.IrcCore.Disconnect(formWindow.Server.Name, true,
                             Options.Options.GetQuitMessage(formWindow.Server));
