@@ -1812,7 +1812,7 @@ namespace ZensaLix.IRC.Scripting {
                     // done for 333, the ban lists and 317.
                     stringBuilder.Append("  set %::value $asctime($3)"); stringBuilder.Append(Environment.NewLine);
                     stringBuilder.Append("  set %::text $3-"); stringBuilder.Append(Environment.NewLine);
-                    unset.Append("%::value %::text");
+                    unset.Append("%::chan %::value %::text");
                 } else if (Strings.Compare(rnum, "324", false)) {
                     stringBuilder.Append("  set %::chan $2"); stringBuilder.Append(Environment.NewLine);
                     stringBuilder.Append("  set %::modes $3-"); stringBuilder.Append(Environment.NewLine);
@@ -1823,7 +1823,7 @@ namespace ZensaLix.IRC.Scripting {
                     stringBuilder.Append("  set %::chan $2"); stringBuilder.Append(Environment.NewLine);
                     stringBuilder.Append("  set %::nick $2"); stringBuilder.Append(Environment.NewLine);
                     stringBuilder.Append("  set %::text $3-"); stringBuilder.Append(Environment.NewLine);
-                    unset.Append("%::nick %::text");
+                    unset.Append("%::chan %::nick %::text");
                 } else if (Strings.Compare(rnum, "333", false)) {
                     stringBuilder.Append("  set %::chan $2"); stringBuilder.Append(Environment.NewLine);
                     stringBuilder.Append("  set %::nick $3"); stringBuilder.Append(Environment.NewLine);
