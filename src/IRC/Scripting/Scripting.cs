@@ -1641,7 +1641,7 @@ namespace ZensaLix.IRC.Scripting
                                 // halt, exit or break in one is copied onto this script.
                                 while (script.ExecuteAfter.Count > 0)
                                 {
-                                    Script eScript = script.ExecuteAfter[script.ExecuteAfter.Count - 1];
+                                    Script eScript = script.ExecuteAfter[0];
                                     if (Grouping.CheckGroup(eScript.CoreScript))
                                     {
                                         OnEvent(eScript, script.EventCode, script.EventId, script.Alias, script.User, script.Channel, script.Server, script.Window,
@@ -1652,6 +1652,7 @@ namespace ZensaLix.IRC.Scripting
                                         {
                                             script.Error = true;
                                             script.ErrorMsg = eScript.ErrorMsg;
+                                            script.ExecuteAfter.RemoveAt(0);
                                             continue;
                                         }
                                         if (eScript.Halt || eScript.FakeHalt)
