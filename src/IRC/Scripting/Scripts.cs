@@ -826,7 +826,8 @@ namespace ZensaLix.IRC.Scripting
                             // The menu names are the second word, e.g. "nicklist,channel"; the
                             // rest of the header line starts the body.
                             trigger = split.Length > 1 ? split[1] : string.Empty;
-                            data.Append(string.Join(" ", split, 2, split.Length - 2));
+                            if (split.Length > 2)
+                                data.Append(string.Join(" ", split, 2, split.Length - 2));
                             data.Append('\n');
                         }
                         else if (braceDepth == 0 && split[0].Compare("dialog", true))
