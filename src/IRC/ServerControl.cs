@@ -142,6 +142,8 @@ namespace IRC {
 							try {
 								// Read next command from the server
 								InputLine = sr.ReadLine();
+								// End of stream: the server closed the connection.
+								if (InputLine == null) { break; }
 							}
 							catch {
 								// A read error counts as an empty line; the loop ends only once
