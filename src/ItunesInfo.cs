@@ -126,9 +126,9 @@ namespace ZensaLix
 		public void JumpTo(int position)
 		{
 			if (player == null) return;
-			// Tracks is indexed from 1 in the iTunes COM SDK, so position 0 hits no track and
-			// Count itself is excluded by this check.
-			if (position < player.CurrentPlaylist.Tracks.Count)
+			// Tracks is indexed from 1 in the iTunes COM SDK, so valid positions run from 1 to
+			// Count.
+			if (position > 0 && position <= player.CurrentPlaylist.Tracks.Count)
 				player.CurrentPlaylist.Tracks[position].Play();
 		}
 
