@@ -61,7 +61,7 @@ namespace ZensaLix
             {
                 // On Win32 the text is drawn through a Graphics taken from the window handle
                 // rather than e.Graphics, while the background fill always goes through
-                // e.Graphics; this Graphics is never disposed here.
+                // e.Graphics; this Graphics is disposed once the row is drawn.
                 Graphics g = MainForm.IsWin32 ? Graphics.FromHwnd(Handle) : e.Graphics;
                 Rectangle r = e.Bounds;
                 var window = (ZensaLix.GUI.FormWindow) FindForm();
@@ -117,6 +117,7 @@ namespace ZensaLix
                         {
                             if (value.StartsWith(prefix[i].ToString()))
                             {
+                                f.Dispose();
                                 if (i >= 2)
                                 {
                                     f = new Font(Options.UserListFont, Options.UserListFontSize, Tools.FormatFont(Options.UserListO));
@@ -145,7 +146,8 @@ namespace ZensaLix
                         e.Graphics.FillRectangle(Brushes.CornflowerBlue, r);
                     }
                     else
-                        e.Graphics.FillRectangle(new SolidBrush((Color)Options.Colors[27]), r);
+                        using (var bg = new SolidBrush((Color)Options.Colors[27]))
+                            e.Graphics.FillRectangle(bg, r);
 
                     // Tracks whether a prefixed branch drew the row; if no prefix matched, the
                     // plain draw below uses colour 28 for the whole value.
@@ -166,12 +168,15 @@ namespace ZensaLix
                                     // The prefix symbol only takes your own colour when
                                     // UserListYouFollow is off; otherwise it keeps the rank colour
                                     // while your nick still uses colour 39.
-                                    g.DrawString(prefix[i].ToString(), pT,new SolidBrush(highlighted ? Color.White : isYou && !Options.UserListYouFollow ? (Color)Options.Colors[39] : (Color)Options.Colors[40]), 0f, r.Y); // User prefix
-                                    g.DrawString(value.Substring(1), f, new SolidBrush(highlighted ? Color.White : isYou ? (Color)Options.Colors[39] : (Color)Options.Colors[32]), f.Size + 2, r.Y);
+                                    using (var b = new SolidBrush(highlighted ? Color.White : isYou && !Options.UserListYouFollow ? (Color)Options.Colors[39] : (Color)Options.Colors[40]))
+                                        g.DrawString(prefix[i].ToString(), pT, b, 0f, r.Y); // User prefix
+                                    using (var b = new SolidBrush(highlighted ? Color.White : isYou ? (Color)Options.Colors[39] : (Color)Options.Colors[32]))
+                                        g.DrawString(value.Substring(1), f, b, f.Size + 2, r.Y);
                                 }
                                 else
                                 {
-                                    g.DrawString(value.Substring(1), f, new SolidBrush(highlighted ? Color.White : isYou ? (Color)Options.Colors[39] : (Color)Options.Colors[32]), r);
+                                    using (var b = new SolidBrush(highlighted ? Color.White : isYou ? (Color)Options.Colors[39] : (Color)Options.Colors[32]))
+                                        g.DrawString(value.Substring(1), f, b, r);
                                 }
                             }
                             else if (i == 1)
@@ -179,12 +184,15 @@ namespace ZensaLix
                                 drawn = true;
                                 if (!Options.StripUserPrefix)
                                 {
-                                    g.DrawString(prefix[i].ToString(), pT, new SolidBrush(highlighted ? Color.White : isYou && !Options.UserListYouFollow ? (Color)Options.Colors[39] : (Color)Options.Colors[41]), 0f, r.Y);// User prefix
-                                    g.DrawString(value.Substring(1), f, new SolidBrush(highlighted ? Color.White : isYou ? (Color)Options.Colors[39] : (Color)Options.Colors[33]), f.Size + 2, r.Y);
+                                    using (var b = new SolidBrush(highlighted ? Color.White : isYou && !Options.UserListYouFollow ? (Color)Options.Colors[39] : (Color)Options.Colors[41]))
+                                        g.DrawString(prefix[i].ToString(), pT, b, 0f, r.Y);// User prefix
+                                    using (var b = new SolidBrush(highlighted ? Color.White : isYou ? (Color)Options.Colors[39] : (Color)Options.Colors[33]))
+                                        g.DrawString(value.Substring(1), f, b, f.Size + 2, r.Y);
                                 }
                                 else
                                 {
-                                    g.DrawString(value.Substring(1), f, new SolidBrush(highlighted ? Color.White : isYou ? (Color)Options.Colors[39] : (Color)Options.Colors[33]), r);
+                                    using (var b = new SolidBrush(highlighted ? Color.White : isYou ? (Color)Options.Colors[39] : (Color)Options.Colors[33]))
+                                        g.DrawString(value.Substring(1), f, b, r);
                                 }
                             }
                             else if (i == 0)
@@ -192,24 +200,30 @@ namespace ZensaLix
                                 drawn = true;
                                 if (!Options.StripUserPrefix)
                                 {
-                                    g.DrawString(prefix[i].ToString(), pT, new SolidBrush(highlighted ? Color.White : isYou && !Options.UserListYouFollow ? (Color)Options.Colors[39] : (Color)Options.Colors[42]), 0f, r.Y);// User prefix
-                                    g.DrawString(value.Substring(1), f, new SolidBrush(highlighted ? Color.White : isYou ? (Color)Options.Colors[39] : (Color)Options.Colors[34]), f.Size + 2, r.Y);
+                                    using (var b = new SolidBrush(highlighted ? Color.White : isYou && !Options.UserListYouFollow ? (Color)Options.Colors[39] : (Color)Options.Colors[42]))
+                                        g.DrawString(prefix[i].ToString(), pT, b, 0f, r.Y);// User prefix
+                                    using (var b = new SolidBrush(highlighted ? Color.White : isYou ? (Color)Options.Colors[39] : (Color)Options.Colors[34]))
+                                        g.DrawString(value.Substring(1), f, b, f.Size + 2, r.Y);
                                 }
                                 else
                                 {
-                                    g.DrawString(value.Substring(1), f, new SolidBrush(highlighted ? Color.White : isYou ? (Color)Options.Colors[39] : (Color)Options.Colors[34]), r);
+                                    using (var b = new SolidBrush(highlighted ? Color.White : isYou ? (Color)Options.Colors[39] : (Color)Options.Colors[34]))
+                                        g.DrawString(value.Substring(1), f, b, r);
                                 }
                             }
                         }
                     }
                     if (!drawn)
-                        g.DrawString(value, f, new SolidBrush(highlighted ? Color.White : isYou ? (Color)Options.Colors[39] : (Color)Options.Colors[28]), r);
+                        using (var b = new SolidBrush(highlighted ? Color.White : isYou ? (Color)Options.Colors[39] : (Color)Options.Colors[28]))
+                            g.DrawString(value, f, b, r);
 
                     e.DrawFocusRectangle();
-                    // Only the prefix font is disposed; the nick font f and the brushes created
-                    // above are left for the finalizer.
+                    // The prefix font and the nick font are disposed once the row is drawn.
                     pT.Dispose();
+                    f.Dispose();
                 }
+                if (MainForm.IsWin32)
+                    g.Dispose();
             }
         }
         protected override void OnMouseDown(MouseEventArgs e)
@@ -264,9 +278,9 @@ namespace ZensaLix
 
                     // The width is always computed from the start point and the size taken at
                     // mouse down, so rounding errors do not build up; dragging left by 20 from a
-                    // 150 wide list gives 170.
+                    // 150 wide list docked right gives 170.
                     int xDiff = pointLast.X - pointStart.X;
-                    int newWidth = size.Width - xDiff;
+                    int newWidth = Dock == DockStyle.Left ? size.Width + xDiff : size.Width - xDiff;
 
                     // Widths of 5 or less are ignored so the list cannot be collapsed to nothing;
                     // the parent is still refreshed.
@@ -331,8 +345,10 @@ namespace ZensaLix
             // instead of being replaced.
             if ((Control.ModifierKeys & Keys.Control) != 0 || Options.MultiSelectUserList) // Ctrl held
             {
-                if (e.Button == MouseButtons.Left && index > -1 && index < list.Items.Count)
+                if ((e.Button == MouseButtons.Left || e.Button == MouseButtons.Right) && index > -1 && index < list.Items.Count)
                 {
+                    // The list itself has already applied a left click before MouseDown; a
+                    // right click it leaves alone, so only that one is toggled here.
                     if (e.Button == MouseButtons.Right)
                         list.SetSelected(index, !list.SelectedIndices.Contains(index));
                     else
