@@ -103,7 +103,7 @@ namespace ZensaLix.MediaPlayers
             {
                 if (player != null)
                 {
-                    player.Player.Volume = player.Player.Volume + 1;
+                    player.Player.Volume = player.Player.Volume + 1 / 100.0;
                 }
             }
             catch (Exception)
@@ -118,7 +118,7 @@ namespace ZensaLix.MediaPlayers
             {
                 if (player != null)
                 {
-                    player.Player.Volume = player.Player.Volume - 1;
+                    player.Player.Volume = player.Player.Volume - 1 / 100.0;
                 }
             }
             catch (Exception)
