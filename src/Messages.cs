@@ -324,14 +324,13 @@ namespace ZensaLix
                         {
                             if (Options.Highlight[i] != null && !string.IsNullOrEmpty(Options.Highlight[i]))
                             {
-                                sb.Append(Regex.Escape(Options.Highlight[i].Replace("$me", myNick)));
-                                // When the last entry is empty, a trailing '|' is left behind.
-                                // That adds an empty alternative, so any pair of boundary chars
-                                // matches the whole pattern.
-                                if (i < Options.Highlight.Count - 1)
+                                // A '|' goes only between words, so empty entries add no empty
+                                // alternative.
+                                if (sb.Length > "(^|\\W)(".Length)
                                 {
                                     sb.Append('|');
                                 }
+                                sb.Append(Regex.Escape(Options.Highlight[i].Replace("$me", myNick)));
                             }
                         }
                         sb.Append(")(\\W|$)");
@@ -400,8 +399,8 @@ namespace ZensaLix
 
                     break;
                 case (int)MessageType.Emote:
-                    // An emote does flashWhole only when it is not in an ignore, but the highlight
-                    // test below runs even if the sender is ignored.
+                    // An emote does flashWhole only when it is not in an ignore, and the highlight
+                    // test below is also skipped for ignored senders.
                     if (!chanWin && string.Compare(nick, mynick3, true) != 0 && found == false)
                     {
                         flashWhole = true;
@@ -410,7 +409,7 @@ namespace ZensaLix
                     color = (int)ActivityColor.Nick;
                     activityColor = 63;
 
-                    if (!chanWin && Options.UseHighlight && string.Compare(nick, mynick3, true) != 0)
+                    if (!chanWin && Options.UseHighlight && string.Compare(nick, mynick3, true) != 0 && found == false)
                     {
                         var sb = new StringBuilder();
                         sb.Append("(^|\\W)(");
@@ -418,11 +417,11 @@ namespace ZensaLix
                         {
                             if (Options.Highlight[i] != null && !string.IsNullOrEmpty(Options.Highlight[i]))
                             {
-                                sb.Append(Regex.Escape(Options.Highlight[i].Replace("$me", myNick)));
-                                if (i < Options.Highlight.Count - 1)
+                                if (sb.Length > "(^|\\W)(".Length)
                                 {
                                     sb.Append('|');
                                 }
+                                sb.Append(Regex.Escape(Options.Highlight[i].Replace("$me", myNick)));
                             }
                         }
                         sb.Append(")(\\W|$)");
@@ -602,9 +601,8 @@ namespace ZensaLix
             {
                 if (flashSeperate || (privWin && (childWindow.Name != mainForm.WindowControl.SelectedWindow || (childWindow.ParentForm != null && !mainForm.IsActive))))
                 {
-                    // s is used without a null check here. A highlight or private message in a
-                    // window whose server key is not found would throw.
-                    string[] items = { date2, s.Network, privWin ? nick : channel + "/" + nick, Tools.StripMirc(vtext, true, string.Empty) };
+                    // When the window's server key is not found, the network column is left empty.
+                    string[] items = { date2, s?.Network, privWin ? nick : channel + "/" + nick, Tools.StripMirc(vtext, true, string.Empty) };
                     Options.HighlightHistory.Add(items);
                     // The history keeps only the latest 100 entries, and the oldest is dropped
                     // first.
@@ -625,7 +623,7 @@ namespace ZensaLix
                     }
                 }
 
-                if (flashSeperate && !privWin && mainForm.Away.UseAway && mainForm.Away.IsAway)
+                if (flashSeperate && !privWin && s != null && mainForm.Away.UseAway && mainForm.Away.IsAway)
                 {
                     mainForm.Away.CheckSendMessage(s, nick, false);
                 }
