@@ -180,6 +180,7 @@ namespace ZensaLix.Options
             if (Options.MainForm.MdiClient == null || (Options.MainForm.MdiClient.ClientRectangle.Width < 1 || Options.MainForm.MdiClient.ClientRectangle.Height < 1))
                 return;
 
+            Image oldScaledImage = ScaledMainBackgroundImage;
             if (useMainTransparency)
             {
                 // The buffer is filled by the native call, and the path is then taken up to the
@@ -195,6 +196,7 @@ namespace ZensaLix.Options
                     // area from it then lines up with the visible desktop.
                     Utils.Enums.WallPaperStyle wps = Utils.Sysinfo.GetWallPaperStyle();
                     Rectangle desktopSize = Screen.GetBounds(Options.MainForm);
+                    Image loadedImage = desktopImage;
 
                     switch (wps)
                     {
@@ -239,6 +241,9 @@ namespace ZensaLix.Options
                             new Rectangle(bgpoint.X, bgpoint.Y, Options.MainForm.MdiClient.ClientRectangle.Width, Options.MainForm.MdiClient.ClientRectangle.Height), GraphicsUnit.Pixel);
                     }
                     ScaledMainBackgroundImage = result;
+                    if (loadedImage != desktopImage)
+                        loadedImage.Dispose();
+                    desktopImage.Dispose();
                 }
                 else
                 {
@@ -258,6 +263,8 @@ namespace ZensaLix.Options
                     ScaledMainBackgroundImage = null;
                 }
             }
+            if (oldScaledImage != null && oldScaledImage != ScaledMainBackgroundImage && oldScaledImage != mainBackgroundImage)
+                oldScaledImage.Dispose();
             // The client is repainted after the new image is set.
             Options.MainForm.MdiClient.Invalidate();
             // Text views and nicklists of MDI child windows redo their transparent images only
@@ -336,7 +343,7 @@ namespace ZensaLix.Options
             set
             {
                 mainBackgroundLayout = value;
-                Options.MainForm.DockManager.Treebar.CustomBackgroundImageLayout = value;
+                Options.MainForm.DockManager.Treebar.CustomBackgroundImageLayout = treebarBackgroundLayout;
                 ResizeMainBackground();
             }
         }
