@@ -350,6 +350,7 @@ namespace ZensaLix.Options
             }
             if (pos > -1 && pos < NickColorItems.Count && NickColorItems.Count > 0)
             {
+                NickColorItems.RemoveAt(l > -1 && (!forceAdd) ? l : NickColorItems.Count - 1);
                 NickColorItems.Insert(pos, nickItem);
             }
             // The whole list is rewritten on every change, and every nicklist is repainted to
