@@ -379,9 +379,9 @@ namespace ZensaLix.Options
                             if (ignoreEvents.Length > 7)
                             {
                                 item.CaseSensetive = Strings.IsBool(ignoreEvents[7]);
-                                item.Regex = Strings.IsBool(ignoreEvents[8]);
-                                item.MatchText = ignoreEvents[9];
-                                item.Note = ignoreEvents[10];
+                                if (ignoreEvents.Length > 8) item.Regex = Strings.IsBool(ignoreEvents[8]);
+                                if (ignoreEvents.Length > 9) item.MatchText = ignoreEvents[9];
+                                if (ignoreEvents.Length > 10) item.Note = ignoreEvents[10];
                             }
                             IgnoreList.Add(item);
                         }
