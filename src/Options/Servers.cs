@@ -145,7 +145,7 @@ namespace ZensaLix.Options
 
                 // Commands are separated by '£' and channels by ','. An empty field still yields
                 // one empty element from Split. Channels are trimmed and commands are not.
-                string[] parts = dString[10].Split('£');
+                string[] parts = (dString.Length > 10 ? dString[10] : string.Empty).Split('£');
                 for (int j = 0; j < parts.Length; j++)
                 {
                     commands.Add(parts[j]);
@@ -171,7 +171,7 @@ namespace ZensaLix.Options
                 ccList.Add(connectTo);
                 // The raw file line is passed as the connect string. SaveQuickServer later finds
                 // this entry by comparing whole lines against it.
-                servers2.Add(Options.MainForm.ConnectWrap(string.Empty, dString[2], dString[3], dString[4], dString[5], dString[11], ccList, commands,
+                servers2.Add(Options.MainForm.ConnectWrap(string.Empty, dString[2], dString[3], dString[4], dString[5], dString.Length > 11 ? dString[11] : string.Empty, ccList, commands,
                     channels, false, 
                     encoding, data[i], false, false, string.Empty));
             }
@@ -319,9 +319,9 @@ namespace ZensaLix.Options
                                     updateServerItem == UpdateServerItem.RealName ? formWindow.Server.RealName : serverStringData[5],
                                     serverStringData[6], serverStringData[7],
                                     updateServerItem == UpdateServerItem.AutoConnect ? autoconnect.ToString() : serverStringData[8],
-                                    serverStringData[9], serverStringData[10],
+                                    serverStringData[9], serverStringData.Length > 10 ? serverStringData[10] : string.Empty,
                                     serverStringData.Length > 11 ? serverStringData[11] : string.Empty,
-                                    updateServerItem == UpdateServerItem.Encoding ? formWindow.Server.Encoding.CodePage.ToString() : serverStringData[12],
+                                    updateServerItem == UpdateServerItem.Encoding ? formWindow.Server.Encoding.CodePage.ToString() : (serverStringData.Length > 12 ? serverStringData[12] : string.Empty),
                                     serverStringData.Length > 13 ? serverStringData[13] : "False");
 
                                 // The connect string follows the rewritten line so that the next
@@ -359,6 +359,7 @@ namespace ZensaLix.Options
                             {
                                 if (updating)
                                 {
+                                    done = true;
                                     string serverString = InsertServer(serverStringData[0], serverStringData[1],
                                         updateServerItem == UpdateServerItem.Nick ? formWindow.Server.PrefNick : serverStringData[2],
                                         updateServerItem == UpdateServerItem.AltNick ? formWindow.Server.PrefNick2 : serverStringData[3],
@@ -366,7 +367,8 @@ namespace ZensaLix.Options
                                         updateServerItem == UpdateServerItem.RealName ? formWindow.Server.RealName : serverStringData[5],
                                         serverStringData[6], serverStringData[7],
                                         updateServerItem == UpdateServerItem.AutoConnect ? autoconnect.ToString() : serverStringData[8],
-                                        serverStringData[9], serverStringData[10], serverStringData[11],
+                                        serverStringData[9], serverStringData.Length > 10 ? serverStringData[10] : string.Empty,
+                                        serverStringData.Length > 11 ? serverStringData[11] : string.Empty,
                                         formWindow.Server.Encoding.CodePage.ToString(),
                                         serverStringData.Length > 13 ? serverStringData[13] : "False");
 
@@ -514,7 +516,7 @@ namespace ZensaLix.Options
                     {
                         string serverString = InsertServer(dString[0], dString[1], dString[2],
                             dString[3], dString[4], dString[5], dString[6], dString[7], "False",
-                            dString[9], dString[10], dString.Length > 11 ? dString[11] : string.Empty,
+                            dString[9], dString.Length > 10 ? dString[10] : string.Empty, dString.Length > 11 ? dString[11] : string.Empty,
                             dString.Length > 12 ? dString[12] : string.Empty,
                             dString.Length > 13 ? dString[13] : "False");
 
