@@ -754,9 +754,9 @@ namespace ZensaLix.Options {
                 str += (!string.IsNullOrEmpty(str) ? "+" : "") + "Shift";
                 key &= ~Keys.Shift;
             }
-            if ((key & Keys.RMenu) == Keys.RMenu) {
+            if ((key & Keys.KeyCode) == Keys.RMenu) {
                 str += (!string.IsNullOrEmpty(str) ? "+" : "") + "Altgr";
-                key &= ~Keys.Shift;
+                key &= ~Keys.RMenu;
             }
             // A code not in ValidKeys falls back to its enum name, e.g. Keys.F13 gives "F13".
             if (key != Keys.None) {
