@@ -144,7 +144,7 @@ namespace ZensaLix.Options
                     { "%::knick", new UserVariable("%::knick", Knick)},
                     { "%::newnick", new UserVariable("%::newnick", NewNick)},
                     { "%::target", new UserVariable("%::target", Target)},
-                    { "%::parentext", new UserVariable("%::parentext", string.Empty)},
+                    { "%::parentext", new UserVariable("%::parentext", Parenttext)},
                     { "%::address", new UserVariable("%::address", Address)},
                     { "%::value", new UserVariable("%::value", Tvalue)},
                     { "%::numeric", new UserVariable("%::numeric", Numeric)},
