@@ -171,9 +171,9 @@ namespace ZensaLix
                                         mainForm.WindowControl.ToggleActive(fw.Name);
                                     }
                                 }
-                                // The number typed after /cycle goes straight into Timer.Interval,
-                                // which the timer treats as milliseconds.
-                                cycleChans.Interval = seconds;
+                                // The number typed after /cycle is in seconds, while Timer.Interval
+                                // takes milliseconds and must be at least 1.
+                                cycleChans.Interval = Math.Max(1, seconds * 1000);
                                 cycleChans.Enabled = true;
                                 // Removing the handler before adding it keeps exactly one
                                 // CycleTimer subscription, however many times /cycle or /hop is
@@ -508,7 +508,7 @@ namespace ZensaLix
                                         // The first bare word that does not look like a channel is
                                         // taken as the host. Later ones are ignored.
                                         if (!y[i].StartsWith("-"))
-                                            if (server != null && !Tools.IsChan(server.ChannelPrefix, y[i]))
+                                            if (server == null || !Tools.IsChan(server.ChannelPrefix, y[i]))
                                                 if (String.IsNullOrEmpty(host)) // Dont overwrite a potential new host (if the network use server hostname and chans share the same name space)
                                                     host = y[i];
                                         break;
@@ -1497,6 +1497,11 @@ namespace ZensaLix
                     case "/anick":
                         {
                             // /anick sends the same NICK to every connected server.
+                            if (y.Length < 2)
+                            {
+                                mainForm.Messages.Insert(null, Language.SyntaxIsNickNewnick, window, Messages.MessageType.Error, false, -1, DateTime.Now);
+                                break;
+                            }
                             foreach (string key in mainForm.ServerControl.Servers.Keys)
                                 mainForm.ServerControl.SendRaw("NICK " + y[1], key);
 
@@ -2189,6 +2194,11 @@ namespace ZensaLix
                         }
                     case "/encoding":
                         {
+                            if (server == null)
+                            {
+                                mainForm.Messages.Insert(null, Language.NotConnectedToAServer, window, Messages.MessageType.Error, false, -1, DateTime.Now);
+                                return;
+                            }
                             if (y.Length < 2)
                             {
                                 mainForm.Messages.Insert(null, Language.SyntaxIsEncoding + "(current encoding: " + server.Encoding.EncodingName + ")", window, Messages.MessageType.Error, false, -1, DateTime.Now);
