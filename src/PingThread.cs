@@ -46,6 +46,7 @@ namespace ZensaLix
 
         public void RunLoop()
         {
+            var pongMark = DateTime.MinValue;
             while (this.server != null && !this.server.Error && this.server.IsConnected)
             {
                 if (this.server.IsRegistered)
@@ -55,17 +56,24 @@ namespace ZensaLix
                     var sentSpan = now - this.server.PingSent;
                     sentSeconds = (int)sentSpan.TotalSeconds;
                     recSeconds = (int)(now - this.server.PongRec).TotalSeconds;
-                    // Seconds since the last ping sent must stay under PingTime; reaching it ends
+                    // Seconds since the first unanswered ping must stay under PingTime; reaching it ends
                     // the loop with PingTimeout set.
                     if (sentSeconds < this.server.PingTime)
                     {
                         if (recSeconds > this.server.PingInt)
                         {
                             this.server.HasSentPing = true;
-                            this.server.PingSent = now;
+                            // PingSent only moves when a reply has come in since the last ping,
+                            // so repeated pings cannot push the timeout back.
+                            if (this.server.PongRec != pongMark)
+                            {
+                                this.server.PingSent = now;
+                            }
+
                             // Resetting PongRec stops a ping from going out on every pass while
                             // waiting for the reply.
                             this.server.PongRec = now;
+                            pongMark = now;
                             this.server.SendRaw("PING " + this.server.HostFromServ);
                         }
                     }
