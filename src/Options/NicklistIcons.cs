@@ -384,7 +384,7 @@ namespace ZensaLix.Options
                                 {
                                     item.NickItemMethod = NickItemMethod.Nicklist;
                                 }
-                                if (dataitem.Length > 11)
+                                if (dataitem.Length > 13)
                                 {
                                     item.Aop = Strings.IsBool(dataitem[11]);
                                     item.Vop = Strings.IsBool(dataitem[12]);
@@ -392,7 +392,7 @@ namespace ZensaLix.Options
                                 }
                                 //<rule> | <icon> | <chan modes> | <any mode> | <no mode> | <icon for X idle> | <levels>
                                 //<ignore> | <notify> | <addbook> | <method> | <aop> | <vop> | <protected> | <network> | <channel>
-                                if (dataitem.Length > 14)
+                                if (dataitem.Length > 15)
                                 {
                                     item.Networks.AddRange(dataitem[14].Split(new[] { ',' }, StringSplitOptions.RemoveEmptyEntries));
                                     foreach (var chan in dataitem[15].Split(new[] {','}))
