@@ -105,11 +105,13 @@ namespace ZensaLix.GUI.OptionPanels.ShortcutsTabs
         }
 
         /// <summary>
-        /// Quotes and % are dropped from the filter text, as on the mouse tab.
+        /// Quotes and % are dropped from the filter text, and * and [ are wrapped in brackets so they
+        /// match literally, as on the mouse tab.
         /// </summary>
         private void FilterOnTextChanged(object sender, EventArgs e)
         {
-            string text = filter.Text.Replace("'", string.Empty).Replace("%", string.Empty);
+            string text = filter.Text.Replace("'", string.Empty).Replace("%", string.Empty)
+                                .Replace("[", "[[]").Replace("*", "[*]");
             dataTable1.DefaultView.RowFilter = string.IsNullOrEmpty(text)
                 ? string.Empty
                 : Language.Name + " LIKE '%" + text + "%' OR " + Language.Shortcut + " LIKE '%" + text + "%'";
