@@ -86,7 +86,7 @@ namespace ZensaLix.MediaPlayers {
 
         internal void JumpTo(int position) {
             if (player == null) return;
-            if (position < player.CurrentPlaylist.Tracks.Count) {
+            if (position <= player.CurrentPlaylist.Tracks.Count) {
                 try {
                     player.CurrentPlaylist.Tracks[position].Play();
                 } catch { }
