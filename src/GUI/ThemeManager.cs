@@ -2316,7 +2316,7 @@ namespace ZensaLix.GUI
                                 ni.Protect = Strings.IsBool(nickIconInfo[13]);
                             }
 
-                            if (nickIconInfo.Length > 14)
+                            if (nickIconInfo.Length > 15)
                             {
                                 ni.Networks.AddRange(nickIconInfo[14].Split(new[] { ',' }, StringSplitOptions.RemoveEmptyEntries));
                                 string[] channels = nickIconInfo[15].Split(','); // Add any channels
