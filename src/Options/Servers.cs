@@ -338,7 +338,7 @@ namespace ZensaLix.Options
                                 // can be switched on here but never off.
                                 string serverString = InsertServer(serverStringData[0], serverStringData[1], formWindow.Server.PrefNick, formWindow.Server.PrefNick2,
                                     formWindow.Server.UserNick, formWindow.Server.RealName, formWindow.Server.Host, formWindow.Server.HostPort.ToString(),
-                                    autoconnect ? "True" : serverStringData[8], BuildChannels(formWindow), serverStringData[10],
+                                    autoconnect ? "True" : serverStringData[8], BuildChannels(formWindow), serverStringData.Length > 10 ? serverStringData[10] : string.Empty,
                                     formWindow.Server.Password, formWindow.Server.Encoding.CodePage.ToString(), formWindow.Server.IsUsingSsl.ToString());
                                 formWindow.Server.ConnectString = serverString;
 
@@ -386,7 +386,7 @@ namespace ZensaLix.Options
                                         formWindow.Server.PrefNick2,
                                         formWindow.Server.UserNick, formWindow.Server.RealName, formWindow.Server.Host,
                                         formWindow.Server.HostPort.ToString(),
-                                        autoconnect ? "True" : serverStringData[8], BuildChannels(formWindow), serverStringData[10],
+                                        autoconnect ? "True" : serverStringData[8], BuildChannels(formWindow), serverStringData.Length > 10 ? serverStringData[10] : string.Empty,
                                         formWindow.Server.Password, formWindow.Server.Encoding.CodePage.ToString(),
                                         formWindow.Server.IsUsingSsl.ToString());
                                     formWindow.Server.ConnectString = serverString;
