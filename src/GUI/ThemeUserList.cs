@@ -105,8 +105,8 @@ namespace ZensaLix.GUI {
                 selected = true;
                 e.Graphics.FillRectangle(Brushes.CornflowerBlue, rec);
             } else
-                e.Graphics.FillRectangle(new SolidBrush((Color)themeManager.Colors[(int) Colour.UserListNormalBg]),
-                                         rec);
+                using (var bgBrush = new SolidBrush((Color)themeManager.Colors[(int) Colour.UserListNormalBg]))
+                    e.Graphics.FillRectangle(bgBrush, rec);
             // This stays false when no prefix matched, which sends the text to the plain drawing
             // branch at the end.
             bool prefixBase = false;
@@ -131,6 +131,7 @@ namespace ZensaLix.GUI {
                                                                (int)
                                                                Colour.UserListFounderPrefix]);
                             g.DrawString(prefixes[i].ToString(), myFontPrefix, colourBrush, 0f, rec.Y);
+                            colourBrush.Dispose();
                             colourBrush =
                                 new SolidBrush(selected
                                                    ? Color.White
@@ -168,6 +169,7 @@ namespace ZensaLix.GUI {
                                                                (int)
                                                                Colour.UserListHalfOpPrefix]);
                             g.DrawString(prefixes[i].ToString(), myFontPrefix, colourBrush, 0f, rec.Y);
+                            colourBrush.Dispose();
                             colourBrush =
                                 new SolidBrush(selected
                                                    ? Color.White
@@ -201,6 +203,7 @@ namespace ZensaLix.GUI {
                                                                (int)
                                                                Colour.UserListOpPrefix]);
                             g.DrawString(prefixes[i].ToString(), myFontPrefix, colourBrush, 0f, rec.Y);
+                            colourBrush.Dispose();
                             colourBrush =
                                 new SolidBrush(selected
                                                    ? Color.White
