@@ -126,6 +126,42 @@ namespace ZensaLix.Tests
         }
 
         /// <summary>
+        /// The edit box page shows the stored "cycle through nicks on an empty line" setting, not
+        /// the tab-complete one, and saves it back unchanged.
+        /// </summary>
+        [Fact]
+        public void EditboxPageSavesTheCycleEmptyTabcompleteSettingItShows()
+        {
+            var cycle = Options.General.CycleEmptyTabcomplete;
+            var use = Options.General.UseTabcomplete;
+            try
+            {
+                var saved = ProgramHost.Ui(() =>
+                {
+                    Options.General.CycleEmptyTabcomplete = false;
+                    Options.General.UseTabcomplete = true;
+                    try
+                    {
+                        return OpenOptionsAt("panel33").Save();
+                    }
+                    finally
+                    {
+                        Main.OptionsForm.Close();
+                    }
+                });
+                Assert.Contains("CycleEmptyTabcomplete=False", saved);
+            }
+            finally
+            {
+                ProgramHost.Ui(() =>
+                {
+                    Options.General.CycleEmptyTabcomplete = cycle;
+                    Options.General.UseTabcomplete = use;
+                });
+            }
+        }
+
+        /// <summary>
         /// /update builds the update dialog, whose check starts at once. It goes through a proxy
         /// on a closed port of 127.0.0.1, so no server answers.
         /// </summary>
