@@ -162,6 +162,54 @@ namespace ZensaLix.Tests
         }
 
         /// <summary>
+        /// A nick typed into the network list's panel is kept in that network when the list then
+        /// shows only the favourites.
+        /// </summary>
+        [Fact]
+        public void NetworkListKeepsAnEditWhenItShowsTheFavorites()
+        {
+            var file = Path.Combine(Program.ConfDir, "networks.ini");
+            var saved = File.Exists(file) ? File.ReadAllText(file) : null;
+            var code = Options.ServerOptions.DefaultEncoding.CodePage;
+            File.WriteAllText(file, Options.Networks.BuildNetworkList(new List<Options.Networks.Network>
+            {
+                new Options.Networks.Network("EditNet") { Nick = "oldnick", Encoding = code },
+                new Options.Networks.Network("FavNet") { Nick = "favnick", Encoding = code, Favourite = true },
+            }));
+            try
+            {
+                var nick = ProgramHost.Ui(() =>
+                {
+                    OpenNetworkList();
+                    var list = Main.NetworkList;
+                    var networks = (List<Options.Networks.Network>)Field(list, "networks");
+                    try
+                    {
+                        list.FocusNetwork("EditNet");
+                        ((GUI.NetworkListPanels.General)Field(list, "generalPanel")).Nick.Text = "newnick";
+                        Handler(typeof(NetworkList), list, "ShowFavorites");
+                        return networks.First(n => n.Name == "EditNet").Nick;
+                    }
+                    finally
+                    {
+                        // Back to all networks, and nothing left to ask about on close.
+                        Handler(typeof(NetworkList), list, "ShowAll");
+                        typeof(NetworkList).GetField("currentServerlist", Any).SetValue(list, Options.Networks.BuildNetworkList(networks));
+                        list.Close();
+                    }
+                });
+                Assert.Equal("newnick", nick);
+            }
+            finally
+            {
+                if (saved != null)
+                    File.WriteAllText(file, saved);
+                else
+                    File.Delete(file);
+            }
+        }
+
+        /// <summary>
         /// /update builds the update dialog, whose check starts at once. It goes through a proxy
         /// on a closed port of 127.0.0.1, so no server answers.
         /// </summary>
