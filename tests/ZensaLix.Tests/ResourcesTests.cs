@@ -78,5 +78,43 @@ namespace ZensaLix.Tests
             });
             Assert.Contains("/wjump: Not a valid position abc", ProgramHost.WindowText(shown));
         }
+
+        /// <summary>
+        /// An ignore entry of an older config, without the regex, match text and note fields, is
+        /// loaded with the rest of the settings.
+        /// </summary>
+        [Fact]
+        public void IgnoreEntryWithoutTheLaterFieldsLoads()
+        {
+            // Program.ConfDir is the program's config folder once it runs.
+            var config = ProgramHost.Ui(() => System.IO.Path.Combine(Program.ConfDir, "config.ini"));
+            var saved = System.IO.File.Exists(config) ? System.IO.File.ReadAllText(config) : null;
+            try
+            {
+                var lines = (saved ?? string.Empty).Split(new[] { "\r\n", "\n" }, System.StringSplitOptions.None).ToList();
+                var at = lines.FindIndex(l => l == "[Ignore]");
+                if (at < 0)
+                {
+                    lines.Add("[Ignore]");
+                    at = lines.Count - 1;
+                }
+                lines.Insert(at + 1, "n0=0\u00a6old!*@*\u00a6\u00a6False\u00a60\u00a60\u00a6\u00a6False");
+                System.IO.File.WriteAllText(config, string.Join("\r\n", lines));
+                var masks = ProgramHost.Ui(() =>
+                {
+                    Options.Options.LoadConfig();
+                    return Options.Options.IgnoreList.Select(i => i.Mask).ToList();
+                });
+                Assert.Contains("old!*@*", masks);
+            }
+            finally
+            {
+                if (saved != null)
+                    System.IO.File.WriteAllText(config, saved);
+                else
+                    System.IO.File.Delete(config);
+                ProgramHost.Ui(() => Options.Options.LoadConfig());
+            }
+        }
     }
 }
