@@ -210,6 +210,28 @@ namespace ZensaLix.Tests
         }
 
         /// <summary>
+        /// The mouse shortcuts filter takes a bracket as typed: no shortcut has one.
+        /// </summary>
+        [Fact]
+        public void MouseShortcutsFilterTakesABracket()
+        {
+            var shown = ProgramHost.Ui(() =>
+            {
+                try
+                {
+                    var tab = (GUI.OptionPanels.ShortcutsTabs.MouseShortcutsTab)Field(OpenOptionsAt("panel34"), "_mouseShortcutsTab");
+                    ((TextBoxFix)Field(tab, "textBoxFix1")).Text = "[";
+                    return tab.DataTable3.DefaultView.Count;
+                }
+                finally
+                {
+                    Main.OptionsForm.Close();
+                }
+            });
+            Assert.Equal(0, shown);
+        }
+
+        /// <summary>
         /// /update builds the update dialog, whose check starts at once. It goes through a proxy
         /// on a closed port of 127.0.0.1, so no server answers.
         /// </summary>
