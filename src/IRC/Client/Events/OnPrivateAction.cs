@@ -153,7 +153,7 @@ namespace ZensaLix.IRC.Client.Events
                             string accessLevel;
                             if (Strings.Compare(prevMatchID, s.FullPath, true) || s.TriggerParams == null || !Strings.Compare(s.TriggerParams[1], "OPEN", true) ||
                                 !Grouping.CheckGroup(s) || !UserAccessLevels.CheckAccessLevel(s.TriggerParams[0], identMask, out accessLevel) ||
-                                (s.NotHalted && Strings.Compare(user.Nick, server.Nick, true)) || (s.NotMe && Strings.Compare(user.Nick, server.Nick, true)) || (s.Me && !Strings.Compare(user.Nick, server.Nick, true)))
+                                (s.NotHalted && eatText != EatData.EatNone) || (s.NotMe && Strings.Compare(user.Nick, server.Nick, true)) || (s.Me && !Strings.Compare(user.Nick, server.Nick, true)))
                                 continue;
 
                             var windowCheck = Scripting.EvalParameter(s.TriggerParams[2], s.FullPath, null, user, server, chatWindow, finalMessage, rawMessage, rawBytes);
@@ -338,7 +338,7 @@ namespace ZensaLix.IRC.Client.Events
                 Away.Away.CheckSendMessage(server, user.Nick, true);
 
             // ACTION on-events run last, after display, whatever eatText holds. They learn about a
-            // halt only through $halted.
+            // halt through $halted, and NotHalted ones are skipped once anything has halted.
             if (!Scripting.Events) return;
             prevMatchID = string.Empty;
             for (var i = 0; i < Scripting.OnEvents.Count; i++)
@@ -347,7 +347,7 @@ namespace ZensaLix.IRC.Client.Events
                 string accessLevel;
                 if (Strings.Compare(prevMatchID, s.FullPath, true) || s.TriggerParams == null || !Strings.Compare(s.TriggerParams[1], "ACTION", true) ||
                     !Grouping.CheckGroup(s) || !UserAccessLevels.CheckAccessLevel(s.TriggerParams[0], identMask, out accessLevel) ||
-                    (s.NotHalted && Strings.Compare(user.Nick, server.Nick, true)) || (s.NotMe && Strings.Compare(user.Nick, server.Nick, true)) || (s.Me && !Strings.Compare(user.Nick, server.Nick, true)))
+                    (s.NotHalted && eatText != EatData.EatNone) || (s.NotMe && Strings.Compare(user.Nick, server.Nick, true)) || (s.Me && !Strings.Compare(user.Nick, server.Nick, true)))
                     continue;
 
                 var checkChans = Scripting.EvalParameter(s.TriggerParams[2], s.FullPath, null, user, server, chatWindow, finalMessage, rawMessage, rawBytes);
