@@ -162,7 +162,7 @@ namespace ZensaLix.IRC.Client.Events {
                                     !Grouping.CheckGroup(scriptObj) ||
                                     !UserAccessLevels.CheckAccessLevel(scriptObj.TriggerParams[0], from, out matchingUsersLevel))
                                     continue;
-                                if ((scriptObj.NotHalted && Strings.Compare(user.Nick, server.Nick, true)) ||
+                                if ((scriptObj.NotHalted && eatType != EatData.EatNone) ||
                                     (scriptObj.NotMe && Strings.Compare(user.Nick, server.Nick, true)) ||
                                     (scriptObj.Me && !Strings.Compare(user.Nick, server.Nick, true)))
                                     continue;
