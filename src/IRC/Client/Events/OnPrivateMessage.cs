@@ -316,6 +316,7 @@ namespace ZensaLix.IRC.Client.Events {
                             // more than 10 minutes old. For example, stored at 12:00 and a new
                             // window at 12:11 sends WHOIS.
                             if (Options.Options.LastWhois[user.Nick].AddMinutes(10) < DateTime.Now) {
+                                Options.Options.LastWhois[user.Nick] = DateTime.Now;
                                 server.WhoisSent = true;
                                 // Repeating the nick as the first parameter sends the WHOIS to the
                                 // server the user is on. That server can also report idle time.
