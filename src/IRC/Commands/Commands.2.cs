@@ -593,9 +593,8 @@ namespace ZensaLix.IRC.Commands {
             // global default.
             fwindow.TextView.UseCustomFont = !defaultFont && !reset;
             if (fwindow.TextView.UseCustomFont) {
-              // fontName and fontSize are reassigned here, so when -t and -l are both given
-              // without a name or size, the nicklist branch below receives the text area's values
-              // rather than its own.
+              // fontName is reassigned here, so when -t and -l are both given without a name, the
+              // nicklist branch below receives the text area's font name rather than its own.
               fontName = string.IsNullOrEmpty(fontName) ? fwindow.TextView.MessageFont : fontName;
               fontSize = !hasSize || fontSize < 1 ? fwindow.TextView.MessageFontSize : fontSize;
               fwindow.TextView.CreateFont(fontName, fontSize, style);
@@ -608,7 +607,7 @@ namespace ZensaLix.IRC.Commands {
             fwindow.Nicklist.UseCustomFont = !defaultFont && !reset;
             if (fwindow.Nicklist.UseCustomFont) {
               fontName = string.IsNullOrEmpty(fontName) ? fwindow.Nicklist.CustomFont : fontName;
-              fontSize = fontSize < 1 ? fwindow.Nicklist.CustomFontSize : fontSize;
+              fontSize = !hasSize || fontSize < 1 ? fwindow.Nicklist.CustomFontSize : fontSize;
 
               fwindow.Nicklist.CreateFont(fontName, fontSize, style);
             } else {
@@ -620,7 +619,7 @@ namespace ZensaLix.IRC.Commands {
             fwindow.Editbox.UseCustomFont = !defaultFont && !reset;
             if (fwindow.Editbox.UseCustomFont) {
               fontName = string.IsNullOrEmpty(fontName) ? fwindow.Editbox.Font.Name : fontName;
-              fontSize = fontSize < 1 ? (int)fwindow.Editbox.Font.Size : fontSize;
+              fontSize = !hasSize || fontSize < 1 ? (int)fwindow.Editbox.Font.Size : fontSize;
               try {
                 fwindow.Editbox.Font = new Font(fontName, fontSize, style);
               } catch (Exception) { }
