@@ -102,7 +102,7 @@ namespace ZensaLix.IRC.Core
                             eventList.Add(new ModesStruct { Type = seq, ChannelUser = chanuser, EventName = plus ? "VOICE" : "DEVOICE" });
                             break;
                         case 'h':
-                            chanuser.IsHalfOp = plus;
+                            chanuser.IsHalfOperator = plus;
                             eventList.Add(new ModesStruct { Type = seq, ChannelUser = chanuser, EventName = plus ? "HELP" : "DEHELP" });
                             break;
                         case 'o':
@@ -110,7 +110,7 @@ namespace ZensaLix.IRC.Core
                             eventList.Add(new ModesStruct { Type = seq, ChannelUser = chanuser, EventName = plus ? "OP" : "DEOP" });
                             break;
                         case 'a':
-                            chanuser.IsAdmin = plus;
+                            chanuser.IsPOperator = plus;
                             eventList.Add(new ModesStruct { Type = seq, ChannelUser = chanuser, EventName = plus ? "ADMIN" : "DEADMIN" });
                             break;
                         case 'q':
