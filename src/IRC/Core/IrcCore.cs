@@ -861,13 +861,13 @@ namespace ZensaLix.IRC.Core
                         channelUser.HasVoice = true;
                         break;
                     case 'h':
-                        channelUser.IsHalfOp = true;
+                        channelUser.IsHalfOperator = true;
                         break;
                     case 'o':
                         channelUser.IsOperator = true;
                         break;
                     case 'a':
-                        channelUser.IsAdmin = true;
+                        channelUser.IsPOperator = true;
                         break;
                     case 'q':
                         channelUser.IsOwner = true;
