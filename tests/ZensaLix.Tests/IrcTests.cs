@@ -689,5 +689,22 @@ namespace ZensaLix.Tests
                 Disconnect(server);
             }
         }
+
+        /// <summary>
+        /// /join with a keyed channel and another one: the other channel is not sent in the key
+        /// list, so both are joined.
+        /// </summary>
+        [Fact]
+        public void JoinWithAKeyAndAnotherChannelJoinsBoth()
+        {
+            using (var fake = IrcPeer.Listen())
+            {
+                var server = Register(fake, out var nick);
+                ProgramHost.Ui(() => IRC.Scripting.Scripting.ExecuteAlias("/join #jka secret,#jkb", server.Name));
+                Assert.Equal("JOIN #jka secret", fake.Expect("JOIN "));
+                Assert.Equal("JOIN #jkb", fake.Expect("JOIN "));
+                Disconnect(server);
+            }
+        }
     }
 }
