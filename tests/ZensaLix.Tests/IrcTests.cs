@@ -706,5 +706,34 @@ namespace ZensaLix.Tests
                 Disconnect(server);
             }
         }
+
+        /// <summary>
+        /// A server that stops answering PING: once PingTime passes after an unanswered PING the
+        /// link counts as dead and the client reconnects.
+        /// </summary>
+        [Fact]
+        public void UnansweredPingTimesOutAndReconnects()
+        {
+            var retryTime = IrcCore.AutoRetryTime;
+            var noPingSecs = Options.ServerOptions.NoPingSecs;
+            IrcCore.AutoRetryTime = 1;
+            Options.ServerOptions.NoPingSecs = 1;
+            try
+            {
+                using (var fake = IrcPeer.Listen())
+                {
+                    var server = Register(fake, out var nick);
+                    server.PingTime = 3;
+                    fake.Expect("PING");
+                    Welcome(fake, server, nick);
+                    Disconnect(server);
+                }
+            }
+            finally
+            {
+                IrcCore.AutoRetryTime = retryTime;
+                Options.ServerOptions.NoPingSecs = noPingSecs;
+            }
+        }
     }
 }
