@@ -735,5 +735,25 @@ namespace ZensaLix.Tests
                 Options.ServerOptions.NoPingSecs = noPingSecs;
             }
         }
+
+        /// <summary>
+        /// SCRAM login with a server that offers only SCRAM-SHA-1 in its sasl capability: the
+        /// client asks for that mechanism.
+        /// </summary>
+        [Fact]
+        public void ScramLoginUsesTheMechanismTheServerOffers()
+        {
+            using (var fake = IrcPeer.Listen())
+            {
+                var server = ConnectCommand(fake.Port, "mescram", "-l scram secret");
+                fake.Accept();
+                fake.Expect("CAP LS");
+                fake.Send(":fake.srv CAP * LS :sasl=SCRAM-SHA-1");
+                Assert.Contains("sasl", fake.Expect("CAP REQ"));
+                fake.Send(":fake.srv CAP * ACK :sasl");
+                Assert.Equal("AUTHENTICATE SCRAM-SHA-1", fake.Expect("AUTHENTICATE"));
+                Disconnect(server);
+            }
+        }
     }
 }
