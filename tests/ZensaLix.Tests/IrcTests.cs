@@ -755,5 +755,32 @@ namespace ZensaLix.Tests
                 Disconnect(server);
             }
         }
+
+        /// <summary>
+        /// An ident query whose connection is reset does not end identd: the next query is still
+        /// answered.
+        /// </summary>
+        [Fact]
+        public void IdentdAnswersAfterAResetQuery()
+        {
+            IRC.Identd.Identd.IdentPort = FreePort();
+            using (var fake = IrcPeer.Listen())
+            {
+                var server = ConnectCommand(fake.Port, "meidrst", string.Empty);
+                fake.Accept();
+                fake.Expect("NICK meidrst");
+                WaitForPort(IRC.Identd.Identd.IdentPort);
+                using (var reset = new TcpClient("127.0.0.1", IRC.Identd.Identd.IdentPort))
+                    reset.LingerState = new LingerOption(true, 0);
+                using (var ident = IrcPeer.Connect(IRC.Identd.Identd.IdentPort))
+                {
+                    ident.Send(fake.RemotePort + " , " + fake.Port);
+                    Assert.Equal(fake.RemotePort + ", " + fake.Port + " : USERID : UNIX : zluser", ident.Expect(fake.RemotePort + ","));
+                }
+                fake.Send(":fake.srv 001 meidrst :Welcome");
+                ProgramHost.WaitFor(() => server.IsRegistered, "001");
+                Disconnect(server);
+            }
+        }
     }
 }
