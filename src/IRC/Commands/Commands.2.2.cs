@@ -159,9 +159,9 @@ namespace ZensaLix.IRC.Commands {
                 // Set timestamp for all windows
                 if (value > -1) {
                     foreach (var win in WindowControl.Windows) {
-                        if (win.WindowType == Utils.Enums.WindowType.Channel || win.WindowType == Utils.Enums.WindowType.Window || win.WindowType == Utils.Enums.WindowType.Private) {
+                        if (win.WindowType == Utils.Enums.WindowType.Channel || win.WindowType == Utils.Enums.WindowType.Status || win.WindowType == Utils.Enums.WindowType.Private) {
                             win.UseTimestamp = value;
-                            Scripting.Scripting.ClientMessage(string.Format(Language.TimestampFor0Is1, (win.WindowType == Utils.Enums.WindowType.Window) ? "Status Window" : win.WindowName, format), window, false, quiet);
+                            Scripting.Scripting.ClientMessage(string.Format(Language.TimestampFor0Is1, (win.WindowType == Utils.Enums.WindowType.Status) ? "Status Window" : win.WindowName, format), window, false, quiet);
                         }
                     }
                 }
@@ -194,7 +194,7 @@ namespace ZensaLix.IRC.Commands {
             // The window keeps the 0/1/2 code itself rather than a bool. Without a state word it
             // only reports.
             if (value > -1) fw.UseTimestamp = value;
-            Scripting.Scripting.ClientMessage(string.Format(Language.TimestampFor0Is1, (fw.WindowType == Utils.Enums.WindowType.Window) ? "Status Window" : fw.WindowName, format), window, false, quiet);
+            Scripting.Scripting.ClientMessage(string.Format(Language.TimestampFor0Is1, (fw.WindowType == Utils.Enums.WindowType.Status) ? "Status Window" : fw.WindowName, format), window, false, quiet);
         }
 
         /// <summary>
@@ -405,7 +405,7 @@ namespace ZensaLix.IRC.Commands {
 
             if (fw == null || fw.TextView == null) return;
             // Only status, channel, private and chat windows are handled.
-            if (fw.WindowType != Utils.Enums.WindowType.Window && fw.WindowType != Utils.Enums.WindowType.Channel && fw.WindowType != Utils.Enums.WindowType.Private && fw.WindowType != Utils.Enums.WindowType.Chat) return;
+            if (fw.WindowType != Utils.Enums.WindowType.Status && fw.WindowType != Utils.Enums.WindowType.Channel && fw.WindowType != Utils.Enums.WindowType.Private && fw.WindowType != Utils.Enums.WindowType.Chat) return;
 
             // -g returns before -r or a per-window on/off is applied.
             if (goTo) {

@@ -56,7 +56,7 @@ namespace ZensaLix.IRC.Commands {
                 i++;
             }
 
-            if (fw == null || fw.TextView == null || (fw.WindowType != Utils.Enums.WindowType.Window && fw.WindowType != Utils.Enums.WindowType.Channel && fw.WindowType != Utils.Enums.WindowType.Private && fw.WindowType != Utils.Enums.WindowType.Chat)) {
+            if (fw == null || fw.TextView == null || (fw.WindowType != Utils.Enums.WindowType.Status && fw.WindowType != Utils.Enums.WindowType.Channel && fw.WindowType != Utils.Enums.WindowType.Private && fw.WindowType != Utils.Enums.WindowType.Chat)) {
                 Scripting.Scripting.ShowScriptError(script, "/nickcolumn: " + Language.InvalidWindow, line);
                 return;
             }
