@@ -1706,10 +1706,12 @@ namespace ZensaLix.IRC.Scripting.Classes
                                             clistbox.SelectedIndex = clistbox.Items.Count - 1;
                                         }
                                     }
-
-                                    clistbox.IgnoreSelection = false;
                                 }
                                 catch { }
+                                finally
+                                {
+                                    clistbox.IgnoreSelection = false;
+                                }
                             }
                         }
                         TextBoxFix textbox = item as TextBoxFix;
