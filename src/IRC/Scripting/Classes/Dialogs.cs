@@ -1740,7 +1740,7 @@ namespace ZensaLix.IRC.Scripting.Classes
                         CustomRichTextBox rtextbox = item as CustomRichTextBox;
                         if (rtextbox != null)
                         {
-                            int linenumber = Num.ToInt(Num.ExtractNumber(param[pIndex]), 0) - 1;
+                            int linenumber = pIndex < param.Length ? Num.ToInt(Num.ExtractNumber(param[pIndex]), 0) - 1 : -1;
                             if (linenumber > -1 && linenumber < rtextbox.Lines.Length)
                             {
                                 int start = rtextbox.GetFirstCharIndexFromLine(linenumber);
