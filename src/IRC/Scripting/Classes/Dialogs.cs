@@ -1746,15 +1746,16 @@ namespace ZensaLix.IRC.Scripting.Classes
                                 int start = rtextbox.GetFirstCharIndexFromLine(linenumber);
                                 if (start > -1)
                                 {
+                                    int length = 0;
                                     if ((pIndex + 1) < param.Length)
                                     {
                                         start += Num.ToInt(Num.ExtractNumber(param[pIndex + 1]), 0);
                                         if ((pIndex + 2) < param.Length)
                                         {
-                                            start += Num.ToInt(Num.ExtractNumber(param[pIndex + 2]), 0);
+                                            length = Num.ToInt(Num.ExtractNumber(param[pIndex + 2]), 0);
                                         }
                                     }
-                                    rtextbox.Select(start, 0);
+                                    rtextbox.Select(start, length);
                                     rtextbox.ScrollToCaret();
                                 }
                             }
