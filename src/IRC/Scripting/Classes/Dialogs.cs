@@ -2499,6 +2499,7 @@ namespace ZensaLix.IRC.Scripting.Classes
                         }
                         if (item is DialogCheckedListBox list2)
                         {
+                            itemIndex--;
                             if (itemIndex > -1 && list2.Items.Count > 0 && itemIndex < list2.Items.Count)
                             {
                                 return list2.Items[itemIndex].ToString().Length.ToString();
