@@ -411,7 +411,7 @@ namespace ZensaLix.IRC.Scripting.Classes
                             var lastChar = i + 1;
                             while (lastChar < param[p].Length && char.IsDigit(param[p][lastChar]))
                                 lastChar++;
-                            maxSize = Num.ToInt(param[p].Substring(i + 1, lastChar - (i + 1)), -1);
+                            maxSize = Num.ToInt(param[p].Substring(i + 1, lastChar - (i + 1)), maxSize);
                             break;
                         case 's':
                             s = true;
@@ -559,7 +559,7 @@ namespace ZensaLix.IRC.Scripting.Classes
                             var lastChar = i + 1;
                             while (lastChar < param[p].Length && char.IsDigit(param[p][lastChar]))
                                 lastChar++;
-                            maxSize = Num.ToInt(param[p].Substring(i + 1, lastChar - (i + 1)), -1);
+                            maxSize = Num.ToInt(param[p].Substring(i + 1, lastChar - (i + 1)), maxSize);
                             break;
                         case 's':
                             s = true;
@@ -792,7 +792,7 @@ namespace ZensaLix.IRC.Scripting.Classes
                             var lastChar = j + 1;
                             while (lastChar < parameters[p].Length && char.IsDigit(parameters[p][lastChar]))
                                 lastChar++;
-                            maxSize = Num.ToInt(parameters[p].Substring(j + 1, lastChar - (j + 1)), -1);
+                            maxSize = Num.ToInt(parameters[p].Substring(j + 1, lastChar - (j + 1)), maxSize);
                             break;
                     }
                 }
