@@ -249,5 +249,16 @@ namespace ZensaLix.Tests
             File.WriteAllText(file, string.Join("\r\n", lines) + "\r\n");
             return file;
         }
+
+        [Fact]
+        public void WriteReplacesTheWholeLastLineWithoutABreak()
+        {
+            string file = Path.Combine(Program.ConfDir, "lastline.txt");
+            File.WriteAllText(file, "one\r\ntwo");
+
+            Type("/write -l2 lastline.txt 2");
+
+            Assert.Equal("one\r\n2", File.ReadAllText(file));
+        }
     }
 }
