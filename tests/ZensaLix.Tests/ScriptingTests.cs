@@ -260,5 +260,13 @@ namespace ZensaLix.Tests
 
             Assert.Equal("one\r\n2", File.ReadAllText(file));
         }
+
+        [Fact]
+        public void ReadWithACountLineReadsTheLastLineAndGivesTheCount()
+        {
+            File.WriteAllText(Path.Combine(Program.ConfDir, "counted.txt"), "3\r\na\r\nb\r\nc\r\n");
+
+            Assert.Equal("c 3", Evaluate("$read(counted.txt,3) $read(counted.txt,0)"));
+        }
     }
 }
