@@ -268,5 +268,17 @@ namespace ZensaLix.Tests
 
             Assert.Equal("c 3", Evaluate("$read(counted.txt,3) $read(counted.txt,0)"));
         }
+
+        [Fact]
+        public void MtableLoadsTheTextItSavedAsJson()
+        {
+            Type("/mtable -a web url http://example.org/a");
+            Type("/mtable -s web web.json");
+            Type("/mtable -f web");
+            Type("/mtable -l web web.json");
+
+            Assert.Equal("http://example.org/a", Evaluate("$mtable(web,1).value"));
+            Type("/mtable -f web");
+        }
     }
 }
