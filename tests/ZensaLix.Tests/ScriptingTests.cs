@@ -280,5 +280,13 @@ namespace ZensaLix.Tests
             Assert.Equal("http://example.org/a", Evaluate("$mtable(web,1).value"));
             Type("/mtable -f web");
         }
+
+        [Fact]
+        public void FinddirCountsFoldersInSubfolders()
+        {
+            Directory.CreateDirectory(Path.Combine(Program.ConfDir, "tree", "a", "b"));
+
+            Assert.Equal("2", Evaluate("$finddir(tree,*,0)"));
+        }
     }
 }
