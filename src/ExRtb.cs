@@ -589,8 +589,8 @@ namespace ZensaLix
                         // For example, with text "hi #chan" and the cursor on 'c', the word runs
                         // from the space at 2 to the space at 8, giving "#chan".
                         string text = String.Format("{0} ", Text);
-                        int index = text.LastIndexOf(' ', charUnderMouseCursor - 1);
-                        int length = text.IndexOf(' ', charUnderMouseCursor);
+                        int index = text.LastIndexOfAny(new char[] { ' ', '\n', '\r' }, charUnderMouseCursor - 1);
+                        int length = text.IndexOfAny(new char[] { ' ', '\n', '\r' }, charUnderMouseCursor);
                         // index <= 0 also rejects the first word of the whole text, because it has
                         // no preceding space.
                         if (index <= 0 || index >= text.Length || length <= 0 || length >= text.Length)
@@ -701,8 +701,8 @@ namespace ZensaLix
                 return;
 
             string text = String.Format("{0} ", Text);
-            int index = text.LastIndexOf(' ', charUnderMouseCursor - 1);
-            int length = text.IndexOf(' ', charUnderMouseCursor);
+            int index = text.LastIndexOfAny(new char[] { ' ', '\n', '\r' }, charUnderMouseCursor - 1);
+            int length = text.IndexOfAny(new char[] { ' ', '\n', '\r' }, charUnderMouseCursor);
             if (index <= 0 || index >= text.Length || length <= 0 || length >= text.Length || length <= index)
                 return;
 
