@@ -710,5 +710,32 @@ namespace ZensaLix.Tests
             ProgramHost.WaitFor(() => WindowControl.GetFormWindow(channel + "¦" + server.Name) != null, "channel window");
             return server;
         }
+
+        /// <summary>
+        /// A query whose partner changes nick is renamed in place: the treebar still shows one
+        /// node for it.
+        /// </summary>
+        [Fact]
+        public void RenamedQueryKeepsOneTreebarNode()
+        {
+            using (var fake = IrcPeer.Listen())
+            {
+                var server = JoinChannel(fake, "#treeq");
+                fake.Send(":bob!b@bob.host PRIVMSG " + server.Nick + " :hi");
+                ProgramHost.WaitFor(() => WindowControl.GetFormWindow("\u0002bob¦" + server.Name) != null, "query window");
+                fake.Send(":bob!b@bob.host NICK bobby");
+                var name = "\u0002bobby¦" + server.Name;
+                ProgramHost.WaitFor(() => WindowControl.GetFormWindow(name) != null, "renamed query window");
+                var count = ProgramHost.Ui(() =>
+                {
+                    Func<IList<TreebarNode>, int> nodes = null;
+                    nodes = list => list.Count(n => n.Name == name) + list.Sum(n => nodes(n.Nodes));
+                    return nodes(Main.DockManager.Treebar.Nodes);
+                });
+                Assert.Equal(1, count);
+                IrcTests.Disconnect(server);
+            }
+        }
+
     }
 }
