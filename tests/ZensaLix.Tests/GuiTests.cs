@@ -737,5 +737,28 @@ namespace ZensaLix.Tests
             }
         }
 
+        /// <summary>
+        /// Lines pasted with the caret at the start of the editbox go before the text already
+        /// there, and are sent in that order.
+        /// </summary>
+        [Fact]
+        public void PastedLinesGoBeforeTheEditboxText()
+        {
+            using (var fake = IrcPeer.Listen())
+            {
+                var server = JoinChannel(fake, "#paste");
+                ProgramHost.Ui(() =>
+                {
+                    var editbox = WindowControl.GetFormWindow("#paste¦" + server.Name).Editbox;
+                    editbox.Text = "world";
+                    editbox.Select(0, 0);
+                    editbox.PasteLines(new[] { "hello", "there", string.Empty }, true);
+                });
+                Assert.Equal("PRIVMSG #paste :hello", fake.Expect("PRIVMSG "));
+                Assert.Equal("PRIVMSG #paste :there", fake.Expect("PRIVMSG "));
+                Assert.Equal("PRIVMSG #paste :world", fake.Expect("PRIVMSG "));
+                IrcTests.Disconnect(server);
+            }
+        }
     }
 }
