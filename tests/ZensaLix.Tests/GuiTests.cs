@@ -760,5 +760,34 @@ namespace ZensaLix.Tests
                 IrcTests.Disconnect(server);
             }
         }
+
+        /// <summary>
+        /// A window whose buffer is full keeps showing new lines when an empty line is in the
+        /// buffer: the oldest lines make room for them.
+        /// </summary>
+        [Fact]
+        public void FullBufferWithAnEmptyLineKeepsNewLines()
+        {
+            var shown = ProgramHost.Ui(() =>
+            {
+                Command("/window @buffer");
+                var view = WindowControl.GetFormWindow("@buffer").TextView;
+                try
+                {
+                    view.MaxBuffer = 3;
+                    foreach (var line in new[] { "line 1", string.Empty, "line 2", "line 3", "line 4" })
+                    {
+                        view.Add(line, -1, string.Empty);
+                        view.ForcePaintTimerTick();
+                    }
+                    return Enumerable.Range(0, view.FormattedLines.Count).Select(i => view.GetLine(i, false, false)).ToList();
+                }
+                finally
+                {
+                    Command("/window -c @buffer");
+                }
+            });
+            Assert.Equal(new[] { "line 2", "line 3", "line 4" }, shown);
+        }
     }
 }
