@@ -4383,8 +4383,9 @@ namespace ZensaLix.GUI.Controls
       else
       {
         using (Graphics g = Graphics.FromHdc(hdc))
+        using (var textFont = new Font(Font.FontFamily, Font.Size, fontStyle))
         {
-          TextRenderer.DrawText(g, text, new Font(Font.FontFamily, Font.Size, fontStyle), new Point(width, height), frontColor, backColor);
+          TextRenderer.DrawText(g, text, textFont, new Point(width, height), frontColor, backColor);
         }
       }
     }
@@ -4454,8 +4455,9 @@ namespace ZensaLix.GUI.Controls
         int chars;
         size = MeasureString(text, hdc, messageWidth, out chars, this.fontStyle, missingGlyphs).Width;
         using (Graphics g = Graphics.FromHdc(hdc))
+        using (var textFont = new Font(Font.FontFamily, Font.Size, fontStyle))
         {
-          TextRenderer.DrawText(g, text, new Font(Font.FontFamily, Font.Size, fontStyle), new Point(leftPos, topPos), frontColor, backColor);
+          TextRenderer.DrawText(g, text, textFont, new Point(leftPos, topPos), frontColor, backColor);
         }
       }
       return size;
