@@ -743,7 +743,9 @@ namespace ZensaLix.GUI.Controls {
 						var size2 = TextRenderer.MeasureText(item.Text, this.Font, textRect.Size, TextFormatFlags.EndEllipsis);
 						// The highlight covers the icon and the measured, ellipsized text, 17 px
 						// high, not the full cell.
-						e.Graphics.FillRectangle(new SolidBrush(Options.ThemeColors.Highlight), left, top, 16 + size2.Width, 17);
+						using (var brush = new SolidBrush(Options.ThemeColors.Highlight)) {
+							e.Graphics.FillRectangle(brush, left, top, 16 + size2.Width, 17);
+						}
 						if (item.Image != null) {
 							// A failing image is logged so the remaining items still paint.
 							try {
