@@ -1297,7 +1297,7 @@ namespace ZensaLix.IRC.Scripting.Classes
                         }
                         fs.Position = 0;
                     }
-                    using (var decompressedFs = File.Open(tmpFile, FileMode.OpenOrCreate, FileAccess.ReadWrite, FileShare.Read))
+                    using (var decompressedFs = File.Open(tmpFile, FileMode.Create, FileAccess.ReadWrite, FileShare.Read))
                     {
                         var buffer = new byte[4096];
                         int read;
