@@ -128,7 +128,7 @@ namespace ZensaLix.IRC.Scripting.Classes {
                     case ".visible":
                         return Options.Options.MainForm.Toolbar.Items[parameters[0]].Visible ? "$true" : "$false";
                     case ".checked":
-                        return Options.Options.MainForm.Toolbar.Items[parameters[0]].Selected ? "$true" : "$false";
+                        return (Options.Options.MainForm.Toolbar.Items[parameters[0]] is ToolStripButton && ((ToolStripButton)Options.Options.MainForm.Toolbar.Items[parameters[0]]).Checked) ? "$true" : "$false";
                     case ".alpha":
                         return "0";
                     default:
