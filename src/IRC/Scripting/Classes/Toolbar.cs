@@ -453,7 +453,7 @@ namespace ZensaLix.IRC.Scripting.Classes {
                 // A position past the end is clamped to Count before the shift to zero-based. With
                 // 4 items, a position of 10 becomes index 3, which is in front of the last item.
                 if (pos > Options.Options.MainForm.Toolbar.Items.Count)
-                    pos = Options.Options.MainForm.Toolbar.Items.Count;
+                    pos = Math.Max(Options.Options.MainForm.Toolbar.Items.Count, 1);
                 pos--;
 
                 if (!string.IsNullOrEmpty(tn) && !Options.Options.MainForm.Toolbar.Items.ContainsKey(tn))
