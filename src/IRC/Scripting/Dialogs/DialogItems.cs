@@ -984,7 +984,7 @@ namespace ZensaLix.IRC.Scripting.Dialogs
         textBox.Text = ParseText(Strings.NoQt(comss[0].Trim()), script, line);
         textBox.Name = comss[1].Trim();
         textBox.TabIndex = Num.ToInt(comss[1].Trim(), 0);
-        param = comss[2].Trim().Split(new string[] { " " }, StringSplitOptions.RemoveEmptyEntries);
+        param = comss.Count > 2 ? comss[2].Trim().Split(new string[] { " " }, StringSplitOptions.RemoveEmptyEntries) : new string[0];
       }
       // Checked only once the id is known from either form; the box is never added when the id is
       // taken.
@@ -1553,7 +1553,7 @@ namespace ZensaLix.IRC.Scripting.Dialogs
       var text = ParseText(Strings.NoQt(comss[0].Trim()), script, line);
       var name = comss[1].Trim();
       var index = Num.ToInt(comss[1].Trim(), 0);
-      param = comss[2].Trim().Split(new string[] { " " }, StringSplitOptions.RemoveEmptyEntries);
+      param = comss.Count > 2 ? comss[2].Trim().Split(new string[] { " " }, StringSplitOptions.RemoveEmptyEntries) : new string[0];
       var pos = new Point(0);
       var size = new Size(1, 1);
       if (param.Length > 3)
