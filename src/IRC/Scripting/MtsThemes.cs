@@ -1872,7 +1872,7 @@ namespace ZensaLix.IRC.Scripting {
                 stringBuilder.Append("  set %::text $3-"); stringBuilder.Append(Environment.NewLine);
                 stringBuilder.Append("  set %::wserver $3"); stringBuilder.Append(Environment.NewLine);
                 stringBuilder.Append("  set %::serverinfo $4-"); stringBuilder.Append(Environment.NewLine);
-                unset.Append("%::wserver %::serverinfo");
+                unset.Append("%::nick %::text %::wserver %::serverinfo");
             } else if (Strings.Compare(rnum, "301", false)) {
                 stringBuilder.Append("  set %::nick $2"); stringBuilder.Append(Environment.NewLine);
                 stringBuilder.Append("  set %::away $3-"); stringBuilder.Append(Environment.NewLine);
