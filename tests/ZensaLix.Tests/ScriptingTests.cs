@@ -47,6 +47,13 @@ namespace ZensaLix.Tests
         }
 
         [Fact]
+        public void AndAfterOrEvaluatesItsOwnOperand()
+        {
+            // a || b && c: a false, so b and c decide.
+            Assert.Equal("yes", Evaluate("$iif(1 == 2 || 2 == 2 && 3 == 3,yes,no)"));
+        }
+
+        [Fact]
         public void OnEventsRunForLoadAndSignal()
         {
             string file = WriteScript("events.zs",
