@@ -54,6 +54,21 @@ namespace ZensaLix.Tests
         }
 
         [Fact]
+        public void ReadWithPRunsEachQueuedCommandOnce()
+        {
+            File.WriteAllText(Path.Combine(Program.ConfDir, "cmds.txt"), "first | inc %p1 | inc %p2 2\r\n");
+            ProgramHost.Ui(() =>
+            {
+                Scripting.GlobalVariables.Remove("%p1");
+                Scripting.GlobalVariables.Remove("%p2");
+            });
+
+            Assert.Equal("first", Evaluate("$read(cmds.txt,p,1)"));
+            Assert.Equal("1", Var("%p1"));
+            Assert.Equal("2", Var("%p2"));
+        }
+
+        [Fact]
         public void OnEventsRunForLoadAndSignal()
         {
             string file = WriteScript("events.zs",
