@@ -69,6 +69,16 @@ namespace ZensaLix.Tests
         }
 
         [Fact]
+        public void ZlibCompressedFileDecompressesToTheSameText()
+        {
+            string file = Path.Combine(Program.ConfDir, "packed.txt");
+            File.WriteAllText(file, "some text to pack\r\nand a second line\r\n");
+
+            Assert.Equal("1 1", Evaluate("$compress(packed.txt,m) $decompress(packed.txt,m)"));
+            Assert.Equal("some text to pack\r\nand a second line\r\n", File.ReadAllText(file));
+        }
+
+        [Fact]
         public void OnEventsRunForLoadAndSignal()
         {
             string file = WriteScript("events.zs",
