@@ -79,6 +79,33 @@ namespace ZensaLix.Tests
         }
 
         [Fact]
+        public void AliasCommandReplacesAMultiLineAliasInTheGivenFile()
+        {
+            string file = WriteScript("multi.ini",
+                "/twice {",
+                "  set %twice 1",
+                "",
+                "  set %twice 2",
+                "}",
+                "/after set %after yes");
+            Type("/load -a " + file);
+            try
+            {
+                Type("/alias " + file + " twice set %twice 3");
+                Type("/twice");
+                Type("/after");
+
+                Assert.Equal("3", Var("%twice"));
+                Assert.Equal("yes", Var("%after"));
+                Assert.Equal(new[] { "twice set %twice 3", "/after set %after yes" }, File.ReadAllLines(file).Where(l => l.Length > 0));
+            }
+            finally
+            {
+                Type("/unload -a " + file);
+            }
+        }
+
+        [Fact]
         public void OnEventsRunForLoadAndSignal()
         {
             string file = WriteScript("events.zs",
