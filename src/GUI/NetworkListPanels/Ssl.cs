@@ -50,7 +50,7 @@ namespace ZensaLix.GUI.NetworkListPanels
             sslProtocol.Items.Add("TLS1.0");
             sslProtocol.Items.Add("TLS1.1");
             sslProtocol.Items.Add("TLS1.2");
-            if (Environment.Version.Build >= 22000)
+            if (Environment.OSVersion.Version.Build >= 22000)
                 sslProtocol.Items.Add("TLS1.3");
             sslProtocol.SelectedIndex = 0;
             // New settings start with the global certificate in use.

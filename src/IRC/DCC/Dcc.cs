@@ -1089,7 +1089,7 @@ namespace ZensaLix.IRC.DCC
                         }
 
                         dccChat.SslStream = new SslStreamWrapper(ServerOptions.ValidateCertificates, false).GetSslStream(dccChat.TextIp, dccChat.TextIp, dccChat.HostPort, dccChat.Socket);
-                        if (Environment.Version.Build >= 22000)
+                        if (Environment.OSVersion.Version.Build >= 22000)
                         {
                             dccChat.SslStream.AuthenticateAsClient(ipAddress.ToString(), clientCertificates, System.Security.Authentication.SslProtocols.Ssl3 | System.Security.Authentication.SslProtocols.Tls | System.Security.Authentication.SslProtocols.Tls11
                                                                                                                                             | System.Security.Authentication.SslProtocols.Tls12 | System.Security.Authentication.SslProtocols.Tls13, false);
