@@ -65,15 +65,15 @@ namespace ZensaLix.Utils
 
                 mediaPlayer.URL = file;
 
-                // A muted player gets no volume applied; otherwise the stored song volume,
-                // converted by Sounds.GetVolume, is set.
+                // A muted player gets no volume applied; otherwise the stored song volume, already
+                // converted by Sounds.GetVolume when it was set, is applied.
                 if (Sounds.Mute.ContainsKey(player) && Sounds.Mute[player])
                 {
                     mediaPlayer.settings.mute = true;
                 }
                 else
                 {
-                    var volume = Sounds.SongVolumes.ContainsKey(player) ? Sounds.GetVolume(Sounds.SongVolumes[player]).ToString() : "1000";
+                    var volume = Sounds.SongVolumes.ContainsKey(player) ? Sounds.SongVolumes[player].ToString() : "1000";
                     mediaPlayer.settings.mute = false;
                     mediaPlayer.settings.volume = Num.ToInt(volume, 0);
                 }
