@@ -318,7 +318,7 @@ namespace ZensaLix.Utils
             {
                 NativeMethods.SetBkColor(hdc, (uint)ColorTranslator.ToWin32(backcolor));
             }
-            NativeMethods.SelectObject(hdc, font1);
+            var previousFont = NativeMethods.SelectObject(hdc, font1);
             NativeMethods.SetTextColor(hdc, (uint)ColorTranslator.ToWin32(color));
             var textRect = new NativeMethods.Rect
                                {
@@ -339,6 +339,7 @@ namespace ZensaLix.Utils
                 NativeMethods.ScriptStringOut(ptr, x, y, 0, ref textRect, 0, 0, false);
                 NativeMethods.ScriptStringFree(ref ptr);
             }
+            NativeMethods.SelectObject(hdc, previousFont);
             NativeMethods.DeleteObject(font1);
         }
 
@@ -461,7 +462,7 @@ namespace ZensaLix.Utils
                 NativeMethods.SetBkMode(hdc, 2);
                 NativeMethods.SetBkColor(hdc, (uint)ColorTranslator.ToWin32(backcolor));
             }
-            NativeMethods.SelectObject(hdc, font1);
+            var previousFont = NativeMethods.SelectObject(hdc, font1);
             NativeMethods.SetTextColor(hdc, (uint)ColorTranslator.ToWin32(color));
 
             // The Uniscribe path is skipped under Wine, which then uses the plain GDI calls below.
@@ -493,6 +494,7 @@ namespace ZensaLix.Utils
                 NativeMethods.DrawText(hdc, text, text.Length, ref toDraw, 0);
                 NativeMethods.TextOut(hdc, (int)x, (int)y, text, text.Length);
             }
+            NativeMethods.SelectObject(hdc, previousFont);
             NativeMethods.DeleteObject(font1);
         }
 
@@ -512,7 +514,7 @@ namespace ZensaLix.Utils
                                          (fontStyle & FontStyle.Italic) == FontStyle.Italic,
                                          (fontStyle & FontStyle.Underline) == FontStyle.Underline,
                                          (fontStyle & FontStyle.Strikeout) == FontStyle.Strikeout, -(int)size);
-            NativeMethods.SelectObject(hdc, font1);
+            var previousFont = NativeMethods.SelectObject(hdc, font1);
             var measuring = new Size();
             chars = 0;
             if (script && !Sysinfo.Wine)
@@ -543,6 +545,7 @@ namespace ZensaLix.Utils
                 // A single call gives both the fitting character count and the full text extent.
                 NativeMethods.GetTextExtentExPointW(hdc, text, text.Length, width, out chars, null, out measuring);
             }
+            NativeMethods.SelectObject(hdc, previousFont);
             NativeMethods.DeleteObject(font1);
             return measuring;
         }

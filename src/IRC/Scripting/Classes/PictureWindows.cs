@@ -555,9 +555,10 @@ namespace ZensaLix.IRC.Scripting.Classes
                     var fontSize = (int)Math.Round(graphics.DpiY * pointSize / 72);
                     var hdc = graphics.GetHdc();
                     var hfont = Fonts.CreateFontObject(font, false, false, false, false, -fontSize);
-                    NativeMethods.SelectObject(hdc, hfont);
+                    var previousFont = NativeMethods.SelectObject(hdc, hfont);
                     NativeMethods.GetTextMetrics(hdc, out var tm);
                     height = tm.tmHeight;
+                    NativeMethods.SelectObject(hdc, previousFont);
                     NativeMethods.DeleteObject(hfont);
                     graphics.ReleaseHdc();
                 }
