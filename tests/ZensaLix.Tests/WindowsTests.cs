@@ -167,6 +167,49 @@ namespace ZensaLix.Tests
             Assert.Equal("the downloaded bytes", File.ReadAllText(file));
         }
 
+        /// <summary>
+        /// The editor's bracket check puts the caret on the line that opens the unclosed block.
+        /// </summary>
+        [Fact]
+        public void BracketCheckPutsTheCaretOnTheUnclosedBlock()
+        {
+            var file = Path.Combine(Program.ConfDir, "brackets.zs");
+            File.WriteAllText(file, "alias bra { echo a }\r\n");
+            var highlight = Options.Options.SyntaxHighlight;
+            ProgramHost.Ui(() =>
+            {
+                Options.Options.InitScriptsWarning = false;
+                Options.Options.SaveScriptsWarning = false;
+                // The editor with syntax highlighting (EditControl) keeps "\n" line ends.
+                Options.Options.SyntaxHighlight = true;
+                GuiTests.Command("/load -rs " + file);
+                GuiTests.Command("/edit -s");
+            });
+            var form = ProgramHost.Ui(() => (EditForm)GuiTests.Field(Main, "editScripts"));
+            try
+            {
+                var line = ProgramHost.Ui(() =>
+                {
+                    var tree = (CustomTreeview2)GuiTests.Field(form, "treeView1");
+                    tree.SelectedNode = tree.Nodes[file];
+                    var page = (MetaCustomRichTextBox)tree.SelectedNode.Tag;
+                    page.EditControl.Text = "alias bra { echo a }\nalias brb {\n  echo b";
+                    typeof(EditForm).GetMethod("GetCheckBrackets", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic)
+                        .Invoke(form, new object[] { page, true, 0, 0, false });
+                    return page.Lines[page.GetLineFromCharIndex(page.SelectionStart)];
+                });
+                Assert.Equal("alias brb {", line);
+            }
+            finally
+            {
+                ProgramHost.Ui(() =>
+                {
+                    form.Close();
+                    Options.Options.SyntaxHighlight = highlight;
+                });
+            }
+        }
+
         private static string ReadShared(string file)
         {
             using (var stream = new FileStream(file, FileMode.Open, FileAccess.Read, FileShare.ReadWrite))
