@@ -210,6 +210,33 @@ namespace ZensaLix.Tests
             }
         }
 
+        /// <summary>
+        /// Editing a notify entry and saving it keeps its sound file, also when that file is not
+        /// there right now.
+        /// </summary>
+        [Fact]
+        public void EditingANotifyEntryKeepsItsSoundFile()
+        {
+            var sound = Path.Combine(Program.ConfDir, "not-here.wav");
+            var saved = ProgramHost.Ui(() =>
+            {
+                var tab = new ZensaLix.GUI.OptionPanels.NotifyTabs.NotifyTab();
+                var host = new Form();
+                host.Controls.Add(tab);
+                host.Show();
+                tab.NotifyItems.Add(new Notify.NotifyItem { Nickname = "bob", OnlineSoundType = 2, OnlineSound = sound, OfflineSoundType = 2, OfflineSound = sound });
+                tab.UpdateItems(0);
+                tab.EditItem();
+                var dialog = (AddEditNotify)GuiTests.Field(tab, "editDialog");
+                ((Button)GuiTests.Field(dialog, "button1")).PerformClick();
+                if (!dialog.IsDisposed) dialog.Close();
+                host.Close();
+                return tab.NotifyItems[0];
+            });
+            Assert.Equal(sound, saved.OnlineSound);
+            Assert.Equal(sound, saved.OfflineSound);
+        }
+
         private static string ReadShared(string file)
         {
             using (var stream = new FileStream(file, FileMode.Open, FileAccess.Read, FileShare.ReadWrite))
