@@ -237,6 +237,41 @@ namespace ZensaLix.Tests
             Assert.Equal(sound, saved.OfflineSound);
         }
 
+        /// <summary>
+        /// A menu edited in the menu editor is written to its menu file by Save.
+        /// </summary>
+        [Fact]
+        public void MenuEditorSavesTheEditedMenu()
+        {
+            var file = IRC.Scripting.Scripting.StatusMenuFile;
+            var before = File.Exists(file) ? File.ReadAllText(file) : null;
+            ProgramHost.Ui(() =>
+            {
+                Options.Options.SaveScriptsWarning = false;
+                Main.OpenMenus(null, EventArgs.Empty);
+            });
+            var form = ProgramHost.Ui(() => (EditForm)GuiTests.Field(Main, "editMenus"));
+            try
+            {
+                ProgramHost.Ui(() =>
+                {
+                    var tree = (CustomTreeview2)GuiTests.Field(form, "treeView1");
+                    tree.SelectedNode = tree.Nodes["Status"];
+                    var page = (MetaCustomRichTextBox)tree.SelectedNode.Tag;
+                    ((CustomRichTextBox)GuiTests.Field(page, "customRichTextBox")).Text = "Say hi:/say hi";
+                    typeof(EditForm).GetMethod("SaveMenuItemClick", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic)
+                        .Invoke(form, new object[] { null, EventArgs.Empty });
+                });
+                Assert.Contains("n0=Say hi:/say hi", File.ReadAllText(file));
+            }
+            finally
+            {
+                ProgramHost.Ui(() => form.Close());
+                if (before == null) File.Delete(file);
+                else File.WriteAllText(file, before);
+            }
+        }
+
         private static string ReadShared(string file)
         {
             using (var stream = new FileStream(file, FileMode.Open, FileAccess.Read, FileShare.ReadWrite))
