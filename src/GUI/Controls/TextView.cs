@@ -988,14 +988,15 @@ namespace ZensaLix.GUI.Controls
         }
 
         /// <summary>
-        /// Drains every queued item in one pass and stops the timer once the queue is empty.
+        /// Drains every queued item in one pass and stops the timer once the queue is empty or the
+        /// view is disposed (a line queued as its window closes finds no back buffer left).
         /// IsBottom is read before any line is added, so new lines cannot change whether the view
         /// follows the bottom. Repaints stay blocked until the scrollbar has been updated once for
         /// the whole batch.
         /// </summary>
         private void PaintTimerTick(object sender, EventArgs e)
         {
-            if (lineQueue.Count == 0)
+            if (lineQueue.Count == 0 || IsDisposed)
             {
                 paintTimer.Stop();
                 return;
