@@ -633,8 +633,8 @@ namespace ZensaLix.GUI {
             }
             switch (editType) {
                 case EditType.Menu:
-                    SetMenuFile(newFile, customRichTextBox.RealText);
-                    SaveMenu(customRichTextBox.RealText);
+                    SetMenuFile(newFile, customRichTextBox.Text);
+                    SaveMenu(customRichTextBox.Text);
                     break;
                 default:
                     SaveScript(customRichTextBox, true);
