@@ -245,6 +245,7 @@ namespace ZensaLix.Tests
         {
             var file = IRC.Scripting.Scripting.StatusMenuFile;
             var before = File.Exists(file) ? File.ReadAllText(file) : null;
+            var copy = Path.Combine(Program.ConfDir, "menus-copy.ini");
             ProgramHost.Ui(() =>
             {
                 Options.Options.SaveScriptsWarning = false;
@@ -263,10 +264,18 @@ namespace ZensaLix.Tests
                         .Invoke(form, new object[] { null, EventArgs.Empty });
                 });
                 Assert.Contains("n0=Say hi:/say hi", File.ReadAllText(file));
+
+                // Save As writes the same menu to the new file, which becomes the status menu file.
+                ProgramHost.Ui(() => typeof(EditForm).GetMethod("SaveAs", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic)
+                    .Invoke(form, new object[] { ((CustomTreeview2)GuiTests.Field(form, "treeView1")).SelectedNode.Tag, copy }));
+                Assert.Contains("n0=Say hi:/say hi", File.ReadAllText(copy));
             }
             finally
             {
                 ProgramHost.Ui(() => form.Close());
+                typeof(EditForm).GetMethod("SetMenuFile", System.Reflection.BindingFlags.Static | System.Reflection.BindingFlags.NonPublic)
+                    .Invoke(null, new object[] { file, "status" });
+                File.Delete(copy);
                 if (before == null) File.Delete(file);
                 else File.WriteAllText(file, before);
             }
