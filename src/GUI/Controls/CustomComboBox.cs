@@ -30,9 +30,6 @@ namespace ZensaLix.GUI.Controls
         [DllImport("gdi32.dll")]
         internal static extern int SetBkColor(IntPtr hdc, int color);
 
-        [DllImport("gdi32.dll")]
-        internal static extern bool DeleteObject(IntPtr hObject);
-
         internal CustomComboBox()
         {
             if (DesignMode || LicenseManager.UsageMode == LicenseUsageMode.Designtime)
@@ -214,7 +211,7 @@ namespace ZensaLix.GUI.Controls
                 {
                     if (backBrush != IntPtr.Zero)
                     {
-                        DeleteObject(backBrush);
+                        NativeMethods.DeleteObject(backBrush);
                     }
 
                     backBrush = CreateSolidBrush(color);
@@ -281,7 +278,7 @@ namespace ZensaLix.GUI.Controls
         {
             if (backBrush != IntPtr.Zero)
             {
-                DeleteObject(backBrush);
+                NativeMethods.DeleteObject(backBrush);
                 backBrush = IntPtr.Zero;
             }
 

@@ -18,8 +18,6 @@ namespace ZensaLix.GUI.Controls {
         internal static extern IntPtr CreateSolidBrush( int color );
         [DllImport("gdi32.dll")]
         internal static extern int SetBkColor( IntPtr hdc, int color );
-        [DllImport("gdi32.dll")]
-        internal static extern bool DeleteObject( IntPtr hObject );
 
         internal CustomDatePicker()
             : base() {
@@ -28,7 +26,7 @@ namespace ZensaLix.GUI.Controls {
 
         protected override void Dispose( bool disposing ) {
             if( bkBrush != IntPtr.Zero ) {
-                DeleteObject( bkBrush );
+                NativeMethods.DeleteObject( bkBrush );
                 bkBrush = IntPtr.Zero;
             }
             base.Dispose( disposing );
@@ -75,7 +73,7 @@ namespace ZensaLix.GUI.Controls {
                 int color = ColorTranslator.ToWin32( BackColor );
                 if( bkBrush == IntPtr.Zero || bkBrushColor != color ) {
                     if( bkBrush != IntPtr.Zero ) {
-                        DeleteObject( bkBrush );
+                        NativeMethods.DeleteObject( bkBrush );
                     }
                     bkBrush = CreateSolidBrush( color );
                     bkBrushColor = color;
