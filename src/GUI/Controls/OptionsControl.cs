@@ -47,16 +47,11 @@ namespace ZensaLix.GUI.Controls
             if (text.Length < 2 || TabControl.Tabs.Count < 2) return;
             for (int i = 0; i < TabControl.Tabs.Count; i++)
             {
-                Tab tab = TabControl.Tabs[i];
-                for (int j = 0; j < tab.Controls.Count; j++)
+                // The tab's own controls are matched as well as their children. One match is
+                // enough to mark a tab, and each tab is added only once.
+                if (RecursiveScanControls(TabControl.Tabs[i], text))
                 {
-                    Control child = tab.Controls[j];
-                    if (((child is Label || child is CustomCheckBox || child is RadioButton) && child.Text.IndexOf(text, StringComparison.OrdinalIgnoreCase) > -1) || RecursiveScanControls(child, text))
-                    {
-                        TabControl.HighligthTabs.Add(i);
-                        // One match is enough to mark a tab, and each tab is added only once.
-                        break;
-                    }
+                    TabControl.HighligthTabs.Add(i);
                 }
             }
         }
