@@ -657,7 +657,7 @@ namespace ZensaLix.Tests
         /// <summary>
         /// Calls a click handler of a menu item or button as (sender, EventArgs).
         /// </summary>
-        private static void Handler(Type type, object target, string name)
+        internal static void Handler(Type type, object target, string name)
         {
             var method = type.GetMethods(Any).First(m => m.Name == name && m.GetParameters().Length == 2);
             try

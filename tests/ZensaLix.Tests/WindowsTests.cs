@@ -260,8 +260,7 @@ namespace ZensaLix.Tests
                     tree.SelectedNode = tree.Nodes["Status"];
                     var page = (MetaCustomRichTextBox)tree.SelectedNode.Tag;
                     ((CustomRichTextBox)GuiTests.Field(page, "customRichTextBox")).Text = "Say hi:/say hi";
-                    typeof(EditForm).GetMethod("SaveMenuItemClick", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic)
-                        .Invoke(form, new object[] { null, EventArgs.Empty });
+                    GuiTests.Handler(typeof(EditForm), form, "SaveMenuItemClick");
                 });
                 Assert.Contains("n0=Say hi:/say hi", File.ReadAllText(file));
 
