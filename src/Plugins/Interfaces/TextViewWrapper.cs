@@ -65,7 +65,7 @@ namespace ZensaLix.Plugins.Interfaces
 
         public void ScrollHome()
         {
-            textView.ScrollDown();
+            textView.ScrollHome();
         }
 
         public void ScrollEnd()
