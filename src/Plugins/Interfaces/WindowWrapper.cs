@@ -29,7 +29,7 @@ namespace ZensaLix.Plugins.Interfaces
 
         public FormWindowState WindowState { get { return formWindow.WindowState; } set { formWindow.WindowState = value; } }
 
-        public bool Visible { get; set; }
+        public bool Visible { get { return formWindow.Visible; } set { formWindow.Visible = value; } }
 
         public string LogFile => formWindow.LogFile;
 
