@@ -2,8 +2,10 @@ using System;
 using System.CodeDom.Compiler;
 using System.IO;
 using System.Linq;
+using System.Windows.Forms;
 using Microsoft.CSharp;
 using Xunit;
+using ZensaLix.GUI;
 using ZensaLix.IRC.Client;
 using ZensaLix.Plugins;
 using ZensaLix.Utils;
@@ -72,6 +74,39 @@ public class Hello : IPlugin
             Type(window, "/plugins -u " + name);
             Assert.Null(PluginControl.FindPlugin(name));
             Assert.False(PluginControl.PluginHostv2.FindCommand("hello"));
+        }
+
+        [Fact]
+        public void InviteIsShownWhenAPluginsInviteHandlerThrows()
+        {
+            var window = ProgramHost.Ui(() => WindowControl.Windows.First(w => w.Editbox != null).Name);
+            string name = "Invite" + Guid.NewGuid().ToString("N") + ".dll";
+            string plugins = Path.Combine(Program.ConfDir, "Plugins");
+            Directory.CreateDirectory(plugins);
+            using (var provider = new CSharpCodeProvider())
+            {
+                var parameters = new CompilerParameters(new[] { typeof(PluginControl).Assembly.Location }, Path.Combine(plugins, name));
+                var source = HelloSource.Replace("host.HookCommand(\"hello\", OnHello);", "host.OnUserInvitedToChannel += a => { throw new System.InvalidOperationException(); };");
+                var results = provider.CompileAssemblyFromSource(parameters, source);
+                Assert.False(results.Errors.HasErrors, string.Join("\n", results.Errors.Cast<CompilerError>()));
+            }
+            Type(window, "/plugins -l " + name);
+
+            using (var fake = IrcPeer.Listen())
+            {
+                var server = IrcTests.ConnectCommand(fake.Port, "invme", string.Empty);
+                fake.Accept();
+                fake.Send(":fake.srv 001 invme :Welcome");
+                ProgramHost.WaitFor(() => server.IsRegistered, "001");
+                fake.Send(":invme!u@h JOIN #inv");
+                ProgramHost.WaitFor(() => server.Channels.ContainsKey("#inv"), "our JOIN");
+                fake.Send(":bob!b@h INVITE amy #inv");
+                // The plugin's error is reported, and the invite line still reaches the channel.
+                ProgramHost.WaitFor(() => ProgramHost.WindowText("#inv¦" + server.Name).Contains("bob invited amy to #inv"), "invite line");
+                ProgramHost.Ui(() => Application.OpenForms.OfType<ToolWindow>().ToList().ForEach(f => f.Close()));
+                IrcTests.Disconnect(server);
+            }
+            Type(window, "/plugins -u " + name);
         }
 
         [Fact]

@@ -2639,8 +2639,7 @@ namespace ZensaLix.Plugins.InterfacesV2
         }
 
         /// <summary>
-        /// This sender has no try/catch. A handler's exception reaches the caller wrapped in a
-        /// TargetInvocationException, and no error dialog is shown.
+        /// A handler's exception is reported through ShowPluginError, as in the other senders.
         /// </summary>
         internal Enums.EatData SendUserInvitedToChannel(IServer server, string channel, IChannelUser user, Enums.EatData eatData)
         {
@@ -2648,15 +2647,21 @@ namespace ZensaLix.Plugins.InterfacesV2
 
             ZensaLix.Plugins.ApiV2.Enumerators.EatData _ed = (ZensaLix.Plugins.ApiV2.Enumerators.EatData)eatData;
 
-            // The first throwing handler stops the loop and unwinds straight out of this method,
-            // so no EatData is returned.
-            foreach (Delegate d in OnUserInvitedToChannel.GetInvocationList())
+            // The first throwing handler stops the loop, and the value merged so far is returned.
+            try
             {
-                object[] args = { new UserInvitedToChannelArgs(server, channel, user, _ed) };
-                d.DynamicInvoke(args);
-                var ed = ((UserInvitedToChannelArgs)args[0]).EatData;
-                if (_ed < ed)
-                    _ed = ed;
+                foreach (Delegate d in OnUserInvitedToChannel.GetInvocationList())
+                {
+                    object[] args = { new UserInvitedToChannelArgs(server, channel, user, _ed) };
+                    d.DynamicInvoke(args);
+                    var ed = ((UserInvitedToChannelArgs)args[0]).EatData;
+                    if (_ed < ed)
+                        _ed = ed;
+                }
+            }
+            catch (Exception e)
+            {
+                ShowPluginError(e);
             }
 
             return (Enums.EatData)_ed;
