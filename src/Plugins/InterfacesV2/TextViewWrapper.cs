@@ -134,7 +134,7 @@ namespace ZensaLix.Plugins.InterfacesV2
         public void ScrollHome()
         {
             if (TextView != null)
-                TextView.ScrollDown();
+                TextView.ScrollHome();
         }
 
         public void ScrollEnd()
