@@ -73,6 +73,8 @@ namespace ZensaLix
             if (dir.EndsWith("\\"))
                 dir += "\\";
             var filePath = dir + args.Name.Substring(0, args.Name.IndexOf(",")) + ".dll";
+            if (!File.Exists(filePath))
+                return null;
             return Assembly.LoadFrom(filePath);
         }
 
