@@ -239,9 +239,9 @@ namespace ZensaLix
                                 {
                                     NativeMethods.Copydatastruct cds;
                                     cds.dwData = windowsToSend[i]; // Set to the other window handle
-                                    // Length plus one includes the terminating NUL that
+                                    // ANSI byte count plus one includes the terminating NUL that
                                     // StringToHGlobalAnsi appends.
-                                    cds.cbData = cmdArgsLine.Length + 1;
+                                    cds.cbData = System.Text.Encoding.Default.GetByteCount(cmdArgsLine) + 1;
                                     cds.lpData = Marshal.StringToHGlobalAnsi(cmdArgsLine);
                                     IntPtr ptrCds = Marshal.AllocHGlobal(Marshal.SizeOf(cds));
                                     Marshal.StructureToPtr(cds, ptrCds, true);
