@@ -47,21 +47,25 @@ namespace ZensaLix {
         public void RunLoop() {
             try {
                 var sBuffer = new StringBuilder();
+                Decoder utf8Decoder = null;
                 // Loops only while the server reports no error and is connected and the socket
                 // still says connected; any of these going false ends the thread quietly.
                 while (this.server != null && !this.server.Error && this.server.IsConnected && this.socket != null && this.socket.Connected) {
                     // Poll with -1 blocks with no timeout until data is readable or the connection
-                    // closes, so the loop does not spin.
-                    if (!socket.Poll(-1, SelectMode.SelectRead))
+                    // closes, so the loop does not spin. The SSL read blocks by itself.
+                    if (!(this.server.IsUsingSSL && this.sslStream != null) && !socket.Poll(-1, SelectMode.SelectRead))
                         continue;
 
-                    // A fresh zeroed buffer each pass; the read count is not kept, so unused bytes
-                    // stay zero and are dropped as '\0' below.
+                    // A fresh zeroed buffer each pass; unused bytes stay zero and are dropped
+                    // as '\0' below. A zero-byte read means the peer closed the connection.
                     var data = new Byte[4096];
+                    int read;
                     if (this.server.IsUsingSSL && this.sslStream != null)
-                        this.sslStream.Read(data, 0, 4096);
+                        read = this.sslStream.Read(data, 0, 4096);
                     else
-                        this.socket.Receive(data);
+                        read = this.socket.Receive(data);
+                    if (read <= 0)
+                        break;
 
                     var serverEncoding = this.server.Encoding;
                     // Only the shared UTF-8 instance takes this path; an equal but separately
@@ -70,10 +74,14 @@ namespace ZensaLix {
                         // Rebuilt with exception fallbacks so invalid UTF-8 throws instead of
                         // silently becoming replacement characters.
                         serverEncoding = Encoding.GetEncoding(serverEncoding.CodePage, EncoderFallback.ExceptionFallback, DecoderFallback.ExceptionFallback);
+                        if (utf8Decoder == null)
+                            utf8Decoder = serverEncoding.GetDecoder();
                         char[] messageData;
                         try {
-                            messageData = serverEncoding.GetChars(data);
+                            messageData = new char[serverEncoding.GetMaxCharCount(read)];
+                            utf8Decoder.GetChars(data, 0, read, messageData, 0);
                         } catch (DecoderFallbackException) {
+                            utf8Decoder.Reset();
                             // The whole block is decoded again with the system default code page,
                             // so one bad byte switches the entire read to it.
                             messageData = Encoding.Default.GetChars(data);
