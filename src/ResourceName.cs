@@ -44,7 +44,7 @@ namespace ZensaLix
         {
             // A pointer with no bits set above the low 16 is an integer id rather than the address
             // of a name string.
-            if (((int)lpName >> 16) == 0)
+            if ((lpName.ToInt64() >> 16) == 0)
             {
                 this.Id = lpName.ToInt32();
                 this.Name = null;
