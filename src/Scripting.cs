@@ -315,7 +315,7 @@ namespace ZensaLix
 					}
 					try
 					{
-						k = (Keys)Enum.Parse(typeof(Keys), shortkeys[i].ToUpper());
+						k = (Keys)Enum.Parse(typeof(Keys), shortkeys[i].ToUpper(), true);
 					}
 					catch (ArgumentException)
 					{
