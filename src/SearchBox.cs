@@ -240,7 +240,7 @@ namespace ZensaLix
                 else
                 {
                     if (!this.reverseSearch)
-                        this.searchIndex = this.formWindow.MessageBox.Find(this.textBox1.Text, ++this.searchIndex, this.checkbox1.Checked ? RichTextBoxFinds.MatchCase : RichTextBoxFinds.Reverse);
+                        this.searchIndex = this.formWindow.MessageBox.Find(this.textBox1.Text, ++this.searchIndex, this.checkbox1.Checked ? RichTextBoxFinds.MatchCase : 0);
                     else
                         searchIndex = formWindow.MessageBox.Find(textBox1.Text, 0, --this.searchIndex, this.checkbox1.Checked ? RichTextBoxFinds.Reverse | RichTextBoxFinds.MatchCase : RichTextBoxFinds.Reverse);
                 }
@@ -269,6 +269,8 @@ namespace ZensaLix
                                                if (vis || this.Visible)
                                                    if (!vis || !this.Visible)
                                                        return;
+                                               if (formWindow.ToggleTimer == null)
+                                                   return;
                                                // Stopped and dropped from the window, so the next
                                                // toggle builds a new timer.
                                                formWindow.ToggleTimer.Stop();
@@ -281,7 +283,7 @@ namespace ZensaLix
                                                    formWindow.InputBox.Focus();
                                                    // Queued RTF is appended at the end of the log one
                                                    // entry per pass, starting from the last entry.
-                                                   for (var i = formWindow.MessageQueue.Count - 1; i > 0; i--)
+                                                   for (var i = formWindow.MessageQueue.Count - 1; i >= 0; i--)
                                                    {
                                                        formWindow.MessageBox.Select(formWindow.MessageBox.TextLength, 0);
                                                        formWindow.MessageBox.SelectedRtf = formWindow.MessageQueue[i];
