@@ -500,7 +500,7 @@ namespace ZensaLix {
 			bool isSelected = e.Node == SelectedNode;
 			Font font;
 			// On Win32 text is drawn through a graphics created from the window handle rather than
-			// the event's graphics; it is never disposed here.
+			// the event's graphics; it is disposed once drawing is done.
 			Graphics gg = MainForm.IsWin32 ? Graphics.FromHwnd(Handle) : e.Graphics;
 			// Depth three means a user node under a channel under a server; the server is found
 			// through the grandparent's name.
@@ -626,6 +626,9 @@ namespace ZensaLix {
 				TextRenderer.DrawText(gg, e.Node.Text, font, rOuter, isSelected ? (Color) Options.Colors[67] : e.Node.ForeColor, TextFormatFlags.Default);
 			}
 			font.Dispose();
+			if (MainForm.IsWin32) {
+				gg.Dispose();
+			}
 			base.OnDrawNode(e);
 		}
 
