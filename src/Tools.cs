@@ -1346,7 +1346,7 @@ namespace ZensaLix
                         {
                             Process.Start(Options.LinksBrowser, word);
                         }
-                        catch (FileNotFoundException e)
+                        catch (Exception e)
                         {
                             SDebug(string.Format("OpenLink: {0}", e.Message));
                             RtlAwareMessageBox.Show(string.Format("Invalid URL: {0}", word), "Invalid URL",
@@ -1360,7 +1360,7 @@ namespace ZensaLix
                         {
                             Process.Start(word);
                         }
-                        catch (FileNotFoundException e)
+                        catch (Exception e)
                         {
                             SDebug(string.Format("OpenLink: {0}", e.Message));
                             RtlAwareMessageBox.Show(string.Format("Invalid URL: {0}", word), "Invalid URL",
