@@ -42,6 +42,9 @@ namespace ZensaLix.GUI.Controls {
             // instead of the one passed in.
             var graphics = MainForm.IsWin32 ? Graphics.FromHwnd(Handle) : e.Graphics;
             graphics.DrawString(text, new Font("Verdana", 12f, FontStyle.Bold), new SolidBrush(col3), 3f, 5f);
+            if (graphics != e.Graphics) {
+                graphics.Dispose();
+            }
         }
     }
 }
