@@ -306,15 +306,17 @@ namespace ZensaLix {
 						if (this._IsWinamp) {
 							this._FileName = "gen_activewa.dll";
 							this._RemotePath = this._MainForm.WinampRealPath + @"\Plugins\" + this._FileName;
-							if (!File.Exists(this._RemotePath)) {
-								this.progressBar1.Visible = true;
-								this.DownloadFile();
-							}
-							else {
-								this.label1.Text = "Finished downloading plugin, please restart ZensaLix to apply the plugin";
-								this.button1.Visible = false;
-								this.button3.Visible = true;
-							}
+							this.Invoke((MethodInvoker)delegate {
+								if (!File.Exists(this._RemotePath)) {
+									this.progressBar1.Visible = true;
+									this.DownloadFile();
+								}
+								else {
+									this.label1.Text = "Finished downloading plugin, please restart ZensaLix to apply the plugin";
+									this.button1.Visible = false;
+									this.button3.Visible = true;
+								}
+							});
 						}
 					}
 				}
@@ -349,7 +351,7 @@ namespace ZensaLix {
 				ICodeCompiler compiler = CompilerInfo.CreateCompiler();
 				CompilerParameters compilerparams = new CompilerParameters();
 				compilerparams.GenerateExecutable = true;
-				compilerparams.OutputAssembly = "Update.Exe";
+				compilerparams.OutputAssembly = this._MainForm.RunDir + @"\Update.exe";
 				compilerparams.CompilerOptions = "/target:winexe";
 				compilerparams.ReferencedAssemblies.Add("mscorlib.dll");
 				compilerparams.ReferencedAssemblies.Add("System.dll");
