@@ -53,8 +53,8 @@ namespace ZensaLix.Utils
         }
 
         /// <summary>
-        /// Switches every watcher off before forgetting it, and also empties the queue of pending
-        /// prompts.
+        /// Switches every watcher off before forgetting it. The queue of pending prompts stays, so
+        /// a restart, as every script reload makes, still asks about them.
         /// </summary>
         internal static void Stop()
         {
@@ -62,17 +62,20 @@ namespace ZensaLix.Utils
                 watcher.EnableRaisingEvents = false;
 
             Watchers.Clear();
-            DialogFiles.Clear();
         }
 
         /// <summary>
         /// Calls Stop first so a restart never leaves a second watcher on a file. When monitoring
-        /// is off, it returns with nothing watched.
+        /// is off, it returns with nothing watched and nothing queued.
         /// </summary>
         internal static void Start()
         {
             Stop();
-            if (!Options.Options.MonitorScripts) return;
+            if (!Options.Options.MonitorScripts)
+            {
+                DialogFiles.Clear();
+                return;
+            }
 
             for (var i = 0; i < Scripting.LoadedScripts.Count; i++)
                 AddWatcher(Scripting.LoadedScripts[i]);
@@ -260,8 +263,11 @@ namespace ZensaLix.Utils
                 }
 
                 // Resetting running lets the next change start a new prompt pass.
-                DialogFiles.Clear();
+                foreach (var done in temp)
+                    DialogFiles.Remove(done);
                 running = false;
+                if (DialogFiles.Count > 0)
+                    NotifyChange(DialogFiles[0]);
 
             }));
         }

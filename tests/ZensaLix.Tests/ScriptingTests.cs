@@ -347,5 +347,54 @@ namespace ZensaLix.Tests
 
             Assert.Equal("2", Evaluate("$finddir(tree,*,0)"));
         }
+
+        /// <summary>
+        /// With scripts monitored, a script changed while the program asks about another is asked
+        /// about too, after Yes has reloaded the first, and Yes loads its new text.
+        /// </summary>
+        [Fact]
+        public void ScriptChangedDuringAFileChangedPromptIsAskedAboutToo()
+        {
+            string first = WriteScript("mona.zs", "alias mona { set %mon a1 }");
+            string second = WriteScript("monb.zs", "alias monb { set %mon b1 }");
+            Type("/load -rs " + first);
+            Type("/load -rs " + second);
+            try
+            {
+                WriteScript("mona.zs", "alias mona { set %mon a2 }");
+                for (var box = ChangedBox(10); box != null; box = ChangedBox(2))
+                {
+                    if (File.ReadAllText(second).Contains("b1"))
+                    {
+                        WriteScript("monb.zs", "alias monb { set %mon b2 }");
+                        System.Threading.Thread.Sleep(500);
+                    }
+                    ProgramHost.Ui(() => box.DialogResult = System.Windows.Forms.DialogResult.Yes);
+                    ProgramHost.WaitFor(() => !box.Visible, "the prompt closed");
+                }
+                Type("/monb");
+                Assert.Equal("b2", Var("%mon"));
+            }
+            finally
+            {
+                Type("/unload -rs " + first);
+                Type("/unload -rs " + second);
+            }
+        }
+
+        /// <summary>
+        /// The file changed prompt once it shows within the given seconds, else null.
+        /// </summary>
+        private static System.Windows.Forms.Form ChangedBox(int seconds)
+        {
+            var watch = System.Diagnostics.Stopwatch.StartNew();
+            System.Windows.Forms.Form box = null;
+            while (box == null && watch.Elapsed.TotalSeconds < seconds)
+            {
+                System.Threading.Thread.Sleep(50);
+                box = ProgramHost.Ui(() => System.Windows.Forms.Application.OpenForms.Cast<System.Windows.Forms.Form>().FirstOrDefault(f => f.Visible && f.Text == Language.FileChanged));
+            }
+            return box;
+        }
     }
 }
