@@ -93,6 +93,8 @@ namespace ZensaLix.Utils
 
                 // far from decimal portion
                 // eg. binary decPoint = 3; hex = 1;
+                if (total == 0)
+                    return toNumbers[0].ToString();
                 int startPoint = (int)Math.Floor(Math.Log(total, toBase));
                 // start from a single decimal place
                 if (startPoint < 0)
@@ -102,9 +104,10 @@ namespace ZensaLix.Utils
                 double remainder = total;
 
                 StringBuilder builder = new StringBuilder();
-                // Stops once the remainder is exactly zero or 17 characters, including the point,
-                // are written. Fractions that do not end in toBase are cut at that length.
-                while (remainder > 0 && builder.Length < 17)
+                // Stops once the point is written and the remainder is exactly zero, or 17
+                // characters, including the point, are written. Fractions that do not end in
+                // toBase are cut at that length.
+                while ((remainder > 0 || decPoint <= startPoint) && builder.Length < 17)
                 {
                     int power = startPoint - decPoint;
                     double numb = Math.Pow(toBase, power);

@@ -396,5 +396,12 @@ namespace ZensaLix.Tests
             }
             return box;
         }
+
+        [Fact]
+        public void BaseKeepsTheZeroDigitsOfAFraction()
+        {
+            // 4.0000000000000001 is 4 as a double; A.A is zero in base 64.
+            Assert.Equal("100 0", Evaluate("$base(4.0000000000000001,10,2) $base(A.A,64,16)"));
+        }
     }
 }
