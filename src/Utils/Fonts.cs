@@ -492,7 +492,6 @@ namespace ZensaLix.Utils
                                      Bottom = (int)y + measured.Height
                                  };
                 NativeMethods.DrawText(hdc, text, text.Length, ref toDraw, 0);
-                NativeMethods.TextOut(hdc, (int)x, (int)y, text, text.Length);
             }
             NativeMethods.SelectObject(hdc, previousFont);
             NativeMethods.DeleteObject(font1);
