@@ -314,8 +314,8 @@ namespace ZensaLix.Utils
             var dInfo = new DirectoryInfo(folder);
             var fileEntries = dInfo.GetFiles();
             // DateTime values are not strings, so this comparer falls back to their IComparable
-            // ordering, which puts the earliest-created file first. The trim loop below walks from
-            // the last entry of that order backwards.
+            // ordering, which puts the earliest-created file first. The trim loop below walks that
+            // order from the first entry forwards.
             Array.Sort(fileEntries, (x, y) => StringComparer.OrdinalIgnoreCase.Compare(x.CreationTime, y.CreationTime));
             for (var i = 0; i < fileEntries.Length; i++)
             {
@@ -328,7 +328,7 @@ namespace ZensaLix.Utils
             // Trimming goes down to two thirds of the cap so it does not rerun on every tick. With
             // 300 MB: 314,572,800 - 104,857,600 = 209,715,200 bytes.
             maxSize = maxSize - (maxSize / 3);
-            for (var i = fileEntries.Length - 1; i >= 0; i--)
+            for (var i = 0; i < fileEntries.Length; i++)
             {
                 var byteSize = fileEntries[i].Length;
                 try

@@ -153,5 +153,41 @@ namespace ZensaLix.Tests
         {
             return IdentifierFunctions.Parse(name, string.Empty, new List<string>(parameters.Split('|')), null, -1, false, false);
         }
+
+        /// <summary>
+        /// An image cache over its cap is trimmed from the oldest files, and the newest stays.
+        /// </summary>
+        [Fact]
+        public void ImageCacheTrimDeletesTheOldestFiles()
+        {
+            var dir = Path.Combine(Path.GetTempPath(), "zensalix-cache-" + Guid.NewGuid().ToString("N"));
+            Directory.CreateDirectory(dir);
+            var folder = Utils.InlineImages.RealCacheFolder;
+            var maxCache = Utils.InlineImages.MaxCache;
+            try
+            {
+                for (var i = 0; i < 3; i++)
+                {
+                    var file = Path.Combine(dir, "image" + i);
+                    File.WriteAllBytes(file, new byte[600 * 1024]);
+                    File.SetCreationTime(file, DateTime.Now.AddDays(i - 3));
+                    File.SetLastWriteTime(file, DateTime.Now.AddDays(i - 3));
+                }
+                Utils.InlineImages.RealCacheFolder = dir;
+                Utils.InlineImages.MaxCache = 1;
+                Utils.InlineImages.IncludeList.Add("#cache");
+
+                Utils.InlineImages.Cleanup(null);
+
+                Assert.Equal(new[] { "image2" }, Directory.GetFiles(dir).Select(Path.GetFileName));
+            }
+            finally
+            {
+                Utils.InlineImages.IncludeList.Remove("#cache");
+                Utils.InlineImages.RealCacheFolder = folder;
+                Utils.InlineImages.MaxCache = maxCache;
+                Directory.Delete(dir, true);
+            }
+        }
     }
 }
