@@ -573,7 +573,7 @@ namespace ZensaLix.Utils
                     // build the same name and never stop while that file exists. A missing token
                     // is added after a space, and count starts at 1 and rises until the name is
                     // free.
-                    if (LogFileNameRotated.IndexOf("$count", StringComparison.OrdinalIgnoreCase) < 0)
+                    if (LogFileNameRotated.IndexOf("$count", StringComparison.Ordinal) < 0)
                     {
                         fn = fn.Trim(new Char[] {' '}) + " $count";
                     }
