@@ -50,6 +50,8 @@ namespace ZensaLix.Utils
                     // When both users are known, the user with the higher IdleTime sorts first.
                     // For example, x=10 and y=50 returns 1, so x goes after y. A user counts only
                     // if they have spoken, unless joins are included.
+                    if (channel.Users[xx].HasSpoken != channel.Users[yy].HasSpoken && !General.TabIncludeJoins)
+                        return channel.Users[xx].HasSpoken ? -1 : 1;
                     if (channel.Users[yy].HasSpoken || General.TabIncludeJoins) {
                         if (channel.Users[xx].IdleTime < channel.Users[yy].IdleTime) return 1;
                     }
@@ -129,6 +131,8 @@ namespace ZensaLix.Utils
                 if (yv > -1) yy = yy.Substring(1);
                 if (channel.Users.ContainsKey(xx) && channel.Users.ContainsKey(yy))
                 {
+                    if (channel.Users[xx].HasSpoken != channel.Users[yy].HasSpoken && !General.TabIncludeJoins)
+                        return channel.Users[xx].HasSpoken ? -1 : 1;
                     if (channel.Users[yy].HasSpoken || General.TabIncludeJoins)
                     {
                         if (channel.Users[xx].IdleTime < channel.Users[yy].IdleTime) return 1;

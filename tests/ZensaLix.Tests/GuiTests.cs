@@ -789,5 +789,44 @@ namespace ZensaLix.Tests
             });
             Assert.Equal(new[] { "line 2", "line 3", "line 4" }, shown);
         }
+
+        /// <summary>
+        /// With the "Most recent" tabcomplete order (joins not included), a nick that has spoken
+        /// comes before one that only joined, even when the join came later.
+        /// </summary>
+        [Fact]
+        public void MostRecentTabcompletePutsASpeakerBeforeALaterJoin()
+        {
+            var useRecentNicks = Options.General.UseRecentNicks;
+            Options.General.UseRecentNicks = true;
+            try
+            {
+                using (var fake = IrcPeer.Listen())
+                {
+                    var server = JoinChannel(fake, "#recent");
+                    var window = "#recent¦" + server.Name;
+                    fake.Send(":nz!z@z.host JOIN #recent");
+                    fake.Send(":nz!z@z.host PRIVMSG #recent :a spoken line");
+                    ProgramHost.WaitFor(() => ProgramHost.WindowText(window).Contains("a spoken line"), "nz's line");
+                    fake.Send(":nb!b@b.host JOIN #recent");
+                    ProgramHost.WaitFor(() => server.Channels["#recent"].Users.ContainsKey("nb"), "nb in the channel");
+                    ProgramHost.Ui(() => Command("/msg #recent hello", window));
+                    var completed = ProgramHost.Ui(() =>
+                    {
+                        var editbox = WindowControl.GetFormWindow(window).Editbox;
+                        editbox.Text = "n";
+                        editbox.Select(1, 0);
+                        TabComplete.Complete(editbox);
+                        return editbox.Text;
+                    });
+                    Assert.StartsWith("nz", completed);
+                    IrcTests.Disconnect(server);
+                }
+            }
+            finally
+            {
+                Options.General.UseRecentNicks = useRecentNicks;
+            }
+        }
     }
 }
