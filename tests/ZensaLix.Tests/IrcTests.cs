@@ -5,8 +5,10 @@ using System.Diagnostics;
 using System.IO;
 using System.Linq;
 using System.Net;
+using System.Net.Security;
 using System.Net.Sockets;
 using System.Reflection;
+using System.Security.Cryptography.X509Certificates;
 using System.Text;
 using System.Text.RegularExpressions;
 using System.Threading;
@@ -781,6 +783,46 @@ namespace ZensaLix.Tests
                 ProgramHost.WaitFor(() => server.IsRegistered, "001");
                 Disconnect(server);
             }
+        }
+
+        /// <summary>
+        /// Over SSL a burst larger than one read is read whole: the stream still holds the rest
+        /// after the first read, though the socket has nothing more to show.
+        /// </summary>
+        [Fact]
+        public void SslReadThreadReadsTheWholeBurst()
+        {
+            var dir = Path.Combine(Path.GetTempPath(), "zl-tls-" + Guid.NewGuid().ToString("N"));
+            Directory.CreateDirectory(dir);
+            Process.Start(new ProcessStartInfo("sh", "-c \"openssl req -x509 -newkey rsa:2048 -nodes -keyout k.pem -out c.pem -subj /CN=t -days 1 && " +
+                "openssl pkcs12 -export -in c.pem -inkey k.pem -out c.pfx -passout pass: -certpbe PBE-SHA1-3DES -keypbe PBE-SHA1-3DES -macalg sha1\"")
+                { WorkingDirectory = dir, UseShellExecute = false, RedirectStandardError = true }).WaitForExit();
+            var listener = new TcpListener(IPAddress.Loopback, 0);
+            listener.Start();
+            using (var socket = new Socket(AddressFamily.InterNetwork, SocketType.Stream, ProtocolType.Tcp))
+            {
+                socket.Connect(IPAddress.Loopback, ((IPEndPoint)listener.LocalEndpoint).Port);
+                using (var peer = new SslStream(listener.AcceptTcpClient().GetStream()))
+                using (var ssl = new SslStream(new NetworkStream(socket), false, (a, b, c, d) => true))
+                {
+                    var auth = peer.AuthenticateAsServerAsync(new X509Certificate2(Path.Combine(dir, "c.pfx"), string.Empty));
+                    ssl.AuthenticateAsClient("t");
+                    auth.Wait();
+                    var lines = new BlockingCollection<string>();
+                    var server = new Server("\u0001tls") { IsConnected = true, SslConnected = true };
+                    server.OnRawReadLine += (s, e) => lines.Add(Encoding.UTF8.GetString(e.Bytes));
+                    var readThread = new IRC.Core.Threads.ReadThread(server, socket, ssl);
+                    var burst = Encoding.UTF8.GetBytes(string.Concat(Enumerable.Range(0, 300).Select(i => ":srv NOTICE me :line " + i + "\r\n")));
+                    peer.Write(burst, 0, burst.Length);
+                    var last = string.Empty;
+                    while (last != ":srv NOTICE me :line 299" && lines.TryTake(out var line, 5000))
+                        last = line;
+                    readThread.Stop();
+                    Assert.Equal(":srv NOTICE me :line 299", last);
+                }
+            }
+            listener.Stop();
+            Directory.Delete(dir, true);
         }
     }
 }

@@ -49,9 +49,10 @@ namespace ZensaLix.IRC.Core.Threads
                 var data = new List<byte>(512);
                 while (isRunning && server != null && server.Error == ServerError.None && server.IsConnected && socket != null && socket.Connected)
                 {
-                    // Because Poll blocks, Stop only takes effect once data arrives or the socket
-                    // closes.
-                    if (socket.Poll(-1, SelectMode.SelectRead)) //timeout -1 = wait forever. blocking using separate thread.
+                    // Because Poll and the SSL read block, Stop only takes effect once data arrives
+                    // or the socket closes. Over SSL the stream can hold data already taken off the
+                    // socket, which Poll does not see, so the SSL read is not gated on Poll.
+                    if (server.SslConnected || socket.Poll(-1, SelectMode.SelectRead)) //timeout -1 = wait forever. blocking using separate thread.
                     {
                         byte[] buffer;
                         int rcount = 0;
