@@ -616,8 +616,8 @@ namespace ZensaLix.Utils
                 {
                     // Length is measured in the server's encoding, so a nick with non-ASCII
                     // characters can cost more than one byte per character. The separating comma
-                    // is not part of the count.
-                    int addLen = server.Encoding.GetBytes(snick).Length;
+                    // is included in the count.
+                    int addLen = server.Encoding.GetBytes(snick + ",").Length;
                     if (addLen + currentLen > maxLen)
                     {
                         server.NotifySent = true;

@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Concurrent;
+using System.Collections.Generic;
 using System.ComponentModel;
 using System.Diagnostics;
 using System.IO;
@@ -823,6 +824,43 @@ namespace ZensaLix.Tests
             }
             listener.Stop();
             Directory.Delete(dir, true);
+        }
+
+        /// <summary>
+        /// Notify through MONITOR: the list goes out in MONITOR + lines that each fit the line
+        /// length with their commas, and together carry every nick.
+        /// </summary>
+        [Fact]
+        public void NotifyMonitorLinesFitTheLineLength()
+        {
+            using (var fake = IrcPeer.Listen())
+            {
+                var server = ConnectCommand(fake.Port, "memon", string.Empty);
+                fake.Accept();
+                fake.Expect("USER ");
+                fake.Send(":fake.srv 001 memon :Welcome");
+                fake.Send(":fake.srv 005 memon MONITOR=100 :are supported");
+                ProgramHost.WaitFor(() => server.UseMonitor, "MONITOR from 005");
+                var pals = Enumerable.Range(0, 60).Select(i => "mon" + i.ToString("D5")).ToArray();
+                try
+                {
+                    ProgramHost.Ui(() => Array.ForEach(pals, pal => IRC.Scripting.Scripting.ExecuteAlias("/notify " + pal, server.Name)));
+                    ProgramHost.Ui(() => IRC.Scripting.Scripting.ExecuteAlias("/notify", server.Name));
+                    fake.Expect("MONITOR C");
+                    var sent = new List<string>();
+                    while (!pals.All(sent.Contains))
+                    {
+                        var line = fake.Expect("MONITOR + ");
+                        Assert.InRange(line.Length, 0, server.LineLength - 2);
+                        sent.AddRange(line.Substring(10).Split(','));
+                    }
+                }
+                finally
+                {
+                    ProgramHost.Ui(() => IRC.Scripting.Scripting.ExecuteAlias("/notify -r mon*", server.Name));
+                }
+                Disconnect(server);
+            }
         }
     }
 }
