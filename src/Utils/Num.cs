@@ -376,7 +376,7 @@ namespace ZensaLix.Utils
             var number = ToDecimal(num, Decimal.Zero);
 
             // If decimal is 0 because we hit max value, reset it to max value if the length of the input num is more than 1
-            if (num.Length > 1)
+            if (num.Length > 1 && !Decimal.TryParse(num, NumberStyles.AllowLeadingSign | NumberStyles.AllowDecimalPoint, Options.Options.ScriptCulture, out _))
             {
                 if (number == Decimal.Zero)
                 {
