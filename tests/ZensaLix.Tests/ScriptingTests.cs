@@ -403,5 +403,11 @@ namespace ZensaLix.Tests
             // 4.0000000000000001 is 4 as a double; A.A is zero in base 64.
             Assert.Equal("100 0", Evaluate("$base(4.0000000000000001,10,2) $base(A.A,64,16)"));
         }
+
+        [Fact]
+        public void RegexPatternStartingWithMTakesADelimiterOnlyWhenItHasOne()
+        {
+            Assert.Equal("X box aXc", Evaluate("$regsubex(match box,match,X) $regsubex(a/c,m#/#,X)"));
+        }
     }
 }

@@ -42,7 +42,9 @@ namespace ZensaLix.Utils.RegexExt
             char delimiter = '/';
 
             // Check for 'm' as a delimiter
-            if (pattern.Length > 1 && pattern.StartsWith("m", StringComparison.OrdinalIgnoreCase))
+            if (pattern.Length > 1 && pattern.StartsWith("m", StringComparison.OrdinalIgnoreCase)
+                && !char.IsLetterOrDigit(pattern[1]) && !char.IsWhiteSpace(pattern[1]) && pattern[1] != '\\'
+                && pattern.IndexOf(pattern[1], 2) > 0)
             {
                 delimiter = pattern[1];
                 pattern = pattern.Substring(1);
