@@ -312,8 +312,8 @@ namespace ZensaLix.Utils
             int foundIndex = 0;
 
             {
-                // The keys are copied first because a finishing worker removes its own entry from
-                // another thread. ContainsKey then skips any key that went away after the copy.
+                // The keys are copied first; a finishing worker removes its own entry on the UI
+                // thread. ContainsKey then skips any key that went away after the copy.
                 var keys = new string[Zipping.Keys.Count];
                 Zipping.Keys.CopyTo(keys, 0);
 
@@ -462,7 +462,7 @@ namespace ZensaLix.Utils
             }
 
             // name
-            if (index + 1 >= parameters.Count)
+            if (index >= parameters.Count)
             {
                 Scripting.ShowScriptError(script, "/zip: " + Language.InsufficientParameters, line);
                 return;
@@ -499,7 +499,10 @@ namespace ZensaLix.Utils
                 }
                 catch { }
 
-                Zipping.Remove(name);
+                lock (Zipping)
+                {
+                    Zipping.Remove(name);
+                }
 
                 return;
             }
@@ -551,7 +554,10 @@ namespace ZensaLix.Utils
 
                 // The entry is added before the worker starts because the worker gives up when its
                 // name is missing.
-                Zipping.Add(name, entry);
+                lock (Zipping)
+                {
+                    Zipping.Add(name, entry);
+                }
                 PluginHostv2.SendZipDecompressStart(name, zipFile, folderFile);
                 // Unzip
                 ZipFiles(name, entry);
@@ -610,7 +616,10 @@ namespace ZensaLix.Utils
                     Compression = zipComp
                 };
 
-                Zipping.Add(name, entry);
+                lock (Zipping)
+                {
+                    Zipping.Add(name, entry);
+                }
                 PluginHostv2.SendZipCompressStart(name, folderFile, zipFile, (int)zipComp);
                 //Zip
                 ZipFiles(name, entry);
@@ -628,10 +637,13 @@ namespace ZensaLix.Utils
             thread = new Thread(delegate()
             {
                 // A job cancelled before its worker ran is already gone from Zipping.
-                if (!Zipping.ContainsKey(name))
+                lock (Zipping)
                 {
-                    // Should not happen
-                    return;
+                    if (!Zipping.ContainsKey(name))
+                    {
+                        // Should not happen
+                        return;
+                    }
                 }
                 zipStruct.Thread = thread;
                 var error = string.Empty;
@@ -794,10 +806,12 @@ namespace ZensaLix.Utils
                             }
                         }
                     }
+                    lock (Zipping)
+                    {
+                        if(Zipping.ContainsKey(name))
+                            Zipping.Remove(name);
+                    }
                 }));
-
-                if(Zipping.ContainsKey(name))
-                    Zipping.Remove(name);
             });
 
             // A background thread does not keep the process alive when the client exits.
@@ -823,8 +837,9 @@ namespace ZensaLix.Utils
         }
 
         /// <summary>
-        /// Keyed by job name, case-insensitive. It is written from the UI thread and by workers as
-        /// they finish.
+        /// Keyed by job name, case-insensitive. It is written from the UI thread, including when
+        /// workers finish, under a lock on itself, because a starting worker reads it under that
+        /// lock.
         /// </summary>
         internal static Dictionary<string, ZipStruct> Zipping = new Dictionary<string, ZipStruct>(StringComparer.OrdinalIgnoreCase);
     }

@@ -409,5 +409,19 @@ namespace ZensaLix.Tests
         {
             Assert.Equal("X box aXc", Evaluate("$regsubex(match box,match,X) $regsubex(a/c,m#/#,X)"));
         }
+
+        [Fact]
+        public void ZipCancelStopsAJobByItsName()
+        {
+            File.WriteAllText(Path.Combine(Program.ConfDir, "tozip.txt"), "some text");
+            // In one alias, so the job cannot end before it is cancelled.
+            string file = WriteScript("zipcancel.zs",
+                "alias zipcancel { zip zjob tozip.txt tozip.zip | zip -c zjob | set %zjobs $zip(zjob,0) }");
+            Type("/load -rs " + file);
+
+            Type("/zipcancel");
+
+            Assert.Equal("0", Var("%zjobs"));
+        }
     }
 }
