@@ -107,6 +107,7 @@ namespace ZensaLix
                 {
 			playList = null;
 			player = null;
+			isRunning = false;
                         nowPlaying.PlaylistPos = 0;
 			nowPlaying.FullTitle = String.Empty;
 			nowPlaying.Title = String.Empty;
