@@ -1113,13 +1113,18 @@ namespace ZensaLix.IRC.DCC
                     var line = new StringBuilder();
                     while (IsConnected(dccChat.Socket) && dccChat.Socket.Connected && Chats.ContainsKey(dccChat.DccId))
                     {
-                        if (dccChat.Socket.Poll(-1, SelectMode.SelectRead))
+                        // Over SSL the stream can hold data already taken off the socket, which Poll
+                        // does not see, so the SSL read is not gated on Poll.
+                        if (dccChat.Ssl || dccChat.Socket.Poll(-1, SelectMode.SelectRead))
                         {
                             var buffer = new byte[4096];
                             var bytesReceived = 0;
                             if (dccChat.Ssl)
                             {
                                 bytesReceived = dccChat.SslStream.Read(buffer, 0, buffer.Length);
+                                // Zero bytes means the peer closed the SSL stream.
+                                if (bytesReceived == 0)
+                                    break;
                             }
                             else
                             {
@@ -1264,13 +1269,18 @@ namespace ZensaLix.IRC.DCC
                         WriteChatNotify(Language.DCCChatConnectionEstablished, dccChat.Nick, window, true);
                         while (IsConnected(dccChat.ClientSocket) && dccChat.ClientSocket.Connected && Chats.ContainsKey(dccChat.DccId))
                         {
-                            if (dccChat.ClientSocket.Poll(-1, SelectMode.SelectRead))
+                            // Over SSL the stream can hold data already taken off the socket, which
+                            // Poll does not see, so the SSL read is not gated on Poll.
+                            if (dccChat.Ssl || dccChat.ClientSocket.Poll(-1, SelectMode.SelectRead))
                             {
                                 var buffer = new byte[4096];
                                 var bytesReceived = 0;
                                 if (dccChat.Ssl)
                                 {
                                     bytesReceived = dccChat.SslStream.Read(buffer, 0, buffer.Length);
+                                    // Zero bytes means the peer closed the SSL stream.
+                                    if (bytesReceived == 0)
+                                        break;
                                 }
                                 else
                                 {
