@@ -1111,6 +1111,8 @@ namespace ZensaLix.IRC.DCC
                 try
                 {
                     var line = new StringBuilder();
+                    // One decoder for the whole chat keeps a character cut at the end of a read for the next.
+                    var decoder = Encoding.GetEncoding(Encoding.UTF8.CodePage, new EncoderExceptionFallback(), new DecoderExceptionFallback()).GetDecoder();
                     while (IsConnected(dccChat.Socket) && dccChat.Socket.Connected && Chats.ContainsKey(dccChat.DccId))
                     {
                         // Over SSL the stream can hold data already taken off the socket, which Poll
@@ -1133,13 +1135,14 @@ namespace ZensaLix.IRC.DCC
                             }
                             buffer = Utils.Strings.SliceArray(buffer, bytesReceived);
                             char[] result;
-                            var enc = Encoding.GetEncoding(Encoding.UTF8.CodePage, new EncoderExceptionFallback(), new DecoderExceptionFallback());
                             try
                             {
-                                result = enc.GetChars(buffer);
+                                result = new char[decoder.GetCharCount(buffer, 0, buffer.Length)];
+                                decoder.GetChars(buffer, 0, buffer.Length, result, 0);
                             }
                             catch (DecoderFallbackException)
                             {
+                                decoder.Reset();
                                 result = Encoding.Default.GetChars(buffer);
                             }
                             for (var i = 0; i < result.Length; i++)
@@ -1240,6 +1243,8 @@ namespace ZensaLix.IRC.DCC
                     try
                     {
                         var line = new StringBuilder();
+                        // One decoder for the whole chat keeps a character cut at the end of a read for the next.
+                        var decoder = Encoding.GetEncoding(Encoding.UTF8.CodePage, new EncoderExceptionFallback(), new DecoderExceptionFallback()).GetDecoder();
                         dccChat.Socket.Listen(100);
                         dccChat.ClientSocket = dccChat.Socket.Accept();
                         dccChat.ClientIp = ((IPEndPoint) dccChat.ClientSocket.RemoteEndPoint).Address.ToString();
@@ -1289,13 +1294,14 @@ namespace ZensaLix.IRC.DCC
                                 }
                                 buffer = Utils.Strings.SliceArray(buffer, bytesReceived);
                                 char[] result;
-                                var enc = Encoding.GetEncoding(Encoding.UTF8.CodePage, new EncoderExceptionFallback(), new DecoderExceptionFallback());
                                 try
                                 {
-                                    result = enc.GetChars(buffer);
+                                    result = new char[decoder.GetCharCount(buffer, 0, buffer.Length)];
+                                    decoder.GetChars(buffer, 0, buffer.Length, result, 0);
                                 }
                                 catch (DecoderFallbackException)
                                 {
+                                    decoder.Reset();
                                     result = Encoding.Default.GetChars(buffer);
                                 }
                                 for (var i = 0; i < result.Length; i++)
