@@ -181,8 +181,8 @@ namespace ZensaLix.Utils
                 {
                     continue;
                 }
-                // Modifier names ignore case. Other tokens go to Enum.Parse, which is
-                // case-sensitive, so "f5" fails. A later key token replaces an earlier one.
+                // Modifier and key names ignore case, so "f5" gives F5. A later key token replaces
+                // an earlier one.
                 switch (keys[i].ToLower())
                 {
                     case "shift":
@@ -201,7 +201,7 @@ namespace ZensaLix.Utils
                         Keys k;
                         try
                         {
-                            k = (Keys)Enum.Parse(typeof(Keys), keys[i]);
+                            k = (Keys)Enum.Parse(typeof(Keys), keys[i], true);
                         }
                         catch (Exception)
                         {
