@@ -384,6 +384,7 @@ namespace ZensaLix
                 // settles against its resized area.
                 if ((vis == false && this.Visible == false) || (vis == true && this.Visible == true))
                 {
+                    if (window.ToggleTimer == null) return;
                     window.ToggleTimer.Stop();
                     window.ToggleTimer.Enabled = false;
                     window.ToggleTimer = null;
