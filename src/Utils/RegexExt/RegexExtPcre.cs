@@ -13,10 +13,12 @@ namespace ZensaLix.Utils.RegexExt
             varPattern = pattern;
             char delimiter = '/';
             // Check for 'm' as a delimiter
-            if (pattern.Length > 1 && pattern.StartsWith("m", StringComparison.OrdinalIgnoreCase))
+            if (pattern.Length > 1 && pattern.StartsWith("m", StringComparison.OrdinalIgnoreCase)
+                && !char.IsLetterOrDigit(pattern[1]) && !char.IsWhiteSpace(pattern[1]) && pattern[1] != '\\'
+                && pattern.IndexOf(pattern[1], 2) > 0)
             {
-                // Any pattern longer than one character that starts with m or M takes its second
-                // character as the delimiter, so "m#a/b#i" uses '#'.
+                // A pattern that starts with m or M followed by a sign that appears again takes
+                // that sign as the delimiter, so "m#a/b#i" uses '#' while "match" stays as it is.
                 delimiter = pattern[1];
                 pattern = pattern.Substring(1);
             }
