@@ -51,19 +51,28 @@ public class Hello : IPlugin
             });
         }
 
-        [Fact]
-        public void PluginLoadsRunsItsCommandAndUnloads()
+        /// <summary>
+        /// Compiles the source into a new dll in the Plugins folder and gives its file name.
+        /// </summary>
+        private static string CompilePlugin(string prefix, string source)
         {
-            var window = ProgramHost.Ui(() => WindowControl.Windows.First(w => w.Editbox != null).Name);
-            string name = "Hello" + Guid.NewGuid().ToString("N") + ".dll";
+            string name = prefix + Guid.NewGuid().ToString("N") + ".dll";
             string plugins = Path.Combine(Program.ConfDir, "Plugins");
             Directory.CreateDirectory(plugins);
             using (var provider = new CSharpCodeProvider())
             {
                 var parameters = new CompilerParameters(new[] { typeof(PluginControl).Assembly.Location }, Path.Combine(plugins, name));
-                var results = provider.CompileAssemblyFromSource(parameters, HelloSource);
+                var results = provider.CompileAssemblyFromSource(parameters, source);
                 Assert.False(results.Errors.HasErrors, string.Join("\n", results.Errors.Cast<CompilerError>()));
             }
+            return name;
+        }
+
+        [Fact]
+        public void PluginLoadsRunsItsCommandAndUnloads()
+        {
+            var window = ProgramHost.Ui(() => WindowControl.Windows.First(w => w.Editbox != null).Name);
+            string name = CompilePlugin("Hello", HelloSource);
 
             Type(window, "/plugins -l " + name);
             Assert.NotNull(PluginControl.FindPlugin(name));
@@ -80,16 +89,7 @@ public class Hello : IPlugin
         public void InviteIsShownWhenAPluginsInviteHandlerThrows()
         {
             var window = ProgramHost.Ui(() => WindowControl.Windows.First(w => w.Editbox != null).Name);
-            string name = "Invite" + Guid.NewGuid().ToString("N") + ".dll";
-            string plugins = Path.Combine(Program.ConfDir, "Plugins");
-            Directory.CreateDirectory(plugins);
-            using (var provider = new CSharpCodeProvider())
-            {
-                var parameters = new CompilerParameters(new[] { typeof(PluginControl).Assembly.Location }, Path.Combine(plugins, name));
-                var source = HelloSource.Replace("host.HookCommand(\"hello\", OnHello);", "host.OnUserInvitedToChannel += a => { throw new System.InvalidOperationException(); };");
-                var results = provider.CompileAssemblyFromSource(parameters, source);
-                Assert.False(results.Errors.HasErrors, string.Join("\n", results.Errors.Cast<CompilerError>()));
-            }
+            string name = CompilePlugin("Invite", HelloSource.Replace("host.HookCommand(\"hello\", OnHello);", "host.OnUserInvitedToChannel += a => { throw new System.InvalidOperationException(); };"));
             Type(window, "/plugins -l " + name);
 
             using (var fake = IrcPeer.Listen())
