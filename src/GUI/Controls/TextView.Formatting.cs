@@ -157,25 +157,25 @@ namespace ZensaLix.GUI.Controls
         /// </summary>
         private static string FormatLinkStyleColor(string text, Style currentStyle, short currentFrontColor, short currentBackColor, out Style style, out short frontColor, out short backColor)
         {
-            bool issue = text.StartsWith("#", StringComparison.Ordinal);
+            bool isChannel = text.StartsWith("#", StringComparison.Ordinal);
 
             style = currentStyle;
-            if (issue && Links.UseChannelLinksFont)
+            if (isChannel && Links.UseChannelLinksFont)
                 style = Links.LinkStyle;
-            else if (!issue && Links.UseLinksFont)
+            else if (!isChannel && Links.UseLinksFont)
                 style = Links.LinkStyle;
 
             frontColor = currentFrontColor;
             backColor = currentBackColor;
 
-            if (issue && Links.UseChannelLinksColor)
+            if (isChannel && Links.UseChannelLinksColor)
             {
                 // A themed link colour drops any background colour, so the link draws on the
                 // line's own background.
                 backColor = -1;
                 frontColor = (short)ColorOptions.GetEventColor(EventNameColors.Links);
             }
-            else if (!issue && Links.UseLinksColor)
+            else if (!isChannel && Links.UseLinksColor)
             {
                 backColor = -1;
                 frontColor = (short)ColorOptions.GetEventColor(EventNameColors.Links);
