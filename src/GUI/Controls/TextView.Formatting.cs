@@ -127,7 +127,7 @@ namespace ZensaLix.GUI.Controls
         {
             // 0x020 --> "WM_SETCURSOR"
 
-            if (m.Msg != 32)
+            if (m.Msg != NativeMethods.WM_SETCURSOR)
             {
                 // Return straight away so the default handling runs exactly once for messages that
                 // are not handled here.
