@@ -1056,10 +1056,10 @@ namespace ZensaLix.GUI.Controls
 
         /// <summary>
         /// Works out the word under the mouse and what it is: link, channel or nick. It also runs
-        /// the mouse test events when the word changes. ignore2 skips the events and only updates
+        /// the mouse test events when the word changes. skipEvents skips the events and only updates
         /// the cached word.
         /// </summary>
-        private void FindText(bool ignore2)
+        private void FindText(bool skipEvents)
         {
             // Hovering past the last row, or in a theme preview, clears all cached hover state.
             if (selectionHoverLine < 0 || selectionHoverLine > wrappedLineCount - 1 || textViewType == TextViewType.IsTheme)
@@ -1169,9 +1169,9 @@ namespace ZensaLix.GUI.Controls
             // The same row and the same word number mean the events already ran for this word.
             bool samePositionAsBefore = lastHotline == selectionHoverLine && lastHotlineWordPos == wordIndex;
 
-            // When the word was already filtered, or ignore2 is set, only the word and the menu
+            // When the word was already filtered, or skipEvents is set, only the word and the menu
             // are refreshed, and no events run again.
-            if (ignore2 || (preFiltered && samePositionAsBefore))
+            if (skipEvents || (preFiltered && samePositionAsBefore))
             {
                 // Still on the same word, no point redoing the events, just update values
                 LastFormattedWord = tmp;
