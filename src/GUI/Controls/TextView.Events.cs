@@ -70,12 +70,12 @@ namespace ZensaLix.GUI.Controls {
 						return;
 				}
 			}
-			String error;
+			String link;
 			switch (MenuType) {
 					case MenuType.Link:
 					// On success the out value holds the link to open.
-					if (!Links.SingleClickLinks && LinkWarnings.LinkWarning(LastFormattedWord, FindForm(), out error)) {
-						Files.OpenLink(error);
+					if (!Links.SingleClickLinks && LinkWarnings.LinkWarning(LastFormattedWord, FindForm(), out link)) {
+						Files.OpenLink(link);
 					}
 						break;
 					case MenuType.Channel:
@@ -182,12 +182,12 @@ namespace ZensaLix.GUI.Controls {
 				}
 			}
 
-			String error;
+			String link;
 			// Single-click links open only without right button, without Shift and without a
 			// selection, so selecting text or opening the menu never opens the link.
 			if (e.Button != MouseButtons.Right && MenuType == MenuType.Link && Links.SingleClickLinks && ModifierKeys != Keys.Shift && selectedTextFormatted.Length == 0) {
-				if (LinkWarnings.LinkWarning(LastFormattedWord, FindForm(), out error)) {
-					Files.OpenLink(error);
+				if (LinkWarnings.LinkWarning(LastFormattedWord, FindForm(), out link)) {
+					Files.OpenLink(link);
 				}
 			}
 
