@@ -81,7 +81,7 @@ namespace ZensaLix.GUI.Controls
 
                         // The fourth trigger parameter must name this window for the handler to
                         // run.
-                        if (Tokens.IsWindowTok(formWindow.WindowType, formWindow.WindowName, window, out string resultError))
+                        if (Tokens.IsWindowTok(formWindow.WindowType, formWindow.WindowName, window, out string matchKey))
                         {
                             found = true;
                             lastFunction = function.FullPath;
@@ -422,18 +422,18 @@ namespace ZensaLix.GUI.Controls
         }
 
         /// <summary>
-        /// Adds a highlight for one match in logical line `line`. matchEnd holds the match length,
-        /// not its end position. With selectAll the whole line is highlighted instead.
+        /// Adds a highlight for one match in logical line `line`. With selectAll the whole line is
+        /// highlighted instead.
         /// WrappedLineFromChar gives 1-based row numbers, hence the "- 1" when adding them to the
         /// line's first row.
         /// </summary>
-        private void AddSearchMatch(int matchStart, int matchEnd, int wrapMatchEnd, string text2, int line, List<int> offsets, bool selectAll)
+        private void AddSearchMatch(int matchStart, int matchLength, int wrapMatchEnd, string lineText, int line, List<int> offsets, bool selectAll)
         {
             if (selectAll)
             {
                 matchStart = 0;
-                matchEnd = GetMatchOffSet(offsets, text2, text2.Length);
-                wrapMatchEnd = WrappedLineFromChar(matchEnd, line);
+                matchLength = GetMatchOffSet(offsets, lineText, lineText.Length);
+                wrapMatchEnd = WrappedLineFromChar(matchLength, line);
             }
             var scrollLine = ScrollbarByLine(line) + (wrapMatchEnd - 1);
             var wrapMatchStart = WrappedLineFromChar(matchStart, line);
@@ -449,13 +449,13 @@ namespace ZensaLix.GUI.Controls
                     selectionItems[index].SelectionScrollStart = line;
                     selectionItems[index].SelectionScrollEnd = line;
                     selectionItems[index].SelectionScrollStartChar = matchStart;
-                    selectionItems[index].SelectionScrollEndChar = matchStart + matchEnd;
+                    selectionItems[index].SelectionScrollEndChar = matchStart + matchLength;
                     selectionItems[index].SelectionStartLine = wrappedLine + (wrapMatchStart - 1);
                     selectionItems[index].SelectionEndLine = wrappedLine + (wrapMatchEnd - 1);
                     int logicalLine;
                     selectionItems[index].SelectionStartChar = FindLogicalChar(matchStart, wrappedLine, out logicalLine);
                     var lineItem = selectionItems[index];
-                    var endChar = FindLogicalChar(matchStart + matchEnd, wrappedLine, out logicalLine);
+                    var endChar = FindLogicalChar(matchStart + matchLength, wrappedLine, out logicalLine);
                     int endAdjust;
                     // A match that spans wrapped rows takes its end one character back.
                     if (wrapMatchEnd == wrapMatchStart)
@@ -485,14 +485,14 @@ namespace ZensaLix.GUI.Controls
             var offset = 0;
             for (var i = 0; i < formattedLine.Length; i++)
             {
-                var metaMatch = formattedLine[i];
-                if ((metaMatch.Type & TokenType.NickIcon) == TokenType.NickIcon)
+                var token = formattedLine[i];
+                if ((token.Type & TokenType.NickIcon) == TokenType.NickIcon)
                 {
                     offsets.Add(offset);
                 }
                 else
                 {
-                    var tokenText = metaMatch.Text.Replace(Constants.StopTags.ToString(), string.Empty);
+                    var tokenText = token.Text.Replace(Constants.StopTags.ToString(), string.Empty);
                     offset += tokenText.Length;
                     lineBuilder.Append(tokenText);
                 }
