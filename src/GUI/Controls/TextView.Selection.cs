@@ -215,8 +215,8 @@ namespace ZensaLix.GUI.Controls
                                 if (tmpStringBuilder.Length > 0 && emoteOrNickImg == null)
                                 {
                                     // The unselected prefix is measured only to move pos past it.
-                                    int tmpCurrWidthMeasured;
-                                    pos += MeasureString(tmpStringBuilder.ToString(), hdc, pos, out tmpCurrWidthMeasured, token.Font, false, (token.Type & TokenType.MissingGlyphs) == TokenType.MissingGlyphs);
+                                    int measuredChars;
+                                    pos += MeasureString(tmpStringBuilder.ToString(), hdc, pos, out measuredChars, token.Font, false, (token.Type & TokenType.MissingGlyphs) == TokenType.MissingGlyphs);
                                     tmpStringBuilder.Length = 0;
                                 }
 
@@ -233,8 +233,8 @@ namespace ZensaLix.GUI.Controls
                                 // We don't need to draw the rest of the string if we finished.
                                 if (tmpStringBuilder.Length > 0 && emoteOrNickImg == null)
                                 {
-                                    int tmpCurrWidthMeasured;
-                                    var measure = MeasureString(tmpStringBuilder.ToString(), hdc, pos, out tmpCurrWidthMeasured, token.Font, false, (token.Type & TokenType.MissingGlyphs) == TokenType.MissingGlyphs);
+                                    int measuredChars;
+                                    var measure = MeasureString(tmpStringBuilder.ToString(), hdc, pos, out measuredChars, token.Font, false, (token.Type & TokenType.MissingGlyphs) == TokenType.MissingGlyphs);
                                     DrawText(hdc, tmpStringBuilder.ToString(), pos + measure, pos, yPos,
                                               token.Font, selectionColor, selectionColorText, (token.Type & TokenType.MissingGlyphs) == TokenType.MissingGlyphs);
                                     tmpStringBuilder.Length = 0;
@@ -292,8 +292,8 @@ namespace ZensaLix.GUI.Controls
                             }
                             else
                             {
-                                int tmpCurrWidthMeasured;
-                                var measure = MeasureString(tmpStringBuilder.ToString(), hdc, pos, out tmpCurrWidthMeasured, token.Font, false, (token.Type & TokenType.MissingGlyphs) == TokenType.MissingGlyphs);
+                                int measuredChars;
+                                var measure = MeasureString(tmpStringBuilder.ToString(), hdc, pos, out measuredChars, token.Font, false, (token.Type & TokenType.MissingGlyphs) == TokenType.MissingGlyphs);
                                 DrawText(hdc, tmpStringBuilder.ToString(), pos + measure, pos, yPos,
                                          token.Font, selectionColor, selectionColorText, (token.Type & TokenType.MissingGlyphs) == TokenType.MissingGlyphs);
                                 pos += measure;
@@ -311,8 +311,8 @@ namespace ZensaLix.GUI.Controls
                             }
                             else
                             {
-                                int tmpCurrWidthMeasured;
-                                pos += MeasureString(tmpStringBuilder.ToString(), hdc, pos, out tmpCurrWidthMeasured, token.Font, false, (token.Type & TokenType.MissingGlyphs) == TokenType.MissingGlyphs);
+                                int measuredChars;
+                                pos += MeasureString(tmpStringBuilder.ToString(), hdc, pos, out measuredChars, token.Font, false, (token.Type & TokenType.MissingGlyphs) == TokenType.MissingGlyphs);
                             }
                             tmpStringBuilder.Length = 0;
                         }
@@ -331,8 +331,8 @@ namespace ZensaLix.GUI.Controls
                                 // the prefix before it is measured to advance pos.
                                 if (charCount + z >= firstChar && !foundstart)
                                 {
-                                    int tmpCurrWidthMeasured;
-                                    pos += MeasureString(tmpStringBuilder.ToString(), hdc, pos, out tmpCurrWidthMeasured, token.Font, false, (token.Type & TokenType.MissingGlyphs) == TokenType.MissingGlyphs);
+                                    int measuredChars;
+                                    pos += MeasureString(tmpStringBuilder.ToString(), hdc, pos, out measuredChars, token.Font, false, (token.Type & TokenType.MissingGlyphs) == TokenType.MissingGlyphs);
                                     tmpStringBuilder.Length = 0;
                                     foundstart = true;
                                 }
@@ -342,12 +342,12 @@ namespace ZensaLix.GUI.Controls
 
                             if (tmpStringBuilder.Length > 0)
                             {
-                                int tmpCurrWidthMeasured;
+                                int measuredChars;
                                 // We need to measure the whole string height rather than just what we draw.
                                 // Drawing partial emoticon characters results in mangled unicode characters.
                                 var measure = emoteOrNickImg != null
                                     ? emoteOrNickImgSize.Width
-                                    : MeasureString(tmpStringBuilder.ToString(), hdc, pos, out tmpCurrWidthMeasured, token.Font, false, (token.Type & TokenType.MissingGlyphs) == TokenType.MissingGlyphs);
+                                    : MeasureString(tmpStringBuilder.ToString(), hdc, pos, out measuredChars, token.Font, false, (token.Type & TokenType.MissingGlyphs) == TokenType.MissingGlyphs);
 
                                 // A token that lies wholly before firstChar only advances pos.
                                 if (foundstart)
@@ -444,10 +444,10 @@ namespace ZensaLix.GUI.Controls
                             AddControlCodes(token, selectedTextFormatted);
                             selectedTextFormatted.Append(tmpStringBuilder);
                             selectedText.Append(tmpStringBuilder);
-                            int tmpCurrWidthMeasured;
+                            int measuredChars;
                             var measure = emoteOrNickImg != null
                                 ? emoteOrNickImgSize.Width
-                                : MeasureString(tmpStringBuilder.ToString(), hdc, pos, out tmpCurrWidthMeasured, token.Font, false, (token.Type & TokenType.MissingGlyphs) == TokenType.MissingGlyphs);
+                                : MeasureString(tmpStringBuilder.ToString(), hdc, pos, out measuredChars, token.Font, false, (token.Type & TokenType.MissingGlyphs) == TokenType.MissingGlyphs);
                             if (emoteOrNickImg != null)
                             {
                                 bufferedGraphics.Graphics.ReleaseHdc(hdc);
@@ -782,7 +782,7 @@ namespace ZensaLix.GUI.Controls
             {
                 var token = tokenList[j];
                 x -= token.WrapSize;
-                int tmpCurrWidthMeasured = 0;
+                int measuredChars = 0;
 
                 int width;
                 if (Emoticons.EmoticonsInWindow(formWindow) && (token.Type & TokenType.Emoticon) == TokenType.Emoticon)
@@ -793,14 +793,14 @@ namespace ZensaLix.GUI.Controls
                         // An emoticon image is all or nothing: its whole text counts only once x
                         // is past the image's width.
                         if (emoteImgItem.Size.Width < x)
-                            tmpCurrWidthMeasured = token.Text.Length;
+                            measuredChars = token.Text.Length;
                         else
-                            tmpCurrWidthMeasured = 0;
+                            measuredChars = 0;
                         width = emoteImgItem.Size.Width;
                     }
                     else
                     {
-                        width = MeasureString(token.Text, hdc, x, out tmpCurrWidthMeasured, token.Font, true, (token.Type & TokenType.MissingGlyphs) == TokenType.MissingGlyphs);
+                        width = MeasureString(token.Text, hdc, x, out measuredChars, token.Font, true, (token.Type & TokenType.MissingGlyphs) == TokenType.MissingGlyphs);
                     }
                 }
                 else if ((token.Type & TokenType.PicturePreview) == TokenType.PicturePreview)
@@ -816,9 +816,9 @@ namespace ZensaLix.GUI.Controls
                     {
                         // A nick icon counts as one char, matching U+F005 in DrawSelection.
                         if (nickIconImg.Size.Width < x)
-                            tmpCurrWidthMeasured = 1;
+                            measuredChars = 1;
                         else
-                            tmpCurrWidthMeasured = 0;
+                            measuredChars = 0;
                         width = nickIconImg.Size.Width;
                     }
                     else
@@ -829,7 +829,7 @@ namespace ZensaLix.GUI.Controls
                 else
                 {
                     // The out value is taken as the number of this token's chars before x.
-                    width = MeasureString(token.Text, hdc, x, out tmpCurrWidthMeasured, token.Font, true, (token.Type & TokenType.MissingGlyphs) == TokenType.MissingGlyphs);
+                    width = MeasureString(token.Text, hdc, x, out measuredChars, token.Font, true, (token.Type & TokenType.MissingGlyphs) == TokenType.MissingGlyphs);
                 }
                 // do not allow selection in the column nick
                 if (hover && useNickColumn && token.WrapSize > 0 && posExtra < posStandard + token.WrapSize)
@@ -843,11 +843,11 @@ namespace ZensaLix.GUI.Controls
                 if (width >= x)
                 {
                     bufferedGraphics.Graphics.ReleaseHdc(hdc);
-                    return charCount + tmpCurrWidthMeasured;
+                    return charCount + measuredChars;
                 }
 
                 x -= width;
-                charCount += tmpCurrWidthMeasured;
+                charCount += measuredChars;
             }
             bufferedGraphics.Graphics.ReleaseHdc(hdc);
             // allow to select until the end of the line
@@ -960,16 +960,16 @@ namespace ZensaLix.GUI.Controls
             wrappedLine = 0;
             for (var i = line; i < lines.Count; i++)
             {
-                var str = lines[i];
-                if (str.Count == 0 || str[0].ParentLine != logicalLine)
+                var tokenList = lines[i];
+                if (tokenList.Count == 0 || tokenList[0].ParentLine != logicalLine)
                     break;
 
                 wrappedLine++;
 
                 var offset = 0;
-                for (var j = 0; j < str.Count; j++)
+                for (var j = 0; j < tokenList.Count; j++)
                 {
-                    var token = str[j];
+                    var token = tokenList[j];
                     var text = token.Text;
                     if ((token.Type & TokenType.NickIcon) == TokenType.NickIcon)
                     {
@@ -1012,19 +1012,19 @@ namespace ZensaLix.GUI.Controls
             if (lines[line].Count == 0)
                 return -1;
 
-            var wrappedLine = lines[line][0].ParentLine;
+            var logicalLine = lines[line][0].ParentLine;
             for (var i = 0; i < lines.Count; i++)
             {
-                var str = lines[i];
+                var tokenList = lines[i];
                 // Rows of other messages are skipped, and the scan stops at `line` itself.
-                if (str.Count == 0 || str[0].ParentLine != wrappedLine)
+                if (tokenList.Count == 0 || tokenList[0].ParentLine != logicalLine)
                     continue;
 
                 if (i == line) break;
 
-                for (var j = 0; j < str.Count; j++)
+                for (var j = 0; j < tokenList.Count; j++)
                 {
-                    var token = str[j];
+                    var token = tokenList[j];
                     if ((token.Type & TokenType.NickIcon) == TokenType.NickIcon)
                     {
                         if (GetNickIcon(token.Text) != null)
