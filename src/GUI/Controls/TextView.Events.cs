@@ -556,7 +556,7 @@ namespace ZensaLix.GUI.Controls {
 			if (e.Modifiers == Keys.Control && e.KeyCode == Keys.C && selectedText.Length > 0) {
 				e.Handled = e.SuppressKeyPress = true;
 				// Copied text drops 0xF005 characters and trailing CR/LF.
-				ClipBoard.Copy(selectedText.ToString().Replace(((char)0xF005).ToString(), string.Empty).TrimEnd(new char[] { (char)0x0a, (char)0x0d }), false);
+				ClipBoard.Copy(selectedText.ToString().Replace(Constants.NickIconChar.ToString(), string.Empty).TrimEnd(new char[] { (char)0x0a, (char)0x0d }), false);
 			}
 
 			// Zoom in and out accept any Control combination without Alt; reset needs Control

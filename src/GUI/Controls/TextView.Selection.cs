@@ -180,7 +180,7 @@ namespace ZensaLix.GUI.Controls
                             // A nick icon counts as exactly one character (U+F005), both for
                             // selection offsets and in the copied text, as in FindLogicalChar. A
                             // nick icon without an image counts as none.
-                            text = ((char)0xF005).ToString();
+                            text = Constants.NickIconChar.ToString();
                             if (Emoticons.Stretch)
                                 yIcon = yPos;
                         }
@@ -543,7 +543,7 @@ namespace ZensaLix.GUI.Controls
                 // writes only \x03.
                 if ((color > -1 && color < MAX) || (selcolor > -1 && selcolor < MAX))
                 {
-                    stringBuilder.Append((char)3);
+                    stringBuilder.Append(Constants.ColorChar);
                     if (color > -1 && color < MAX)
                     {
                         stringBuilder.Append(Strings.ColorPad(color));
@@ -560,7 +560,7 @@ namespace ZensaLix.GUI.Controls
                         {
                             hasHtmlColor = true;
                             controlCodeAdded = true;
-                            stringBuilder.Append((char)4);
+                            stringBuilder.Append(Constants.ColorChar3);
                             try
                             {
                                 // Substring(1) drops the first character of the HTML color string.
@@ -573,7 +573,7 @@ namespace ZensaLix.GUI.Controls
                         }
                         else
                         {
-                            stringBuilder.Append((char)3);
+                            stringBuilder.Append(Constants.ColorChar);
                         }
                     }
                 }
@@ -590,13 +590,13 @@ namespace ZensaLix.GUI.Controls
                 {
                     // Reset the backcolor
                     controlCodeAdded = true;
-                    stringBuilder.Append((char)3);
+                    stringBuilder.Append(Constants.ColorChar);
                     stringBuilder.Append(Strings.ColorPad(color));
                 }
                 else if (!hasColorCode && selbackcolor > MAX && selbackcolor < Messages.MessageColors.Count)
                 {
                     controlCodeAdded = true;
-                    stringBuilder.Append((char)4);
+                    stringBuilder.Append(Constants.ColorChar3);
                     try
                     {
                         stringBuilder.Append(Strings.ToHtmlColor(Messages.MessageColors[color]).Substring(1));
@@ -612,7 +612,7 @@ namespace ZensaLix.GUI.Controls
                     // 99 are written first.
                     if (hasColorCode && hasHtmlColor)
                     {
-                        stringBuilder.Append((char)3);
+                        stringBuilder.Append(Constants.ColorChar);
                         stringBuilder.Append("99");
                     }
                     stringBuilder.Append(',');
@@ -639,40 +639,40 @@ namespace ZensaLix.GUI.Controls
 
             if (newbold != selbold)
             {
-                stringBuilder.Append((char)2);
+                stringBuilder.Append(Constants.BoldChar);
                 selbold = newbold;
                 controlCodeAdded = true;
             }
             if (newitalic != selitalic)
             {
-                stringBuilder.Append((char)29);
+                stringBuilder.Append(Constants.ItalicChar);
                 selitalic = newitalic;
                 controlCodeAdded = true;
             }
             if (newunderline != selunderline)
             {
-                stringBuilder.Append((char)31);
+                stringBuilder.Append(Constants.UnderLineChar);
                 selunderline = newunderline;
                 controlCodeAdded = true;
             }
             if (newstrikeout != selStrikeOut)
             {
-                stringBuilder.Append((char)30);
+                stringBuilder.Append(Constants.StrikeChar);
                 selStrikeOut = newstrikeout;
                 controlCodeAdded = true;
             }
             if (newreverse != selReverse)
             {
-                stringBuilder.Append((char)22);
+                stringBuilder.Append(Constants.ReverseChar);
                 selReverse = newreverse;
                 controlCodeAdded = true;
             }
             // A bare \x03 left at the end would join a leading digit of this token into a color
             // number. For example, \x03 followed by "5 apples" reads as color 5. So it is replaced
             // by \x0F (reset), but only when this call wrote no code itself.
-            if (stringBuilder.Length > 0 && !controlCodeAdded && stringBuilder[stringBuilder.Length - 1] == 3 && text.Length > 1)
+            if (stringBuilder.Length > 0 && !controlCodeAdded && stringBuilder[stringBuilder.Length - 1] == Constants.ColorChar && text.Length > 1)
                 if (Num.IsIntNumeric(text[0].ToString()))
-                    stringBuilder[stringBuilder.Length - 1] = (char)15;
+                    stringBuilder[stringBuilder.Length - 1] = Constants.StopTags;
         }
 
         private void OnScrollBarScroll(object sender, EventArgs e)
@@ -974,7 +974,7 @@ namespace ZensaLix.GUI.Controls
                     if ((token.Type & TokenType.NickIcon) == TokenType.NickIcon)
                     {
                         if (GetNickIcon(text) != null)
-                            text = ((char)0xF005).ToString();
+                            text = Constants.NickIconChar.ToString();
                         else
                             text = string.Empty;
                     }
