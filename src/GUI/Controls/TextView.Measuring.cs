@@ -174,7 +174,7 @@ namespace ZensaLix.GUI.Controls
 
 			return skSize.Width;
 		}
-		private void DrawText(IntPtr hdc, string text, int endwidth, int width, int height, Style fontStyle, Color backColor, Color frontColor, bool missingGlyphs)
+		private void DrawText(IntPtr hdc, string text, int endX, int x, int y, Style fontStyle, Color backColor, Color frontColor, bool missingGlyphs)
 		{
 			if (text.Length == 0)
 				return;
@@ -235,14 +235,14 @@ namespace ZensaLix.GUI.Controls
 
 				// Text may start left of the control. The background rect is clamped to 0 while
 				// the text origin keeps the negative x.
-				var nativeStart = width < 0 ? 0 : width;
+				var nativeStart = x < 0 ? 0 : x;
 
 				var rect = new NativeMethods.Rect
 				{
 					Left = nativeStart,
-					Right = endwidth,
-					Top = height,
-					Bottom = height + this.lineHeightPixelSpacing
+					Right = endX,
+					Top = y,
+					Bottom = y + this.lineHeightPixelSpacing
 				};
 
 				// need to draw the text lower if there is pixel spacing enabled as its drawing from the top of the helper line, not the background line
@@ -250,22 +250,22 @@ namespace ZensaLix.GUI.Controls
 				var adjustmentVal = Client.Messages.PixelSpacing / 2;
 				// Example: PixelSpacing 4 moves the text down 2 pixels. The rect was built first,
 				// so the background still covers the whole line.
-				height += adjustmentVal;
+				y += adjustmentVal;
 
 				if (Client.Messages.UseDrawText && missingGlyphs)
 				{
 					// We are using drawtext as well, as we may have some missing glyphs that windows wont draw for us.
 					var pss = IntPtr.Zero;
 
-					if (NativeMethods.ScriptStringAnalyse(hdc, text, text.Length, 0, -1, NativeMethods.ScripStringAnalyseOptions.FALLBACK | NativeMethods.ScripStringAnalyseOptions.GLYPHS, width, IntPtr.Zero, IntPtr.Zero, IntPtr.Zero, IntPtr.Zero, IntPtr.Zero, ref pss) == 0)
+					if (NativeMethods.ScriptStringAnalyse(hdc, text, text.Length, 0, -1, NativeMethods.ScripStringAnalyseOptions.FALLBACK | NativeMethods.ScripStringAnalyseOptions.GLYPHS, x, IntPtr.Zero, IntPtr.Zero, IntPtr.Zero, IntPtr.Zero, IntPtr.Zero, ref pss) == 0)
 					{
-						NativeMethods.ScriptStringOut(pss, width, height, nativeFlags, ref rect, 0, 0, false);
+						NativeMethods.ScriptStringOut(pss, x, y, nativeFlags, ref rect, 0, 0, false);
 						NativeMethods.ScriptStringFree(ref pss);
 					}
 				}
 				else
 				{
-					NativeMethods.ExtTextOut(hdc, width, height, nativeFlags, ref rect, text, (uint)text.Length, null);
+					NativeMethods.ExtTextOut(hdc, x, y, nativeFlags, ref rect, text, (uint)text.Length, null);
 				}
 
 			}
@@ -273,7 +273,7 @@ namespace ZensaLix.GUI.Controls
 			{
 				using (var g = Graphics.FromHdc(hdc))
 				{
-					TextRenderer.DrawText(g, text, new Font(Font.FontFamily, Font.Size, (FontStyle)fontStyle), new Point(width, height), frontColor, backColor);
+					TextRenderer.DrawText(g, text, new Font(Font.FontFamily, Font.Size, (FontStyle)fontStyle), new Point(x, y), frontColor, backColor);
 				}
 			}
 		}
