@@ -627,12 +627,12 @@ namespace ZensaLix.GUI.Controls
 			if (line.IndexOf('\uE210') == -1)
 				return 0;
 
-			var a = false;
-			var b = false;
-			var c = false;
-			var d = false;
-			var e = false;
-			var f = false;
+			var bold = false;
+			var italic = false;
+			var underline = false;
+			var inLinkTag = false;
+			var isEmoticon = false;
+			var isNickIcon = false;
 
 			var linestr = new StringBuilder();
 			var isPrefix = false;
@@ -650,9 +650,9 @@ namespace ZensaLix.GUI.Controls
 						continue;
 					case '\uF001':
 						{
-							if (e)
+							if (isEmoticon)
 							{
-								if (!d)
+								if (!inLinkTag)
 								{
 									if (linestr.Length > 0)
 									{
@@ -669,11 +669,11 @@ namespace ZensaLix.GUI.Controls
 										linestr.Length = 0;
 									}
 								}
-								e = false;
+								isEmoticon = false;
 							}
 							else
 							{
-								if (!d)
+								if (!inLinkTag)
 								{
 									if (linestr.Length > 0)
 									{
@@ -681,16 +681,16 @@ namespace ZensaLix.GUI.Controls
 										linestr.Length = 0;
 									}
 								}
-								e = true;
+								isEmoticon = true;
 							}
 							continue;
 						}
 					// nick icon
 					case '\uF005':
 						{
-							if (f)
+							if (isNickIcon)
 							{
-								if (!d)
+								if (!inLinkTag)
 								{
 									if (linestr.Length > 0)
 									{
@@ -706,11 +706,11 @@ namespace ZensaLix.GUI.Controls
 										linestr.Length = 0;
 									}
 								}
-								f = false;
+								isNickIcon = false;
 							}
 							else
 							{
-								if (!d)
+								if (!inLinkTag)
 								{
 									if (linestr.Length > 0)
 									{
@@ -718,7 +718,7 @@ namespace ZensaLix.GUI.Controls
 										linestr.Length = 0;
 									}
 								}
-								f = true;
+								isNickIcon = true;
 							}
 							continue;
 						}
@@ -727,10 +727,10 @@ namespace ZensaLix.GUI.Controls
 						{
 							if (linestr.Length > 0)
 							{
-								if (d)
+								if (inLinkTag)
 								{
-									var newForeColor = FormatLinkStyleColor(linestr.ToString(), fontStyle, -1, -1, out var ownLinkStyle, out _, out _);
-									WidthOut += MeasureString(newForeColor, hdc, 0, out _, ownLinkStyle, false, glyphsMissing);
+									var displayText = FormatLinkStyleColor(linestr.ToString(), fontStyle, -1, -1, out var ownLinkStyle, out _, out _);
+									WidthOut += MeasureString(displayText, hdc, 0, out _, ownLinkStyle, false, glyphsMissing);
 								}
 								else
 								{
@@ -746,10 +746,10 @@ namespace ZensaLix.GUI.Controls
 						{
 							if (linestr.Length > 0)
 							{
-								if (d)
+								if (inLinkTag)
 								{
-									var newForeColor = FormatLinkStyleColor(linestr.ToString(), fontStyle, -1, -1, out var ownLinkStyle, out _, out _);
-									WidthOut += MeasureString(newForeColor, hdc, 0, out _, ownLinkStyle, false, glyphsMissing);
+									var displayText = FormatLinkStyleColor(linestr.ToString(), fontStyle, -1, -1, out var ownLinkStyle, out _, out _);
+									WidthOut += MeasureString(displayText, hdc, 0, out _, ownLinkStyle, false, glyphsMissing);
 								}
 								else
 								{
@@ -757,14 +757,14 @@ namespace ZensaLix.GUI.Controls
 								}
 								linestr.Length = 0;
 							}
-							d = !d;
+							inLinkTag = !inLinkTag;
 							continue;
 						}
 
 					#region Style
 
 					case Constants.StopTags:
-						if (!d)
+						if (!inLinkTag)
 						{
 							if (linestr.Length > 0)
 							{
@@ -775,10 +775,10 @@ namespace ZensaLix.GUI.Controls
 						// Drops the caller's fontStyle as well as the toggles, but leaves link
 						// mode as it is.
 						fontStyle = Style.Regular;
-						a = false; b = false; c = false;
+						bold = false; italic = false; underline = false;
 						continue;
 					case Constants.BoldChar:
-						if (!d)
+						if (!inLinkTag)
 						{
 							if (linestr.Length > 0)
 							{
@@ -786,22 +786,22 @@ namespace ZensaLix.GUI.Controls
 								linestr.Length = 0;
 							}
 						}
-						// a, b and c record whether this method switched the style on. If the
-						// incoming style already has bold, the first BOLD code leaves it set and
-						// the second clears it.
-						if (a)
+						// bold, italic and underline record whether this method switched the style
+						// on. If the incoming style already has bold, the first BOLD code leaves it
+						// set and the second clears it.
+						if (bold)
 						{
 							fontStyle ^= Style.Bold;
-							a = false;
+							bold = false;
 						}
 						else
 						{
 							fontStyle |= Style.Bold;
-							a = true;
+							bold = true;
 						}
 						continue;
 					case Constants.UnderLineChar:
-						if (!d)
+						if (!inLinkTag)
 						{
 							if (linestr.Length > 0)
 							{
@@ -809,19 +809,19 @@ namespace ZensaLix.GUI.Controls
 								linestr.Length = 0;
 							}
 						}
-						if (c)
+						if (underline)
 						{
 							fontStyle ^= Style.Underline;
-							c = false;
+							underline = false;
 						}
 						else
 						{
 							fontStyle |= Style.Underline;
-							c = true;
+							underline = true;
 						}
 						continue;
 					case Constants.ItalicChar:
-						if (!d)
+						if (!inLinkTag)
 						{
 							if (linestr.Length > 0)
 							{
@@ -829,20 +829,20 @@ namespace ZensaLix.GUI.Controls
 								linestr.Length = 0;
 							}
 						}
-						if (b)
+						if (italic)
 						{
 							fontStyle ^= Style.Italic;
-							b = false;
+							italic = false;
 						}
 						else
 						{
 							fontStyle |= Style.Italic;
-							b = true;
+							italic = true;
 						}
 						continue;
 					case '\u0004':
 					case '\uF002':
-						if (!d)
+						if (!inLinkTag)
 						{
 							if (linestr.Length > 0)
 							{
@@ -867,7 +867,7 @@ namespace ZensaLix.GUI.Controls
 						continue;
 
 					case Constants.ColorChar:
-						if (!d)
+						if (!inLinkTag)
 						{
 							if (linestr.Length > 0)
 							{
