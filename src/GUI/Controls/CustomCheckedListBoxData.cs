@@ -70,7 +70,7 @@ namespace ZensaLix.GUI.Controls
 
             // Leaving the background to DrawBackground in OnDrawItem avoids a blank fill between
             // paints.
-            if (m.Msg != 0x14) // Don't erase background
+            if (m.Msg != WindowsMessages.WM_ERASEBKGND) // Don't erase background
             {
                 base.WndProc(ref m);
             }

@@ -195,7 +195,7 @@ namespace ZensaLix.GUI.Controls
         protected override void WndProc(ref Message m)
         {
             // WM_MOUSEWHEEL - when not focused inside the options window, pass the wheel on to the options panel
-            if (m.Msg == 0x020A && !Focused && Options.Options.MainForm.OptionsForm != null && FindForm() == Options.Options.MainForm.OptionsForm)
+            if (m.Msg == WindowsMessages.WM_MOUSEWHEEL && !Focused && Options.Options.MainForm.OptionsForm != null && FindForm() == Options.Options.MainForm.OptionsForm)
             {
                 NativeMethods.SendMessage(Options.Options.MainForm.OptionsForm.Panel2.Handle, m.Msg, m.WParam, m.LParam);
                 return;

@@ -64,7 +64,7 @@ namespace ZensaLix.GUI.Controls {
         protected override void WndProc( ref Message m ) {
             // While the picker is unfocused on the options form, this message goes to that form's
             // Panel2 instead of being handled here.
-            if( m.Msg == 0x20A && !Focused && Options.Options.MainForm.OptionsForm != null && this.FindForm( ) == Options.Options.MainForm.OptionsForm ) {
+            if( m.Msg == WindowsMessages.WM_MOUSEWHEEL && !Focused && Options.Options.MainForm.OptionsForm != null && this.FindForm( ) == Options.Options.MainForm.OptionsForm ) {
                 NativeMethods.SendMessage(Options.Options.MainForm.OptionsForm.Panel2.Handle, m.Msg, m.WParam, m.LParam);
             } else if (m.Msg == 0x138 && ThemeColors.DarkModeEnabled) {
                 // In dark mode the device context in WParam gets BackColor as its background, and

@@ -805,7 +805,7 @@ namespace ZensaLix.GUI.Controls
 
             // 0x21 is WM_MOUSEACTIVATE. A click that activates the window focuses this box before
             // the native handling runs.
-            if (m.Msg == 0x21 && CanFocus && !Focused) // WM_MOUSEACTIVATE
+            if (m.Msg == WindowsMessages.WM_MOUSEACTIVATE && CanFocus && !Focused) // WM_MOUSEACTIVATE
                 Focus(); // force focus on the control
 
             if (m.Msg == NativeConstants.WM_NCCALCSIZE)

@@ -24,7 +24,7 @@ namespace ZensaLix.GUI.Controls
             {
                 // 0x14 is WM_ERASEBKGND; any exception while erasing the background is swallowed
                 // instead of escaping the message loop.
-                case 0x14:
+                case WindowsMessages.WM_ERASEBKGND:
                     try
                     {
                         base.WndProc(ref m);

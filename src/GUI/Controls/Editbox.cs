@@ -589,7 +589,7 @@ namespace ZensaLix.GUI.Controls
         {
             // With ZoomEditbox off, this message is dropped only when Control is the sole modifier
             // held. Everything else passes to the base control.
-            if (!WindowOptions.ZoomEditbox && m.Msg == 0x20a)
+            if (!WindowOptions.ZoomEditbox && m.Msg == WindowsMessages.WM_MOUSEWHEEL)
             {
                 if (ModifierKeys == Keys.Control)
                 {

@@ -1418,11 +1418,11 @@ namespace ZensaLix.GUI.Controls
         protected override void WndProc(ref Message m)
         {
             // Hack to change focus when the menu is clicked when the main form doesnt have focus (if another button has focus.)
-            if (m.Msg == 0x21 && CanFocus && !Focused)
+            if (m.Msg == WindowsMessages.WM_MOUSEACTIVATE && CanFocus && !Focused)
                 Focus();
             // For this message, any exception from the base handler is swallowed, and the method
             // returns without a second base call.
-            if (m.Msg == 0x14)
+            if (m.Msg == WindowsMessages.WM_ERASEBKGND)
             {
                 try
                 {

@@ -1376,17 +1376,17 @@ namespace ZensaLix.GUI.Controls
         {
             switch ((int)m.Msg)
             {
-                case 0x85:
+                case WindowsMessages.WM_NCPAINT:
 
                     WmNcpaint(ref m);
                     break;
 
-                case 0x83:
+                case WindowsMessages.WM_NCCALCSIZE:
 
                     WmNccalcsize(ref m);
                     break;
 
-                case 0x84: //wm_nchittest
+                case WindowsMessages.WM_NCHITTEST: //wm_nchittest
 
                     try
                     {

@@ -374,9 +374,9 @@ namespace ZensaLix.GUI.Controls
         /// </summary>
         protected override void WndProc(ref Message m)
         {
-            if (m.Msg == 33 && CanFocus && !Focused)
+            if (m.Msg == WindowsMessages.WM_MOUSEACTIVATE && CanFocus && !Focused)
                 Focus();
-            if (m.Msg == 20)
+            if (m.Msg == WindowsMessages.WM_ERASEBKGND)
             {
                 try { base.WndProc(ref m); } catch (Exception) { }
                 return;

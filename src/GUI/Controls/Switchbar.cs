@@ -706,12 +706,12 @@ namespace ZensaLix.GUI.Controls {
 		protected override void WndProc(ref Message m) {
 			// On message 0x21 the bar takes focus before the base handles it, and OnGotFocus
 			// passes that focus on to the editbox.
-			if (m.Msg == 0x21 && CanFocus && !Focused) {
+			if (m.Msg == WindowsMessages.WM_MOUSEACTIVATE && CanFocus && !Focused) {
 				Focus();
 			}
 			// Exceptions from the base handler are swallowed only for message 0x14; every other
 			// message lets them propagate.
-			if (m.Msg == 0x14) {
+			if (m.Msg == WindowsMessages.WM_ERASEBKGND) {
 				try{ 
 				base.WndProc(ref m);
 				} catch (Exception) { }

@@ -961,12 +961,12 @@ namespace ZensaLix.GUI.Controls
         {
             // For message 0x0021, focus is taken when the strip can take it and does not have it
             // yet.
-            if (m.Msg == 0x0021 && CanFocus && !Focused)
+            if (m.Msg == WindowsMessages.WM_MOUSEACTIVATE && CanFocus && !Focused)
                 Focus();
 
             // Message 20 goes to the base with any exception swallowed, so a failure there does
             // not escape the window procedure.
-            if (m.Msg == 20)
+            if (m.Msg == WindowsMessages.WM_ERASEBKGND)
             {
                 try
                 {

@@ -1273,7 +1273,7 @@ namespace ZensaLix.GUI.Controls
     {
       // For message 0x21 while the main form is inactive, the tree takes focus before the base
       // handles the message.
-      if (m.Msg == 0x21 && CanFocus && !Focused && !Options.Options.MainForm.IsActive)
+      if (m.Msg == WindowsMessages.WM_MOUSEACTIVATE && CanFocus && !Focused && !Options.Options.MainForm.IsActive)
       {
         Focus();
       }
