@@ -10,7 +10,7 @@ namespace ZensaLix.GUI.Controls
         /// </summary>
         protected override void WndProc(ref Message m)
         {
-            if (m.Msg == ((int)WindowsMessages.WM_MOUSEACTIVATE) && CanFocus && !Focused)
+            if (m.Msg == WindowsMessages.WM_MOUSEACTIVATE && CanFocus && !Focused)
                 Focus();
             base.WndProc(ref m);
         }

@@ -32,7 +32,7 @@ namespace ZensaLix.GUI.Controls
         protected override void WndProc(ref Message m)
         {
             // Forward mouse wheel messages to options window when numericupdown windows are focused
-            if (m.Msg == (int)WindowsMessages.WM_MOUSEWHEEL && !Focused && ZensaLix.Options.Options.MainForm.OptionsForm != null && FindForm() == ZensaLix.Options.Options.MainForm.OptionsForm)
+            if (m.Msg == WindowsMessages.WM_MOUSEWHEEL && !Focused && ZensaLix.Options.Options.MainForm.OptionsForm != null && FindForm() == ZensaLix.Options.Options.MainForm.OptionsForm)
             {
                 NativeMethods.SendMessage(ZensaLix.Options.Options.MainForm.OptionsForm.Panel2.Handle, m.Msg, m.WParam, m.LParam);
             }

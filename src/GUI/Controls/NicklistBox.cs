@@ -1374,7 +1374,7 @@ namespace ZensaLix.GUI.Controls
 
         protected override void WndProc(ref Message m)
         {
-            switch ((int)m.Msg)
+            switch (m.Msg)
             {
                 case WindowsMessages.WM_NCPAINT:
 
