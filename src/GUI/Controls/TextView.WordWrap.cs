@@ -332,7 +332,7 @@ namespace ZensaLix.GUI.Controls {
             }
 
             int charCount;
-            var text2 = text.Replace('\uE210'.ToString(CultureInfo.InvariantCulture), String.Empty);
+            var measuredText = text.Replace('\uE210'.ToString(CultureInfo.InvariantCulture), String.Empty);
             var messageItem = new MessageToken();
             messageItem.BackColor = backColor;
             messageItem.Color = frontColor;
@@ -341,12 +341,12 @@ namespace ZensaLix.GUI.Controls {
             messageItem.Font = fontStyle;
             messageItem.Text = text;
             messageItem.Type = type;
-            if (Messages.UseDrawText && !Fonts.DoesGlyphExist(text2, GetFontHandle(fontStyle), hdc)) {
+            if (Messages.UseDrawText && !Fonts.DoesGlyphExist(measuredText, GetFontHandle(fontStyle), hdc)) {
                 messageItem.Type = type | TokenType.MissingGlyphs;
-                messageItem.Width = (short)MeasureString(text2, hdc, 0, out charCount, fontStyle, false, true);
+                messageItem.Width = (short)MeasureString(measuredText, hdc, 0, out charCount, fontStyle, false, true);
             }
             else {
-                messageItem.Width = (short)MeasureString(text2, hdc, 0, out charCount, fontStyle, false, false);
+                messageItem.Width = (short)MeasureString(measuredText, hdc, 0, out charCount, fontStyle, false, false);
             }
             messageItem.Indent = indent;
             messageItem.Prefix = prefix;
