@@ -2639,8 +2639,7 @@ namespace ZensaLix.GUI.Docking
                 return false;
             }
             var dockPanel = FindDockPanelTop(tabPage);
-            var result = dockPanel != null && dockPanel.Locked;
-            return result;
+            return dockPanel != null && dockPanel.Locked;
         }
 
         /// <summary>
