@@ -39,9 +39,9 @@ namespace ZensaLix.GUI.Controls
             // within 20 pixels of the top sends it with 0. With Height 300, any Y of 281 or more
             // triggers the first.
             if (point.Y + 20 > Height)
-                NativeMethods.SendMessage(Handle, 277, 1, 0);
+                NativeMethods.SendMessage(Handle, NativeMethods.WM_VSCROLL, 1, 0);
             else if (point.Y < 20)
-                NativeMethods.SendMessage(Handle, 277, 0, 0);
+                NativeMethods.SendMessage(Handle, NativeMethods.WM_VSCROLL, 0, 0);
             // GetNodeAt returns null over empty space, and then no node is outlined.
             hover = GetNodeAt(point);
             // The whole control is redrawn so the previously hovered node loses its outline.
