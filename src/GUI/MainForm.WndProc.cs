@@ -213,7 +213,7 @@ namespace ZensaLix.GUI
         protected override void WndProc(ref Message m)
         {
             // ideally should be some sort of WM_SYSTEMTHEMECHANGED but it doesn't seem to work reliably
-            if (m.Msg == (int) NativeMethods.WM_WININICHANGE)
+            if (m.Msg == NativeMethods.WM_WININICHANGE)
             {
                 // LParam can be zero for this broadcast, and PtrToStringAuto then gives null, so
                 // Equals throws. The empty catch swallows that and any other failure, and
@@ -254,7 +254,7 @@ namespace ZensaLix.GUI
             int signalParam;
             int signalCode;
             IntPtr wpr;
-            if (m.Msg == (int)NativeMethods.WM_ACTIVATE)
+            if (m.Msg == NativeMethods.WM_ACTIVATE)
             {
                 wpr = m.WParam;
                 // The low word of WParam is the activation state, and the high word is nonzero
@@ -264,10 +264,10 @@ namespace ZensaLix.GUI
                 signalCode = wpr.ToInt32() >> 16;
                 switch (signalParam)
                 {
-                    case (int)NativeMethods.WA_INACTIVE:
+                    case NativeMethods.WA_INACTIVE:
                         isActive = false;
                         break;
-                    case (int)NativeMethods.WA_ACTIVE:
+                    case NativeMethods.WA_ACTIVE:
                         if (WindowState == FormWindowState.Minimized || signalCode > 0)
                         {
                             // prevent activate when tasktray double clicking etc
@@ -284,7 +284,7 @@ namespace ZensaLix.GUI
                             RealActivate();
                         }
                         break;
-                    case (int)NativeMethods.WA_CLICKACTIVE:
+                    case NativeMethods.WA_CLICKACTIVE:
                         blockActivate = false;
                         isActive = true;
 
@@ -303,14 +303,14 @@ namespace ZensaLix.GUI
 
             // Base handles the message first, then it goes to the selected window's handler. The
             // return skips the rest of the method.
-            if (m.Msg == (int)NativeMethods.WM_USER + 200)
+            if (m.Msg == NativeMethods.WM_USER + 200)
             {
                 base.WndProc(ref m);
                 ExternalMessage(WindowControl.GetFormWindow(WindowControl.SelectedWindow), ref m);
                 return;
             }
 
-            if (m.Msg == (int)NativeMethods.WM_USER + 201)
+            if (m.Msg == NativeMethods.WM_USER + 201)
             {
                 base.WndProc(ref m);
                 ExternalEvaluate(WindowControl.GetFormWindow(WindowControl.SelectedWindow), ref m);
@@ -347,14 +347,14 @@ namespace ZensaLix.GUI
 
             switch (m.Msg)
             {
-                case (int) NativeMethods.WM_FONTCHANGE:
+                case NativeMethods.WM_FONTCHANGE:
                     {
                         Sysinfo.LoadFonts();
                         base.WndProc(ref m);
                         break;
                     }
 
-                case (int)NativeMethods.WM_ACTIVATEAPP: 
+                case NativeMethods.WM_ACTIVATEAPP: 
                     {
                         var lastAppActive = appActive;
                         // m.WParam == 0 when inactive.
@@ -491,8 +491,8 @@ namespace ZensaLix.GUI
                     }
                     break;
                 
-                case (int)NativeMethods.WM_ENDSESSION:
-                case (int)NativeMethods.WM_QUERYENDSESSION:
+                case NativeMethods.WM_ENDSESSION:
+                case NativeMethods.WM_QUERYENDSESSION:
                     // IsClosing is set before base runs, so close handlers triggered by session
                     // end can see it.
                     IsClosing = true;
@@ -501,7 +501,7 @@ namespace ZensaLix.GUI
 
                 // These WParam values identify the sender's payload. Handled values set Result to
                 // 1 and return without calling base.
-                case (int)NativeMethods.WM_COPYDATA: //WWA or Winamp or foobar2k
+                case NativeMethods.WM_COPYDATA: //WWA or Winamp or foobar2k
                     IntPtr wparam = m.WParam;
                     i = wparam.ToInt32();
 
@@ -592,7 +592,7 @@ namespace ZensaLix.GUI
                     }
 
                     break;
-                case (int) NativeMethods.WM_HOTKEY:
+                case NativeMethods.WM_HOTKEY:
                     
                     wparam = m.WParam;
                     i = wparam.ToInt32();
@@ -616,7 +616,7 @@ namespace ZensaLix.GUI
                     break;
 
                 default:
-                    if (m.Msg == (int) NativeMethods.WM_SYSCOMMAND)
+                    if (m.Msg == NativeMethods.WM_SYSCOMMAND)
                     {
                         try
                         {
