@@ -233,9 +233,9 @@ namespace ZensaLix.GUI
             }
 
             // http://stackoverflow.com/questions/16233372/webbrowser-control-in-wpf-aggregateexception-was-unhandled
-            if (m.Msg == 0x14)
+            if (m.Msg == WindowsMessages.WM_ERASEBKGND)
             {
-                // 0x14 is WM_ERASEBKGND. Exceptions from base handling are swallowed, and nothing
+                // Exceptions from base handling are swallowed, and nothing
                 // else runs for this message.
                 try
                 {
@@ -246,7 +246,7 @@ namespace ZensaLix.GUI
             }
 
             // this fixes occasional mouse issue where main background doesn't respond to clicking
-            if (m.Msg == 0x21 && CanFocus && !isActive)
+            if (m.Msg == NativeMethods.WM_MOUSEACTIVATE && CanFocus && !isActive)
             {
                 Focus();
             }
@@ -422,7 +422,7 @@ namespace ZensaLix.GUI
                 // swallowed here. That stops the system menu from opening, and the WM_NCRBUTTONUP
                 // case shows the menubar items as a context menu instead.
                 case 0xA4: // WM_NCRBUTTONDOWN
-                    if ((int) m.WParam == 2) // HTCAPTION
+                    if ((int) m.WParam == NativeMethods.HTCAPTION)
                     {
                         if (menubar.Visible)
                         {
@@ -436,7 +436,7 @@ namespace ZensaLix.GUI
                     break;
 
                 case 0xA5: // WM_NCRBUTTONUP
-                    if ((int) m.WParam == 2) // HTCAPTION
+                    if ((int) m.WParam == NativeMethods.HTCAPTION)
                     {
                         {
                             if (!menubar.Visible)
