@@ -280,9 +280,8 @@ namespace ZensaLix.GUI
             // switches items instead of moving focus or typing a tab.
             if (keyData == ((Keys.Back | Keys.Control | Keys.LButton) ) | keyData == ((Keys.Back | Keys.Control | Keys.LButton | Keys.Shift)))
             {
-                // 256 and 260 are WM_KEYDOWN and WM_SYSKEYDOWN. The handlers run only on key down,
-                // so holding the keys repeats the switch.
-                if (msg.Msg == 256 || msg.Msg == 260)
+                // The handlers run only on key down, so holding the keys repeats the switch.
+                if (msg.Msg == NativeMethods.WM_KEYDOWN || msg.Msg == NativeMethods.WM_SYSKEYDOWN)
                 {
                     var e = new KeyEventArgs(keyData);
                     OnKeyDown(e);
