@@ -2,6 +2,7 @@ using System;
 using System.Windows.Forms;
 using System.Security.Permissions;
 using System.Drawing;
+using ZensaLix.GUI.Controls;
 
 namespace ZensaLix.GUI {
   internal sealed class ServerTreeView : TreeView {
@@ -28,7 +29,7 @@ namespace ZensaLix.GUI {
       switch(m.Msg) {
         // Turning the erase-background message into a null message stops the control clearing
         // itself before double-buffered painting, which reduces flicker.
-        case 0x0014/*WM_ERASEBKGND*/:
+        case WindowsMessages.WM_ERASEBKGND:
           m.Msg = 0x0000/*WM_NULL*/;
           base.WndProc(ref m);
           return;
