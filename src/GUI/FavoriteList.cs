@@ -55,7 +55,7 @@ namespace ZensaLix.GUI
         internal FavoriteList(Server server)
         {
             this.server = server;
-            Owner = (Form)Options.Options.MainForm;
+            Owner = Options.Options.MainForm;
             Icon = Icons.MainIcon;
             InitializeComponent();
             Name = "\x0003favorites|";
