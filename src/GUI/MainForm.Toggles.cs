@@ -400,26 +400,26 @@ namespace ZensaLix.GUI
                 // Top and bottom docks lay their tabs out along Left, and side docks stack them
                 // along Top. Only the size across the dock edge is taken from the source
                 // container.
-                var container01 = DockStyle.Left;
+                var tabDockStyle = DockStyle.Left;
                 switch (DockManager.OverlayForm.Dock)
                 {
                     case DockStyle.Top:
                     case DockStyle.Bottom:
-                        container01 = DockStyle.Left;
+                        tabDockStyle = DockStyle.Left;
                         break;
                     case DockStyle.Left:
                     case DockStyle.Right:
-                        container01 = DockStyle.Top;
+                        tabDockStyle = DockStyle.Top;
                         break;
                 }
 
                 var newContainer = new DockContainer(DockManager.OverlayForm.Dock, false);
-                if (container01 == DockStyle.Top)
+                if (tabDockStyle == DockStyle.Top)
                     newContainer.Width = newControlWidth;
                 else
                     newContainer.Height = newControlHeight;
 
-                newContainer.NewTabControl(null, new[] {tab}, container01, 0);
+                newContainer.NewTabControl(null, new[] {tab}, tabDockStyle, 0);
                 dockManager.AddMonitorDocks(newContainer);
                 dockManager.RemovePanels();
                 // A tab docked at an edge no longer belongs in FormDocks.
@@ -636,9 +636,9 @@ namespace ZensaLix.GUI
                         if (fw.TextView != null)
                             fw.TextView.BlockResize = false;
                     }
-                    var sfwwwww = WindowControl.GetFormWindow(WindowControl.SelectedWindow);
-                    if (sfwwwww != null && sfwwwww.TextView != null)
-                        sfwwwww.TextView.DoResize();
+                    var formWindow = WindowControl.GetFormWindow(WindowControl.SelectedWindow);
+                    if (formWindow != null && formWindow.TextView != null)
+                        formWindow.TextView.DoResize();
                     try
                     {
                         notifyIcon.Visible = TrayIconOptions.UseTrayIcon;
