@@ -357,8 +357,7 @@ namespace ZensaLix.GUI
             if (bits.Length > 1)
             {
                 var bitmap = Image.FromStream(new MemoryStream(Convert.FromBase64String(bits[1])));
-                var image = new ImageItem { Image = bitmap, FixedAspect = true, LineHeight = lineHeight };
-                return image;
+                return new ImageItem { Image = bitmap, FixedAspect = true, LineHeight = lineHeight };
             }
             return null;
         }
