@@ -129,7 +129,7 @@ namespace ZensaLix.GUI
 
             SavedWindowType = SavedWindow.WindowTypeEnum.NetworkList;
 
-            try { pictureBox1.Image = (Image)Utils.Files.IconToImage(Icons.MainIcon); }
+            try { pictureBox1.Image = Utils.Files.IconToImage(Icons.MainIcon); }
             catch { }
 
             button4.Enabled = false;
