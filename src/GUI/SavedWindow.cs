@@ -225,10 +225,10 @@ namespace ZensaLix.GUI {
             if (m.Msg == NativeMethods.WM_SYSCOMMAND) {
                 try {
                     switch (m.WParam.ToInt32()) {
-                        case 1000:
+                        case Mymenu1:
                             ToggleDesktop();
                             return;
-                        case 1001:
+                        case Mymenu2:
                             ToggleOnTop();
                             return;
                     }
