@@ -3609,7 +3609,7 @@ namespace ZensaLix.GUI
 
         protected override void WndProc(ref Message m)
         {
-            if (m.Msg == 0x0112)
+            if (m.Msg == NativeMethods.WM_SYSCOMMAND)
             {
                 try
                 {
