@@ -239,7 +239,7 @@ namespace ZensaLix.GUI {
                 // off before comparing with the SC_* values.
                 int wParam = ((int)m.WParam) & 0xFFF0;
                 switch (wParam) {
-                    case 61472: //Maximize
+                    case 61472: //Minimize
                         // Bounds are saved only while Normal, so realSize and realLocation always
                         // hold the normal-state bounds that Restore and OnClosing need.
                         if (WindowState == FormWindowState.Normal) {
@@ -252,7 +252,7 @@ namespace ZensaLix.GUI {
                         Size = realSize;
                         Location = realLocation;
                         break;
-                    case 61488: //Minimize
+                    case 61488: //Maximize
                         if (WindowState == FormWindowState.Normal) {
                             realLocation = Location;
                             realSize = Size;
