@@ -46,7 +46,7 @@ namespace ZensaLix.GUI.OptionPanels.ShortcutsTabs
             // handler replaces the items every time.
             mouseBased.ContextMenuStrip = new CustomContextMenu();
             mouseBased.ContextMenuStrip.Items.Add(string.Empty);
-            mouseBased.ContextMenuStrip.Opening += MouseMenuStripOnOpening3;
+            mouseBased.ContextMenuStrip.Opening += MouseMenuStripOnOpening;
 
             // Column order matters: InitSizeMode reads ItemArray[0] as the enum and ItemArray[2]
             // as the bound key. Both are hidden, so the grid shows only Name, Shortcut and
@@ -182,7 +182,7 @@ namespace ZensaLix.GUI.OptionPanels.ShortcutsTabs
         /// Rebuilds Edit, Reset and Unset for the selected row, and does not open when nothing is
         /// selected.
         /// </summary>
-        private void MouseMenuStripOnOpening3(object sender, CancelEventArgs cancelEventArgs)
+        private void MouseMenuStripOnOpening(object sender, CancelEventArgs cancelEventArgs)
         {
             mouseBased.ContextMenuStrip.Items.Clear();
 
