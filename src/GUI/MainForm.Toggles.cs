@@ -502,7 +502,7 @@ namespace ZensaLix.GUI
         {
             if (!fullScreen)
             {
-                lastFormState2 = WindowState;
+                formStateBeforeFullScreen = WindowState;
                 // A maximized window is set to Normal first, so the following maximize applies to
                 // the borderless frame.
                 if (WindowState == FormWindowState.Maximized)
@@ -520,7 +520,7 @@ namespace ZensaLix.GUI
                 // Going to Normal before the saved state restores the bordered bounds before the
                 // window is maximized again.
                 WindowState = FormWindowState.Normal;
-                WindowState = lastFormState2;
+                WindowState = formStateBeforeFullScreen;
                 fullScreen = false;
                 SetToolbars();
                 // The notice is shown on entry as long as fullscreenWarning is set. It is cleared

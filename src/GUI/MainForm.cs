@@ -121,7 +121,7 @@ namespace ZensaLix.GUI
         private FormWindowState loadWindowState = FormWindowState.Normal;
         private bool fullScreen;
         private FormWindowState lastFormState = FormWindowState.Normal;
-        private FormWindowState lastFormState2 = FormWindowState.Normal;
+        private FormWindowState formStateBeforeFullScreen = FormWindowState.Normal;
         private bool animateIcon;
         private bool animateIconBlack;
         private Rectangle realBounds;
