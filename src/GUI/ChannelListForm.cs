@@ -141,9 +141,9 @@ namespace ZensaLix.GUI
             dataGridViewColumns = Options.Options.ChannelListSort.Split(' ');
             if (dataGridViewColumns.Length == 2)
             {
-                var test = dataGridView1.GetColumnByName(dataGridViewColumns[0]);
-                if (test != null)
-                    dataGridView1.SortedColumn = test;
+                var sortedColumn = dataGridView1.GetColumnByName(dataGridViewColumns[0]);
+                if (sortedColumn != null)
+                    dataGridView1.SortedColumn = sortedColumn;
                 dataGridView1.SortAscending = dataGridViewColumns[1].Compare("ASC", true);
             }
             // Subscribed only after the saved sort is applied, so restoring it does not write it
