@@ -238,18 +238,18 @@ namespace ZensaLix.GUI
             var windowId = formWindow?.WindowId ?? 0;
             // The working area shrinks by each open popup's height plus a 4-pixel gap, so the new
             // popup stacks above them. For example, two 100-pixel popups reduce it by 208.
-            var num = TipsOptions.GetWorkingArea();
+            var workingArea = TipsOptions.GetWorkingArea();
             foreach (TaskbarNotifier notifier in taskbarNotifiers)
-                num.Height -= (notifier.ActualHeight + 4);
+                workingArea.Height -= (notifier.ActualHeight + 4);
             // A tip with the same title (compared ignoring case) for the same window as the newest
             // popup is appended to that popup instead of opening a new one. This happens only
             // while the combined line count stays at 30 or less. For example, 25 + 5 lines merge,
             // but 26 + 5 lines open a new popup.
             if (taskbarNotifiers.Count > 0 && Strings.Compare(taskbarNotifiers[taskbarNotifiers.Count - 1].OrgTitle, title, true) && taskbarNotifiers[taskbarNotifiers.Count - 1].WindowId == windowId)
             {
-                int num2 = taskbarNotifiers[taskbarNotifiers.Count - 1].Text.Split(new[] { Environment.NewLine }, StringSplitOptions.None).Length;
-                int num3 = text.Split(new[] { Environment.NewLine }, StringSplitOptions.None).Length;
-                if (num2 + num3 <= 30)
+                int shownLineCount = taskbarNotifiers[taskbarNotifiers.Count - 1].Text.Split(new[] { Environment.NewLine }, StringSplitOptions.None).Length;
+                int newLineCount = text.Split(new[] { Environment.NewLine }, StringSplitOptions.None).Length;
+                if (shownLineCount + newLineCount <= 30)
                 {
                     taskbarNotifiers[taskbarNotifiers.Count - 1].AddText(text, false);
                     return;
@@ -259,7 +259,7 @@ namespace ZensaLix.GUI
             taskbarNotifiers.Add(item);
             // The delay is given in seconds, and the popup is placed 5 pixels above the bottom of
             // the reduced area.
-            item.Show(title, text, delay * 1000, Files.IconToImage(Icons.MainIcon), windowId, formWindow?.Server, tipsItem, num.Bottom - 5, num);
+            item.Show(title, text, delay * 1000, Files.IconToImage(Icons.MainIcon), windowId, formWindow?.Server, tipsItem, workingArea.Bottom - 5, workingArea);
             // Once the queue grows past QueueTips, the oldest popup is closed.
             if (taskbarNotifiers.Count > TipsOptions.QueueTips)
             {
