@@ -89,13 +89,13 @@ namespace ZensaLix.GUI
                         }
                     }
                     int port = ServerOptions.DefaultPortInt;
-                    // flag records that the link gave any port text at all, even a non-numeric
+                    // hasPortText records that the link gave any port text at all, even a non-numeric
                     // one. A saved or default network then keeps this port and these SSL/TLS
                     // choices.
-                    bool flag = false;
+                    bool hasPortText = false;
                     if (hostWithPort.Length > 1)
                     {
-                        flag = true;
+                        hasPortText = true;
                         if (hostWithPort[1].StartsWith("+", StringComparison.Ordinal))
                         {
                             if (hostWithPort[1].Substring(1).IsIntNumeric())
@@ -199,7 +199,7 @@ namespace ZensaLix.GUI
                                         isServerConnected = true;
                                         host = Networks.SavedNetworks[i].Servers[0].Hostname;
                                         networkName = Networks.SavedNetworks[i].Servers[0].NetworkName;
-                                        if (flag)
+                                        if (hasPortText)
                                         {
                                             break;
                                         }
@@ -223,7 +223,7 @@ namespace ZensaLix.GUI
                                     {
                                         host = network[i].Servers[0].Hostname;
                                         networkName = network[i].Servers[0].NetworkName;
-                                        if (flag)
+                                        if (hasPortText)
                                         {
                                             break;
                                         }
