@@ -67,9 +67,9 @@ namespace ZensaLix.GUI
                             break;
                         }
                         var msg = encoding.GetString(array, 0, pos).Trim().Trim('\r', '\n');
-                        var flag = (m.WParam.ToInt32() & 2) == 2;
+                        var ctrlEnter = (m.WParam.ToInt32() & 2) == 2;
                         var channel = Scripting.FindChannel(formWindow);
-                        InputEnter.Execute(flag, msg, formWindow, channel, true);
+                        InputEnter.Execute(ctrlEnter, msg, formWindow, channel, true);
                         // Result 1 tells the sending program that the command ran. A null window
                         // or any exception leaves Result unchanged.
                         m.Result = new IntPtr(1);
