@@ -688,17 +688,17 @@ namespace ZensaLix.GUI
             if (!fake)
                 Tools.SDebug("Closing step 4");
 
-            bool oem;
+            bool readError;
             // The dock layout, titlebar text and window data are all written into one in-memory
-            // copy of config.ini. That copy is then saved once with the encoding flag read from
-            // the file.
-            var configExistingNew = Files.ReadFileInternal(Files.Combine(Program.ConfDir, "config.ini"), out oem);
+            // copy of config.ini. That copy is then saved once, unless reading the file failed
+            // (readError).
+            var configExistingNew = Files.ReadFileInternal(Files.Combine(Program.ConfDir, "config.ini"), out readError);
             configExistingNew = DockManager.SaveDock(configExistingNew);
             configExistingNew = Ini.WriteIni(configExistingNew, "Misc", "TitlebarText", WindowOptions.TitlebarText);
             if (!fake)
                 Tools.SDebug("Closing step 5");
             WindowOptions.SaveWindows(configExistingNew);
-            Files.SaveConfig(string.Join(Environment.NewLine, configExistingNew.ToArray()), oem);
+            Files.SaveConfig(string.Join(Environment.NewLine, configExistingNew.ToArray()), readError);
             if (!fake)
                 Tools.SDebug("Closing step 6");
             History.Save();
