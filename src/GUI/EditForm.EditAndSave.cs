@@ -665,13 +665,13 @@ namespace ZensaLix.GUI {
                         if (string.IsNullOrEmpty(s.Trim())) {
                             continue;
                         }
-                        var heap = s;
+                        var line = s;
                         var location = 0;
                         // Vars lines are shown as "name value" and stored as "name=value", split
                         // at the first space: "%a b c" becomes "%a=b c". A line with no space, or
                         // whose first character is a space, leaves location at 0 and is dropped.
-                        for (var i = 0; i < heap.Length; i++) {
-                            if (heap[i] != ' ') {
+                        for (var i = 0; i < line.Length; i++) {
+                            if (line[i] != ' ') {
                                 continue;
                             }
 
@@ -681,9 +681,9 @@ namespace ZensaLix.GUI {
                         if (location == 0) {
                             continue;
                         }
-                        sb.Append(heap.Substring(0, location));
+                        sb.Append(line.Substring(0, location));
                         sb.Append('=');
-                        sb.Append(heap.Substring(location + 1, heap.Length - location - 1));
+                        sb.Append(line.Substring(location + 1, line.Length - location - 1));
                         sb.Append(Environment.NewLine);
                     }
 
