@@ -295,12 +295,12 @@ namespace ZensaLix.GUI
                         // Starts at -1 to count the closing bracket itself. Each further closer
                         // takes it lower and each opener takes it higher, so 0 means the matching
                         // opener.
-                        var or = -1;
+                        var depth = -1;
                         for (var x = charStart - 1; x > -1; x--)
                         {
-                            if ((unic == ')' && currentLine[x] == ')') || (unic == ']' && currentLine[x] == ']')) or--;
-                            else if ((unic == ')' && currentLine[x] == '(') || (unic == ']' && currentLine[x] == '[')) or++;
-                            if (or != 0) continue;
+                            if ((unic == ')' && currentLine[x] == ')') || (unic == ']' && currentLine[x] == ']')) depth--;
+                            else if ((unic == ')' && currentLine[x] == '(') || (unic == ']' && currentLine[x] == '[')) depth++;
+                            if (depth != 0) continue;
                             // The caret goes in front of the matching opener.
                             CustomRichTextBox.Select(lineStart + x, 0);
                             break;
