@@ -206,15 +206,15 @@ namespace ZensaLix.GUI
 
         internal void OpenChannelList(object sender, EventArgs e)
         {
-            var sa = WindowControl.GetFormWindow(WindowControl.SelectedWindow);
-            if (sa == null || sa.Server == null || !sa.Server.IsConnected)
+            var fw = WindowControl.GetFormWindow(WindowControl.SelectedWindow);
+            if (fw == null || fw.Server == null || !fw.Server.IsConnected)
                 return;
             // One channel list form is kept per server name, and only for a connected server.
-            if (!channelList.ContainsKey(sa.Server.Name))
-                channelList.Add(sa.Server.Name, new ChannelListForm(sa.Server, 1));
-            if (channelList[sa.Server.Name].WindowState == FormWindowState.Minimized)
-                channelList[sa.Server.Name].WindowState = FormWindowState.Normal;
-            channelList[sa.Server.Name].Focus();
+            if (!channelList.ContainsKey(fw.Server.Name))
+                channelList.Add(fw.Server.Name, new ChannelListForm(fw.Server, 1));
+            if (channelList[fw.Server.Name].WindowState == FormWindowState.Minimized)
+                channelList[fw.Server.Name].WindowState = FormWindowState.Normal;
+            channelList[fw.Server.Name].Focus();
         }
 
         internal void ToggleAlwaysOnTop(object sender, EventArgs e)
@@ -567,11 +567,11 @@ namespace ZensaLix.GUI
 
         internal void RealMainFormToggleDisplay(bool show, bool exit)
         {
-            var w2 = WindowState == FormWindowState.Minimized || !Visible;
+            var hidden = WindowState == FormWindowState.Minimized || !Visible;
             // The requested state already holds: hiding while minimized or hidden, or showing
             // while visible and not minimized. Only the tray icon visibility is refreshed, and
             // nothing else changes.
-            if (!show & w2 || show && !w2)
+            if (!show & hidden || show && !hidden)
             {
                 if (WindowState == FormWindowState.Minimized || !Visible)
                 {
