@@ -653,20 +653,20 @@ namespace ZensaLix.GUI
 
         private void UpdateUserCount()
         {
-            var total = 0;
+            var visibleUsers = 0;
             for (var i = 0; i < dataGridView1.Rows.Count; i++)
             {
-                total += dataGridView1.Rows[i].Cells[1].Text.ToInt(0);
+                visibleUsers += dataGridView1.Rows[i].Cells[1].Text.ToInt(0);
             }
 
-            var total2 = 0;
+            var totalUsers = 0;
             for (var i = 0; i < list.Count; i++)
             {
-                total2 += list[i].UserCount;
+                totalUsers += list[i].UserCount;
             }
             // Shows "visible/total" for both users and channels. Visible users are parsed from the
             // grid cells, total users come from the stored counts.
-            label6.Text = string.Format(Language.Displaying0UsersOn1Channels, (total + "/" + total2), (dataGridView1.Rows.Count + "/" + list.Count));
+            label6.Text = string.Format(Language.Displaying0UsersOn1Channels, (visibleUsers + "/" + totalUsers), (dataGridView1.Rows.Count + "/" + list.Count));
         }
 
         private void Button2Click(object sender, EventArgs e)
