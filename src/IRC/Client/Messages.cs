@@ -807,7 +807,7 @@ namespace ZensaLix.IRC.Client
                                                                   NickItemMethod.Message, -1, formWindow.Server, (int) formWindow.TextView.ImageHeight);
                         if (imageItem != null && imageItem.Image != null)
                         {
-                            cachedNickIcon = (char) 0xF005 + user.Nick + (char) 0xF005;
+                            cachedNickIcon = Constants.NickIconChar + user.Nick + Constants.NickIconChar;
                         }
                     }
 
@@ -1006,7 +1006,7 @@ namespace ZensaLix.IRC.Client
                 case MessageType.MsgServer | MessageType.MsgNoHighlight: {
                     formWindowColor = WindowColorEnum.System;
                     lineColor2 = lineColor > -1 ? lineColor : ColorOptions.GetEventColor(EventNameColors.System);
-                    tt = !string.IsNullOrEmpty(messagePrefix) ? messagePrefix : PrefixSys.Replace("$imagechar", (char) 0xF001 + "");
+                    tt = !string.IsNullOrEmpty(messagePrefix) ? messagePrefix : PrefixSys.Replace("$imagechar", Constants.EmoticonChar + "");
                     break;
                 }
                 case MessageType.MsgUser:
@@ -1052,7 +1052,7 @@ namespace ZensaLix.IRC.Client
                                          .Replace("$status", nickStatus)            // Channel status / nickprefix
                                          .Replace("$nnick", Strings.StripColors(userNick))
                                          .Replace("$user", userNick)                // Full user data
-                                         .Replace("$imagechar", (char) 0xF001 + "") // inline image char
+                                         .Replace("$imagechar", Constants.EmoticonChar + "") // inline image char
                                          .Replace("$nickcolor", cachedNickColor)
                                          .Replace("$rgbnickcolor", cachedNickColor2)
                                          .Replace("$linecolor", Strings.ColorPad(lineColor2))
@@ -1067,7 +1067,7 @@ namespace ZensaLix.IRC.Client
                                       .Replace("$status", nickStatus)               // Channel status / nickprefix
                                       .Replace("$nnick", Strings.StripColors(userNick))
                                       .Replace("$user", userNick)                   // Full user data
-                                      .Replace("$imagechar", (char) 0xF001 + "")    // inline image char
+                                      .Replace("$imagechar", Constants.EmoticonChar + "")    // inline image char
                                       .Replace("$nickcolor", cachedNickColor)
                                       .Replace("$rgbnickcolor", cachedNickColor2)
                                       .Replace("$linecolor", Strings.ColorPad(lineColor2))
@@ -1126,7 +1126,7 @@ namespace ZensaLix.IRC.Client
                                          .Replace("$status", nickStatus)            // Channel status / nickprefix
                                          .Replace("$nnick", Strings.StripColors(userNick))
                                          .Replace("$user", userNick)                // Full user data
-                                         .Replace("$imagechar", (char) 0xF001 + "") // inline image char
+                                         .Replace("$imagechar", Constants.EmoticonChar + "") // inline image char
                                          .Replace("$nickcolor", cachedNickColor)
                                          .Replace("$rgbnickcolor", cachedNickColor2)
                                          .Replace("$linecolor", Strings.ColorPad(lineColor2))
@@ -1141,7 +1141,7 @@ namespace ZensaLix.IRC.Client
                                        .Replace("$status", nickStatus)              // Channel status / nickprefix
                                        .Replace("$nnick", Strings.StripColors(userNick))
                                        .Replace("$user", userNick)                  // Full user data
-                                       .Replace("$imagechar", (char) 0xF001 + "")   // inline image char
+                                       .Replace("$imagechar", Constants.EmoticonChar + "")   // inline image char
                                        .Replace("$nickcolor", cachedNickColor)
                                        .Replace("$rgbnickcolor", cachedNickColor2)
                                        .Replace("$linecolor", Strings.ColorPad(lineColor2))
@@ -1159,7 +1159,7 @@ namespace ZensaLix.IRC.Client
                 case MessageType.MsgCtcp | MessageType.MsgNoHighlight: {
                     formWindowColor = isOwnerWindow ? WindowColorEnum.Server : WindowColorEnum.System;
                     lineColor2 = ColorOptions.GetEventColor(EventNameColors.Ctcp);
-                    tt = PrefixCtcp.Replace("$imagechar", (char) 0xF001 + "");
+                    tt = PrefixCtcp.Replace("$imagechar", Constants.EmoticonChar + "");
                     break;
                 }
                 case MessageType.MsgWallops:
@@ -1183,7 +1183,7 @@ namespace ZensaLix.IRC.Client
                 case MessageType.MsgClient | MessageType.MsgNoHighlight: {
                     formWindowColor = WindowColorEnum.System;
                     lineColor2 = lineColor > -1 ? lineColor : ColorOptions.GetEventColor(EventNameColors.Client);
-                    tt = PrefixSys.Replace("$imagechar", (char) 0xF001 + "");
+                    tt = PrefixSys.Replace("$imagechar", Constants.EmoticonChar + "");
                     break;
                 }
                 case MessageType.MsgLog:
@@ -1219,7 +1219,7 @@ namespace ZensaLix.IRC.Client
                         // Add prefix and pad with nick column seperator?
                         if (Logging.LogNickcolumn)
                         {
-                            logText = (char)0xE210 + logText + (char)0xE210;
+                            logText = Constants.NickColumnChar + logText + Constants.NickColumnChar;
                         }
                         if (Logging.LogUseTimestamp)
                         {
@@ -1251,16 +1251,16 @@ namespace ZensaLix.IRC.Client
 
             // Create line marker string
             var cleanPrefix = tt;
-            var markerPrefix = (char) 0xE210 + "" + (char) 0xE210;
+            var markerPrefix = Constants.NickColumnChar + "" + Constants.NickColumnChar;
             if (!string.IsNullOrEmpty(tt)) {
                 if ((messageType & MessageType.MsgUser) == MessageType.MsgUser) {
                     // Settings for nicks that shouldn't be seen as last nick seen
                     if (!IgnoreNick | seenLast) {
-                        markerPrefix = (char) 0xE210 + tt + (char) 0xE210 + " ";
+                        markerPrefix = Constants.NickColumnChar + tt + Constants.NickColumnChar + " ";
                     }
                 }
                 else {
-                    markerPrefix = (char) 0xE210 + tt + (char) 0xE210 + " ";
+                    markerPrefix = Constants.NickColumnChar + tt + Constants.NickColumnChar + " ";
                 }
                 // Add a space after the prefix
                 tt = tt + " ";
