@@ -202,8 +202,8 @@ namespace ZensaLix.IRC.DCC
                 {
                     var hostEndPoint = new IPEndPoint(ipAddress, dccFile.HostPort);
                     dccFile.Socket = new ProxySocket(hostEndPoint.AddressFamily, SocketType.Stream, ProtocolType.Tcp);
-                    dccFile.Socket.ReceiveTimeout = 120000;
-                    dccFile.Socket.SendTimeout = 120000;
+                    dccFile.Socket.ReceiveTimeout = Constants.DccTimeout;
+                    dccFile.Socket.SendTimeout = Constants.DccTimeout;
                     if (proxyAddress != null)
                     {
                         dccFile.Socket.ProxyEndPoint = new IPEndPoint(proxyAddress, dccFile.Server.CustomProxy ? dccFile.Server.ProxyPort : IrcCore.ProxyPort);
@@ -374,8 +374,8 @@ namespace ZensaLix.IRC.DCC
                     {
                         var hostEndPoint = new IPEndPoint(ipAddress, i);
                         var sock = new ProxySocket(hostEndPoint.AddressFamily, SocketType.Stream, ProtocolType.Tcp);
-                        sock.ReceiveTimeout = 120000;
-                        sock.SendTimeout = 120000;
+                        sock.ReceiveTimeout = Constants.DccTimeout;
+                        sock.SendTimeout = Constants.DccTimeout;
                         sock.Bind(hostEndPoint);
                         dccFile.Socket = sock;
                         port = i;
@@ -412,8 +412,8 @@ namespace ZensaLix.IRC.DCC
                     {
                         dccFile.Socket.Listen(1);
                         dccFile.ClientSocket = dccFile.Socket.Accept();
-                        dccFile.ClientSocket.ReceiveTimeout = 120000;
-                        dccFile.ClientSocket.SendTimeout = 120000;
+                        dccFile.ClientSocket.ReceiveTimeout = Constants.DccTimeout;
+                        dccFile.ClientSocket.SendTimeout = Constants.DccTimeout;
                         dccFile.HostPort = ((IPEndPoint) dccFile.ClientSocket.RemoteEndPoint).Port;
                         dccFile.Socket.Close();
                         if (dccFile.Ssl)
@@ -616,8 +616,8 @@ namespace ZensaLix.IRC.DCC
                     var hostEndPoint = new IPEndPoint(ipAddress, dccFile.HostPort);
                     // create socket
                     dccFile.Socket = new ProxySocket(hostEndPoint.AddressFamily, SocketType.Stream, ProtocolType.Tcp);
-                    dccFile.Socket.ReceiveTimeout = 120000;
-                    dccFile.Socket.SendTimeout = 120000;
+                    dccFile.Socket.ReceiveTimeout = Constants.DccTimeout;
+                    dccFile.Socket.SendTimeout = Constants.DccTimeout;
                     if (proxyAddress != null)
                     {
                         dccFile.Socket.ProxyEndPoint = new IPEndPoint(proxyAddress, dccFile.Server.CustomProxy ? dccFile.Server.ProxyPort : IrcCore.ProxyPort);
@@ -818,8 +818,8 @@ namespace ZensaLix.IRC.DCC
                     {
                         var hostEndPoint = new IPEndPoint(ipAddress, i);
                         var sock = new ProxySocket(hostEndPoint.AddressFamily, SocketType.Stream, ProtocolType.Tcp);
-                        sock.ReceiveTimeout = 120000;
-                        sock.SendTimeout = 120000;
+                        sock.ReceiveTimeout = Constants.DccTimeout;
+                        sock.SendTimeout = Constants.DccTimeout;
                         sock.Bind(hostEndPoint);
                         dccFile.Socket = sock;
                         port = i;
@@ -870,8 +870,8 @@ namespace ZensaLix.IRC.DCC
                     {
                         dccFile.Socket.Listen(1);
                         dccFile.ClientSocket = dccFile.Socket.Accept();
-                        dccFile.ClientSocket.ReceiveTimeout = 120000;
-                        dccFile.ClientSocket.SendTimeout = 120000;
+                        dccFile.ClientSocket.ReceiveTimeout = Constants.DccTimeout;
+                        dccFile.ClientSocket.SendTimeout = Constants.DccTimeout;
                         dccFile.Socket.Close();
                         if (dccFile.Ssl)
                         {
@@ -1038,8 +1038,8 @@ namespace ZensaLix.IRC.DCC
                 var hostEndPoint = new IPEndPoint(ipAddress, dccChat.HostPort);
                 // create socket
                 dccChat.Socket = new ProxySocket(hostEndPoint.AddressFamily, SocketType.Stream, ProtocolType.Tcp);
-                dccChat.Socket.ReceiveTimeout = 120000;
-                dccChat.Socket.SendTimeout = 120000;
+                dccChat.Socket.ReceiveTimeout = Constants.DccTimeout;
+                dccChat.Socket.SendTimeout = Constants.DccTimeout;
                 if (proxyAddress != null)
                 {
                     dccChat.Socket.ProxyEndPoint = new IPEndPoint(proxyAddress, dccChat.Server.CustomProxy ? dccChat.Server.ProxyPort : IrcCore.ProxyPort);
@@ -1049,8 +1049,8 @@ namespace ZensaLix.IRC.DCC
                     dccChat.Socket.Hostname = ipAddress.ToString();
                     dccChat.Socket.Port = dccChat.HostPort;
                 }
-                dccChat.Socket.ReceiveTimeout = 120000;
-                dccChat.Socket.SendTimeout = 120000;
+                dccChat.Socket.ReceiveTimeout = Constants.DccTimeout;
+                dccChat.Socket.SendTimeout = Constants.DccTimeout;
                 // connect to host
                 try
                 {
@@ -1215,8 +1215,8 @@ namespace ZensaLix.IRC.DCC
                         var hostEndPoint = new IPEndPoint(IPAddress.Any, i); // using ipv6 any then then also works over ipv4
                         dccChat.Socket = new ProxySocket(hostEndPoint.AddressFamily, SocketType.Stream, ProtocolType.Tcp);
                         dccChat.Socket.Bind(hostEndPoint);
-                        dccChat.Socket.ReceiveTimeout = 120000;
-                        dccChat.Socket.SendTimeout = 120000;
+                        dccChat.Socket.ReceiveTimeout = Constants.DccTimeout;
+                        dccChat.Socket.SendTimeout = Constants.DccTimeout;
                         port = i;
                     }
                     catch (Exception ex)
