@@ -2157,8 +2157,8 @@ namespace ZensaLix.IRC.Core
                             // Example: "... running version X" stores "X" in _ircdversion, which
                             // the 344 handler checks. The line is still shown through the generic
                             // path because unhandled is set.
-                            var params11 = new Regex(@".*?running version (?<value>.*)", RegexOptions.IgnoreCase);
-                            var versionMatch = params11.Match(string.Join(" ", param));
+                            var versionRegex = new Regex(@".*?running version (?<value>.*)", RegexOptions.IgnoreCase);
+                            var versionMatch = versionRegex.Match(string.Join(" ", param));
                             if (versionMatch.Success)
                             {
                                 if (e.Server.ServerVariables.ContainsKey("_ircdversion"))
