@@ -2216,19 +2216,19 @@ namespace ZensaLix.IRC.Core
                         {
                             // "CHANLIMIT=#&:32 CHANNELLEN=50 KNOCK PREFIX=(qaohv)~&@%+,(ov)@+ SAFELIST"
 
-                            var params20done = false;
+                            var closingTextSeen = false;
                             // Tokens run from param[3]. The first one that starts with ':' is the
                             // closing text, and no later token is stored as a variable. A key
                             // already seen keeps its first value.
                             for (var i = 3; i < param.Length; i++)
                             {
                                 var args = param[i].Split(new char[] { '=' }, 2);
-                                if (!params20done && args.Length > 0 && !e.Server.ServerVariables.ContainsKey(args[0]) &&
+                                if (!closingTextSeen && args.Length > 0 && !e.Server.ServerVariables.ContainsKey(args[0]) &&
                                     !string.IsNullOrEmpty(args[0].Trim()))
                                 {
                                     if (args[0].StartsWith(":", StringComparison.Ordinal))
                                     {
-                                        params20done = true;
+                                        closingTextSeen = true;
                                     }
                                     else
                                     {
