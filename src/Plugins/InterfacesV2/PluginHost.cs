@@ -2955,14 +2955,14 @@ namespace ZensaLix.Plugins.InterfacesV2
         }
 
         /// <summary>
-        /// ompressionc is forwarded unchanged to the args as given by the caller.
+        /// compression is forwarded unchanged to the args as given by the caller.
         /// </summary>
-        internal void SendZipCompressStart(string name, string zipfile, string source, int ompressionc)
+        internal void SendZipCompressStart(string name, string zipfile, string source, int compression)
         {
             if (OnZipCompressionStarted == null) return;
             try
             {
-                OnZipCompressionStarted(new ZipCompressionStartedArgs(name, zipfile, source, ompressionc));
+                OnZipCompressionStarted(new ZipCompressionStartedArgs(name, zipfile, source, compression));
             }
             catch (Exception e)
             {
@@ -2970,12 +2970,12 @@ namespace ZensaLix.Plugins.InterfacesV2
             }
         }
 
-        internal void SendZipCompressEnd(string name, string zipfile, string source, int ompressionc, string error)
+        internal void SendZipCompressEnd(string name, string zipfile, string source, int compression, string error)
         {
             if (OnZipCompressionEnd == null) return;
             try
             {
-                OnZipCompressionEnd(new ZipCompressionEndArgs(name, zipfile, source, ompressionc, error));
+                OnZipCompressionEnd(new ZipCompressionEndArgs(name, zipfile, source, compression, error));
             }
             catch (Exception e)
             {
