@@ -124,11 +124,11 @@ namespace ZensaLix.EventHandlers
 						thisNewScript = ev.FullPath;
 						// A true result halts the line. Halt is only ever set, never cleared, so
 						// one halting event stops Execute and blocks later NotHalted events.
-						bool bEvErr = Scripting.OnBeforeEvent(new Script(ev), "INPUT",
+						bool eventHalted = Scripting.OnBeforeEvent(new Script(ev), "INPUT",
 							(formWindow.Server != null && formWindow.Server.Users.ContainsKey(formWindow.WindowName)) ? formWindow.Server.Users[formWindow.WindowName] : null,
 							ourChannel, formWindow.Server, formWindow.Name, mline.Split(new[] {" "}, StringSplitOptions.RemoveEmptyEntries),
 							new string[0], mline.Split(' '), new string[0], new string[0], mline.Split(' '), localVariables, new List<ModesStruct>(), halt);
-						if (!halt && bEvErr) halt = true;
+						if (!halt && eventHalted) halt = true;
 					}
 				}
 
