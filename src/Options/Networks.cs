@@ -573,8 +573,8 @@ namespace ZensaLix.Options
             for (int i = 0; i < networks.Count; i++)
             {
                 var network = networks[i];
-                var agfn = Escape(network.Name);
-                nets.Append("n" + x + "=" + agfn);
+                var networkName = Escape(network.Name);
+                nets.Append("n" + x + "=" + networkName);
                 nets.Append('¦');
                 nets.Append(network.Favourite);
                 nets.Append('¦');
@@ -661,7 +661,7 @@ namespace ZensaLix.Options
 
                 foreach (var server in network.Servers)
                 {
-                    svrs.Append("n" + y + "=" + agfn);
+                    svrs.Append("n" + y + "=" + networkName);
                     svrs.Append('¦');
                     svrs.Append(Escape(server.Hostname));
                     svrs.Append('¦');
@@ -685,7 +685,7 @@ namespace ZensaLix.Options
 
                 foreach (var channel in network.Channels)
                 {
-                    chans.Append("n" + j + "=" + agfn);
+                    chans.Append("n" + j + "=" + networkName);
                     chans.Append('¦');
                     chans.Append(Escape(channel.Name));
                     chans.Append('¦');
@@ -702,7 +702,7 @@ namespace ZensaLix.Options
 
                 foreach (var altnick in network.AltNicks)
                 {
-                    alts.Append("n" + z + "=" + agfn);
+                    alts.Append("n" + z + "=" + networkName);
                     alts.Append('¦');
                     alts.Append(Escape(altnick));
                     alts.Append(Environment.NewLine);
@@ -711,7 +711,7 @@ namespace ZensaLix.Options
 
                 foreach (var command in network.Commands)
                 {
-                    cmds.Append("n" + k + "=" + agfn);
+                    cmds.Append("n" + k + "=" + networkName);
                     cmds.Append('¦');
                     cmds.Append(Escape(command));
                     cmds.Append(Environment.NewLine);
