@@ -598,7 +598,7 @@ namespace ZensaLix.Options
                     sb.Append(value.Font + "," + value.FontSize + "," + ((int) value.FontStyle));
                 sb.Append('¦');
 
-                sb.Append((int) value.UseTimestamp);
+                sb.Append(value.UseTimestamp);
                 sb.Append('¦');
 
                 sb.Append(value.Buffer);
