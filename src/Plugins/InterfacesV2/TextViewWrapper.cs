@@ -66,8 +66,7 @@ namespace ZensaLix.Plugins.InterfacesV2
             {
                 if (TextView == null)
                 {
-                    ICollection m_list = new List<string>();
-                    return m_list;
+                    return new List<string>();
                 }
                 return TextView.Lines;
             }
