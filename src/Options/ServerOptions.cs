@@ -267,8 +267,7 @@ namespace ZensaLix.Options {
             string osCountryName = string.Empty;
 
             {
-                string isIssuer = certificate.Issuer;
-                string[] options = isIssuer.Split(',');
+                string[] options = certificate.Issuer.Split(',');
                 string organizationName = string.Empty;
                 string hostName = string.Empty;
                 string countryName = string.Empty;
@@ -300,8 +299,7 @@ namespace ZensaLix.Options {
                 isHostName = hostName;
                 isCountryName = countryName;
 
-                string osSubject = certificate.Subject;
-                options = osSubject.Split(',');
+                options = certificate.Subject.Split(',');
                 for (var a = 0; a < options.Length; a++) {
                     var fields = options[a].Split('=');
                     if (fields.Length <= 1) continue;
