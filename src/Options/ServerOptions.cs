@@ -259,12 +259,12 @@ namespace ZensaLix.Options {
             // change.
             var hashChanged = Certificates.ContainsKey(hostTarget) && !Certificates[hostTarget].Compare(sha1Fingerprint, true);
 
-            string isOrganizationName;
-            string isHostName;
-            string isCountryName;
-            string osOrganizationName = string.Empty;
-            string osHostname = string.Empty;
-            string osCountryName = string.Empty;
+            string issuerOrganizationName;
+            string issuerHostName;
+            string issuerCountryName;
+            string subjectOrganizationName = string.Empty;
+            string subjectHostname = string.Empty;
+            string subjectCountryName = string.Empty;
 
             {
                 string[] options = certificate.Issuer.Split(',');
@@ -295,9 +295,9 @@ namespace ZensaLix.Options {
                     countryName = fields[1].Trim();
                 }
 
-                isOrganizationName = organizationName;
-                isHostName = hostName;
-                isCountryName = countryName;
+                issuerOrganizationName = organizationName;
+                issuerHostName = hostName;
+                issuerCountryName = countryName;
 
                 options = certificate.Subject.Split(',');
                 for (var a = 0; a < options.Length; a++) {
@@ -305,24 +305,24 @@ namespace ZensaLix.Options {
                     if (fields.Length <= 1) continue;
                     switch (fields[0].ToLower().Trim()) {
                         case "cn":
-                            osHostname = fields[1].Trim();
+                            subjectHostname = fields[1].Trim();
                             continue;
                         case "o":
-                            osOrganizationName = fields[1].Trim();
+                            subjectOrganizationName = fields[1].Trim();
                             continue;
                         case "c":
                             break;
                         default:
                             continue;
                     }
-                    osCountryName = fields[1].Trim();
+                    subjectCountryName = fields[1].Trim();
                 }
             }
 
             // The subject CN is tried as a wildcard pattern against both the host typed by the
             // user and the target host. Either match is enough, and a DNS name found below can
             // also set this.
-            var nameValid = osHostname.WildCard(true).IsMatch(host) || osHostname.WildCard(true).IsMatch(hostTarget);
+            var nameValid = subjectHostname.WildCard(true).IsMatch(host) || subjectHostname.WildCard(true).IsMatch(hostTarget);
 
             var dnsnames = new StringBuilder();
 
@@ -395,32 +395,32 @@ namespace ZensaLix.Options {
 
                 sb.Append("Issuer");
                 sb.Append(Environment.NewLine);
-                if (!string.IsNullOrEmpty(isOrganizationName)) {
+                if (!string.IsNullOrEmpty(issuerOrganizationName)) {
                     sb.Append("Organization: ");
-                    sb.Append(isOrganizationName);
+                    sb.Append(issuerOrganizationName);
                     sb.Append(Environment.NewLine);
                 }
-                if (!string.IsNullOrEmpty(isHostName)) {
+                if (!string.IsNullOrEmpty(issuerHostName)) {
                     sb.Append("Host: ");
-                    sb.Append(isHostName);
+                    sb.Append(issuerHostName);
                     sb.Append(Environment.NewLine);
                 }
-                if (!string.IsNullOrEmpty(isCountryName)) {
+                if (!string.IsNullOrEmpty(issuerCountryName)) {
                     sb.Append("Country: ");
-                    sb.Append(isCountryName);
+                    sb.Append(issuerCountryName);
                     sb.Append(Environment.NewLine);
                 }
                 sb.Append(Environment.NewLine);
                 sb.Append("Subject");
                 sb.Append(Environment.NewLine);
-                if (!string.IsNullOrEmpty(osOrganizationName)) {
+                if (!string.IsNullOrEmpty(subjectOrganizationName)) {
                     sb.Append("Organization: ");
-                    sb.Append(osOrganizationName);
+                    sb.Append(subjectOrganizationName);
                     sb.Append(Environment.NewLine);
                 }
-                if (!string.IsNullOrEmpty(osHostname)) {
+                if (!string.IsNullOrEmpty(subjectHostname)) {
                     sb.Append("Host: ");
-                    sb.Append(osHostname);
+                    sb.Append(subjectHostname);
                     sb.Append(Environment.NewLine);
                 }
                 if (dnsnames.Length > 0) {
@@ -431,9 +431,9 @@ namespace ZensaLix.Options {
                     sb.Append(names);
                     sb.Append(Environment.NewLine);
                 }
-                if (!string.IsNullOrEmpty(osCountryName)) {
+                if (!string.IsNullOrEmpty(subjectCountryName)) {
                     sb.Append("Country: ");
-                    sb.Append(osCountryName);
+                    sb.Append(subjectCountryName);
                     sb.Append(Environment.NewLine);
                 }
 
