@@ -52,11 +52,11 @@ namespace ZensaLix.EventHandlers
 					// so dragging moves the form. The click itself is consumed.
 					if (!Options.Options.MainForm.FullScreen && WindowOptions.BorderHidden && (Control.ModifierKeys == Keys.Alt))
 					{
-						NativeMethods.SendMessage(Options.Options.MainForm.Handle, 0xA1, 2, 0); // WM_NCLBUTTONDOWN, HTCAPTION
+						NativeMethods.SendMessage(Options.Options.MainForm.Handle, WindowsMessages.WM_NCLBUTTONDOWN, NativeMethods.HTCAPTION, 0);
 						return true;
 					}
 					return false;
-				case 512: //WM_MOUSEMOVE
+				case WindowsMessages.WM_MOUSEMOVE:
 					// Edge reveal only applies in full screen while the menubar is not set to
 					// always show. AutoHide is kept equal to Visible after every change.
 					if (Options.Options.MainForm.FullScreen && !Menubar.MetaShowMenubar)
@@ -127,7 +127,7 @@ namespace ZensaLix.EventHandlers
 						}
 					}
 					break;
-				case 522: //WM_MOUSEWHEEL
+				case WindowsMessages.WM_MOUSEWHEEL:
 					// LParam holds screen coordinates: X in the low word, Y in the high word.
 					IntPtr pWnd = NativeMethods.WindowFromPoint(new Point(m.LParam.ToInt32() & 0xFFFF, m.LParam.ToInt32() >> 16));
 					Control wndToCtrl = Control.FromHandle(pWnd);
