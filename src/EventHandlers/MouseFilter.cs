@@ -39,7 +39,7 @@ namespace ZensaLix.EventHandlers
 				catch { /* ignore errors in casts*/ }
 			}
 
-			if (m.Msg == 256 || m.Msg == 260) // WM_KEYDOWN, WM_SYSKEYDOWN
+			if (m.Msg == NativeMethods.WM_KEYDOWN || m.Msg == NativeMethods.WM_SYSKEYDOWN)
 			{
 				try { LastLparamDown = ((uint)(int)m.LParam).ToString(); }
 				catch { /* ignore errors in casts*/ }
@@ -221,7 +221,7 @@ namespace ZensaLix.EventHandlers
 				// Handles Alt alone: the low word is VK_MENU and every GetKeyState result must be
 				// non-negative, meaning none of those keys is held. The press only clears
 				// AutoHide. Both cases return false, so Alt still reaches the form.
-				case 260: // WM_SYSKEYDOWN
+				case NativeMethods.WM_SYSKEYDOWN:
 					if ((m.WParam.ToInt32() & 0xFFFF) == 0x12) //VK_MENU // ALT only
 						if (NativeMethods.GetKeyState(131072) > -1 && NativeMethods.GetKeyState(0xA2) > -1 && //VK_LCONTROL
 							NativeMethods.GetKeyState(0xA3) > -1 && NativeMethods.GetKeyState(65536) > -1 && //VK_RCONTROL
