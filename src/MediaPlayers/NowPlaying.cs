@@ -386,7 +386,7 @@ namespace ZensaLix.MediaPlayers
                         {
                             songhWnd = NativeMethods.FindWindow("Winamp v1.x", null);
                             if (!songhWnd.Equals(IntPtr.Zero))
-                                duration = NativeMethods.SendMessage(songhWnd, 0x400, 0, 105);
+                                duration = NativeMethods.SendMessage(songhWnd, NativeMethods.WM_USER, 0, 105);
 
                             if (lastSong.StartsWith("http://", StringComparison.Ordinal) || lastSong.StartsWith("mms//", StringComparison.Ordinal))
                                 Winamp.RefreshTitle();
@@ -821,7 +821,7 @@ namespace ZensaLix.MediaPlayers
                     {
                         // These two messages must stay in this order. The first carries position -
                         // 1, and the second repeats the command id that Play sends.
-                        NativeMethods.SendMessage(temphWnd, 0x0400, position - 1, 121);
+                        NativeMethods.SendMessage(temphWnd, NativeMethods.WM_USER, position - 1, 121);
                         NativeMethods.SendMessage(temphWnd, 0x0111, 40045, 0); // play
                     }
                     break;
