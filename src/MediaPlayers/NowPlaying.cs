@@ -146,7 +146,7 @@ namespace ZensaLix.MediaPlayers
                 Options.Options.MainForm.ToggleNowPlayingThread();
 
                 // Reset the now playing label as media player is no longer required
-                if (myMediaPlayer == 0)
+                if (myMediaPlayer == (int)MediaPlayerType.None)
                 {
                     Options.Options.MainForm.Statusbar.MediaPlayerLabel.Text = string.Empty;
                     Options.Options.MainForm.Statusbar.MediaPlayerLabel.ToolTipText = string.Empty;
