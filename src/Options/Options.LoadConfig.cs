@@ -49,7 +49,7 @@ namespace ZensaLix.Options
             bool updateCheckLoaded = false;
             // Set when the marker size or line spacing actually changed. It triggers
             // Messages.UpdateFonts after the loop instead of on every line.
-            bool useDoubleBuffer = false;
+            bool updateFonts = false;
             // Any ddeserver line sets this, whatever its value, and that stops Dde.RegisterDde
             // from being called after the loop. In that case the ddeserver case restarts DDE
             // itself when its state differs from the registered one.
@@ -1096,7 +1096,7 @@ namespace ZensaLix.Options
                             Messages.MarkerSize = Num.ToInt(p[1], 2);
                             // Font and layout metrics are rebuilt once after the loop, and only
                             // when the size really changed.
-                            useDoubleBuffer = true;
+                            updateFonts = true;
                         }
                             break;
                         case "showshortjoinparts":
@@ -1156,7 +1156,7 @@ namespace ZensaLix.Options
                             // after the loop.
                             if (newSpacing == Messages.Spacing) break;
                             Messages.Spacing = Num.ToInt(p[1], 0);
-                            useDoubleBuffer = true;
+                            updateFonts = true;
                         }
 
                             break;
@@ -4070,7 +4070,7 @@ namespace ZensaLix.Options
             MainForm.DockManager.ServerTextView.Controls[0].Invalidate();
             #endregion
             // Runs only when the marker size or spacing changed during the loop.
-            if (useDoubleBuffer)
+            if (updateFonts)
             {
                 Messages.UpdateFonts(false);
             }
