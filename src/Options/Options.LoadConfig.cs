@@ -53,7 +53,7 @@ namespace ZensaLix.Options
             // Any ddeserver line sets this, whatever its value, and that stops Dde.RegisterDde
             // from being called after the loop. In that case the ddeserver case restarts DDE
             // itself when its state differs from the registered one.
-            bool doFixDocking = false;
+            bool ddeServerSet = false;
             // The main text font, and the fallback for the editbox and topic box when those keys
             // are absent or empty. It is applied only after the loop.
             string defaultEnetryFont = @"Verdana,9,0";
@@ -207,7 +207,7 @@ namespace ZensaLix.Options
                             // Reaching this case is what skips RegisterDde later. The restart
                             // below runs only when the wanted server state differs from
                             // Dde.Registered.
-                            doFixDocking = true;
+                            ddeServerSet = true;
                             Dde.DdeServer = Strings.IsBool(p[1]);
                             if (Dde.DdeServer != Dde.Registered)
                             {
@@ -3907,7 +3907,7 @@ namespace ZensaLix.Options
             TextEvents.Load();
             // Skipped whenever a ddeserver line was seen, because that case already restarted DDE
             // as needed.
-            if (!doFixDocking)
+            if (!ddeServerSet)
             {
                 Dde.RegisterDde();
             }
