@@ -49,8 +49,8 @@ namespace ZensaLix.Options
 
             bool reset = false;
             bool isCreate = false;
-            bool payAddressBook = false;
-            bool allowsForMode = false;
+            bool addressBook = false;
+            bool anyMode = false;
             bool isProtect = false;
             bool isNotify = false;
             bool isIgnore = false;
@@ -76,9 +76,9 @@ namespace ZensaLix.Options
                         case 'C': isChannelOnly = true; continue;
                         case 'N': isNetworkOnly = true; continue;
                         case 'w': isAway = true; continue;
-                        case 'a': allowsForMode = true; continue;
+                        case 'a': anyMode = true; continue;
                         case 'n': isNoMode = true; continue;
-                        case 'b': payAddressBook = true; continue;
+                        case 'b': addressBook = true; continue;
                         case 'i': isIgnore = true; continue;
                         case 'y': isNotify = true; continue;
                         case 'f': isCreate = true; continue;
@@ -231,8 +231,8 @@ namespace ZensaLix.Options
                 // "bob!*@*".
                 r.Nicks.Add(nicks[i1].IndexOf("@", StringComparison.Ordinal) == -1 ? nicks[i1] + "!*@*" : nicks[i1]);
             }
-            r.AddressBook = payAddressBook;
-            r.AnyMode = allowsForMode;
+            r.AddressBook = addressBook;
+            r.AnyMode = anyMode;
             r.ChannelModes = channelmodes;
             r.Icon = icon;
             r.IdleTime = idletime;
