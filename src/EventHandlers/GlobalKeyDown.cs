@@ -90,10 +90,9 @@ namespace ZensaLix.EventHandlers
             Shortcuts.GlobalShortcutsEnum globalShortcutsEnum = Shortcuts.FindShortcut(e.KeyData);
             if (globalShortcutsEnum != Shortcuts.GlobalShortcutsEnum.None)
             {
-                // The flag records whether the key is consumed. Cases set it to false so the key
-                // still reaches the focused control, for example Ctrl+W on the main form or F1
-                // inside the options dialog.
-                bool flag = true;
+                // Cases set consumed to false so the key still reaches the focused control, for
+                // example Ctrl+W on the main form or F1 inside the options dialog.
+                bool consumed = true;
                 switch (globalShortcutsEnum)
                 {
                     case Shortcuts.GlobalShortcutsEnum.CtrlD:
@@ -105,7 +104,7 @@ namespace ZensaLix.EventHandlers
                             Options.Options.MainForm.DetachWarning(formWindow);
                         }
                         else
-                            flag = false;
+                            consumed = false;
                         break;
                     case Shortcuts.GlobalShortcutsEnum.AltF4:
                         // Alt+F4 in an MDI child exits the whole client. In a top-level form it
@@ -238,7 +237,7 @@ namespace ZensaLix.EventHandlers
                         if (!(form is OptionsForm))
                             Scripting.ExecuteAlias("/!.help", form.Name, null, 0, false, false, false);
                         else
-                            flag = false;
+                            consumed = false;
                         break;
                     case Shortcuts.GlobalShortcutsEnum.F2:
                         Options.Options.MainForm.DockManager.ToggleAllDocks();
@@ -270,7 +269,7 @@ namespace ZensaLix.EventHandlers
                     case Shortcuts.GlobalShortcutsEnum.CtrlW:
                     case Shortcuts.GlobalShortcutsEnum.AltZ:
                         if (form == Options.Options.MainForm)
-                            flag = false;
+                            consumed = false;
                         else
                             form.Close();
                         break;
@@ -284,7 +283,7 @@ namespace ZensaLix.EventHandlers
                             formWindow.TextView.CreateFont(formWindow.TextView.MessageFont, formWindow.TextView.MessageFontSize, formWindow.TextView.MessageFontStyle);
                         }
                         else
-                            flag = false;
+                            consumed = false;
                         break;
                     case Shortcuts.GlobalShortcutsEnum.CtrlOemminus:
                     case Shortcuts.GlobalShortcutsEnum.CtrlSubstract:
@@ -294,7 +293,7 @@ namespace ZensaLix.EventHandlers
                             formWindow.TextView.CreateFont(formWindow.TextView.MessageFont, formWindow.TextView.MessageFontSize, formWindow.TextView.MessageFontStyle);
                         }
                         else
-                            flag = false;
+                            consumed = false;
                         break;
                     case Shortcuts.GlobalShortcutsEnum.CtrlD0:
                     case Shortcuts.GlobalShortcutsEnum.CtrlNumpad0:
@@ -304,13 +303,13 @@ namespace ZensaLix.EventHandlers
                             formWindow.TextView.CreateFont(formWindow.TextView.MessageFont, formWindow.TextView.MessageFontSize, formWindow.TextView.MessageFontStyle);
                         }
                         else
-                            flag = false;
+                            consumed = false;
                         break;
                     case Shortcuts.GlobalShortcutsEnum.Escape:
                         if (form is FormWindow)
                             formWindow.WindowState = FormWindowState.Minimized;
                         else
-                            flag = false;
+                            consumed = false;
                         break;
                     case Shortcuts.GlobalShortcutsEnum.CtrlAltUp:
                         try
@@ -429,7 +428,7 @@ namespace ZensaLix.EventHandlers
                         // These keys are not consumed, so they reach the focused control. The
                         // formatting ones go on to KeyDownTags in the input box; the others are
                         // handled by the control itself.
-                        flag = false;
+                        consumed = false;
                         break;
                     case Shortcuts.GlobalShortcutsEnum.FocusEditbox:
                     {
@@ -558,7 +557,7 @@ namespace ZensaLix.EventHandlers
                 }
                 // Consumed keys are marked handled and their KeyPress is suppressed, so no
                 // character reaches the focused control.
-                if (flag)
+                if (consumed)
                 {
                     e.Handled = true;
                     e.SuppressKeyPress = true;
@@ -752,19 +751,19 @@ namespace ZensaLix.EventHandlers
         private static void InsertCharacter(MetaCustomRichTextBox textBox, char c)
         {
             int selectionLength = textBox.SelectionLength;
-            int num = textBox.SelectionStart + selectionLength;
+            int selectionEnd = textBox.SelectionStart + selectionLength;
             if (selectionLength > 0)
             {
                 // A selection is wrapped in the code on both sides, and the caret lands after the
-                // closing code. Example: "abc" with "b" selected (start 1, length 1) gives num 2,
-                // and the caret ends at 4, just past the second code. With no selection one code
-                // is inserted and the caret moves past it.
+                // closing code. Example: "abc" with "b" selected (start 1, length 1) gives
+                // selectionEnd 2, and the caret ends at 4, just past the second code. With no
+                // selection one code is inserted and the caret moves past it.
                 textBox.SelectedText = c + textBox.SelectedText + c;
-                textBox.Select(num + 2, 0);
+                textBox.Select(selectionEnd + 2, 0);
                 return;
             }
             textBox.SelectedText = c.ToString();
-            textBox.Select(num + 1, 0);
+            textBox.Select(selectionEnd + 1, 0);
         }
 
         private static void OpenColorForm(MetaCustomRichTextBox textBox)
@@ -786,7 +785,7 @@ namespace ZensaLix.EventHandlers
             if (Options.Options.MainForm.ColorForm != null)
                 return;
             Form form = textBox.FindForm();
-            bool flag = form is FormWindow;
+            bool isFormWindow = form is FormWindow;
             // The pixel position of the character before the caret or selection end is used to
             // place the picker. Text starting at offset 0 uses the control's origin.
             Point controlPosition = selectionStart <= 0 ? Point.Empty : textBox.GetPositionFromCharIndex(selectionStart + selectionLength - 1);
@@ -797,7 +796,7 @@ namespace ZensaLix.EventHandlers
                 StartPosition = FormStartPosition.Manual,
                 Tag = textBox
             };
-            int num = Options.Options.MainForm.ColorForm.Width / 2;
+            int halfWidth = Options.Options.MainForm.ColorForm.Width / 2;
             // A caret within one picker width of the left edge aligns the picker to the left edge.
             // Otherwise the picker is centred on the caret and kept inside the control's width.
             // Example: picker 200 wide, caret x 500, control 600 wide gives 500 - 100 = 400, which
@@ -806,16 +805,16 @@ namespace ZensaLix.EventHandlers
                 controlPosition.X = 0;
             else if (controlPosition.X >= Options.Options.MainForm.ColorForm.Width)
             {
-                controlPosition.X -= num;
+                controlPosition.X -= halfWidth;
                 if (controlPosition.X >= textBox.ControlSize.Width - Options.Options.MainForm.ColorForm.Width)
                     controlPosition.X = textBox.ControlSize.Width - Options.Options.MainForm.ColorForm.Width;
             }
             // The picker opens above the control, 6 pixels higher inside a FormWindow, shifted by
             // the caret's row. A topic box opens it 6 pixels below the control instead.
-            int num2 = textBox.PointToScreen(Point.Empty).Y - Options.Options.MainForm.ColorForm.Height - (flag ? 6 : 0) + controlPosition.Y;
+            int top = textBox.PointToScreen(Point.Empty).Y - Options.Options.MainForm.ColorForm.Height - (isFormWindow ? 6 : 0) + controlPosition.Y;
             if (textBox.IsTopicBox)
-                num2 = textBox.PointToScreen(Point.Empty).Y + textBox.ControlSize.Height + 6 + controlPosition.Y;
-            Options.Options.MainForm.ColorForm.SetDesktopLocation(textBox.PointToScreen(Point.Empty).X + controlPosition.X, num2);
+                top = textBox.PointToScreen(Point.Empty).Y + textBox.ControlSize.Height + 6 + controlPosition.Y;
+            Options.Options.MainForm.ColorForm.SetDesktopLocation(textBox.PointToScreen(Point.Empty).X + controlPosition.X, top);
             // The picker is owned by the top-level form of the input box, so it stays above that
             // form.
             Options.Options.MainForm.ColorForm.Show(MainForm.GetTopForm(form));
@@ -893,25 +892,25 @@ namespace ZensaLix.EventHandlers
             if (Options.Options.MainForm.EmoticonsForm != null)
                 return;
             Form form = textBox.FindForm();
-            bool flag = form is FormWindow;
+            bool isFormWindow = form is FormWindow;
             Point controlPosition = selectionStart <= 0 ? Point.Empty : textBox.GetPositionFromCharIndex(selectionStart + selectionLength - 1);
             Options.Options.MainForm.EmoticonsForm = new EmoticonsForm
             {
                 StartPosition = FormStartPosition.Manual,
                 Tag = textBox
             };
-            int num = Options.Options.MainForm.EmoticonsForm.Width / 2;
+            int halfWidth = Options.Options.MainForm.EmoticonsForm.Width / 2;
             // Placement follows the same rules as the colour picker, except that it always opens
             // above the control, even for a topic box.
             if (controlPosition.X <= Options.Options.MainForm.EmoticonsForm.Width)
                 controlPosition.X = 0;
             else if (controlPosition.X >= Options.Options.MainForm.EmoticonsForm.Width)
             {
-                controlPosition.X -= num;
+                controlPosition.X -= halfWidth;
                 if (controlPosition.X >= textBox.ControlSize.Width - Options.Options.MainForm.EmoticonsForm.Width)
                     controlPosition.X = textBox.ControlSize.Width - Options.Options.MainForm.EmoticonsForm.Width;
             }
-            Options.Options.MainForm.EmoticonsForm.SetDesktopLocation(textBox.PointToScreen(Point.Empty).X + controlPosition.X, textBox.PointToScreen(Point.Empty).Y - Options.Options.MainForm.EmoticonsForm.Height - (flag ? 6 : 0) + controlPosition.Y);
+            Options.Options.MainForm.EmoticonsForm.SetDesktopLocation(textBox.PointToScreen(Point.Empty).X + controlPosition.X, textBox.PointToScreen(Point.Empty).Y - Options.Options.MainForm.EmoticonsForm.Height - (isFormWindow ? 6 : 0) + controlPosition.Y);
             Options.Options.MainForm.EmoticonsForm.Show(MainForm.GetTopForm(form));
         }
     }
