@@ -393,26 +393,26 @@ namespace ZensaLix.Options
 				}
 				for (int i = 0; i < Plugins.PluginControl.PluginHostv2.Commands.Count; i++)
 				{
-					string text = "/" + Plugins.PluginControl.PluginHostv2.Commands[i].Command;
-					if (!commands.Contains(text))
+					string command = "/" + Plugins.PluginControl.PluginHostv2.Commands[i].Command;
+					if (!commands.Contains(command))
 					{
-						commands.Add(text);
+						commands.Add(command);
 					}
 				}
 				for (int j = 0; j < Plugins.PluginControl.PluginHostv2.Identifiers.Count; j++)
 				{
-					string text2 = "/" + Plugins.PluginControl.PluginHostv2.Identifiers[j].Command;
-					if (!commands.Contains(text2))
+					string command = "/" + Plugins.PluginControl.PluginHostv2.Identifiers[j].Command;
+					if (!commands.Contains(command))
 					{
-						commands.Add(text2);
+						commands.Add(command);
 					}
 				}
 				for (int k = 0; k < Plugins.PluginControl.PluginHost.Commands.Count; k++)
 				{
-					string text3 = "/" + Plugins.PluginControl.PluginHost.Commands[k].Command;
-					if (!commands.Contains(text3))
+					string command = "/" + Plugins.PluginControl.PluginHost.Commands[k].Command;
+					if (!commands.Contains(command))
 					{
-						commands.Add(text3);
+						commands.Add(command);
 					}
 				}
 			}
@@ -539,9 +539,9 @@ namespace ZensaLix.Options
 			// The loop walks a snapshot, so removing items from IgnoreList does not break
 			// enumeration. Each item is rechecked against the live list before removal. Only
 			// auto-remove entries whose UnsetAt has passed in local time are dropped.
-			IgnoreItem[] array = new IgnoreItem[IgnoreList.Count];
-			IgnoreList.CopyTo(array, 0);
-			foreach (IgnoreItem ignoreItem in array)
+			IgnoreItem[] snapshot = new IgnoreItem[IgnoreList.Count];
+			IgnoreList.CopyTo(snapshot, 0);
+			foreach (IgnoreItem ignoreItem in snapshot)
 			{
 				if (IgnoreList.Contains(ignoreItem) && ignoreItem.AutoRemove && DateTime.Now > ignoreItem.UnsetAt)
 				{
@@ -573,8 +573,8 @@ namespace ZensaLix.Options
 				// SelectedWindow is expected as two '¦'-separated parts with the server second.
 				// "#foo¦srv" matches server "srv", while a name without a separator falls back to
 				// the server.
-				string[] array = WindowControl.SelectedWindow.Split(new char[1] { '¦' });
-				if (array.Length == 2 && Strings.Compare(array[1], server, true))
+				string[] parts = WindowControl.SelectedWindow.Split(new char[1] { '¦' });
+				if (parts.Length == 2 && Strings.Compare(parts[1], server, true))
 				{
 					return WindowControl.SelectedWindow;
 				}
@@ -691,16 +691,16 @@ namespace ZensaLix.Options
 		{
 			for (int i = 0; i < InviteExcludeList.Count; i++)
 			{
-				string text = InviteExcludeList[i];
-				string text2 = text;
+				string entry = InviteExcludeList[i];
+				string entryAsChannel = entry;
 				// Entries that are not channel names for this server's prefixes (or "#" when there
 				// is no server) are also tried with "#" in front, so "foo" can match "#foo". An
 				// empty list never matches.
-				if (!Tools.IsChan((server != null) ? server.ChannelPrefix : "#", text))
+				if (!Tools.IsChan((server != null) ? server.ChannelPrefix : "#", entry))
 				{
-					text2 = "#" + text;
+					entryAsChannel = "#" + entry;
 				}
-				if (Strings.IsMatch(text, channel) || Strings.IsMatch(text2, channel))
+				if (Strings.IsMatch(entry, channel) || Strings.IsMatch(entryAsChannel, channel))
 				{
 					return true;
 				}
