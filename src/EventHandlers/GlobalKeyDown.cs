@@ -848,17 +848,17 @@ namespace ZensaLix.EventHandlers
         {
             using (ColorDialog colorDialog = new ColorDialog())
             {
-                int[] array = new int[16];
+                int[] customColors = new int[16];
                 // Custom colours are stored as integers separated by '¦'. Only the first 16
                 // entries fill the dialog's slots, and empty entries, such as the one after the
                 // trailing separator, leave a slot at 0.
-                string[] array2 = Options.Options.CustomColors.Split('¦');
-                for (int i = 0; i < array2.Length; i++)
+                string[] savedColors = Options.Options.CustomColors.Split('¦');
+                for (int i = 0; i < savedColors.Length; i++)
                 {
-                    if (!string.IsNullOrEmpty(array2[i]) && i < array.Length)
-                        array[i] = array2[i].ToInt();
+                    if (!string.IsNullOrEmpty(savedColors[i]) && i < customColors.Length)
+                        customColors[i] = savedColors[i].ToInt();
                 }
-                colorDialog.CustomColors = array;
+                colorDialog.CustomColors = customColors;
                 colorDialog.Color = current;
                 colorDialog.AnyColor = true;
                 colorDialog.AllowFullOpen = true;
