@@ -447,16 +447,16 @@ namespace ZensaLix
 
                 uint pnProcInfo;
                 uint lpdwRebootReasons = 0;
-                uint res2 = 0;
-                if (NativeMethods.RmGetList(handle, out pnProcInfo, ref res2, null, ref lpdwRebootReasons) ==
+                uint procInfoCount = 0;
+                if (NativeMethods.RmGetList(handle, out pnProcInfo, ref procInfoCount, null, ref lpdwRebootReasons) ==
                     NativeMethods.ERROR_MORE_DATA)
                 {
                     NativeMethods.RmProcessInfo[] processInfo = new NativeMethods.RmProcessInfo[pnProcInfo];
-                    res2 = (uint)processInfo.Length;
-                    if (NativeMethods.RmGetList(handle, out pnProcInfo, ref res2, processInfo,
+                    procInfoCount = (uint)processInfo.Length;
+                    if (NativeMethods.RmGetList(handle, out pnProcInfo, ref procInfoCount, processInfo,
                             ref lpdwRebootReasons) == NativeMethods.ERROR_SUCCESS)
                     {
-                        for (int i = 0; i < res2; i++)
+                        for (int i = 0; i < procInfoCount; i++)
                         {
                             try
                             {
