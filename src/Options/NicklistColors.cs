@@ -425,12 +425,12 @@ namespace ZensaLix.Options
         /// Builds new NickItems and copies the Networks, Channels and Nicks entries into fresh
         /// lists, so adding or removing entries on a clone leaves the source rules unchanged.
         /// </summary>
-        internal static List<NickItem> CloneNickItems(List<NickItem> list2)
+        internal static List<NickItem> CloneNickItems(List<NickItem> items)
         {
             var newList = new List<NickItem>();
-            for (int i = 0; i < list2.Count; i++)
+            for (int i = 0; i < items.Count; i++)
             {
-                NickItem item = list2[i];
+                NickItem item = items[i];
                 var newItem = new NickItem();
                 newItem.Mask = item.Mask;
                 newItem.Color = item.Color;
@@ -455,17 +455,17 @@ namespace ZensaLix.Options
                 newItem.RgbBackColor = item.RgbBackColor;
                 newItem.BackColor = item.BackColor;
                 newItem.NoAddress = item.NoAddress;
-                for (int j = 0; j < list2[i].Networks.Count; j++)
+                for (int j = 0; j < items[i].Networks.Count; j++)
                 {
-                    newItem.Networks.Add(list2[i].Networks[j]);
+                    newItem.Networks.Add(items[i].Networks[j]);
                 }
-                for (int j = 0; j < list2[i].Channels.Count; j++)
+                for (int j = 0; j < items[i].Channels.Count; j++)
                 {
-                    newItem.Channels.Add(list2[i].Channels[j]);
+                    newItem.Channels.Add(items[i].Channels[j]);
                 }
-                for (int j = 0; j < list2[i].Nicks.Count; j++)
+                for (int j = 0; j < items[i].Nicks.Count; j++)
                 {
-                    newItem.Nicks.Add(list2[i].Nicks[j]);
+                    newItem.Nicks.Add(items[i].Nicks[j]);
                 }
                 newList.Add(newItem);
             }

@@ -145,14 +145,14 @@ namespace ZensaLix.Options
         }
 
         /// <summary>
-        /// Makes new items and new network lists, so editing the copy leaves list2 unchanged.
+        /// Makes new items and new network lists, so editing the copy leaves items unchanged.
         /// </summary>
-        internal static List<TabColorItem> CloneTabColorItems(List<TabColorItem> list2)
+        internal static List<TabColorItem> CloneTabColorItems(List<TabColorItem> items)
         {
             var c = new List<TabColorItem>();
-            for (var i = 0; i < list2.Count; i++)
+            for (var i = 0; i < items.Count; i++)
             {
-                var l = list2[i];
+                var l = items[i];
                 var t = new TabColorItem
                 {
                     Mask = l.Mask,
@@ -163,7 +163,7 @@ namespace ZensaLix.Options
                     RgbBackColor = l.RgbBackColor,
                     BackColor = l.BackColor
                 };
-                for (var j = 0; j < list2[i].Networks.Count; j++) t.Networks.Add(list2[i].Networks[j]);
+                for (var j = 0; j < items[i].Networks.Count; j++) t.Networks.Add(items[i].Networks[j]);
                 c.Add(t);
             }
             return c;
