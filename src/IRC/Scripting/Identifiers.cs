@@ -243,12 +243,12 @@ namespace ZensaLix.IRC.Scripting {
                 case "$dbuw":
                     // The low word of GetDialogBaseUnits is the horizontal base unit, and each
                     // base unit spans 4 dialog units. A low word of 8 gives "2".
-                    int dbuX = (int)NativeMethods.GetDialogBaseUnits() & 0xFFFF;
+                    int dbuX = NativeMethods.GetDialogBaseUnits() & 0xFFFF;
                     return (dbuX / 4).ToString();
                 case "$dbuh":
                     // The high word is the vertical base unit, which spans 8 dialog units. A high
                     // word of 16 gives "2".
-                    int dbuY = (int)NativeMethods.GetDialogBaseUnits() / 0x10000 / 8;
+                    int dbuY = NativeMethods.GetDialogBaseUnits() / 0x10000 / 8;
                     return dbuY.ToString();
                 case "$email":
                 case "$emailaddr":
