@@ -3835,7 +3835,7 @@ namespace ZensaLix.IRC.Scripting.Classes
                     var mtrxTransform = new Matrix();
                     // The rotated corners are centred on 0,0, so shifting by half the new size
                     // places them inside bmpDest.
-                    mtrxTransform.Translate((int)(bmpDest.Width / 2), (int)(bmpDest.Height / 2), MatrixOrder.Append);
+                    mtrxTransform.Translate(bmpDest.Width / 2, bmpDest.Height / 2, MatrixOrder.Append);
                     g.Transform = mtrxTransform;
                     g.CompositingQuality = System.Drawing.Drawing2D.CompositingQuality.HighQuality;
                     g.DrawImage(bmpSrc, pts);
