@@ -271,7 +271,7 @@ namespace ZensaLix.Utils
             // is used to send the message.
             button.FlatStyle = FlatStyle.System;
             // Any nonzero lParam turns the shield on; zero would remove it.
-            NativeMethods.SendMessage(button.Handle, NativeMethods.BCM_SETSHIELD, 0, (uint)0xFFFFFFFF);
+            NativeMethods.SendMessage(button.Handle, NativeMethods.BCM_SETSHIELD, 0, 0xFFFFFFFF);
         }
 
         /// <summary>
