@@ -52,7 +52,7 @@ namespace ZensaLix.Utils.RegexExt
 
             // Kept for the error log, as given after the m prefix is dropped.
             string cleanPattern = pattern;
-            bool weakness = false;
+            bool ungreedy = false;
             RegexOptions options = RegexOptions.None;
 
             // Always set, so case-insensitive matching does not depend on the current culture.
@@ -157,7 +157,7 @@ namespace ZensaLix.Utils.RegexExt
                             {
                                 // U has no .NET option, so the loop below inverts the greediness
                                 // of * and + instead.
-                                weakness = true;
+                                ungreedy = true;
                             }
                             else if (pattern[i] == 'u')
                             {
@@ -192,7 +192,7 @@ namespace ZensaLix.Utils.RegexExt
                         case '+':
                             if (!isEscaped)
                             {
-                                if (weakness)
+                                if (ungreedy)
                                 {
                                     cleanerPattern.Append(pattern[i]);
                                     if (i + 1 < pattern.Length && pattern[i + 1] == '?')
@@ -210,7 +210,7 @@ namespace ZensaLix.Utils.RegexExt
                         case '*':
                             if (!isEscaped)
                             {
-                                if (weakness)
+                                if (ungreedy)
                                 {
                                     cleanerPattern.Append(pattern[i]);
 
