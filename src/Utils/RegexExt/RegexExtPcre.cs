@@ -35,7 +35,7 @@ namespace ZensaLix.Utils.RegexExt
             // (*UCP)
             if (pattern.IndexOf("(*UCP)", StringComparison.Ordinal) > -1)
             {
-                RntPcre |= PcreOptions.Unicode;
+                options |= PcreOptions.Unicode;
             }
 
             // Removing the markers before the delimiter check lets "(*UTF8)/abc/i" still have its
@@ -71,7 +71,7 @@ namespace ZensaLix.Utils.RegexExt
                             }
                             else if (pattern[i] == 'i' || pattern[i] == 'I')
                             {
-                                RntPcre |= PcreOptions.IgnoreCase;
+                                options |= PcreOptions.IgnoreCase;
                             }
                             else if (pattern[i] == 'S')
                             {
@@ -79,23 +79,23 @@ namespace ZensaLix.Utils.RegexExt
                             }
                             else if (pattern[i] == 's')
                             {
-                                RntPcre |= PcreOptions.Singleline;
+                                options |= PcreOptions.Singleline;
                             }
                             else if (pattern[i] == 'm' || pattern[i] == 'M' || pattern[i] == 'c' || pattern[i] == 'C')
                             {
-                                RntPcre |= PcreOptions.MultiLine;
+                                options |= PcreOptions.MultiLine;
                             }
                             else if (pattern[i] == 'x' || pattern[i] == 'X')
                             {
-                                RntPcre |= PcreOptions.IgnorePatternWhitespace;
+                                options |= PcreOptions.IgnorePatternWhitespace;
                             }
                             else if (pattern[i] == 'U')
                             {
-                                RntPcre |= PcreOptions.Ungreedy;
+                                options |= PcreOptions.Ungreedy;
                             }
                             else if (pattern[i] == 'u')
                             {
-                                RntPcre |= PcreOptions.Unicode;
+                                options |= PcreOptions.Unicode;
                                 // Turns off byte encoding even when no UTF marker is present.
                                 ascii = false;
                             }
@@ -131,7 +131,7 @@ namespace ZensaLix.Utils.RegexExt
         private readonly string varPattern;
 
         readonly string varpattern;
-        readonly PcreOptions RntPcre;
+        readonly PcreOptions options;
         /// <summary>
         /// Not readonly, because the Strip setter can change it after construction.
         /// </summary>
@@ -170,7 +170,7 @@ namespace ZensaLix.Utils.RegexExt
                 // LastError is static, so it reflects the most recent call on any instance.
                 MetaRegexExt.LastError = string.Empty;
 
-                foreach (PCRE.PcreMatch match in PCRE.PcreRegex.Matches(matchText, varpattern, RntPcre))
+                foreach (PCRE.PcreMatch match in PCRE.PcreRegex.Matches(matchText, varpattern, options))
                 {
                     cachedMatches.Add(ConvertMatch(match));
                     // Without the g option only the first match is kept.
@@ -200,7 +200,7 @@ namespace ZensaLix.Utils.RegexExt
             try
             {
                 MetaRegexExt.LastError = string.Empty;
-                return ConvertMatch(PCRE.PcreRegex.Match(matchText, varpattern, RntPcre));
+                return ConvertMatch(PCRE.PcreRegex.Match(matchText, varpattern, options));
             }
             catch (Exception ex)
             {
@@ -260,7 +260,7 @@ namespace ZensaLix.Utils.RegexExt
             try
             {
                 MetaRegexExt.LastError = string.Empty;
-                return PCRE.PcreRegex.IsMatch(matchText, varpattern, RntPcre);
+                return PCRE.PcreRegex.IsMatch(matchText, varpattern, options);
             }
             catch (Exception ex)
             {
