@@ -1510,14 +1510,14 @@ namespace ZensaLix.IRC.Scripting.Classes
 
         internal static string CpuLoad(List<string> parameters, bool cores)
         {
-            int ador = Num.ToInt(Num.ExtractNumber(parameters[0]), 0);
+            int cpu = Num.ToInt(Num.ExtractNumber(parameters[0]), 0);
             // 0 returns the CPU count. Positions above that count give an empty result.
-            if (ador == 0) return Utils.Sysinfo.CpuCount;
+            if (cpu == 0) return Utils.Sysinfo.CpuCount;
             int maxCpu = Num.ToInt(Utils.Sysinfo.CpuCount, 0);
-            if (ador > maxCpu) return string.Empty;
+            if (cpu > maxCpu) return string.Empty;
             // Converts to the zero-based index that Sysinfo.CpuLoad takes.
-            ador--;
-            return Utils.Sysinfo.CpuLoad(ador.ToString(), cores);
+            cpu--;
+            return Utils.Sysinfo.CpuLoad(cpu.ToString(), cores);
         }
 
         internal static string Font(List<string> p)
