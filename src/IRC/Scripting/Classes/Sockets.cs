@@ -1273,9 +1273,9 @@ namespace ZensaLix.IRC.Scripting.Classes
                         {
                             if (t.Address.AddressFamily == AddressFamily.InterNetwork)
                             {
-                                IPAddress mofocuntipaddress;
-                                IPAddress.TryParse(t.Address.ToString(), out mofocuntipaddress);
-                                return mofocuntipaddress != null && IPAddress.IsLoopback(mofocuntipaddress) ? "$true" : "$false";
+                                IPAddress address;
+                                IPAddress.TryParse(t.Address.ToString(), out address);
+                                return address != null && IPAddress.IsLoopback(address) ? "$true" : "$false";
                             }
                         }
                         return String.Empty;
