@@ -14,7 +14,6 @@ using ZensaLix.Utils;
 using static ZensaLix.Utils.Enums;
 using Color = System.Drawing.Color;
 using ZensaLix.Utils.RegexExt;
-using MetaMgr = ZensaLix.Utils.RegexExt.MetaRegexExt;
 using Notify2 = ZensaLix.Utils.Notify;
 
 namespace ZensaLix.IRC.Scripting.Classes
@@ -115,7 +114,7 @@ namespace ZensaLix.IRC.Scripting.Classes
             // A bare nick with no '!', '@' or '*' is widened to match any ident and host, so "bob"
             // becomes "bob!*@*". Any of the three characters leaves the mask as given.
             if (mask.IndexOf("!", StringComparison.Ordinal) == -1 && mask.IndexOf("@", StringComparison.Ordinal) == -1 && mask.IndexOf("*", StringComparison.Ordinal) == -1) mask += "!*@*";
-            Regex rmask = MetaMgr.WildCard(mask, true);
+            Regex rmask = MetaRegexExt.WildCard(mask, true);
             #region $ial(4) = COUNT
             if (wh == 0)
             {
@@ -258,7 +257,7 @@ namespace ZensaLix.IRC.Scripting.Classes
             int count = 0;
             string mask = parameters[0];
             if (mask.IndexOf("!", StringComparison.Ordinal) == -1 && mask.IndexOf("@", StringComparison.Ordinal) == -1 && mask.IndexOf("*", StringComparison.Ordinal) == -1) mask += "!*@*";
-            Regex rmask = MetaMgr.WildCard(mask, true);
+            Regex rmask = MetaRegexExt.WildCard(mask, true);
             string chan = parameters[1];
             // "@<number>" is a window id. It is replaced with that window's name only when the
             // window is a channel on this script's server; otherwise the text is used as a literal
@@ -1028,7 +1027,7 @@ namespace ZensaLix.IRC.Scripting.Classes
         {
             // The wildcard pattern is matched against each user's full mask under the user table
             // lock.
-            Regex rMask = MetaMgr.WildCard(pattern, true);
+            Regex rMask = MetaRegexExt.WildCard(pattern, true);
             User nUser = null;
             lock (server.Users.SyncRoot)
             {
