@@ -1188,7 +1188,7 @@ namespace ZensaLix.IRC.Scripting.Classes
 				// Main-form redraw is switched off while a new window is assembled and switched
 				// back on near the end of this method. No return may be added between here and
 				// that restore, or the main form stays frozen.
-				NativeMethods.SendMessage(Options.Options.MainForm.Handle, 11, IntPtr.Zero, IntPtr.Zero); //disable redraw
+				NativeMethods.SendMessage(Options.Options.MainForm.Handle, NativeMethods.WM_SETREDRAW, IntPtr.Zero, IntPtr.Zero); //disable redraw
 			}
 
 
@@ -1756,7 +1756,7 @@ namespace ZensaLix.IRC.Scripting.Classes
 
 			if (newWindow) //restore redraw
 			{
-				NativeMethods.SendMessage(Options.Options.MainForm.Handle, 11, (IntPtr)1, IntPtr.Zero);
+				NativeMethods.SendMessage(Options.Options.MainForm.Handle, NativeMethods.WM_SETREDRAW, (IntPtr)1, IntPtr.Zero);
 				Options.Options.MainForm.Refresh();
 			}
 
