@@ -140,7 +140,7 @@ namespace ZensaLix.IRC.Scripting.Classes
             }
 
             int result = 0;
-            IntPtr hResult = NativeMethods.DdeClientTransaction(IntPtr.Zero, 0, hServer, item, 13, 8368, timeout, ref result);
+            IntPtr hResult = NativeMethods.DdeClientTransaction(IntPtr.Zero, 0, hServer, item, 13, (int)NativeMethods.TransactionTypes.XTYP_REQUEST, timeout, ref result);
 
             string content = string.Empty;
             if (hResult == IntPtr.Zero)
