@@ -312,7 +312,7 @@ namespace ZensaLix.Utils
             if (backcolor == Color.Empty)
             {
                 // TRANSPARENT background mode, so only the glyphs are painted.
-                NativeMethods.SetBkMode(hdc, 1);
+                NativeMethods.SetBkMode(hdc, NativeMethods.TRANSPARENT);
             }
             else
             {
@@ -454,12 +454,12 @@ namespace ZensaLix.Utils
                                          antialias || backcolor != Color.Empty);
             if (backcolor == Color.Empty)
             {
-                NativeMethods.SetBkMode(hdc, 1);
+                NativeMethods.SetBkMode(hdc, NativeMethods.TRANSPARENT);
             }
             else
             {
                 // OPAQUE mode (2) so the background colour is filled behind the text.
-                NativeMethods.SetBkMode(hdc, 2);
+                NativeMethods.SetBkMode(hdc, NativeMethods.OPAQUE);
                 NativeMethods.SetBkColor(hdc, (uint)ColorTranslator.ToWin32(backcolor));
             }
             var previousFont = NativeMethods.SelectObject(hdc, font1);
