@@ -51,15 +51,15 @@ namespace ZensaLix.IRC.Scripting {
                 NativeMethods.GetKeyState((int)Keys.Menu) < 0)
                 state |= 8;
 
-            if (NativeMethods.GetKeyState(0x02) < 0)
+            if (NativeMethods.GetKeyState((int)Keys.RButton) < 0)
                 state |= 16;
-            if (NativeMethods.GetKeyState(0x04) < 0)
+            if (NativeMethods.GetKeyState((int)Keys.MButton) < 0)
                 state |= 32;
 
             // Extra buttons on the mouse
-            if (NativeMethods.GetKeyState(0x05) < 0)
+            if (NativeMethods.GetKeyState((int)Keys.XButton1) < 0)
                 state |= 64;
-            if (NativeMethods.GetKeyState(0x06) < 0)
+            if (NativeMethods.GetKeyState((int)Keys.XButton2) < 0)
                 state |= 128;
 
             if (Tools.IsAltGrPressed) state |= 256;
