@@ -1083,8 +1083,7 @@ namespace ZensaLix.IRC.Scripting.Classes
                     }
                 case ".text":
                     {
-                        string outSt = Strings.DecodeString( usableBytes.ToArray() );
-                        return outSt;
+                        return Strings.DecodeString( usableBytes.ToArray() );
                     }
             }
 
