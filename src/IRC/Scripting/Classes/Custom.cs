@@ -73,8 +73,7 @@ namespace ZensaLix.IRC.Scripting.Classes
 
             // Blocks until the program closes its standard output, so the caller waits for it to
             // finish writing.
-            string result = process.StandardOutput.ReadToEnd();
-            return result;
+            return process.StandardOutput.ReadToEnd();
         }
 
         internal static string Plugins(List<string> parameters, string property)
