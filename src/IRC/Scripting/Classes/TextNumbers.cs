@@ -1956,8 +1956,7 @@ namespace ZensaLix.IRC.Scripting.Classes
                 try
                 {
                     var array = Base32Encoding.ToBytes(parameters[0].Replace("0", "o").Replace("1", "L").Replace("8", "B"));
-                    var str2 = Encoding.UTF8.GetString(array);
-                    return str2;
+                    return Encoding.UTF8.GetString(array);
                 }
                 catch
                 {
