@@ -459,7 +459,7 @@ namespace ZensaLix.IRC.Scripting.Classes
 
             if (keepOpen && localPort > 0 && remoteIpAddress == null)
             {
-                RunLoop3(name, server);
+                UdpListenRunLoop(name, server);
             }
             else
             {
@@ -818,7 +818,7 @@ namespace ZensaLix.IRC.Scripting.Classes
                 }
                 Socket.Socket = createdSocket;
 
-                RunLoop2(Socket, server);
+                ListenRunLoop(Socket, server);
             }
             catch (SocketException e)
             {
@@ -2124,7 +2124,7 @@ namespace ZensaLix.IRC.Scripting.Classes
         }
         #endregion
 
-        private static void RunLoop2(Sock orgSock, Server server)
+        private static void ListenRunLoop(Sock orgSock, Server server)
         {
             Thread _T = new Thread(delegate()
             {
@@ -2296,7 +2296,7 @@ namespace ZensaLix.IRC.Scripting.Classes
         /// </summary>
         /// <param name="name">Socket Name</param>
         /// <param name="server">IRC Server</param>
-        internal static void RunLoop3(string name, Server server)
+        internal static void UdpListenRunLoop(string name, Server server)
         {
             // basic sanity check
             if (!List.ContainsKey(name)) return;
