@@ -793,11 +793,11 @@ namespace ZensaLix.IRC.Scripting.Classes
             {
                 if (pw == pwSource)
                 {
-                    DrawTransparent3(pw, transColour, x2, y2, w2, h2, x, y, sw ? ws : w2, sh ? hs : h2, mode);
+                    DrawTransparentSameWindow(pw, transColour, x2, y2, w2, h2, x, y, sw ? ws : w2, sh ? hs : h2, mode);
                 }
                 else
                 {
-                    DrawTransparent2(pw, pwSource, transColour, x2, y2, w2, h2, x, y, sw ? ws : w2, sh ? hs : h2, mode, pause);
+                    DrawTransparentFromWindow(pw, pwSource, transColour, x2, y2, w2, h2, x, y, sw ? ws : w2, sh ? hs : h2, mode, pause);
                 }
             }
             else
@@ -3549,7 +3549,7 @@ namespace ZensaLix.IRC.Scripting.Classes
         /// backing bitmap, leaving pixels of crTransparent out. Only the backing bitmap changes;
         /// the visible window changes on a later refresh.
         /// </summary>
-        private static void DrawTransparent2(FormWindow formSource, FormWindow formTarget, Color crTransparent, int x, int y, int w, int h, int x2, int y2, int w2, int h2, bool mode, bool pause)
+        private static void DrawTransparentFromWindow(FormWindow formSource, FormWindow formTarget, Color crTransparent, int x, int y, int w, int h, int x2, int y2, int w2, int h2, bool mode, bool pause)
         {
             using (var ptrGraphicsDest = formTarget.CreateGraphics())
             {
@@ -3654,11 +3654,11 @@ namespace ZensaLix.IRC.Scripting.Classes
         }
 
         /// <summary>
-        /// Same masked copy as DrawTransparent2, with source and target in one window. The area is
-        /// copied out into hbmMask before any write, so overlapping source and target areas still
-        /// read the original pixels.
+        /// Same masked copy as DrawTransparentFromWindow, with source and target in one window. The
+        /// area is copied out into hbmMask before any write, so overlapping source and target areas
+        /// still read the original pixels.
         /// </summary>
-        private static void DrawTransparent3(FormWindow formSource, Color crTransparent, int x, int y, int w, int h, int x2, int y2, int w2, int h2, bool mode)
+        private static void DrawTransparentSameWindow(FormWindow formSource, Color crTransparent, int x, int y, int w, int h, int x2, int y2, int w2, int h2, bool mode)
         {
             using (var ptrGraphicsSource = formSource.CreateGraphics())
             {
