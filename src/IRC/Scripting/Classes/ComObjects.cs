@@ -677,7 +677,7 @@ namespace ZensaLix.IRC.Scripting.Classes
                                 if (isarray)
                                 {
                                     var blist = new List<byte>();
-                                    blist.AddRange(GetParameter2(script, parameters[(y + 1)]));
+                                    blist.AddRange(GetParameterBytes(script, parameters[(y + 1)]));
                                     list.Add(blist.ToArray());
                                     refsum.Add(isref);
                                     y++;
@@ -771,7 +771,7 @@ namespace ZensaLix.IRC.Scripting.Classes
                                 if (isarray)
                                 {
                                     var blist = new List<byte>();
-                                    blist.AddRange(GetParameter2(script, parameters[(y + 1)]));
+                                    blist.AddRange(GetParameterBytes(script, parameters[(y + 1)]));
                                     list.Add(blist.ToArray());
                                     refsum.Add(isref);
                                     y++;
@@ -1242,7 +1242,7 @@ namespace ZensaLix.IRC.Scripting.Classes
             if (!script.BinaryVariables.ContainsKey(parameter))
                 return string.Empty;
 
-            // This uses NoNullValue, unlike GetParameter2, which copies Bvalue with every byte.
+            // This uses NoNullValue, unlike GetParameterBytes, which copies Bvalue with every byte.
             return System.Text.Encoding.UTF8.GetString(script.BinaryVariables[parameter].NoNullValue.ToArray());
         }
 
@@ -1250,7 +1250,7 @@ namespace ZensaLix.IRC.Scripting.Classes
         /// This returns raw bytes for array arguments. An unknown variable gives a zero-length
         /// array.
         /// </summary>
-        private static byte[] GetParameter2(Script script, string parameter)
+        private static byte[] GetParameterBytes(Script script, string parameter)
         {
             if (script.BinaryVariables.ContainsKey(parameter))
                 return script.BinaryVariables[parameter].Bvalue.ToArray();
