@@ -232,7 +232,7 @@ namespace ZensaLix.GUI
                                       Arguments = "server=" + serverId + "&window=" + windowName,
                                       ToastLogoFilePath = ToastManager.GetIconPath()
                                   };
-                ToastManager.ShowAsync2(request);
+                ToastManager.ShowAsync(request);
                 return;
             }
             var windowId = formWindow?.WindowId ?? 0;

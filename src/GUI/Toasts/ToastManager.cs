@@ -87,7 +87,7 @@ namespace ZensaLix.GUI.Toasts
         /// <summary>
         /// Shows a toast without waiting for Windows. Failures are only logged.
         /// </summary>
-        internal static void ShowAsync2(ToastRequest request)
+        internal static void ShowAsync(ToastRequest request)
         {
             if (!useToasts || request == null)
                 return;
