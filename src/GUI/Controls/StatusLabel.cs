@@ -18,7 +18,7 @@ namespace ZensaLix.GUI.Controls
 
         internal string Filename { get; set; } = string.Empty;
 
-        internal string Icnnfile { get; set; } = string.Empty;
+        internal string IconFile { get; set; } = string.Empty;
 
         protected override void OnDoubleClick(EventArgs e)
         {

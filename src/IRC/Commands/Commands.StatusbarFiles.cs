@@ -228,7 +228,7 @@ namespace ZensaLix.IRC.Commands {
                     BorderSides = ToolStripStatusLabelBorderSides.Right,
                     BorderStyle = Border3DStyle.Flat,
                     Popup = popup,
-                    Icnnfile = filename,
+                    IconFile = filename,
                     Image = imgArray,
                     Filename = script != null ? script.FullPath : string.Empty,
                     ImageAlign = ContentAlignment.MiddleLeft
@@ -377,9 +377,9 @@ namespace ZensaLix.IRC.Commands {
                         return;
                     }
                 }
-                // Icnnfile is only kept on StatusLabel items; other items just get the image.
+                // IconFile is only kept on StatusLabel items; other items just get the image.
                 if (customItem is StatusLabel) {
-                    ((StatusLabel)customItem).Icnnfile = filename;
+                    ((StatusLabel)customItem).IconFile = filename;
                 }
                 // Unlike the two add paths, the image is scaled to the main form here.
                 customItem.Image = File.Exists(filename)

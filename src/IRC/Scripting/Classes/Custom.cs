@@ -1102,7 +1102,7 @@ namespace ZensaLix.IRC.Scripting.Classes
                                 : string.Empty;
                         case ".iconfile":
                             return StatusBar.CustomItems.ContainsKey(Options.Options.MainForm.Statusbar.Items[i].Name)
-                                ? StatusBar.CustomItems[Options.Options.MainForm.Statusbar.Items[i].Name].Icnnfile
+                                ? StatusBar.CustomItems[Options.Options.MainForm.Statusbar.Items[i].Name].IconFile
                                 : string.Empty;
                         case ".alias":
                             return StatusBar.CustomItems.ContainsKey(Options.Options.MainForm.Statusbar.Items[i].Name)
