@@ -341,7 +341,7 @@ namespace ZensaLix.IRC.Core
                             user.Host = hostname;
                             // IAL ids come from one shared counter that is raised before use, so
                             // each new user gets the next number.
-                            user.IalId = ++NickAddress.IaliD;
+                            user.IalId = ++NickAddress.IalId;
                             e.Server.Users.Add(from, user);
                         }
                         else
@@ -364,7 +364,7 @@ namespace ZensaLix.IRC.Core
                         {
                             user = new User(us, e.Server);
                             user.Host = us;
-                            user.IalId = ++NickAddress.IaliD;
+                            user.IalId = ++NickAddress.IalId;
                             e.Server.Users.Add(us, user);
                         }
                         else
@@ -659,7 +659,7 @@ namespace ZensaLix.IRC.Core
                             if (!e.Server.Users.ContainsKey(from))
                             {
                                 WriteLine(e.Server, string.Format("PART - user missing {0}", from));
-                                var us = new User(from, e.Server) {IalId = ++NickAddress.IaliD};
+                                var us = new User(from, e.Server) {IalId = ++NickAddress.IalId};
                                 e.Server.Users.Add(from, us);
                             }
 
@@ -1987,7 +1987,7 @@ namespace ZensaLix.IRC.Core
                             if (!e.Server.Users.ContainsKey(kickee))
                             {
                                 WriteLine(e.Server, string.Format("KICK - user {0} doesn't exist", kickee));
-                                var us = new User(kickee, e.Server) {IalId = ++NickAddress.IaliD};
+                                var us = new User(kickee, e.Server) {IalId = ++NickAddress.IalId};
                                 e.Server.Users.Add(kickee, us);
                             }
                             
@@ -2463,7 +2463,7 @@ namespace ZensaLix.IRC.Core
                                     if (!e.Server.Users.ContainsKey(nick))
                                     {
                                         var u2 = new User(nick, e.Server);
-                                        u2.IalId = ++NickAddress.IaliD;
+                                        u2.IalId = ++NickAddress.IalId;
                                         e.Server.Users.Add(nick, u2);
                                     }
                                     User u = e.Server.Users[nick];
@@ -2794,7 +2794,7 @@ namespace ZensaLix.IRC.Core
 
                                 if (!e.Server.Users.ContainsKey(nick))
                                 {
-                                    var us = new User(nick, e.Server) { IalId = ++NickAddress.IaliD };
+                                    var us = new User(nick, e.Server) { IalId = ++NickAddress.IalId };
                                     e.Server.Users.Add(nick, us);
                                 }
                                 User u = e.Server.Users[nick];
@@ -2976,7 +2976,7 @@ namespace ZensaLix.IRC.Core
 
                                         if (!e.Server.Users.ContainsKey(nick))
                                         {
-                                            var us = new User(nick, e.Server) {IalId = ++NickAddress.IaliD};
+                                            var us = new User(nick, e.Server) {IalId = ++NickAddress.IalId};
                                             e.Server.Users.Add(nick, us);
                                         }
                                         User u = e.Server.Users[nick];
@@ -3058,7 +3058,7 @@ namespace ZensaLix.IRC.Core
                                 var nick = param[8];
                                 if (!e.Server.Users.ContainsKey(nick))
                                 {
-                                    var us = new User(nick, e.Server) { IalId = ++NickAddress.IaliD };
+                                    var us = new User(nick, e.Server) { IalId = ++NickAddress.IalId };
                                     e.Server.Users.Add(nick, us);
                                 }
                                 User u = e.Server.Users[nick];

@@ -20,7 +20,7 @@ namespace ZensaLix.IRC.Scripting.Classes
 {
     internal static class NickAddress
     {
-        internal static long IaliD;
+        internal static long IalId;
 
         /// <summary>
         /// Internal $address
