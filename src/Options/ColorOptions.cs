@@ -736,14 +736,5 @@ namespace ZensaLix.Options {
             internal const int CurrentLineNumberBackground = 135;
             internal const int CurrentLineNumberText = 136;
         }
-
-        /// <summary>
-        /// The line number slots as the LineNumbers control reads them.
-        /// </summary>
-        internal enum Pixx {
-            TextboxNumberBack = 117,
-            TextboxNumberFore = 118,
-            TextboxNumberBorder = 119
-        }
     }
 }

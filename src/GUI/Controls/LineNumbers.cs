@@ -31,8 +31,8 @@ namespace ZensaLix.GUI.Controls {
             Margin = new Padding(0);
             Padding = new Padding(0);
             TabStop = false;
-            BackColor = ColorOptions.GetColor((int) ColorOptions.Pixx.TextboxNumberBack);
-            ForeColor = ColorOptions.GetColor((int) ColorOptions.Pixx.TextboxNumberFore);
+            BackColor = ColorOptions.GetColor(ColorOptions.LineNumbers.Background);
+            ForeColor = ColorOptions.GetColor(ColorOptions.LineNumbers.Text);
             Dock = DockStyle.Left;
         }
 
@@ -95,7 +95,7 @@ namespace ZensaLix.GUI.Controls {
                 return;
             }
 
-            using (var brush = new SolidBrush(ColorOptions.GetColor((int)ColorOptions.Pixx.TextboxNumberBorder))) {
+            using (var brush = new SolidBrush(ColorOptions.GetColor(ColorOptions.LineNumbers.Border))) {
                 using (var pen = new Pen(brush)) {
                     e.Graphics.DrawLine(pen, ClientSize.Width - 1, 0, ClientSize.Width - 1, ClientSize.Height);
                 }
