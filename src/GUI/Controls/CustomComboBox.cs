@@ -57,8 +57,8 @@ namespace ZensaLix.GUI.Controls
 
             var selected = (e.State & DrawItemState.Selected) == DrawItemState.Selected ||
                 (e.State & DrawItemState.HotLight) == DrawItemState.HotLight;
-            // hot is true for disabled items, which get ControlLightLight text.
-            var hot = (e.State & DrawItemState.Disabled) == DrawItemState.Disabled;
+            // disabled is true for disabled items, which get ControlLightLight text.
+            var disabled = (e.State & DrawItemState.Disabled) == DrawItemState.Disabled;
             using (var brush = new SolidBrush(selected ? ThemeColors.Highlight : ThemeColors.Window))
             {
                 e.Graphics.FillRectangle(brush, e.Bounds);
@@ -78,7 +78,7 @@ namespace ZensaLix.GUI.Controls
             bounds.Height -= 2;
             if (Items.Count > 0 && e.Index < Items.Count)
             {
-                using (var brush = new SolidBrush(hot ? ThemeColors.ControlLightLight :
+                using (var brush = new SolidBrush(disabled ? ThemeColors.ControlLightLight :
                     selected ? ThemeColors.HighlightText : ThemeColors.WindowText))
                 {
                     e.Graphics.DrawString(GetItemText(Items[e.Index]), Font, brush, bounds);
