@@ -1761,12 +1761,12 @@ namespace ZensaLix.GUI.Controls
                     }
                     else
                     {
-                        var bis = new Script(new CoreScript(string.Empty));
-                        bis.Window = formWindow != null ? formWindow.Name : string.Empty;
-                        bis.Server = formWindow?.Server;
-                        bis.Channel = channel;
+                        var script = new Script(new CoreScript(string.Empty));
+                        script.Window = formWindow != null ? formWindow.Name : string.Empty;
+                        script.Server = formWindow?.Server;
+                        script.Channel = channel;
                         var wc = MetaIdentifiers.ParseIdentifiers(UserCountText, false, false, null, 1, false);
-                        output = Scripting.ExecuteIdentifiersWrapper(bis, 1, wc);
+                        output = Scripting.ExecuteIdentifiersWrapper(script, 1, wc);
                     }
                 }
 
@@ -2471,18 +2471,18 @@ namespace ZensaLix.GUI.Controls
                     return;
                 var nick = items[index].Text;
 
-                var test = Options.Options.MainForm.IrcCore.GetPrefix(formWindow.Server);
+                var prefixes = Options.Options.MainForm.IrcCore.GetPrefix(formWindow.Server);
                 // Removes at most one leading prefix character.
-                for (var i = 0; i < test.Length; i++)
+                for (var i = 0; i < prefixes.Length; i++)
                 {
-                    if (nick[0] != test[i])
+                    if (nick[0] != prefixes[i])
                         continue;
                     nick = nick.Substring(1);
                     break;
                 }
 
                 //gather the list of attached dragdrops
-                var lastControl = ModifierKeys == Keys.Shift ? MouseOptions.DropShift : MouseOptions.DropNoShift;
+                var dropItems = ModifierKeys == Keys.Shift ? MouseOptions.DropShift : MouseOptions.DropNoShift;
 
                 // Shift held during the drop selects the DropShift rules.
                 var filedrops = (string[])e.Data.GetData(DataFormats.FileDrop);
@@ -2490,15 +2490,15 @@ namespace ZensaLix.GUI.Controls
                 // For each file, only the first rule whose file-type wildcard matches is run.
                 for (var i = 0; i < filedrops.Length; i++)
                 {
-                    for (var x = 0; x < lastControl.Count; x++)
+                    for (var x = 0; x < dropItems.Count; x++)
                     {
-                        if (!lastControl[x].FileType.WildCard(true).IsMatch(filedrops[i]))
+                        if (!dropItems[x].FileType.WildCard(true).IsMatch(filedrops[i]))
                             continue;
 
-                        CoreScript bis = new CoreScript(string.Empty);
-                        Parser.Parse(bis, lastControl[x].Command, 0, false);
+                        CoreScript coreScript = new CoreScript(string.Empty);
+                        Parser.Parse(coreScript, dropItems[x].Command, 0, false);
                         // The parameters are "nick path" split on spaces, so $1 is the nick.
-                        Scripting.OnEvent(new Script(bis), string.Empty, 0, string.Empty,
+                        Scripting.OnEvent(new Script(coreScript), string.Empty, 0, string.Empty,
                             formWindow.Server != null && formWindow.Server.Users.ContainsKey(formWindow.WindowName) ? //user
                                 formWindow.Server.Users[formWindow.WindowName] : null,
                             Scripting.FindChannel(formWindow), //channel
@@ -2622,20 +2622,20 @@ namespace ZensaLix.GUI.Controls
                     var text = IrcCore.StripPrefixfromNick(items[toolTipIndex].Text,
                         formWindow != null ? formWindow.Server : null);
 
-                    var bis = new Script(new CoreScript(string.Empty));
+                    var script = new Script(new CoreScript(string.Empty));
 
-                    bis.User = formWindow != null && formWindow.Server != null && formWindow.Server.Users.ContainsKey(text) ? 
+                    script.User = formWindow != null && formWindow.Server != null && formWindow.Server.Users.ContainsKey(text) ? 
                         formWindow.Server.Users[text] : null;
 
-                    bis.Channel = Scripting.FindChannel(formWindow);
-                    bis.Server = formWindow != null ? formWindow.Server : null;
-                    bis.Window=formWindow != null ? formWindow.Name : string.Empty;
-                    bis.Message=text.Split(' ');
-                    bis.Messagex=text.Split(' ');
-                    bis.ParmMessagex=text.Split(' ');
+                    script.Channel = Scripting.FindChannel(formWindow);
+                    script.Server = formWindow != null ? formWindow.Server : null;
+                    script.Window=formWindow != null ? formWindow.Name : string.Empty;
+                    script.Message=text.Split(' ');
+                    script.Messagex=text.Split(' ');
+                    script.ParmMessagex=text.Split(' ');
 
                     var wc = MetaIdentifiers.ParseIdentifiers(TooltipText, false, false, null, 1, false);
-                    var reply = Scripting.ExecuteIdentifiersWrapper(bis, 1, wc).Trim(' ');
+                    var reply = Scripting.ExecuteIdentifiersWrapper(script, 1, wc).Trim(' ');
                     toolTip.SetToolTip(this, reply);
                 }
                 return;
@@ -3527,10 +3527,10 @@ namespace ZensaLix.GUI.Controls
                 if (FocusIndex <= -1 || FocusIndex > items.Count - 1)
                     return;
                 var command = items[FocusIndex].Text;
-                var test = Options.Options.MainForm.IrcCore.GetPrefix(formWindow.Server);
-                for (var i = 0; i < test.Length; i++)
+                var prefixes = Options.Options.MainForm.IrcCore.GetPrefix(formWindow.Server);
+                for (var i = 0; i < prefixes.Length; i++)
                 {
-                    if (!command.StartsWith(test[i].ToString(), StringComparison.Ordinal))
+                    if (!command.StartsWith(prefixes[i].ToString(), StringComparison.Ordinal))
                         continue;
                     command = command.Substring(1);
                     break;
