@@ -1260,20 +1260,20 @@ namespace ZensaLix.GUI.Controls
                     // to a collection cannot be shared with another one.
                     smie.DropDownItems.AddRange(Menubar.BuildServerHistory());
 
-                    CustomMenuItem kick = new CustomMenuItem
+                    CustomMenuItem favoritesItem = new CustomMenuItem
                     {
                         Text = Language.Favorites
                     };
-                    kick.DropDownItems.AddRange(fsmis.ToArray());
+                    favoritesItem.DropDownItems.AddRange(fsmis.ToArray());
                     // Empty Favorites or All servers submenus stay visible but disabled.
-                    kick.Enabled = kick.DropDownItems.Count > 0;
+                    favoritesItem.Enabled = favoritesItem.DropDownItems.Count > 0;
 
-                    CustomMenuItem kb = new CustomMenuItem
+                    CustomMenuItem allServersItem = new CustomMenuItem
                     {
                         Text = Language.AllServers
                     };
-                    kb.DropDownItems.AddRange(smis.ToArray());
-                    kb.Enabled = kb.DropDownItems.Count > 0;
+                    allServersItem.DropDownItems.AddRange(smis.ToArray());
+                    allServersItem.Enabled = allServersItem.DropDownItems.Count > 0;
 
                     if (smie.DropDownItems.Count > 0)
                     {
@@ -1290,8 +1290,8 @@ namespace ZensaLix.GUI.Controls
                         smie.DropDownItems.Add(smi);
                     }
 
-                    ContextMenuStrip.Items.Add(kick);
-                    ContextMenuStrip.Items.Add(kb);
+                    ContextMenuStrip.Items.Add(favoritesItem);
+                    ContextMenuStrip.Items.Add(allServersItem);
                     ContextMenuStrip.Items.Add(smie);
 
                     // connected is true if any server window exists, even a disconnected one.
