@@ -834,24 +834,24 @@ namespace ZensaLix.GUI.Controls
         /// </summary>
         internal void ToggleButtons(bool @set, bool force)
         {
-            var inc = -1;
+            var panelIndex = -1;
             for (var i = 0; i < Controls.Count; i++)
             {
                 if (Controls[i] is TableLayoutPanel)
                 {
-                    inc = i;
+                    panelIndex = i;
                     break;
                 }
             }
 
-            if ((@set && inc == -1) || force)
+            if ((@set && panelIndex == -1) || force)
             {
                 AddButtons();
                 return;
             }
-            if (@set || inc <= -1)
+            if (@set || panelIndex <= -1)
                 return;
-            Controls.RemoveAt(inc);
+            Controls.RemoveAt(panelIndex);
             OnResize(EventArgs.Empty);
         }
 
