@@ -224,11 +224,11 @@ namespace ZensaLix.GUI.Controls
             // color is asked for; mode 2 is OPAQUE with the given color.
             if (BackgroundImage != null && backColor == BackColor)
             {
-                NativeMethods.SetBkMode(hdc, 1);
+                NativeMethods.SetBkMode(hdc, NativeMethods.TRANSPARENT);
             }
             else
             {
-                NativeMethods.SetBkMode(hdc, 2);
+                NativeMethods.SetBkMode(hdc, NativeMethods.OPAQUE);
                 int iBackColor = ColorTranslator.ToWin32(backColor);
                 NativeMethods.SetBkColor(hdc, (uint)iBackColor);
             }

@@ -128,8 +128,7 @@ namespace ZensaLix.GUI.Controls {
                 // the first visual line of each gets a number.
                 string[] lines = customRichTextBox.WordWrap ? customRichTextBox.Text.Split("\r\n".ToCharArray()) : new string[0];
 
-                NativeMethods.SetBkMode(hdc, 1);
-                // 1 = Transparent
+                NativeMethods.SetBkMode(hdc, NativeMethods.TRANSPARENT);
                 NativeMethods.SelectObject(hdc, style1);
                 NativeMethods.SetTextColor(hdc, (uint)ColorTranslator.ToWin32(ForeColor));
 

@@ -3820,11 +3820,11 @@ namespace ZensaLix.GUI.Controls
                 if (BackgroundImage != null)
                 {
                     transparentPaint = true;
-                    NativeMethods.SetBkMode(hdc, 1); /* TRANSPARENT */
+                    NativeMethods.SetBkMode(hdc, NativeMethods.TRANSPARENT);
                 }
                 else
                 {
-                    NativeMethods.SetBkMode(hdc, 2); /* OPAQUE */
+                    NativeMethods.SetBkMode(hdc, NativeMethods.OPAQUE);
                     NativeMethods.SetBkColor(hdc, (uint) ColorTranslator.ToWin32(backColor));
                 }
                 NativeMethods.SetTextColor(hdc, (uint) ColorTranslator.ToWin32(frontColor));

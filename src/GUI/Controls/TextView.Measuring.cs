@@ -217,11 +217,11 @@ namespace ZensaLix.GUI.Controls
 				if ((BackgroundImage != null && backColor == Color.Transparent) || (backColor == Color.Transparent))
 				{
 					transparent = true;
-					NativeMethods.SetBkMode(hdc, 1);
+					NativeMethods.SetBkMode(hdc, NativeMethods.TRANSPARENT);
 				}
 				else
 				{
-					NativeMethods.SetBkMode(hdc, 2);
+					NativeMethods.SetBkMode(hdc, NativeMethods.OPAQUE);
 					NativeMethods.SetBkColor(hdc, (uint)ColorTranslator.ToWin32(backColor));
 				}
 
