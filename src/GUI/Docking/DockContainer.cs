@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Drawing;
 using System.Windows.Forms;
+using ZensaLix.GUI.Controls;
 using ZensaLix.GUI.Controls.NewTabControl;
 using ZensaLix.Options;
 using ZensaLix.Utils;
@@ -549,8 +550,7 @@ namespace ZensaLix.GUI.Docking
         {
             switch (m.Msg)
             {
-                case 0x14:
-                    // WM_ERASEBKGND
+                case WindowsMessages.WM_ERASEBKGND:
                     try
                     {
                         base.WndProc(ref m);
@@ -562,8 +562,7 @@ namespace ZensaLix.GUI.Docking
 
                     return;
 
-                case 0x84:
-                    // WM_NCHITTEST
+                case WindowsMessages.WM_NCHITTEST:
                     try
                     {
                         // Edge hit testing applies only while toolbars are unlocked and
