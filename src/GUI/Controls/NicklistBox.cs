@@ -3193,7 +3193,7 @@ namespace ZensaLix.GUI.Controls
 
             // The item's own palette colour is the default foreground that a reset, or colour code
             // 99, returns to. A value of -1 means ForeColor, through GetMessageColor.
-            var reversedefaultback = fore;
+            var defaultFore = fore;
             short back = -1;
             var b = false;
             var i = false;
@@ -3239,7 +3239,7 @@ namespace ZensaLix.GUI.Controls
                             builder.Length = 0;
                         }
                         f = fontStyle;
-                        fore = reversedefaultback;
+                        fore = defaultFore;
                         foreC = false;
                         b = false;
                         i = false;
@@ -3425,7 +3425,7 @@ namespace ZensaLix.GUI.Controls
 
                         if (foreC)
                         {
-                            fore = reversedefaultback;
+                            fore = defaultFore;
                             foreC = false;
                         }
 
@@ -3484,7 +3484,7 @@ namespace ZensaLix.GUI.Controls
                         // 99 selects the default colour instead of a palette entry.
                         if (fi == 99)
                         {
-                            fore = reversedefaultback;
+                            fore = defaultFore;
                             foreC = false;
                         }
                         if (bi == 99)
