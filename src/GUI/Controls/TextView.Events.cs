@@ -292,7 +292,7 @@ namespace ZensaLix.GUI.Controls {
 
 			var lastParentLine = -1;
 			var lastIndex = GetLastVisibleWrappedLine();
-			bool draw = false;
+			bool hoverHighlight = false;
 			// Rows are painted bottom-up, from the last visible wrapped line, with bounds.Y moving
 			// up one lineHeight per row.
 			for (var i = lastIndex; i > - 1; i--) {
@@ -301,11 +301,11 @@ namespace ZensaLix.GUI.Controls {
 				// Wrapped rows of one message share a ParentLine, so the nick-hover check runs
 				// once per message and the whole message gets the same highlight.
 				if (Messages.HoverMatch && !string.IsNullOrEmpty(LastFormattedWord) && MenuType == MenuType.Nick && !Capture && line.Count > 0 && line[0].ParentLine != lastParentLine) {
-					draw = false;
+					hoverHighlight = false;
 					var nicksOnLine = GetLine(line[0].ParentLine, false, false).Split(' ');
 					foreach (var s in nicksOnLine) {
 						if (Strings.CheckNick(s, lastFormattedWord)) {
-							draw = true;
+							hoverHighlight = true;
 							break;
 						}
 					}
@@ -374,7 +374,7 @@ namespace ZensaLix.GUI.Controls {
 						}
 					}
 
-					if (draw) {
+					if (hoverHighlight) {
 						tmpForeColor = ColorOptions.GetColor(ColorMappings.HoverNickForecolor);
 						thisBackgroundColor = ColorOptions.GetColor(ColorMappings.HoverNickBackcolor);
 					}
@@ -400,7 +400,7 @@ namespace ZensaLix.GUI.Controls {
 						var imageItem = Emoticons.GetImage(formWindow, t.Text, ImageHeight, true);
 						if (imageItem != null && imageItem.Image != null) {
 							bufferedGraphics.Graphics.ReleaseHdc(hdc);
-							using (SolidBrush backgroundColorBrush = new SolidBrush(draw ? ColorOptions.GetColor(ColorMappings.HoverNickBackcolor) : thisBackgroundColor)) {
+							using (SolidBrush backgroundColorBrush = new SolidBrush(hoverHighlight ? ColorOptions.GetColor(ColorMappings.HoverNickBackcolor) : thisBackgroundColor)) {
 								bufferedGraphics.Graphics.FillRectangle(backgroundColorBrush, bounds.X, bounds.Y, imageItem.Size.Width, imageItem.Size.Height);
 							}
 							
@@ -413,7 +413,7 @@ namespace ZensaLix.GUI.Controls {
 						var pic = InlineImages.GetPreview(formWindow, t.Text, InlineImageHeight, true);
 						if (pic != null && pic.Image != null) {
 							bufferedGraphics.Graphics.ReleaseHdc(hdc);
-							using (SolidBrush backgroundColorBrush = new SolidBrush(draw ? ColorOptions.GetColor(ColorMappings.HoverNickBackcolor) : thisBackgroundColor)) {
+							using (SolidBrush backgroundColorBrush = new SolidBrush(hoverHighlight ? ColorOptions.GetColor(ColorMappings.HoverNickBackcolor) : thisBackgroundColor)) {
 								bufferedGraphics.Graphics.FillRectangle(backgroundColorBrush, bounds.X, bounds.Y, pic.Size.Width, pic.Size.Height);
 							}
 							try {
@@ -434,7 +434,7 @@ namespace ZensaLix.GUI.Controls {
 						var imageItem = GetNickIcon(t.Text);
 						if (imageItem != null && imageItem.Image != null) {
 							bufferedGraphics.Graphics.ReleaseHdc(hdc);
-							using (SolidBrush backgroundColorBrush = new SolidBrush(draw ? ColorOptions.GetColor(ColorMappings.HoverNickBackcolor) : thisBackgroundColor)) {
+							using (SolidBrush backgroundColorBrush = new SolidBrush(hoverHighlight ? ColorOptions.GetColor(ColorMappings.HoverNickBackcolor) : thisBackgroundColor)) {
 								bufferedGraphics.Graphics.FillRectangle(backgroundColorBrush, bounds.X, bounds.Y, imageItem.Size.Width, imageItem.Size.Height);
 							}
 							bufferedGraphics.Graphics.DrawImage(Drawing.ResizeImage(imageItem.Image, ImageHeight, ImageHeight), bounds.X, Emoticons.Stretch ? bounds.Y : bottomEmojiMargin);
