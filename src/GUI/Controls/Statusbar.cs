@@ -54,9 +54,9 @@ namespace ZensaLix.GUI.Controls
             {
                 // Holds the previous value, so the clear below runs only when the player was shown
                 // before.
-                var hide = showMediaPlayer;
+                var wasShown = showMediaPlayer;
                 showMediaPlayer = value;
-                if (hide && !showMediaPlayer)
+                if (wasShown && !showMediaPlayer)
                 {
                     Options.Options.MainForm.Statusbar.MediaPlayerLabel.Text = string.Empty;
                     Options.Options.MainForm.Statusbar.MediaPlayerLabel.ToolTipText = string.Empty;
