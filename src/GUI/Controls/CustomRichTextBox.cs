@@ -1091,11 +1091,11 @@ namespace ZensaLix.GUI.Controls
                         }
                         else
                         {
-                            var up = Text.Substring(startIndex, start - startIndex);
+                            var beforeCaret = Text.Substring(startIndex, start - startIndex);
                             // Applies only when the caret sits inside leading whitespace of at
                             // least two spaces. The line's first two characters are removed and
                             // the caret moves back by 2.
-                            if (string.IsNullOrEmpty(up.Replace(" ", string.Empty)) && up.IndexOf("  ", StringComparison.Ordinal) > -1)
+                            if (string.IsNullOrEmpty(beforeCaret.Replace(" ", string.Empty)) && beforeCaret.IndexOf("  ", StringComparison.Ordinal) > -1)
                             {
                                 Select(startIndex, arrlength);
                                 SelectedText = Lines[lineStart].Substring(2, arrlength - 2);
