@@ -606,8 +606,8 @@ namespace ZensaLix.GUI.Controls
             {
                 // Composition reported off counts as classic. If the call throws, for example
                 // because dwmapi.dll is absent, it counts as not classic.
-                DwmIsCompositionEnabled(out var foo);
-                return !foo;
+                DwmIsCompositionEnabled(out var compositionEnabled);
+                return !compositionEnabled;
             }
             catch
             {
