@@ -1853,18 +1853,18 @@ namespace ZensaLix.GUI.Docking
             DockContainer dock;
             FormStruct s;
 
-            var dock1 = DockStyle.Bottom;
+            var dockStyle = DockStyle.Bottom;
             List<DockContainer> lstDocks = BottomDocks;
 
             // The side comes from field 0. An unknown name falls back to Bottom, and so does a
             // failed parse, whose exception is swallowed.
             if (param.Length > 1) {
                 try {
-                    dock1 = (DockStyle)Enum.Parse(typeof(DockStyle), items[0]);
+                    dockStyle = (DockStyle)Enum.Parse(typeof(DockStyle), items[0]);
                 }
                 catch { }
 
-                switch (dock1) {
+                switch (dockStyle) {
                     case DockStyle.Bottom:
                         lstDocks = BottomDocks;
                         break;
@@ -1891,9 +1891,9 @@ namespace ZensaLix.GUI.Docking
                         break;
                     }
                     visible = Strings.Compare(items[2], "true", true);
-                    var i1 = Num.ToInt(items[3], 150);
-                    var j1 = Num.ToInt(items[4], 200);
-                    dock = new DockContainer(dock1, false) {
+                    var width = Num.ToInt(items[3], 150);
+                    var height = Num.ToInt(items[4], 200);
+                    dock = new DockContainer(dockStyle, false) {
                         Name = "dockContainer",
                         Visible = visible
                     };
@@ -1904,7 +1904,7 @@ namespace ZensaLix.GUI.Docking
                     else {
                         lstDocks.Insert(index, dock);
                     }
-                    dock.Size = new Size(i1, j1);
+                    dock.Size = new Size(width, height);
                     break;
                 case "dockpanel":
                     if (items.Length < 5) {
@@ -1923,7 +1923,7 @@ namespace ZensaLix.GUI.Docking
                     }
                     // Panels stack left to right in top and bottom containers, and top to bottom
                     // in side containers.
-                    var panel = new DockPanel(dock1 == DockStyle.Top || dock1 == DockStyle.Bottom ? DockStyle.Left : DockStyle.Top, dock);
+                    var panel = new DockPanel(dockStyle == DockStyle.Top || dockStyle == DockStyle.Bottom ? DockStyle.Left : DockStyle.Top, dock);
                     // A panel index outside the list appends the panel.
                     if (j < 0 || dock.Panels.Count == 0 || j >= dock.Panels.Count) {
                         dock.Panels.Add(panel);
@@ -1974,13 +1974,13 @@ namespace ZensaLix.GUI.Docking
                         if (items.Length > 2) {
                             var cWidth = items[2].Split(',');
                             for (var k = 0; k < cWidth.Length; k++) {
-                                var i2 = Num.ToInt(cWidth[k], dataGrid.Columns[k].Width);
+                                var columnWidth = Num.ToInt(cWidth[k], dataGrid.Columns[k].Width);
                                 // Visible columns that do not auto-expand are held to at least 50
                                 // pixels, so a saved width of 20 becomes 50.
-                                if (!dataGrid.Columns[k].AutoExpand && dataGrid.Columns[k].Visible && i2 < 50) {
-                                    i2 = 50;
+                                if (!dataGrid.Columns[k].AutoExpand && dataGrid.Columns[k].Visible && columnWidth < 50) {
+                                    columnWidth = 50;
                                 }
-                                dataGrid.Columns[k].Width = i2;
+                                dataGrid.Columns[k].Width = columnWidth;
                             }
                         }
 
