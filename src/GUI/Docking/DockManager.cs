@@ -2926,23 +2926,23 @@ namespace ZensaLix.GUI.Docking
                 if (form != null) {
                     tabPage = CreateTabpageFromForm(form, s);
                 }
-                var pt = new DockContainer(dockStyle, false);
-                pt.NewTabControl(null, new[] { tabPage }, dockStyle == DockStyle.Left || dockStyle == DockStyle.Right ? DockStyle.Top : DockStyle.Left, 0);
+                var newDockContainer = new DockContainer(dockStyle, false);
+                newDockContainer.NewTabControl(null, new[] { tabPage }, dockStyle == DockStyle.Left || dockStyle == DockStyle.Right ? DockStyle.Top : DockStyle.Left, 0);
                 if (dockStyle == DockStyle.Left || dockStyle == DockStyle.Right) {
-                    pt.Width = s.Width < 1 ? 150 : s.Width;
+                    newDockContainer.Width = s.Width < 1 ? 150 : s.Width;
                 }
                 else {
-                    pt.Height = s.Height < 1 ? 150 : s.Height;
+                    newDockContainer.Height = s.Height < 1 ? 150 : s.Height;
                 }
                 if (docks.Count == 0 || container < 0 || container >= docks.Count) {
-                    docks.Add(pt);
+                    docks.Add(newDockContainer);
                 }
                 else {
-                    docks.Insert(container, pt);
+                    docks.Insert(container, newDockContainer);
                 }
                 AddMonitorDocks(null);
-                pt.Visible = true;
-                pt.ResizePanels();
+                newDockContainer.Visible = true;
+                newDockContainer.ResizePanels();
                 Options.Options.MainForm.DockManager.RemovePanels();
                 TogglePinnedLocked(tabPage, pinned, locked);
                 return true;
