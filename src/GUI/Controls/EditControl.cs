@@ -4423,7 +4423,7 @@ namespace ZensaLix.GUI.Controls
           Size txtSize = MeasureString(txt, hdc, messageWidth, out chars, this.fontStyle, missingGlyphs);
           size += txtSize.Width;
 
-          var point = new NativeMethods.Rect
+          var rect = new NativeMethods.Rect
           {
             Left = leftPos,
             Right = leftPos + txtSize.Width,
@@ -4438,13 +4438,13 @@ namespace ZensaLix.GUI.Controls
             var hr = NativeMethods.ScriptStringAnalyse(hdc, txt, txt.Length, 0, -1, NativeMethods.ScripStringAnalyseOptions.FALLBACK | NativeMethods.ScripStringAnalyseOptions.GLYPHS, leftPos, IntPtr.Zero, IntPtr.Zero, IntPtr.Zero, IntPtr.Zero, IntPtr.Zero, ref pssa);
             if (hr == 0)
             {
-              NativeMethods.ScriptStringOut(pssa, leftPos, topPos, option, ref point, 0, 0, false);
+              NativeMethods.ScriptStringOut(pssa, leftPos, topPos, option, ref rect, 0, 0, false);
               NativeMethods.ScriptStringFree(ref pssa);
             }
           }
           else
           {
-            NativeMethods.ExtTextOut(hdc, leftPos, topPos, option, ref point, txt, (uint) txt.Length, null);
+            NativeMethods.ExtTextOut(hdc, leftPos, topPos, option, ref rect, txt, (uint) txt.Length, null);
           }
 
           leftPos += txtSize.Width;
