@@ -435,13 +435,13 @@ namespace ZensaLix.GUI.Controls
                 return;
             }
 
-            var cfmtColor2 = GetSpellCheckColor();
+            var underlineColor = GetSpellCheckColor();
 
-            byte cfmtColor1 = (byte)0x08;
+            byte underlineType = (byte)0x08;
             if (!underline)
             {
-                cfmtColor2 = (byte)0x00;
-                cfmtColor1 = (byte)0x00;
+                underlineColor = (byte)0x00;
+                underlineType = (byte)0x00;
             }
 
             var cf = default(NativeMethods.CHARFORMAT);
@@ -449,28 +449,28 @@ namespace ZensaLix.GUI.Controls
             cf.dwMask = NativeMethods.CFM_UNDERLINETYPE;
             // On the older format the color shares a byte with the underline type.
             // GetSpellCheckColor places it in the high nibble.
-            cf.bUnderlineType = (byte)(cfmtColor1 | cfmtColor2);
+            cf.bUnderlineType = (byte)(underlineType | underlineColor);
 
             NativeMethods.SendMessage(new HandleRef(this, this.Handle), NativeMethods.EM_SETCHARFORMAT, NativeMethods.SCF_SELECTION, ref cf);
         }
 
         private void SelectionUnderlineStyle2(bool underline)
         {
-            var cfmtColor2 = GetSpellCheckColor();
+            var underlineColor = GetSpellCheckColor();
 
-            byte cfmtColor1 = (byte)0x08;
+            byte underlineType = (byte)0x08;
             if (!underline)
             {
-                cfmtColor2 = (byte)0x00;
-                cfmtColor1 = (byte)0x00;
+                underlineColor = (byte)0x00;
+                underlineType = (byte)0x00;
             }
 
             var cf = default(NativeMethods.CHARFORMAT2);
             cf.cbSize = Marshal.SizeOf(cf);
             cf.dwMask = 0x00800004; // CFM_UNDERLINETYPE | CFM_UNDERLINE
-            cf.dwEffects = cfmtColor1 > 0 ? NativeMethods.CFE_UNDERLINE : 0;
-            cf.bUnderlineType = cfmtColor1;
-            cf.bUnderlineColor = cfmtColor2;
+            cf.dwEffects = underlineType > 0 ? NativeMethods.CFE_UNDERLINE : 0;
+            cf.bUnderlineType = underlineType;
+            cf.bUnderlineColor = underlineColor;
 
             NativeMethods.SendMessage(new HandleRef(this, this.Handle), NativeMethods.EM_SETCHARFORMAT, NativeMethods.SCF_SELECTION, ref cf);
         }
