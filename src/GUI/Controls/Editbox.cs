@@ -431,7 +431,7 @@ namespace ZensaLix.GUI.Controls
         {
             if (Rtf5)
             {
-                SelectionUnderlineStyle2(underline);
+                SelectionUnderlineStyleRtf5(underline);
                 return;
             }
 
@@ -454,7 +454,7 @@ namespace ZensaLix.GUI.Controls
             NativeMethods.SendMessage(new HandleRef(this, this.Handle), NativeMethods.EM_SETCHARFORMAT, NativeMethods.SCF_SELECTION, ref cf);
         }
 
-        private void SelectionUnderlineStyle2(bool underline)
+        private void SelectionUnderlineStyleRtf5(bool underline)
         {
             var underlineColor = GetSpellCheckColor();
 
