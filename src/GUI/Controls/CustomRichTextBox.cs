@@ -149,9 +149,9 @@ namespace ZensaLix.GUI.Controls
             get => base.BackColor;
             set
             {
-                var rheb = value != base.BackColor;
+                var backColorChanged = value != base.BackColor;
                 base.BackColor = value;
-                if (rheb)
+                if (backColorChanged)
                     // (Top or Bottom docking window with background changed) cause the window to refresh
                     if (Dock == DockStyle.Top || Dock == DockStyle.Bottom)
                         Size = new Size(Width + 1, Height);
@@ -377,10 +377,10 @@ namespace ZensaLix.GUI.Controls
             [DebuggerStepThrough]
             set
             {
-                var ocrtb = borderColor;
+                var oldBorderColor = borderColor;
                 borderColor = value;
                 // Repaints only when the colour actually changes.
-                if (ocrtb != borderColor)
+                if (oldBorderColor != borderColor)
                     PaintBorder();
             }
         }
