@@ -245,25 +245,25 @@ namespace ZensaLix.GUI.Controls
         {
             [DebuggerStepThrough] get
             {
-                var ucrtbtext = Text;
+                var text = Text;
                 var outputs = new List<string>();
-                var loopo = true;
-                var countrs = 1;
-                var focpos = 0;
-                while (loopo)
+                var moreLines = true;
+                var lineIndex = 1;
+                var lineStart = 0;
+                while (moreLines)
                 {
-                    var charidx = GetFirstCharIndexFromLine(countrs);
+                    var charidx = GetFirstCharIndexFromLine(lineIndex);
                     if (charidx != -1)
                     {
-                        outputs.Add(ucrtbtext.Substring(focpos, charidx - focpos));
-                        focpos = charidx;
-                        countrs++;
+                        outputs.Add(text.Substring(lineStart, charidx - lineStart));
+                        lineStart = charidx;
+                        lineIndex++;
                     }
                     else
                     {
-                        outputs.Add(ucrtbtext.Substring(focpos, ucrtbtext.Length - focpos));
+                        outputs.Add(text.Substring(lineStart, text.Length - lineStart));
                         // last line
-                        loopo = false;
+                        moreLines = false;
                     }
                 }
                 return outputs;
