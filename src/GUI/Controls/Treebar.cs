@@ -1749,7 +1749,7 @@ namespace ZensaLix.GUI.Controls
       Rectangle rect = new Rectangle(0, e.Y, ClientWidth, NodeHeight);
       // Unselected rows are not filled, so the control background shows through. The colour is
       // still needed for arrow contrast, the blink overlay and text drawing.
-      Color bgColor = isSelected ? ColorOptions.GetColor(66) :
+      Color bgColor = isSelected ? ColorOptions.GetColor(Enums.Color.SelectedTreebarBackground) :
         ColorOptions.GetRealEventColor(EventNameColors.Treebar, 58);
 
       if (isSelected)
@@ -1833,7 +1833,7 @@ namespace ZensaLix.GUI.Controls
         }
         if (isSelected)
         {
-          bg = ColorOptions.GetColor(67);
+          bg = ColorOptions.GetColor(Enums.Color.SelectedTreebarText);
         }
         using (Pen pen = new Pen(bg, 1))
         {
@@ -1981,10 +1981,10 @@ namespace ZensaLix.GUI.Controls
             drawn = true;
             if (!TreebarStripPrefix)
             {
-              Color pColor = isSelected ? ColorOptions.GetColor(67) : (isYou && !NicklistBox.NicklistYouFollow ? ColorOptions.GetColor(68) : ColorOptions.GetColor(100));
+              Color pColor = isSelected ? ColorOptions.GetColor(Enums.Color.SelectedTreebarText) : (isYou && !NicklistBox.NicklistYouFollow ? ColorOptions.GetColor(68) : ColorOptions.GetColor(100));
               DrawText(userPrefix, nodePos + prefixSize.Width, nodePos, lineCenter, fontStyle, bgColor, pColor);
 
-              pColor = isSelected ? ColorOptions.GetColor(67) : (isYou ? (Color)ColorOptions.Colors[68] : (useAway ? ColorOptions.GetColor(80) : ColorOptions.GetColor(102)));
+              pColor = isSelected ? ColorOptions.GetColor(Enums.Color.SelectedTreebarText) : (isYou ? (Color)ColorOptions.Colors[68] : (useAway ? ColorOptions.GetColor(80) : ColorOptions.GetColor(102)));
               // FixedSys in italic gets extra room after the prefix: 8 px for exactly "FixedSys",
               // 6 px for other names starting with it.
               if (Strings.Compare(TreebarFont, "FixedSys", true) && fontStyle == FontStyle.Italic)
@@ -2003,7 +2003,7 @@ namespace ZensaLix.GUI.Controls
             else
             {
               // With TreebarStripPrefix, only the nick is drawn.
-              Color pColor = isSelected ? ColorOptions.GetColor(67) : (isYou ? ColorOptions.GetColor(68) : (useAway ? ColorOptions.GetColor(80) : ColorOptions.GetColor(102)));
+              Color pColor = isSelected ? ColorOptions.GetColor(Enums.Color.SelectedTreebarText) : (isYou ? ColorOptions.GetColor(68) : (useAway ? ColorOptions.GetColor(80) : ColorOptions.GetColor(102)));
               Size stripSize = MeasureString(e2Text.Substring(1), fontStyle);
 
               DrawText(e2Text.Substring(1), nodePos + stripSize.Width, nodePos, lineCenter, e.Node.FontStyle, bgColor, pColor);
@@ -2013,10 +2013,10 @@ namespace ZensaLix.GUI.Controls
             drawn = true;
             if (!TreebarStripPrefix)
             {
-              Color pColor = isSelected ? ColorOptions.GetColor(67) : (isYou && !NicklistBox.NicklistYouFollow ? ColorOptions.GetColor(68) : ColorOptions.GetColor(99));
+              Color pColor = isSelected ? ColorOptions.GetColor(Enums.Color.SelectedTreebarText) : (isYou && !NicklistBox.NicklistYouFollow ? ColorOptions.GetColor(68) : ColorOptions.GetColor(99));
               DrawText(userPrefix, nodePos + prefixSize.Width, nodePos, lineCenter, fontStyle, bgColor, pColor);
 
-              pColor = isSelected ? ColorOptions.GetColor(67) : (isYou ? ColorOptions.GetColor(68) : (useAway ? ColorOptions.GetColor(80) : ColorOptions.GetColor(101)));
+              pColor = isSelected ? ColorOptions.GetColor(Enums.Color.SelectedTreebarText) : (isYou ? ColorOptions.GetColor(68) : (useAway ? ColorOptions.GetColor(80) : ColorOptions.GetColor(101)));
               if (Strings.Compare(TreebarFont, "FixedSys", true) && fontStyle == FontStyle.Italic)
               {
                 prefixSize.Width += 8;
@@ -2030,7 +2030,7 @@ namespace ZensaLix.GUI.Controls
             }
             else
             {
-              Color pColor = isSelected ? ColorOptions.GetColor(67) : (isYou ? ColorOptions.GetColor(68) : (useAway ? ColorOptions.GetColor(80) : ColorOptions.GetColor(101)));
+              Color pColor = isSelected ? ColorOptions.GetColor(Enums.Color.SelectedTreebarText) : (isYou ? ColorOptions.GetColor(68) : (useAway ? ColorOptions.GetColor(80) : ColorOptions.GetColor(101)));
               Size stripSize = MeasureString(e2Text.Substring(1), fontStyle);
 
               DrawText(e2Text.Substring(1), nodePos + stripSize.Width, nodePos, lineCenter, e.Node.FontStyle, bgColor, pColor);
@@ -2040,10 +2040,10 @@ namespace ZensaLix.GUI.Controls
             drawn = true;
             if (!TreebarStripPrefix)
             {
-              Color pColor = isSelected ? ColorOptions.GetColor(67) : (isYou && !NicklistBox.NicklistYouFollow ? ColorOptions.GetColor(68) : ColorOptions.GetColor(73));
+              Color pColor = isSelected ? ColorOptions.GetColor(Enums.Color.SelectedTreebarText) : (isYou && !NicklistBox.NicklistYouFollow ? ColorOptions.GetColor(68) : ColorOptions.GetColor(73));
               DrawText(userPrefix, nodePos + prefixSize.Width, nodePos, lineCenter, fontStyle, bgColor, pColor);
 
-              pColor = isSelected ? ColorOptions.GetColor(67) : (isYou ? ColorOptions.GetColor(68) : (useAway ? ColorOptions.GetColor(80) : ColorOptions.GetColor(70)));
+              pColor = isSelected ? ColorOptions.GetColor(Enums.Color.SelectedTreebarText) : (isYou ? ColorOptions.GetColor(68) : (useAway ? ColorOptions.GetColor(80) : ColorOptions.GetColor(70)));
               if (Strings.Compare(TreebarFont, "FixedSys", true) && fontStyle == FontStyle.Italic)
               {
                 prefixSize.Width += 8;
@@ -2057,7 +2057,7 @@ namespace ZensaLix.GUI.Controls
             }
             else
             {
-              Color pColor = isSelected ? ColorOptions.GetColor(67) : (isYou ? ColorOptions.GetColor(68) : (useAway ? ColorOptions.GetColor(80) : ColorOptions.GetColor(70)));
+              Color pColor = isSelected ? ColorOptions.GetColor(Enums.Color.SelectedTreebarText) : (isYou ? ColorOptions.GetColor(68) : (useAway ? ColorOptions.GetColor(80) : ColorOptions.GetColor(70)));
               Size stripSize = MeasureString(e2Text.Substring(1), fontStyle);
 
               DrawText(e2Text.Substring(1), nodePos + stripSize.Width, nodePos, lineCenter, e.Node.FontStyle, bgColor, pColor);
@@ -2067,10 +2067,10 @@ namespace ZensaLix.GUI.Controls
             drawn = true;
             if (!TreebarStripPrefix)
             {
-              Color pColor = isSelected ? ColorOptions.GetColor(67) : (isYou && !TreebarYouFollow ? ColorOptions.GetColor(68) : ColorOptions.GetColor(74));
+              Color pColor = isSelected ? ColorOptions.GetColor(Enums.Color.SelectedTreebarText) : (isYou && !TreebarYouFollow ? ColorOptions.GetColor(68) : ColorOptions.GetColor(74));
               DrawText(userPrefix, nodePos + prefixSize.Width, nodePos, lineCenter, fontStyle, bgColor, pColor);
 
-              pColor = isSelected ? ColorOptions.GetColor(67) : (isYou ? ColorOptions.GetColor(68) : (useAway ? ColorOptions.GetColor(80) : ColorOptions.GetColor(71)));
+              pColor = isSelected ? ColorOptions.GetColor(Enums.Color.SelectedTreebarText) : (isYou ? ColorOptions.GetColor(68) : (useAway ? ColorOptions.GetColor(80) : ColorOptions.GetColor(71)));
               if (Strings.Compare(TreebarFont, "FixedSys", true) && fontStyle == FontStyle.Italic)
               {
                 prefixSize.Width += 8;
@@ -2084,7 +2084,7 @@ namespace ZensaLix.GUI.Controls
             }
             else
             {
-              Color pColor = isSelected ? ColorOptions.GetColor(67) : (isYou ? ColorOptions.GetColor(68) : (useAway ? ColorOptions.GetColor(80) : ColorOptions.GetColor(71)));
+              Color pColor = isSelected ? ColorOptions.GetColor(Enums.Color.SelectedTreebarText) : (isYou ? ColorOptions.GetColor(68) : (useAway ? ColorOptions.GetColor(80) : ColorOptions.GetColor(71)));
               Size stripSize = MeasureString(e2Text.Substring(1), fontStyle);
 
               DrawText(e2Text.Substring(1), nodePos + stripSize.Width, nodePos, lineCenter, e.Node.FontStyle, bgColor, pColor);
@@ -2094,10 +2094,10 @@ namespace ZensaLix.GUI.Controls
             drawn = true;
             if (!TreebarStripPrefix)
             {
-              Color pColor = isSelected ? ColorOptions.GetColor(67) : (isYou && !TreebarYouFollow ? ColorOptions.GetColor(68) : ColorOptions.GetColor(75));
+              Color pColor = isSelected ? ColorOptions.GetColor(Enums.Color.SelectedTreebarText) : (isYou && !TreebarYouFollow ? ColorOptions.GetColor(68) : ColorOptions.GetColor(75));
               DrawText(userPrefix, nodePos + prefixSize.Width, nodePos, lineCenter, fontStyle, bgColor, pColor);
 
-              pColor = isSelected ? ColorOptions.GetColor(67) : (isYou ? ColorOptions.GetColor(68) : (useAway ? ColorOptions.GetColor(80) : ColorOptions.GetColor(72)));
+              pColor = isSelected ? ColorOptions.GetColor(Enums.Color.SelectedTreebarText) : (isYou ? ColorOptions.GetColor(68) : (useAway ? ColorOptions.GetColor(80) : ColorOptions.GetColor(72)));
               if (Strings.Compare(TreebarFont, "FixedSys", true) && fontStyle == FontStyle.Italic)
               {
                 prefixSize.Width += 8;
@@ -2111,7 +2111,7 @@ namespace ZensaLix.GUI.Controls
             }
             else
             {
-              Color pColor = isSelected ? ColorOptions.GetColor(67) : (isYou ? ColorOptions.GetColor(68) : (useAway ? ColorOptions.GetColor(80) : ColorOptions.GetColor(72)));
+              Color pColor = isSelected ? ColorOptions.GetColor(Enums.Color.SelectedTreebarText) : (isYou ? ColorOptions.GetColor(68) : (useAway ? ColorOptions.GetColor(80) : ColorOptions.GetColor(72)));
               Size stripSize = MeasureString(e2Text.Substring(1), fontStyle);
 
               DrawText(e2Text.Substring(1), nodePos + stripSize.Width, nodePos, lineCenter, e.Node.FontStyle, bgColor, pColor);
@@ -2122,13 +2122,13 @@ namespace ZensaLix.GUI.Controls
         // Users without a recognised mode letter are drawn in one piece, prefix included.
         if (!drawn)
         {
-          Color pColor = isSelected ? ColorOptions.GetColor(67) : (isYou ? ColorOptions.GetColor(68) : (useAway ? ColorOptions.GetColor(80) : ColorOptions.GetColor(69)));
+          Color pColor = isSelected ? ColorOptions.GetColor(Enums.Color.SelectedTreebarText) : (isYou ? ColorOptions.GetColor(68) : (useAway ? ColorOptions.GetColor(80) : ColorOptions.GetColor(69)));
           DrawText(e2Text, nodePos + width1, nodePos, lineCenter, e.Node.FontStyle, bgColor, pColor);
         }
       }
       else // other nodes
       {
-        Color drawColor = isSelected ? ColorOptions.GetColor(67) : e.Node.ForeColor;
+        Color drawColor = isSelected ? ColorOptions.GetColor(Enums.Color.SelectedTreebarText) : e.Node.ForeColor;
 
         // A collapsed server node takes the highest WindowColor value among all windows of its
         // server, so activity in hidden children stays visible.
