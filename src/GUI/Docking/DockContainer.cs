@@ -649,7 +649,7 @@ namespace ZensaLix.GUI.Docking
                 return;
             }
 
-            using (var sb = new SolidBrush(ColorOptions.GetColor(76)))
+            using (var sb = new SolidBrush(ColorOptions.GetColor(Enums.Color.ToolingBorders)))
             {
                 switch (Dock)
                 {
