@@ -2310,7 +2310,7 @@ namespace ZensaLix.GUI.Controls
 
                 if (DrawLines)
                 {
-                    using (var linebrush = new SolidBrush(Options.ColorOptions.GetColor(125)))
+                    using (var linebrush = new SolidBrush(Options.ColorOptions.GetColor(Enums.Color.HorizontalLine)))
                     {
                         // GDI+ cannot draw on bufferedGraphics.Graphics while its HDC is taken, so
                         // the DC is released for the line and taken again afterwards.
