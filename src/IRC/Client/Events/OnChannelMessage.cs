@@ -97,8 +97,8 @@ namespace ZensaLix.IRC.Client.Events
                         if (regex.ValidRegex && regex.Matches(matchtext).Count > 0)
                         {
                             var scriptwins = Scripting.Scripting.EvalParameter(script.TriggerParams[3], script.FullPath, channel, user, server, window, matchtext, rawMessage, rawBytes);
-                            string winerror;
-                            if (Tokens.IsWindowTok(WindowType.Channel, channel.Name, scriptwins, out winerror))
+                            string windowMatch;
+                            if (Tokens.IsWindowTok(WindowType.Channel, channel.Name, scriptwins, out windowMatch))
                             {
                                 scriptTrigger = script.FullPath;
                                 // $halted is read per script, so a later script sees a halt set by
@@ -306,8 +306,8 @@ namespace ZensaLix.IRC.Client.Events
                     {
                         var scriptwins = Scripting.Scripting.EvalParameter(script.TriggerParams[3], script.FullPath, channel, user, server, window, matchtext, rawMessage,
                             rawBytes);
-                        string winerror;
-                        if (Tokens.IsWindowTok(WindowType.Channel, channel.Name, scriptwins, out winerror))
+                        string windowMatch;
+                        if (Tokens.IsWindowTok(WindowType.Channel, channel.Name, scriptwins, out windowMatch))
                         {
                             scriptTrigger = script.FullPath;
                             var dataVars = new Dictionary<string, string>(StringComparer.OrdinalIgnoreCase)

@@ -101,8 +101,8 @@ namespace ZensaLix.IRC.Client.Events
                         {
                             var scriptwins = Scripting.Scripting.EvalParameter(script.TriggerParams[3], script.FullPath, channel, user, server, window, matchtext, rawMessage,
                                 rawBytes);
-                            string winerror;
-                            if (Tokens.IsWindowTok(WindowType.Channel, channel.Name, scriptwins, out winerror))
+                            string windowMatch;
+                            if (Tokens.IsWindowTok(WindowType.Channel, channel.Name, scriptwins, out windowMatch))
                             {
                                 scriptTrigger = script.FullPath;
                                 var dataVars = new Dictionary<string, string>(StringComparer.OrdinalIgnoreCase)
@@ -200,8 +200,8 @@ namespace ZensaLix.IRC.Client.Events
                     {
                         var scriptwins = Scripting.Scripting.EvalParameter(script.TriggerParams[3], script.FullPath, channel, user, server, window, matchtext, rawMessage,
                             rawBytes);
-                        string winerror;
-                        if (Tokens.IsWindowTok(WindowType.Channel, channel.Name, scriptwins, out winerror))
+                        string windowMatch;
+                        if (Tokens.IsWindowTok(WindowType.Channel, channel.Name, scriptwins, out windowMatch))
                         {
                             scriptTrigger = script.FullPath;
                             var dataVars = new Dictionary<string, string>(StringComparer.OrdinalIgnoreCase)

@@ -82,8 +82,8 @@ namespace ZensaLix.IRC.Client.Events
                                 continue;
 
                             var windowCheck = Scripting.EvalParameter(s.TriggerParams[2], s.FullPath, null, user, server, chatWindow, finalMessage, rawMessage, rawBytes);
-                            string replacementString;
-                            if (!Tokens.IsWindowTok(WindowType.Private, user.Nick, windowCheck, out replacementString))
+                            string windowMatch;
+                            if (!Tokens.IsWindowTok(WindowType.Private, user.Nick, windowCheck, out windowMatch))
                                 continue;
 
                             var secondParam = string.Empty;
@@ -157,8 +157,8 @@ namespace ZensaLix.IRC.Client.Events
                                 continue;
 
                             var windowCheck = Scripting.EvalParameter(s.TriggerParams[2], s.FullPath, null, user, server, chatWindow, finalMessage, rawMessage, rawBytes);
-                            string replacementString;
-                            if (!Tokens.IsWindowTok(WindowType.Private, user.Nick, windowCheck, out replacementString))
+                            string windowMatch;
+                            if (!Tokens.IsWindowTok(WindowType.Private, user.Nick, windowCheck, out windowMatch))
                                 continue;
 
                             var secondParam = string.Empty;
@@ -246,8 +246,8 @@ namespace ZensaLix.IRC.Client.Events
                         continue;
 
                     var checkWindow = Scripting.EvalParameter(s.TriggerParams[3], s.FullPath, null, user, server, chatWindow, finalMessage, rawMessage, rawBytes);
-                    string replacementString;
-                    if (!Tokens.IsWindowTok(WindowType.Private, user.Nick, checkWindow, out replacementString))
+                    string windowMatch;
+                    if (!Tokens.IsWindowTok(WindowType.Private, user.Nick, checkWindow, out windowMatch))
                         continue;
 
                     prevMatchID = s.FullPath;
@@ -357,8 +357,8 @@ namespace ZensaLix.IRC.Client.Events
                     continue;
 
                 var checkWindow = Scripting.EvalParameter(s.TriggerParams[3], s.FullPath, null, user, server, chatWindow, finalMessage, rawMessage, rawBytes);
-                string replacementString;
-                if (!Tokens.IsWindowTok(WindowType.Private, user.Nick, checkWindow, out replacementString))
+                string windowMatch;
+                if (!Tokens.IsWindowTok(WindowType.Private, user.Nick, checkWindow, out windowMatch))
                     continue;
 
                 prevMatchID = s.FullPath;

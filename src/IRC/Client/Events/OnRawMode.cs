@@ -68,7 +68,7 @@ namespace ZensaLix.IRC.Client.Events
             if ((p.OnlyOps) && ((!channel.Users.ContainsKey(server.Nick)) || (!channel.Users[server.Nick].IsOp))) continue;
             string mess = Scripting.EvalParameter(p.TriggerParams[2], p.FullPath, channel, user, server, actions, modes, rawMessage, rawBytes);
 
-            if (!Tokens.IsWindowTok(WindowType.Channel, channel.Name, mess, out var emess)) continue;
+            if (!Tokens.IsWindowTok(WindowType.Channel, channel.Name, mess, out var windowMatch)) continue;
             lastScript = p.FullPath;
 
             var misc = new Dictionary<string, string>(StringComparer.OrdinalIgnoreCase)
@@ -100,7 +100,7 @@ namespace ZensaLix.IRC.Client.Events
           if ((p.OnlyOps) && ((!channel.Users.ContainsKey(server.Nick)) || (!channel.Users[server.Nick].IsOp))) continue;
           var mess = Scripting.EvalParameter(p.TriggerParams[2], p.FullPath, channel, user, server, actions, modes, rawMessage, rawBytes);
 
-          if (!Tokens.IsWindowTok(WindowType.Channel, channel.Name, mess, out var emess)) continue;
+          if (!Tokens.IsWindowTok(WindowType.Channel, channel.Name, mess, out var windowMatch)) continue;
           lastScript = p.FullPath;
 
           var misc = new Dictionary<string, string>(StringComparer.OrdinalIgnoreCase)

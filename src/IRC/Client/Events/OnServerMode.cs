@@ -52,8 +52,8 @@ namespace ZensaLix.IRC.Client.Events
             // The target is evaluated with no user here, while the after pass passes user.
             string mess = Scripting.EvalParameter(p.TriggerParams[2], p.FullPath, channel, null, server, actions, modes, rawMessage, rawBytes);
 
-            string emess;
-            if (!Tokens.IsWindowTok(WindowType.Channel, channel.Name, mess, out emess)) continue;
+            string windowMatch;
+            if (!Tokens.IsWindowTok(WindowType.Channel, channel.Name, mess, out windowMatch)) continue;
             lastScript = p.FullPath;
 
             var misc = new Dictionary<string, string>(StringComparer.OrdinalIgnoreCase)
@@ -132,8 +132,8 @@ namespace ZensaLix.IRC.Client.Events
           if ((Strings.Compare(lastScript, p.FullPath, true)) || (p.TriggerParams == null) || (!Strings.Compare(p.TriggerParams[1], "SERVERMODE", true)) || (!Grouping.CheckGroup(p)) || (!UserAccessLevels.CheckAccessLevel(p.TriggerParams[0], mask, out accesslevel)) || (p.NotHalted & halted)) continue;
           string mess = Scripting.EvalParameter(p.TriggerParams[2], p.FullPath, channel, user, server, actions, modes, rawMessage, rawBytes);
 
-          string emess;
-          if (!Tokens.IsWindowTok(WindowType.Channel, channel.Name, mess, out emess)) continue;
+          string windowMatch;
+          if (!Tokens.IsWindowTok(WindowType.Channel, channel.Name, mess, out windowMatch)) continue;
           lastScript = p.FullPath;
 
           var misc = new Dictionary<string, string>(StringComparer.OrdinalIgnoreCase)
