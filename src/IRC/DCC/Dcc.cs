@@ -1523,12 +1523,12 @@ namespace ZensaLix.IRC.DCC
                                                                       if (Scripting.Scripting.Events)
                                                                       {
                                                                           var mask = (dccFile.Server != null ? dccFile.Server.Nick : QuickConnect.Nick) + "!*@*";
-                                                                          var match = string.Empty;
+                                                                          var lastScript = string.Empty;
                                                                           for (var i = 0; i < Scripting.Scripting.OnBeforeEvents.Count; i++)
                                                                           {
                                                                               var script = Scripting.Scripting.OnBeforeEvents[i];
                                                                               string ulvl;
-                                                                              if (!Strings.Compare(match, script.FullPath, true) && script.TriggerParams != null && Strings.Compare(script.TriggerParams[1], eventText, true) && Grouping.CheckGroup(script) && UserAccessLevels.CheckAccessLevel(script.TriggerParams[0], mask, out ulvl))
+                                                                              if (!Strings.Compare(lastScript, script.FullPath, true) && script.TriggerParams != null && Strings.Compare(script.TriggerParams[1], eventText, true) && Grouping.CheckGroup(script) && UserAccessLevels.CheckAccessLevel(script.TriggerParams[0], mask, out ulvl))
                                                                               {
                                                                                   if (!script.NotHalted || halted == EatData.EatNone)
                                                                                   {
@@ -1536,7 +1536,7 @@ namespace ZensaLix.IRC.DCC
                                                                                                                       string.Empty);
                                                                                       if (Tokens.IsDialogTok(dccFile.FilePath, t))
                                                                                       {
-                                                                                          match = script.FullPath;
+                                                                                          lastScript = script.FullPath;
                                                                                           var localVars = new Dictionary<string, string>(StringComparer.OrdinalIgnoreCase);
                                                                                           localVars.Add("$halted", halted != EatData.EatNone ? "$true" : "$false");
                                                                                           localVars.Add("$ulevel", ulvl);
@@ -1553,19 +1553,19 @@ namespace ZensaLix.IRC.DCC
                                                                                   }
                                                                               }
                                                                           }
-                                                                          match = string.Empty;
+                                                                          lastScript = string.Empty;
                                                                           for (var i = 0; i < Scripting.Scripting.OnEvents.Count; i++)
                                                                           {
                                                                               var script = Scripting.Scripting.OnEvents[i];
                                                                               string ulvl;
-                                                                              if (!Strings.Compare(match, script.FullPath, true) && script.TriggerParams != null && Strings.Compare(script.TriggerParams[1], eventText, true) && Grouping.CheckGroup(script) && UserAccessLevels.CheckAccessLevel(script.TriggerParams[0], mask, out ulvl))
+                                                                              if (!Strings.Compare(lastScript, script.FullPath, true) && script.TriggerParams != null && Strings.Compare(script.TriggerParams[1], eventText, true) && Grouping.CheckGroup(script) && UserAccessLevels.CheckAccessLevel(script.TriggerParams[0], mask, out ulvl))
                                                                               {
                                                                                   if (!script.NotHalted || halted == EatData.EatNone)
                                                                                   {
                                                                                       var t = Scripting.Scripting.EvalParameter(script.TriggerParams[2], script.FullPath, null, null, dccFile.Server, ol, string.Empty, string.Empty, string.Empty);
                                                                                       if (Tokens.IsDialogTok(dccFile.FilePath, t))
                                                                                       {
-                                                                                          match = script.FullPath;
+                                                                                          lastScript = script.FullPath;
                                                                                           var localVars = new Dictionary<string, string>(StringComparer.OrdinalIgnoreCase);
                                                                                           localVars.Add("$halted", halted != EatData.EatNone ? "$true" : "$false");
                                                                                           localVars.Add("$ulevel", ulvl);
@@ -1680,7 +1680,7 @@ namespace ZensaLix.IRC.DCC
                                                                   // show session start/end in the chat window
                                                                   Scripting.Scripting.ClientMessage(str, window, false, false);
                                                                   // loop through each event
-                                                                  var match = string.Empty;
+                                                                  var lastScript = string.Empty;
                                                                   var mask = string.Empty;
                                                                   var halted = EatData.EatNone;
                                                                   // finally mirc event support
@@ -1689,7 +1689,7 @@ namespace ZensaLix.IRC.DCC
                                                                       for (var i = 0; i < Scripting.Scripting.OnBeforeEvents.Count; i++)
                                                                       {
                                                                           var script = Scripting.Scripting.OnBeforeEvents[i];
-                                                                          if (!Strings.Compare(match, script.FullPath, true) && script.TriggerParams != null)
+                                                                          if (!Strings.Compare(lastScript, script.FullPath, true) && script.TriggerParams != null)
                                                                           {
                                                                               string ul;
                                                                               if (Strings.Compare(script.TriggerParams[1], start ? "OPEN" : "CLOSE", true) && Grouping.CheckGroup(script) && UserAccessLevels.CheckAccessLevel(script.TriggerParams[0], mask, out ul))
@@ -1700,7 +1700,7 @@ namespace ZensaLix.IRC.DCC
                                                                                       string match2;
                                                                                       if (Tokens.IsWindowTok(WindowType.Chat, nick, t, out match2))
                                                                                       {
-                                                                                          match = script.FullPath;
+                                                                                          lastScript = script.FullPath;
                                                                                           var localVars = new Dictionary<string, string>(StringComparer.OrdinalIgnoreCase);
                                                                                           localVars.Add("$halted", halted != EatData.EatNone ? "$true" : "$false");
                                                                                           localVars.Add("$ulevel", ul);
@@ -1718,11 +1718,11 @@ namespace ZensaLix.IRC.DCC
                                                                               }
                                                                           }
                                                                       }
-                                                                      match = string.Empty;
+                                                                      lastScript = string.Empty;
                                                                       for (var i = 0; i < Scripting.Scripting.OnEvents.Count; i++)
                                                                       {
                                                                           var script = Scripting.Scripting.OnEvents[i];
-                                                                          if (!Strings.Compare(match, script.FullPath, true) && script.TriggerParams != null)
+                                                                          if (!Strings.Compare(lastScript, script.FullPath, true) && script.TriggerParams != null)
                                                                           {
                                                                               string ul;
                                                                               if (Strings.Compare(script.TriggerParams[1], start ? "OPEN" : "CLOSE", true) && Grouping.CheckGroup(script) && UserAccessLevels.CheckAccessLevel(script.TriggerParams[0], mask, out ul))
@@ -1733,7 +1733,7 @@ namespace ZensaLix.IRC.DCC
                                                                                       string match2;
                                                                                       if (Tokens.IsWindowTok(WindowType.Chat, "=" + nick, t, out match2))
                                                                                       {
-                                                                                          match = script.FullPath;
+                                                                                          lastScript = script.FullPath;
                                                                                           var localVars = new Dictionary<string, string>(StringComparer.OrdinalIgnoreCase);
                                                                                           localVars.Add("$halted", halted != EatData.EatNone ? "$true" : "$false");
                                                                                           localVars.Add("$ulevel", ul);
@@ -1821,7 +1821,7 @@ namespace ZensaLix.IRC.DCC
                                                                   }
                                                                   var mask = usernick + "!*@*";
                                                                   // loop through each event
-                                                                  var match = string.Empty;
+                                                                  var lastScript = string.Empty;
                                                                   var halted = EatData.EatNone;
                                                                   // finally mirc event support
                                                                   if (Scripting.Scripting.Events)
@@ -1830,7 +1830,7 @@ namespace ZensaLix.IRC.DCC
                                                                       {
                                                                           var script = Scripting.Scripting.OnBeforeEvents[i];
                                                                           string ul;
-                                                                          if (!Strings.Compare(match, script.FullPath, true) && script.TriggerParams != null && Strings.Compare(script.TriggerParams[1], "CHAT", true) && Grouping.CheckGroup(script) && UserAccessLevels.CheckAccessLevel(script.TriggerParams[0], mask, out ul))
+                                                                          if (!Strings.Compare(lastScript, script.FullPath, true) && script.TriggerParams != null && Strings.Compare(script.TriggerParams[1], "CHAT", true) && Grouping.CheckGroup(script) && UserAccessLevels.CheckAccessLevel(script.TriggerParams[0], mask, out ul))
                                                                           {
                                                                               var t = Scripting.Scripting.EvalParameter(script.TriggerParams[2], script.FullPath, null, null, server, window, message, string.Empty, string.Empty);
                                                                               // check regex without the script engine validating the regex
@@ -1843,7 +1843,7 @@ namespace ZensaLix.IRC.DCC
                                                                               {
                                                                                   if (mre.Matches(message).Count != 0)
                                                                                   {
-                                                                                      match = script.FullPath;
+                                                                                      lastScript = script.FullPath;
                                                                                       var localVars = new Dictionary<string, string>(StringComparer.OrdinalIgnoreCase);
                                                                                       localVars.Add("$nick", usernick);
                                                                                       localVars.Add("$target", usernick);
@@ -1871,14 +1871,14 @@ namespace ZensaLix.IRC.DCC
                                                                       Messages.Insert(usernick, string.Empty, string.Empty, message, window, isAction ? MessageType.Action : MessageType.Message, -1, DateTime.UtcNow);
                                                                   }
                                                                   // finally mirc event support
-                                                                  match = string.Empty;
+                                                                  lastScript = string.Empty;
                                                                   if (Scripting.Scripting.Events)
                                                                   {
                                                                       for (var i = 0; i < Scripting.Scripting.OnEvents.Count; i++)
                                                                       {
                                                                           var script = Scripting.Scripting.OnEvents[i];
                                                                           string ul;
-                                                                          if (!Strings.Compare(match, script.FullPath, true) && script.TriggerParams != null && Strings.Compare(script.TriggerParams[1], "CHAT", true) && Grouping.CheckGroup(script) && UserAccessLevels.CheckAccessLevel(script.TriggerParams[0], mask, out ul))
+                                                                          if (!Strings.Compare(lastScript, script.FullPath, true) && script.TriggerParams != null && Strings.Compare(script.TriggerParams[1], "CHAT", true) && Grouping.CheckGroup(script) && UserAccessLevels.CheckAccessLevel(script.TriggerParams[0], mask, out ul))
                                                                           {
                                                                               var t = Scripting.Scripting.EvalParameter(script.TriggerParams[2], script.FullPath, null, null, server, window, message, string.Empty, string.Empty);
                                                                               // check regex without the script engine validating the regex
@@ -1891,7 +1891,7 @@ namespace ZensaLix.IRC.DCC
                                                                               {
                                                                                   if (mre.Matches(message).Count != 0)
                                                                                   {
-                                                                                      match = script.FullPath;
+                                                                                      lastScript = script.FullPath;
                                                                                       var localVars = new Dictionary<string, string>(StringComparer.OrdinalIgnoreCase);
                                                                                       localVars.Add("$nick", usernick);
                                                                                       localVars.Add("$target", usernick);

@@ -54,11 +54,11 @@ namespace ZensaLix.IRC.Client.Events
             {
                 // Only the last matched script path is remembered, so a script fires once only
                 // while its events sit next to each other in the list.
-                var eventNickOld = String.Empty;
+                var lastScript = String.Empty;
                 for (var i = 0; i < Scripting.Scripting.OnBeforeEvents.Count; i++)
                 {
                     var ev = Scripting.Scripting.OnBeforeEvents[i];
-                    if (Strings.Compare(eventNickOld, ev.FullPath, true))
+                    if (Strings.Compare(lastScript, ev.FullPath, true))
                         continue;
                     if (ev.TriggerParams == null)
                         continue;
@@ -73,7 +73,7 @@ namespace ZensaLix.IRC.Client.Events
                         continue;
                     if (!UserAccessLevels.CheckAccessLevel(ev.TriggerParams[0], fullAddress, out var userLevel)) continue;
 
-                    eventNickOld = ev.FullPath;
+                    lastScript = ev.FullPath;
                     var identifiers = new Dictionary<string, string>(StringComparer.OrdinalIgnoreCase)
                                         {
                                             { "$nick", nick },
@@ -186,11 +186,11 @@ namespace ZensaLix.IRC.Client.Events
             {
                 // Unlike the before-events, NotHalted is not checked here, so on-events fire even
                 // after a halt.
-                var eventNickOld = String.Empty;
+                var lastScript = String.Empty;
                 for (var i = 0; i < Scripting.Scripting.OnEvents.Count; i++)
                 {
                     var ev = Scripting.Scripting.OnEvents[i];
-                    if (Strings.Compare(eventNickOld, ev.FullPath, true))
+                    if (Strings.Compare(lastScript, ev.FullPath, true))
                         continue;
                     if (ev.TriggerParams == null)
                         continue;
@@ -200,7 +200,7 @@ namespace ZensaLix.IRC.Client.Events
                         continue;
                     if (!UserAccessLevels.CheckAccessLevel(ev.TriggerParams[0], fullAddress, out var userLevel)) continue;
 
-                    eventNickOld = ev.FullPath;
+                    lastScript = ev.FullPath;
                     var identifiers = new Dictionary<string, string>(StringComparer.OrdinalIgnoreCase)
                                         {
                                             { "$nick", nick },

@@ -20,11 +20,11 @@ namespace ZensaLix.IRC.Client.Events
             var halt = Utils.Enums.EatData.EatNone;
             // The line has no sender here, so access levels are matched against our own nick.
             var fullAddress = server.Nick + "!*@*";
-            var eventNickOld = String.Empty;
+            var lastScript = String.Empty;
             for (var i = 0; i < Scripting.Scripting.OnEvents.Count; i++)
             {
                 var ev = Scripting.Scripting.OnEvents[i];
-                if (Utils.Strings.Compare(eventNickOld, ev.FullPath, true))
+                if (Utils.Strings.Compare(lastScript, ev.FullPath, true))
                     continue;
                 if (ev.TriggerParams == null)
                     continue;
@@ -54,7 +54,7 @@ namespace ZensaLix.IRC.Client.Events
                 // rewrote.
                 if (!rex.ValidRegex || rex.Matches(rawBytes).Count == 0) continue;
 
-                eventNickOld = ev.FullPath;
+                lastScript = ev.FullPath;
                 var identifiers = new System.Collections.Generic.Dictionary<string, string>(StringComparer.OrdinalIgnoreCase)
                 {
                     {"$halted", halt != Utils.Enums.EatData.EatNone ? "$true" : "$false"},

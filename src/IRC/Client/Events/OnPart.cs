@@ -44,7 +44,7 @@ namespace ZensaLix.IRC.Client.Events
             }
 
             //User event will only be called once
-            var eventNickOld = String.Empty;
+            var lastScript = String.Empty;
             var chanName = channel.Name + "¦" + server.Name;
             // Access levels are matched against the user's full mask.
             var netName = user.Mask;
@@ -57,7 +57,7 @@ namespace ZensaLix.IRC.Client.Events
                 for (var i = 0; i < Scripting.Scripting.OnBeforeEvents.Count; i++)
                 {
                     var ev = Scripting.Scripting.OnBeforeEvents[i];
-                    if (Strings.Compare(eventNickOld, ev.FullPath, true))
+                    if (Strings.Compare(lastScript, ev.FullPath, true))
                         continue;
                     if (ev.TriggerParams == null)
                         continue;
@@ -79,7 +79,7 @@ namespace ZensaLix.IRC.Client.Events
                     // if this channel is in it.
                     if (!Tokens.IsWindowTok(WindowType.Channel, channel.Name, chan, out var key)) continue;
 
-                    eventNickOld = ev.FullPath;
+                    lastScript = ev.FullPath;
                     var identifiers = new System.Collections.Generic.Dictionary<string, string>(StringComparer.OrdinalIgnoreCase)
                     {
                         {"$halted", halt != Utils.Enums.EatData.EatNone ? "$true" : "$false"},
@@ -179,11 +179,11 @@ namespace ZensaLix.IRC.Client.Events
             // User event will only be called once
             if (Scripting.Scripting.Events)
             {
-                eventNickOld = String.Empty;
+                lastScript = String.Empty;
                 for (var i = 0; i < Scripting.Scripting.OnEvents.Count; i++)
                 {
                     var ev = Scripting.Scripting.OnEvents[i];
-                    if (Strings.Compare(eventNickOld, ev.FullPath, true))
+                    if (Strings.Compare(lastScript, ev.FullPath, true))
                         continue;
                     if (ev.TriggerParams == null)
                         continue;
@@ -202,7 +202,7 @@ namespace ZensaLix.IRC.Client.Events
                                                                                server, chanName, strippedMsg, rawMessage, rawBytes);
                     if (!Tokens.IsWindowTok(WindowType.Channel, channel.Name, chan, out var key)) continue;
 
-                    eventNickOld = ev.FullPath;
+                    lastScript = ev.FullPath;
                     var identifiers = new System.Collections.Generic.Dictionary<string, string>(StringComparer.OrdinalIgnoreCase)
                     {
                         {"$halted", halt != Utils.Enums.EatData.EatNone ? "$true" : "$false"},

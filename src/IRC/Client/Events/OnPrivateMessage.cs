@@ -43,7 +43,7 @@ namespace ZensaLix.IRC.Client.Events {
                 !IrcClient.CheckIgnore(user.Mask, IgnoreFlags.Private, server, string.Empty, message)) {
                 var fromUser = string.Format("{0}@{1}", user.Ident, user.Host);
                 var from = user.Mask;
-                var parsingStr = string.Empty;
+                var lastScript = string.Empty;
                 // Converted before the codes check and the strip, so both see mIRC-style codes.
                 message = Other.Ansi2Mirc(message);
                 int numStripped = 0;
@@ -69,10 +69,10 @@ namespace ZensaLix.IRC.Client.Events {
                                 var scriptObj = Scripting.Scripting.OnBeforeEvents[i];
 
                                 string matchingUsersLevel;
-                                // parsingStr holds the script file of the last entry that fired,
+                                // lastScript holds the script file of the last entry that fired,
                                 // so the next entry from that same file is skipped. It starts
                                 // empty and is reset before each loop.
-                                if (Strings.Compare(parsingStr, scriptObj.FullPath, true) || scriptObj.TriggerParams == null || !Strings.Compare(scriptObj.TriggerParams[1], "open", true) ||
+                                if (Strings.Compare(lastScript, scriptObj.FullPath, true) || scriptObj.TriggerParams == null || !Strings.Compare(scriptObj.TriggerParams[1], "open", true) ||
                                     !Grouping.CheckGroup(scriptObj) || !UserAccessLevels.CheckAccessLevel(scriptObj.TriggerParams[0], from, out matchingUsersLevel))
                                     continue;
                                 // NotHalted entries are skipped once anything has halted. Me and
@@ -104,7 +104,7 @@ namespace ZensaLix.IRC.Client.Events {
                                         continue;
                                 }
 
-                                parsingStr = scriptObj.FullPath;
+                                lastScript = scriptObj.FullPath;
                                 var info = new Dictionary<string, string>(StringComparer.OrdinalIgnoreCase) {
                                     {"$halted", eatType != EatData.EatNone ? "$true" : "$false"},
                                     {"$stripped", numStripped.ToString()},
@@ -152,12 +152,12 @@ namespace ZensaLix.IRC.Client.Events {
 
                         // New Script event
                         if (Scripting.Scripting.Events) {
-                            parsingStr = string.Empty;
+                            lastScript = string.Empty;
                             for (var i = 0; i < Scripting.Scripting.OnEvents.Count; i++) {
                                 var scriptObj = Scripting.Scripting.OnEvents[i];
 
                                 string matchingUsersLevel;
-                                if (Strings.Compare(parsingStr, scriptObj.FullPath, true) || scriptObj.TriggerParams == null ||
+                                if (Strings.Compare(lastScript, scriptObj.FullPath, true) || scriptObj.TriggerParams == null ||
                                     !Strings.Compare(scriptObj.TriggerParams[1], "open", true) ||
                                     !Grouping.CheckGroup(scriptObj) ||
                                     !UserAccessLevels.CheckAccessLevel(scriptObj.TriggerParams[0], from, out matchingUsersLevel))
@@ -185,7 +185,7 @@ namespace ZensaLix.IRC.Client.Events {
                                         continue;
                                 }
 
-                                parsingStr = scriptObj.FullPath;
+                                lastScript = scriptObj.FullPath;
                                 var info = new Dictionary<string, string>(StringComparer.OrdinalIgnoreCase) {
                                     {"$halted", eatType != EatData.EatNone ? "$true" : "$false"},
                                     {"$stripped", numStripped.ToString()},
@@ -247,12 +247,12 @@ namespace ZensaLix.IRC.Client.Events {
                 if (Scripting.Scripting.Events) {
                     // TEXT before-events run for both new and existing windows. A halt here leaves
                     // an already opened window empty.
-                    parsingStr = string.Empty;
+                    lastScript = string.Empty;
                     for (var i = 0; i < Scripting.Scripting.OnBeforeEvents.Count; i++) {
                         var scriptObj = Scripting.Scripting.OnBeforeEvents[i];
 
                         string matchingUsersLevel;
-                        if (Strings.Compare(parsingStr, scriptObj.FullPath, true) || scriptObj.TriggerParams == null || !Strings.Compare(scriptObj.TriggerParams[1], "text", true) ||
+                        if (Strings.Compare(lastScript, scriptObj.FullPath, true) || scriptObj.TriggerParams == null || !Strings.Compare(scriptObj.TriggerParams[1], "text", true) ||
                             !Grouping.CheckGroup(scriptObj) || !UserAccessLevels.CheckAccessLevel(scriptObj.TriggerParams[0], from, out matchingUsersLevel))
                             continue;
                         if ((scriptObj.NotHalted && eatType != EatData.EatNone) ||
@@ -278,7 +278,7 @@ namespace ZensaLix.IRC.Client.Events {
                         if (!Tokens.IsWindowTok(WindowType.Private, user.Nick, Scripting.Scripting.EvalParameter(scriptObj.TriggerParams[3], scriptObj.FullPath, null, user, server, windowName, strippedMsg, rawMessage, rawBytes), out _))
                             continue;
 
-                        parsingStr = scriptObj.FullPath;
+                        lastScript = scriptObj.FullPath;
                         var info = new Dictionary<string, string>(StringComparer.OrdinalIgnoreCase) {
                             {"$halted", eatType != EatData.EatNone ? "$true" : "$false"},
                             {"$stripped", numStripped.ToString()},
@@ -367,14 +367,14 @@ namespace ZensaLix.IRC.Client.Events {
 
                 // New script event
                 if (Scripting.Scripting.Events) {
-                    // On TEXT events fire after the message has been displayed. Because parsingStr
+                    // On TEXT events fire after the message has been displayed. Because lastScript
                     // is reset here, the file-skip rule starts over.
-                    parsingStr = string.Empty;
+                    lastScript = string.Empty;
                     for (var i = 0; i < Scripting.Scripting.OnEvents.Count; i++) {
                         var scriptObj = Scripting.Scripting.OnEvents[i];
 
                         string matchingUsersLevel;
-                        if (Strings.Compare(parsingStr, scriptObj.FullPath, true) || scriptObj.TriggerParams == null || !Strings.Compare(scriptObj.TriggerParams[1], "text", true) ||
+                        if (Strings.Compare(lastScript, scriptObj.FullPath, true) || scriptObj.TriggerParams == null || !Strings.Compare(scriptObj.TriggerParams[1], "text", true) ||
                             !Grouping.CheckGroup(scriptObj) || !UserAccessLevels.CheckAccessLevel(scriptObj.TriggerParams[0], from, out matchingUsersLevel))
                             continue;
                         if ((scriptObj.NotHalted && eatType != EatData.EatNone) ||
@@ -392,7 +392,7 @@ namespace ZensaLix.IRC.Client.Events {
                         if (!Tokens.IsWindowTok(WindowType.Private, user.Nick, Scripting.Scripting.EvalParameter(scriptObj.TriggerParams[3], scriptObj.FullPath, null, user, server, windowName, strippedMsg, rawMessage, rawBytes), out _))
                             continue;
 
-                        parsingStr = scriptObj.FullPath;
+                        lastScript = scriptObj.FullPath;
                         var info = new Dictionary<string, string>(StringComparer.OrdinalIgnoreCase) {
                             {"$halted", eatType != EatData.EatNone ? "$true" : "$false"},
                             {"$stripped", numStripped.ToString()},

@@ -33,7 +33,7 @@ namespace ZensaLix.IRC.Client.Events
             if (eatType == EatData.EatAll) return;
 
             var fromUser = user.Mask;
-            var prevLabel = string.Empty;
+            var lastScript = string.Empty;
             int numStripped = 0;
 
             // Codes are stripped when the global option is set or the user is ignored for codes.
@@ -49,7 +49,7 @@ namespace ZensaLix.IRC.Client.Events
                     // TriggerParams[0] is the access level and [1] is the event name. A handler
                     // whose FullPath equals the last one that ran is skipped, so adjacent handlers
                     // from one script file fire once.
-                    if (!prevLabel.Compare(coreScript.FullPath, true) && coreScript.TriggerParams != null && coreScript.TriggerParams[1].Compare("QUIT", true) && Grouping.CheckGroup(coreScript) && UserAccessLevels.CheckAccessLevel(coreScript.TriggerParams[0], fromUser, out var ulevel))
+                    if (!lastScript.Compare(coreScript.FullPath, true) && coreScript.TriggerParams != null && coreScript.TriggerParams[1].Compare("QUIT", true) && Grouping.CheckGroup(coreScript) && UserAccessLevels.CheckAccessLevel(coreScript.TriggerParams[0], fromUser, out var ulevel))
                     {
                         // NotHalted handlers are skipped once a plugin or an earlier script has
                         // suppressed the event.
@@ -57,7 +57,7 @@ namespace ZensaLix.IRC.Client.Events
                         if (coreScript.NotMe && user.Nick.Compare(server.Nick, true)) continue;
                         if (coreScript.Me && !user.Nick.Compare(server.Nick, true)) continue;
 
-                        prevLabel = coreScript.FullPath;
+                        lastScript = coreScript.FullPath;
                         var otherVars = new Dictionary<string, string>(StringComparer.OrdinalIgnoreCase)
                         {
                             {"$halted", eatType != EatData.EatNone ? "$true" : "$false"},
@@ -147,17 +147,17 @@ namespace ZensaLix.IRC.Client.Events
             {
                 // Duplicate detection starts fresh, so a script file that ran a before-handler can
                 // also run its QUIT handler.
-                prevLabel = string.Empty;
+                lastScript = string.Empty;
                 for (var i = 0; i < Scripting.Scripting.OnEvents.Count; i++)
                 {
                     var coreScript = Scripting.Scripting.OnEvents[i];
-                    if (!prevLabel.Compare(coreScript.FullPath, true) && coreScript.TriggerParams != null && coreScript.TriggerParams[1].Compare("QUIT", true) && Grouping.CheckGroup(coreScript) && UserAccessLevels.CheckAccessLevel(coreScript.TriggerParams[0], fromUser, out var ulevel))
+                    if (!lastScript.Compare(coreScript.FullPath, true) && coreScript.TriggerParams != null && coreScript.TriggerParams[1].Compare("QUIT", true) && Grouping.CheckGroup(coreScript) && UserAccessLevels.CheckAccessLevel(coreScript.TriggerParams[0], fromUser, out var ulevel))
                     {
                         if (coreScript.NotHalted && eatType != EatData.EatNone) continue;
                         if (coreScript.NotMe && user.Nick.Compare(server.Nick, true)) continue;
                         if (coreScript.Me && !user.Nick.Compare(server.Nick, true)) continue;
 
-                        prevLabel = coreScript.FullPath;
+                        lastScript = coreScript.FullPath;
                         var otherVars = new Dictionary<string, string>(StringComparer.OrdinalIgnoreCase)
                         {
                             {"$halted", eatType != EatData.EatNone ? "$true" : "$false"},

@@ -240,17 +240,17 @@ namespace ZensaLix.IRC.Client.Events
                     // ON CONNECT SCRIPT EVENT
                     if (Scripting.Scripting.Events && server.TriggerOnConnect)
                     {
-                        // c remembers the script file of the last CONNECT handler that fired, and
+                        // lastScript remembers the script file of the last CONNECT handler that fired, and
                         // further consecutive entries from that file are skipped. An entry from
                         // that file that comes after another file's handler can fire again.
-                        var c = string.Empty;
+                        var lastScript = string.Empty;
                         for (var i = 0; i < Scripting.Scripting.OnEvents.Count; i++)
                         {
                             var osc = Scripting.Scripting.OnEvents[i];
-                            if (Strings.Compare(c, osc.FullPath, true)) continue;
+                            if (Strings.Compare(lastScript, osc.FullPath, true)) continue;
                             if (osc.TriggerParams == null || !Strings.Compare(osc.TriggerParams[1], "CONNECT", true) || !Grouping.CheckGroup(osc) ||
                                 !UserAccessLevels.CheckAccessLevel(osc.TriggerParams[0], srvMask, out var alevel)) continue;
-                            c = osc.FullPath;
+                            lastScript = osc.FullPath;
                             var parms = new Dictionary<string, string>(StringComparer.OrdinalIgnoreCase)
                             {
                                 {"$halted", eatData != EatData.EatNone ? "$true" : "$false"},
@@ -474,11 +474,11 @@ namespace ZensaLix.IRC.Client.Events
             // On RAW Script Event
             if (Scripting.Scripting.Raw)
             {
-                var c = string.Empty;
+                var lastScript = string.Empty;
                 for (var i = 0; i < Scripting.Scripting.OnRaw.Count; i++)
                 {
                     var osc = Scripting.Scripting.OnRaw[i];
-                    if (Strings.Compare(c, osc.FullPath, true)) continue;
+                    if (Strings.Compare(lastScript, osc.FullPath, true)) continue;
                     if (!Tokens.BIsTok(osc.TriggerParams[0], "*", ',', true) && !Tokens.BIsTok(osc.TriggerParams[0], raw, ',', true)) continue;
                     if (!Grouping.CheckGroup(osc)) continue;
                     // NotHalted handlers are skipped once an earlier stage or handler has halted
@@ -491,7 +491,7 @@ namespace ZensaLix.IRC.Client.Events
                     if (osc.Regex) RegularExp.MetaRegexExt = regvar;
                     // An invalid pattern skips the handler without any message.
                     if (!regvar.ValidRegex || regvar.Matches(message).Count == 0) continue;
-                    c = osc.FullPath;
+                    lastScript = osc.FullPath;
                     var parms = new Dictionary<string, string>(StringComparer.OrdinalIgnoreCase) {
                         { "$halted", eatData != EatData.EatNone ? "$true" : "$false" },
                         { "$event", raw },

@@ -37,7 +37,7 @@ namespace ZensaLix.IRC.Client.Events
             var strUser = user.Mask;
             // Holds the path of the last script file whose handler ran. A file is skipped while it
             // equals this, so a file's back-to-back matching KICK handlers fire only once.
-            string helper = string.Empty;
+            string lastScript = string.Empty;
 
             #region Script Events - ON KICK
             //oBeforeEvents
@@ -49,7 +49,7 @@ namespace ZensaLix.IRC.Client.Events
                     string strLevel;
                     // The null check must come before any index. TriggerParams is read as [0]
                     // access level, [1] event name, [2] window target.
-                    if (!helper.Equals(sEvent.FullPath, StringComparison.OrdinalIgnoreCase) && sEvent.TriggerParams != null 
+                    if (!lastScript.Equals(sEvent.FullPath, StringComparison.OrdinalIgnoreCase) && sEvent.TriggerParams != null 
                         && sEvent.TriggerParams[1].Equals("KICK", StringComparison.OrdinalIgnoreCase)
                         && Grouping.CheckGroup(sEvent)
                         && UserAccessLevels.CheckAccessLevel(sEvent.TriggerParams[0], strUser, out strLevel))
@@ -66,7 +66,7 @@ namespace ZensaLix.IRC.Client.Events
                         string strMatch;
                         if (Tokens.IsWindowTok(WindowType.Channel, channel.Name, windowName, out strMatch))
                         {
-                            helper = sEvent.FullPath;
+                            lastScript = sEvent.FullPath;
                             var htOptions = new Dictionary<string, string>(StringComparer.OrdinalIgnoreCase);
                             htOptions.Add("$knick", server.Nick);
                             // This is the halt state before this handler runs, so a later handler
@@ -144,12 +144,12 @@ namespace ZensaLix.IRC.Client.Events
             if (Scripting.Events)
             {
                 // Reset so a file that ran in the before-events can run again here.
-                helper = string.Empty;
+                lastScript = string.Empty;
                 for (var i = 0; i < Scripting.OnEvents.Count; i++)
                 {
                     var sEvent = Scripting.OnEvents[i];
                     string strLevel;
-                    if (!helper.Equals(sEvent.FullPath, StringComparison.OrdinalIgnoreCase)
+                    if (!lastScript.Equals(sEvent.FullPath, StringComparison.OrdinalIgnoreCase)
                         && sEvent.TriggerParams != null && sEvent.TriggerParams[1].Equals("KICK", StringComparison.OrdinalIgnoreCase)
                         && Grouping.CheckGroup(sEvent)
                         && UserAccessLevels.CheckAccessLevel(sEvent.TriggerParams[0], strUser, out strLevel))
@@ -164,7 +164,7 @@ namespace ZensaLix.IRC.Client.Events
                         string strMatch;
                         if (Tokens.IsWindowTok(WindowType.Channel, channel.Name, windowName, out strMatch))
                         {
-                            helper = sEvent.FullPath;
+                            lastScript = sEvent.FullPath;
                             var htOptions = new Dictionary<string, string>(StringComparer.OrdinalIgnoreCase);
                             htOptions.Add("$knick", server.Nick);
                             htOptions.Add("$halted", eatdata == EatData.EatNone ? "$false" : "$true");

@@ -35,7 +35,7 @@ namespace ZensaLix.IRC.Client.Events
             var strUser = user.Mask;
             // Holds the last script file that ran, so a file's back-to-back matching handlers fire
             // only once.
-            var helper = string.Empty;
+            var lastScript = string.Empty;
 
             #region Script Events - ON USERMODE
             //oBeforeEvents
@@ -45,7 +45,7 @@ namespace ZensaLix.IRC.Client.Events
                 {
                     var sEvent = Scripting.OnBeforeEvents[i];
                     string strLevel;
-                    if (!helper.Equals(sEvent.FullPath, StringComparison.OrdinalIgnoreCase) && sEvent.TriggerParams != null 
+                    if (!lastScript.Equals(sEvent.FullPath, StringComparison.OrdinalIgnoreCase) && sEvent.TriggerParams != null 
                         && sEvent.TriggerParams[1].Equals("USERMODE", StringComparison.OrdinalIgnoreCase)
                         && Grouping.CheckGroup(sEvent)
                         && UserAccessLevels.CheckAccessLevel(sEvent.TriggerParams[0], strUser, out strLevel))
@@ -54,7 +54,7 @@ namespace ZensaLix.IRC.Client.Events
                         // is null and the target is the server window.
                         if (sEvent.NotHalted && eatdata != EatData.EatNone) continue;
 
-                        helper = sEvent.FullPath;
+                        lastScript = sEvent.FullPath;
                         var htOptions = new Dictionary<string, string>(StringComparer.OrdinalIgnoreCase);
                         htOptions.Add("$halted", eatdata == EatData.EatNone ? "$false" : "$true");
                         htOptions.Add("$ulevel", strLevel);
@@ -99,19 +99,19 @@ namespace ZensaLix.IRC.Client.Events
                 return;
 
             // Reset so files that ran in the before-events can run again.
-            helper = string.Empty;
+            lastScript = string.Empty;
             for (var i = 0; i < Scripting.OnEvents.Count; i++)
             {
                 var sEvent = Scripting.OnEvents[i];
                 string strLevel;
-                if (!helper.Equals(sEvent.FullPath, StringComparison.OrdinalIgnoreCase) && sEvent.TriggerParams != null 
+                if (!lastScript.Equals(sEvent.FullPath, StringComparison.OrdinalIgnoreCase) && sEvent.TriggerParams != null 
                     && sEvent.TriggerParams[1].Equals("USERMODE", StringComparison.OrdinalIgnoreCase)
                     && Grouping.CheckGroup(sEvent)
                     && UserAccessLevels.CheckAccessLevel(sEvent.TriggerParams[0], strUser, out strLevel))
                 {
                     if (sEvent.NotHalted && eatdata != EatData.EatNone) continue;
 
-                    helper = sEvent.FullPath;
+                    lastScript = sEvent.FullPath;
                     var htOptions = new Dictionary<string, string>(StringComparer.OrdinalIgnoreCase);
                     htOptions.Add("$halted", eatdata == EatData.EatNone ? "$false" : "$true");
                     htOptions.Add("$ulevel", strLevel);
