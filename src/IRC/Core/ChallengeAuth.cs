@@ -22,11 +22,11 @@ namespace ZensaLix.IRC.Core
             using (var stream = new MemoryStream(Encoding.ASCII.GetBytes(message)))
             {
                 var sb = new StringBuilder();
-                var test = hmac.ComputeHash(stream);
+                var hash = hmac.ComputeHash(stream);
 
-                for (var i = 0; i < test.Length; i++)
+                for (var i = 0; i < hash.Length; i++)
                 {
-                    sb.Append(string.Format("{0:x2}", test[i]));
+                    sb.Append(string.Format("{0:x2}", hash[i]));
                 }
                 // Each byte becomes two lowercase hex digits, so the result is always 40
                 // characters here and 64 in CreateHmac2.
@@ -45,11 +45,11 @@ namespace ZensaLix.IRC.Core
             using (var stream = new MemoryStream(Encoding.ASCII.GetBytes(message)))
             {
                 var sb = new StringBuilder();
-                var test = hmac.ComputeHash(stream);
+                var hash = hmac.ComputeHash(stream);
 
-                for (var i = 0; i < test.Length; i++)
+                for (var i = 0; i < hash.Length; i++)
                 {
-                    sb.Append(string.Format("{0:x2}", test[i]));
+                    sb.Append(string.Format("{0:x2}", hash[i]));
                 }
                 return sb.ToString().ToLower();
             }
