@@ -262,10 +262,10 @@ namespace ZensaLix.IRC.Client.Events
                         if (Options.Dcc.EnableDccIgnore && Options.Dcc.DccIgnoreMethod == 0)
                         {
                             ok = false;
-                            var passed = Options.Dcc.DccAccept.Split(',');
+                            var patterns = Options.Dcc.DccAccept.Split(',');
                             foreach (
                                 var data in
-                                    passed.Where(data => Strings.IsMatch(data, dccContents[1])))
+                                    patterns.Where(data => Strings.IsMatch(data, dccContents[1])))
                             {
                                 ok = true;
                             }
@@ -283,10 +283,10 @@ namespace ZensaLix.IRC.Client.Events
                         else if (Options.Dcc.EnableDccIgnore && Options.Dcc.DccIgnoreMethod == 1)
                         {
                             ok = false;
-                            var passed = Options.Dcc.DccIgnore.Split(',');
+                            var patterns = Options.Dcc.DccIgnore.Split(',');
                             foreach (
                                 var data in
-                                    passed.Where(data => Strings.IsMatch(data, dccContents[1])))
+                                    patterns.Where(data => Strings.IsMatch(data, dccContents[1])))
                             {
                                 ok = true;
                             }
