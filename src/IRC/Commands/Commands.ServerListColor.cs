@@ -204,10 +204,10 @@ namespace ZensaLix.IRC.Commands {
 					continue;
 				}
 
-				var panel = GetFormWindow(FindWindowById(tip.WindowId));
+				var formWindow = GetFormWindow(FindWindowById(tip.WindowId));
 				// A tip is closed when its window no longer exists or is an MDI child. Custom tips
 				// and tips of other windows stay open.
-				if ((panel == null) || (panel.IsMdiChild)) {
+				if ((formWindow == null) || (formWindow.IsMdiChild)) {
 					tips.Add(tip);
 				}
 			}
