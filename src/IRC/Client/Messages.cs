@@ -1688,8 +1688,7 @@ namespace ZensaLix.IRC.Client
                     int p = checkword.IndexOf(user.Nick, StringComparison.OrdinalIgnoreCase);
                     if (p > -1)
                     {
-                        int i = p;
-                        checkword = nextWord.Substring(i, user.Nick.Length);
+                        checkword = nextWord.Substring(p, user.Nick.Length);
                         string extra = previousNickColor > -1 ? Strings.ColorPad(previousNickColor) : string.Empty;
                         if (previousNickColor > 99) {
                         extra = '\x4' + Strings.ToHtmlColor(MessageColors[previousNickColor]).Substring(1);

@@ -81,8 +81,7 @@ namespace ZensaLix.IRC.Commands
                             if (j + 1 < param[i].Length && char.IsDigit(param[i][j + 1]))
                             {
                                 j++;
-                                var dInt = param[i][j];
-                                dccColor = Num.ToInt(dInt.ToString(), -1);
+                                dccColor = Num.ToInt(param[i][j].ToString(), -1);
                             }
                             else
                             {

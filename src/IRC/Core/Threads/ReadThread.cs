@@ -105,8 +105,7 @@ namespace ZensaLix.IRC.Core.Threads
                                 case 0x0A: /*\n*/
                                     // Lines go out without the LF; an empty line yields an empty
                                     // array.
-                                    byte[] lin = data.ToArray();
-                                    server.CallbackOnReadLine(lin, Scripting.Scripting.ParseLine, true);
+                                    server.CallbackOnReadLine(data.ToArray(), Scripting.Scripting.ParseLine, true);
                                     data.Clear();
                                     continue;
                             }
