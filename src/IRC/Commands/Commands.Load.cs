@@ -29,18 +29,18 @@ namespace ZensaLix.IRC.Commands
         {
             var iParam = 1;
             var addAlias = false;
-            var debug = false;
-            var flag = false;
-            var unflag = false;
-            var abort = false;
-            var cont = false;
-            var back = false;
-            var colour = false;
-            var other = false;
-            var nofreespin = false;
-            var array = false;
-            var next = false;
-            var freespin = false;
+            var popups = false;
+            var remote = false;
+            var channelMenu = false;
+            var queryMenu = false;
+            var nicklistMenu = false;
+            var nicklistButtons = false;
+            var menubarMenu = false;
+            var channelLinkMenu = false;
+            var linkMenu = false;
+            var users = false;
+            var variables = false;
+            var statusOrScript = false;
             var addScript = false;
 
             var loadNum = -1;
@@ -55,10 +55,10 @@ namespace ZensaLix.IRC.Commands
                     switch (param[iParam][c])
                     {
                         case 'b': 
-                            back = true;
+                            nicklistButtons = true;
                             break;
                         case 'p':
-                            debug = true;
+                            popups = true;
                             break;
                         case 'a':
                             addAlias = true;
@@ -70,34 +70,34 @@ namespace ZensaLix.IRC.Commands
                             loadNum = Utils.Num.ToInt(param[iParam].Substring(c + 1, (aNumIndex - (c + 1))), 0);
                             break;
                         case 'r': 
-                            flag = true;
+                            remote = true;
                             break;
                         case 'c': 
-                            unflag = true;
+                            channelMenu = true;
                             break;
                         case 'q': 
-                            abort = true;
+                            queryMenu = true;
                             break;
                         case 'n': 
-                            cont = true;
+                            nicklistMenu = true;
                             break;
                         case 'm': 
-                            colour = true;
+                            menubarMenu = true;
                             break;
                         case 'e':
-                            other = true;
+                            channelLinkMenu = true;
                             break;
                         case 'i': 
-                            nofreespin = true;
+                            linkMenu = true;
                             break;
                         case 'u': 
-                            array = true;
+                            users = true;
                             break;
                         case 'v': 
-                            next = true;
+                            variables = true;
                             break;
                         case 's': 
-                            freespin = true;
+                            statusOrScript = true;
                             var sNumIndex = c + 1;
                             while (sNumIndex < param[iParam].Length && char.IsDigit(param[iParam][sNumIndex])) { sNumIndex++; }
                             loadNum = Utils.Num.ToInt(param[iParam].Substring(c + 1, (sNumIndex - (c + 1))), 0);
@@ -165,7 +165,7 @@ namespace ZensaLix.IRC.Commands
                     Options.Options.MainForm.EditAliases.ExternalLoad(file, string.Empty, loadNum);
                 }
             }
-            else if (back)
+            else if (nicklistButtons)
             {
                 // Every branch detaches the file from MonitorScripts and drops its stored bytes
                 // before loading it again.
@@ -179,7 +179,7 @@ namespace ZensaLix.IRC.Commands
                 Options.Options.LoadNicklistButtons();
                 Scripting.ClientMessage(string.Format(Language.LoadedNicklistButtonsFrom0, file), window, false, quiet);
             }
-            else if (debug)
+            else if (popups)
             {
                 var popUpType = string.Empty;
                 MonitorScripts.RemoveFile(file);
@@ -190,19 +190,19 @@ namespace ZensaLix.IRC.Commands
                 // precedence -s, -c, -q, -n, -m, -e, -i. Under -p, -s picks the status menu and
                 // does not load a script. popUpType takes the menu's previous file just before it
                 // is overwritten, and that value goes to the menu editor.
-                if (freespin)
+                if (statusOrScript)
                 { popUpType = Scripting.StatusMenuFile; Scripting.StatusMenuFile = file; Files.SaveConfig("Menus", "StatusMenuFile", file); }
-                else if (unflag)
+                else if (channelMenu)
                 { popUpType = Scripting.ChannelMenuFile; Scripting.ChannelMenuFile = file; Files.SaveConfig("Menus", "ChannelMenuFile", file); }
-                else if (abort)
+                else if (queryMenu)
                 { popUpType = Scripting.QueryMenuFile; Scripting.QueryMenuFile = file; Files.SaveConfig("Menus", "QueryMenuFile", file); }
-                else if (cont)
+                else if (nicklistMenu)
                 { popUpType = Scripting.NicklistMenuFile; Scripting.NicklistMenuFile = file; Files.SaveConfig("Menus", "NicklistMenuFile", file); }
-                else if (colour)
+                else if (menubarMenu)
                 { popUpType = Scripting.MenubarMenuFile; Scripting.MenubarMenuFile = file; Files.SaveConfig("Menus", "MenubarMenuFile", file); }
-                else if (other)
+                else if (channelLinkMenu)
                 { popUpType = Scripting.ChannelLinkMenuFile; Scripting.ChannelLinkMenuFile = file; Files.SaveConfig("Menus", "ChannelLinkMenuFile", file); }
-                else if (nofreespin)
+                else if (linkMenu)
                 { popUpType = Scripting.LinkMenuFile; Scripting.LinkMenuFile = file; Files.SaveConfig("Menus", "LinkMenuFile", file); }
                 else
                 {
@@ -220,7 +220,7 @@ namespace ZensaLix.IRC.Commands
 
                 Scripting.ClientMessage(string.Format("(Re)loaded popup '{0}'", file), window, false, quiet);
             }
-            else if (flag)
+            else if (remote)
             {
                 // -l is not exclusive with -s, -v or -u under -r. Each block that follows runs on
                 // the same file when its switch is set.
@@ -291,7 +291,7 @@ namespace ZensaLix.IRC.Commands
                         Options.Options.MainForm.EditPlugins.ExternalLoad(file, string.Empty, loadNum);
                     }
                 }
-                if (freespin)
+                if (statusOrScript)
                 {
                     MonitorScripts.RemoveFile(file);
                     if (Scripting.LoadedScriptsBytes.ContainsKey(file))
@@ -331,7 +331,7 @@ namespace ZensaLix.IRC.Commands
                         Options.Options.MainForm.DebugScripts.ExternalLoad(file, loadNum);
                     }
                 }
-                if (next)
+                if (variables)
                 {
                     MonitorScripts.RemoveFile(file);
                     if (Scripting.LoadedOtherBytes.ContainsKey(file))
@@ -346,7 +346,7 @@ namespace ZensaLix.IRC.Commands
                     UserVariables.LoadScriptVariables(file);
                     Scripting.ClientMessage(string.Format(Language.LoadedVariablesFrom0, file), window, false, quiet);
                 }
-                if (array)
+                if (users)
                 {
                     MonitorScripts.RemoveFile(file);
                     if (Scripting.LoadedOtherBytes.ContainsKey(file))
@@ -373,18 +373,18 @@ namespace ZensaLix.IRC.Commands
         {
             var iParam = 1;
             var addAlias = false;
-            var debug = false;
-            var flag = false;
-            var unflag = false;
-            var abort = false;
-            var cont = false;
-            var back = false;
-            var colour = false;
-            var other = false;
-            var nofreespin = false;
-            var array = false;
-            var next = false;
-            var freespin = false; 
+            var popups = false;
+            var remote = false;
+            var channelMenu = false;
+            var queryMenu = false;
+            var nicklistMenu = false;
+            var nicklistButtons = false;
+            var menubarMenu = false;
+            var channelLinkMenu = false;
+            var linkMenu = false;
+            var users = false;
+            var variables = false;
+            var statusOrScript = false; 
             var addScript = false;
 
             var loadNum = -1;
@@ -395,9 +395,9 @@ namespace ZensaLix.IRC.Commands
                 {
                     switch (param[iParam][c])
                     {
-                        case 'b': back = true;
+                        case 'b': nicklistButtons = true;
                             break;
-                        case 'p': debug = true;
+                        case 'p': popups = true;
                             break;
                         case 'a': 
                             addAlias = true;
@@ -406,26 +406,26 @@ namespace ZensaLix.IRC.Commands
                             loadNum = Utils.Num.ToInt(param[iParam].Substring(c + 1, (aNumIndex - (c + 1))), 0);
                             break;
                         case 'r': 
-                            flag = true;
+                            remote = true;
                             break;
-                        case 'c': unflag = true;
+                        case 'c': channelMenu = true;
                             break;
-                        case 'q': abort = true;
+                        case 'q': queryMenu = true;
                             break;
-                        case 'n': cont = true;
+                        case 'n': nicklistMenu = true;
                             break;
-                        case 'm': colour = true;
+                        case 'm': menubarMenu = true;
                             break;
-                        case 'e': other = true;
+                        case 'e': channelLinkMenu = true;
                             break;
-                        case 'i': nofreespin = true;
+                        case 'i': linkMenu = true;
                             break;
-                        case 'u': array = true;
+                        case 'u': users = true;
                             break;
-                        case 'v': next = true;
+                        case 'v': variables = true;
                             break;
                         case 's':
-                            freespin = true;
+                            statusOrScript = true;
                             var sNumIndex = c + 1;
                             while (sNumIndex < param[iParam].Length && char.IsDigit(param[iParam][sNumIndex])) { sNumIndex++; }
                             loadNum = Utils.Num.ToInt(param[iParam].Substring(c + 1, (sNumIndex - (c + 1))), 0);
@@ -488,7 +488,7 @@ namespace ZensaLix.IRC.Commands
                 // loaded.
                 MonitorScripts.Start();
             }
-            else if (back)
+            else if (nicklistButtons)
             {
                 MonitorScripts.RemoveFile(file);
                 if (Scripting.LoadedOtherBytes.ContainsKey(file))
@@ -503,7 +503,7 @@ namespace ZensaLix.IRC.Commands
                     Options.Options.MainForm.EditNicklistButtons.ExternalLoad(file, string.Empty, 0);
                 }
             }
-            else if (debug)
+            else if (popups)
             {
                 var popUpType = string.Empty;
                 MonitorScripts.RemoveFile(file);
@@ -513,19 +513,19 @@ namespace ZensaLix.IRC.Commands
                 // Same precedence as in ReLoad: -s, -c, -q, -n, -m, -e, -i. popUpType keeps the
                 // replaced menu file for the editor. Popup paths are saved as given, not through
                 // Files.ReplacePath.
-                if (freespin)
+                if (statusOrScript)
                 { popUpType = Scripting.StatusMenuFile; Scripting.StatusMenuFile = file; Files.SaveConfig("Menus", "StatusMenuFile", file); }
-                else if (unflag)
+                else if (channelMenu)
                 { popUpType = Scripting.ChannelMenuFile; Scripting.ChannelMenuFile = file; Files.SaveConfig("Menus", "ChannelMenuFile", file); }
-                else if (abort)
+                else if (queryMenu)
                 { popUpType = Scripting.QueryMenuFile; Scripting.QueryMenuFile = file; Files.SaveConfig("Menus", "QueryMenuFile", file); }
-                else if (cont)
+                else if (nicklistMenu)
                 { popUpType = Scripting.NicklistMenuFile; Scripting.NicklistMenuFile = file; Files.SaveConfig("Menus", "NicklistMenuFile", file); }
-                else if (colour)
+                else if (menubarMenu)
                 { popUpType = Scripting.MenubarMenuFile; Scripting.MenubarMenuFile = file; Files.SaveConfig("Menus", "MenubarMenuFile", file); }
-                else if (other)
+                else if (channelLinkMenu)
                 { popUpType = Scripting.ChannelLinkMenuFile; Scripting.ChannelLinkMenuFile = file; Files.SaveConfig("Menus", "ChannelLinkMenuFile", file); }
-                else if (nofreespin)
+                else if (linkMenu)
                 { popUpType = Scripting.LinkMenuFile; Scripting.LinkMenuFile = file; Files.SaveConfig("Menus", "LinkMenuFile", file); }
                 else
                 {
@@ -541,7 +541,7 @@ namespace ZensaLix.IRC.Commands
 
                 Scripting.ClientMessage(string.Format("Loaded popup '{0}'", file), window, false, quiet);
             }
-            else if (flag)
+            else if (remote)
             {
                 if (addScript)
                 {
@@ -595,7 +595,7 @@ namespace ZensaLix.IRC.Commands
                     Scripting.ClientMessage(string.Format("Loaded plugin script '{0}'", file), window, false, quiet);
                     MonitorScripts.Start();
                 }
-                if (freespin)
+                if (statusOrScript)
                 {
                     MonitorScripts.RemoveFile(file);
                     if (Scripting.LoadedScriptsBytes.ContainsKey(file))
@@ -678,7 +678,7 @@ namespace ZensaLix.IRC.Commands
                     // Monitoring restarts last, after the optional LOAD and START events.
                     MonitorScripts.Start();
                 }
-                if (next)
+                if (variables)
                 {
                     MonitorScripts.RemoveFile(file);
                     if (Scripting.LoadedOtherBytes.ContainsKey(file))
@@ -691,7 +691,7 @@ namespace ZensaLix.IRC.Commands
                     UserVariables.LoadScriptVariables(file);
                     Scripting.ClientMessage(string.Format(Language.LoadedVariablesFrom0, file), window, false, quiet);
                 }
-                if (array)
+                if (users)
                 {
                     MonitorScripts.RemoveFile(file);
                     if (Scripting.LoadedOtherBytes.ContainsKey(file))
