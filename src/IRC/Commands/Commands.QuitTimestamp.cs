@@ -71,11 +71,11 @@ namespace ZensaLix.IRC.Commands {
         /// </summary>
         internal static void Timestamp(string[] param, Server server, string window, bool quiet) {
             var i = 1;
-            var sw1 = false;
-            var sw2 = false;
-            var sw3 = false;
-            var sw4 = false;
-            var sw5 = false;
+            var messageFormat = false;
+            var logFormat = false;
+            var statusWindow = false;
+            var allWindows = false;
+            var selectedWindow = false;
 
             var p = Strings.SplitQuotes(string.Join(" ", param), true);
             if (i < p.Count && !string.IsNullOrEmpty(p[i]) && p[i][0] == '-') {
@@ -88,19 +88,19 @@ namespace ZensaLix.IRC.Commands {
                         case 'd':
                             break;
                         case 'f':
-                            sw1 = true;
+                            messageFormat = true;
                             break;
                         case 'g':
-                            sw2 = true;
+                            logFormat = true;
                             break;
                         case 's':
-                            sw3 = true;
+                            statusWindow = true;
                             break;
                         case 'a':
-                            sw5 = true;
+                            selectedWindow = true;
                             break;
                         case 'e':
-                            sw4 = true;
+                            allWindows = true;
                             break;
                     }
                 }
@@ -112,7 +112,7 @@ namespace ZensaLix.IRC.Commands {
             var format = string.Join(" ", p.ToArray(), i, p.Count - i);
             // -f and -g win over all other switches, and -f is checked first. With no format they
             // only report the current one.
-            if (sw1) {
+            if (messageFormat) {
                 if (!string.IsNullOrEmpty(format)) {
                     Messages.TimeFormat = format;
                     Files.SaveConfig("Messages", "Timestamp", Messages.TimeFormat);
@@ -121,7 +121,7 @@ namespace ZensaLix.IRC.Commands {
                 return;
             }
 
-            if (sw2) {
+            if (logFormat) {
                 if (!string.IsNullOrEmpty(format)) {
                     Logging.LogTimeFormat = format;
                     Files.SaveConfig("Logging", "LogTimestamp", Logging.LogTimeFormat);
@@ -155,7 +155,7 @@ namespace ZensaLix.IRC.Commands {
             var fw = default(FormWindow);
             // Targets are checked in order: -e, then -s, then -a, then a window name, then the
             // global setting. Without a state word, -e changes and reports nothing.
-            if (sw4) {
+            if (allWindows) {
                 // Set timestamp for all windows
                 if (value > -1) {
                     foreach (var win in WindowControl.Windows) {
@@ -165,9 +165,9 @@ namespace ZensaLix.IRC.Commands {
                         }
                     }
                 }
-            } else if (sw3) {
+            } else if (statusWindow) {
                 if (server != null) fw = WindowControl.GetFormWindow(server.Name);
-            } else if (sw5) {
+            } else if (selectedWindow) {
                 fw = WindowControl.GetFormWindow(WindowControl.SelectedWindow);
             } else if (i < p.Count) {
                 // Quotes are stripped from the window name before lookup.
