@@ -27,10 +27,10 @@ namespace ZensaLix.IRC.Commands
             if (server == null) return;
 
             int i = 1; //start param offset
-            bool inclip = false;
-            bool inclient = false;
-            bool hextab = false;
-            bool hexprocess = false;
+            bool identifier = false;
+            bool minimized = false;
+            bool timestamp = false;
+            bool extraDebug = false;
             bool closeWindow = false;
             bool openDebug = false;
             bool preEval = true;
@@ -55,16 +55,16 @@ namespace ZensaLix.IRC.Commands
                             closeWindow = true;
                             break;
                         case 'i':
-                            inclip = true;
+                            identifier = true;
                             break;
                         case 'n':
-                            inclient = true;
+                            minimized = true;
                             break;
                         case 't':
-                            hextab = true;
+                            timestamp = true;
                             break;
                         case 'e':
-                            hexprocess = true;
+                            extraDebug = true;
                             break;
                         case 's':
                             openDebug = true;
@@ -121,14 +121,14 @@ namespace ZensaLix.IRC.Commands
             {
                 //Force debug to be open
                 Options.Options.MainForm.OpenScriptsDebug(Options.Options.MainForm, EventArgs.Empty);
-                if (hextab)
+                if (timestamp)
                     RawLog.RawlogTimestamp = true;
                 if (!preEval)
                     Options.Options.MainForm.DebugScripts.PreEval = false;
                 if (timers)
                     Options.Options.MainForm.DebugScripts.Timers = false;
 
-                if (inclip)
+                if (identifier)
                 {
                     if (i >= param.Length)
                     {
@@ -160,7 +160,7 @@ namespace ZensaLix.IRC.Commands
             else if (i < param.Length)
             {
                 var options = "-";
-                if (inclient)
+                if (minimized)
                     options += "n";
                 if (dccColor > -1)
                     options += "e" + dccColor;
@@ -180,7 +180,7 @@ namespace ZensaLix.IRC.Commands
             i++;
 
             var block = string.Empty;
-            if (inclip)
+            if (identifier)
             {
                 if (i >= param.Length)
                 {
@@ -197,11 +197,11 @@ namespace ZensaLix.IRC.Commands
             {
                 debugOutput = new ServerDebug();
                 debugOutput.Name = name;
-                debugOutput.ExtraDebug = hexprocess;
+                debugOutput.ExtraDebug = extraDebug;
                 // The identifier always starts with '$'. Without -i the block is empty, so
                 // Identifier is just "$".
                 debugOutput.Identifier = (!block.StartsWith("$", StringComparison.Ordinal) ? "$" : string.Empty) + block;
-                debugOutput.Timestamp = hextab;
+                debugOutput.Timestamp = timestamp;
                 debugOutput.Color = color;
                 debugOutput.RecieveColor = recieveColor;
                 debugOutput.OutboundColor = sendColor;
