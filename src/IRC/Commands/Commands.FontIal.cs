@@ -220,10 +220,10 @@ namespace ZensaLix.IRC.Commands {
       // the command name.
       var query = Strings.SplitQuotes(string.Join(" ", param, 1, param.Length - 1).Trim(), false);
 
-      bool all = false;
+      bool activeWindow = false;
       bool defaultFont = false;
       bool changedefault = false;
-      bool str = false;
+      bool statusWindow = false;
       bool chan = false;
       bool channelMonitor = false;
       bool serverMonitor = false;
@@ -247,10 +247,10 @@ namespace ZensaLix.IRC.Commands {
         for (int i = 0; i < query[ret].Length; i++) {
           switch (query[ret][i]) {
             case 'a':
-              all = true;
+              activeWindow = true;
               break;
             case 's':
-              str = true;
+              statusWindow = true;
               break;
             case 'b':
               style |= FontStyle.Bold;
@@ -487,9 +487,9 @@ namespace ZensaLix.IRC.Commands {
 
       FormWindow fwindow = null;
 
-      if (all) {
+      if (activeWindow) {
         fwindow = WindowControl.GetFormWindow(WindowControl.SelectedWindow);
-      } else if (str) {
+      } else if (statusWindow) {
         if (server.Name != null) {
           fwindow = WindowControl.GetFormWindow(server.Name);
         }
