@@ -161,7 +161,7 @@ namespace ZensaLix.MediaPlayers
                 // Ids with no case here, including 0 and 18, yield an empty string.
                 switch (MyMediaPlayer)
                 {
-                    case 1:
+                    case (int)MediaPlayerType.Winamp:
                         return "Winamp";
                     case 2:
                         return "Tidal";
@@ -377,7 +377,7 @@ namespace ZensaLix.MediaPlayers
             IntPtr songhWnd;
             switch (MyMediaPlayer)
             {
-                case 1:     // Winamp
+                case (int)MediaPlayerType.Winamp:     // Winamp
                     // Winamp details come through the interop only when its assembly sits in the
                     // run directory.
                     if (File.Exists(MainForm.RunDir + "\\Interop.ActiveWinamp.dll"))
@@ -836,7 +836,7 @@ namespace ZensaLix.MediaPlayers
             bool controlled = false;
             switch (MyMediaPlayer)
             {
-                case 1: //Winamp
+                case (int)MediaPlayerType.Winamp: //Winamp
                     if (File.Exists(MainForm.RunDir + "\\Interop.ActiveWinamp.dll") && File.Exists(GetWinampFolder() + "\\Plugins\\gen_activewa.dll") && IsRunning && winamp != null)
                     {
                         controlled = true;
@@ -870,7 +870,7 @@ namespace ZensaLix.MediaPlayers
             Dictionary<int, string> dict = new Dictionary<int, string>();
             switch (MyMediaPlayer)
             {
-                case 1:     //Winamp
+                case (int)MediaPlayerType.Winamp:     //Winamp
                     if (File.Exists(MainForm.RunDir + "\\Interop.ActiveWinamp.dll") && File.Exists(GetWinampFolder() + "\\Plugins\\gen_activewa.dll") && IsRunning && winamp != null)
                         dict = winamp.Search(what, WinampPlaylistMax);
                     break;
@@ -913,7 +913,7 @@ namespace ZensaLix.MediaPlayers
             }
             switch (newPlayer)
             {
-                case 1: //Winamp
+                case (int)MediaPlayerType.Winamp: //Winamp
                     if (File.Exists(MainForm.RunDir + "\\Interop.ActiveWinamp.dll") && File.Exists(GetWinampFolder() + "\\Plugins\\gen_activewa.dll"))
                     {
                         // The first use creates the wrapper. Later calls re-initialise it only
@@ -1053,7 +1053,7 @@ namespace ZensaLix.MediaPlayers
         {
             switch (MyMediaPlayer)
             {
-                case 1: //Winamp
+                case (int)MediaPlayerType.Winamp: //Winamp
                     return NativeMethods.FindWindow("Winamp v1.x", null);
                 case 2: //Tidal
                     // For Tidal and the other process-scanned players this returns Process.Handle,
@@ -1186,7 +1186,7 @@ namespace ZensaLix.MediaPlayers
         {
             switch (MyMediaPlayer)
             {
-                case 1: // Winamp requires 'Interop.ActiveWinamp.dll' and 'Gen_activewa.dll' placed in 'Winamp/Plugins'
+                case (int)MediaPlayerType.Winamp: // Winamp requires 'Interop.ActiveWinamp.dll' and 'Gen_activewa.dll' placed in 'Winamp/Plugins'
                     // Winamp needs both the interop assembly and the plugin. When no Winamp folder
                     // is found, no prompt is shown.
                     if (!string.IsNullOrEmpty(GetWinampFolder()))
