@@ -140,7 +140,7 @@ namespace ZensaLix.MediaPlayers {
             if (player == null) return;
             Options.MainForm.NowPlaying.Volume = player.SoundVolume;
             // Whole seconds scaled to milliseconds, so a position of 83 becomes 83000.
-            Options.MainForm.NowPlaying.Duration = (int)player.PlayerPosition * 1000;
+            Options.MainForm.NowPlaying.Duration = player.PlayerPosition * 1000;
             ChangedTrack(player.CurrentTrack);
         }
         #region EventHandlers
@@ -191,7 +191,7 @@ namespace ZensaLix.MediaPlayers {
             Options.MainForm.NowPlaying.Comment = iTrack.Comment;
             Options.MainForm.NowPlaying.Track = iTrack.TrackNumber;
             Options.MainForm.NowPlaying.Genre = iTrack.Genre;
-            Options.MainForm.NowPlaying.Duration = (int)player.PlayerPosition * 1000;
+            Options.MainForm.NowPlaying.Duration = player.PlayerPosition * 1000;
             // The track duration is in seconds and the display wants milliseconds.
             Options.MainForm.NowPlaying.Length = iTrack.Duration * 1000;
             Options.MainForm.NowPlaying.TotalTracks = iTrack.Playlist.Tracks.Count;
