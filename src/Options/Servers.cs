@@ -97,10 +97,10 @@ namespace ZensaLix.Options
         }
 
         /// <summary>
-        /// Adds one Server to servers2 for each "server" line whose autoconnect field (8) is
+        /// Adds one Server to servers for each "server" line whose autoconnect field (8) is
         /// "true". Other entries are not loaded.
         /// </summary>
-        internal static void LoadServers(List<Server> servers2)
+        internal static void LoadServers(List<Server> servers)
         {
             string[] values = new string[2];
 
@@ -171,7 +171,7 @@ namespace ZensaLix.Options
                 ccList.Add(connectTo);
                 // The raw file line is passed as the connect string. SaveQuickServer later finds
                 // this entry by comparing whole lines against it.
-                servers2.Add(Options.MainForm.ConnectWrap(string.Empty, dString[2], dString[3], dString[4], dString[5], dString.Length > 11 ? dString[11] : string.Empty, ccList, commands,
+                servers.Add(Options.MainForm.ConnectWrap(string.Empty, dString[2], dString[3], dString[4], dString[5], dString.Length > 11 ? dString[11] : string.Empty, ccList, commands,
                     channels, false, 
                     encoding, data[i], false, false, string.Empty));
             }
@@ -453,13 +453,13 @@ namespace ZensaLix.Options
             bis.Append(formWindow.Server.Network);
             bis.Append(Environment.NewLine);
 
-            string string2 = InsertServer(formWindow.Server.Network, formWindow.Server.Host, formWindow.Server.PrefNick, formWindow.Server.PrefNick2,
+            string serverLine = InsertServer(formWindow.Server.Network, formWindow.Server.Host, formWindow.Server.PrefNick, formWindow.Server.PrefNick2,
                     formWindow.Server.UserNick, formWindow.Server.RealName, formWindow.Server.Host, formWindow.Server.HostPort.ToString(),
                     "True", BuildChannels(formWindow), string.Empty,
                     formWindow.Server.Password, formWindow.Server.Encoding.CodePage.ToString(),
                     formWindow.Server.IsUsingSsl.ToString());
 
-            bis.Append(string2);
+            bis.Append(serverLine);
             bis.Append(Environment.NewLine);
 
             Files.SaveServerList(bis.ToString());
