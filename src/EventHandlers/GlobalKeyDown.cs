@@ -434,14 +434,14 @@ namespace ZensaLix.EventHandlers
                     {
                         // The target is the selected window, not the form that got the key. A
                         // window with no edit box gets nicklist focus instead.
-                        FormWindow formWindow3 = WindowControl.GetFormWindow(WindowControl.SelectedWindow);
-                        if (formWindow3 != null && formWindow3.Editbox != null)
+                        FormWindow selectedWindow = WindowControl.GetFormWindow(WindowControl.SelectedWindow);
+                        if (selectedWindow != null && selectedWindow.Editbox != null)
                         {
-                            formWindow3.Editbox.Focus();
+                            selectedWindow.Editbox.Focus();
                         }
-                        else if (formWindow3 != null && formWindow3.Nicklist != null)
+                        else if (selectedWindow != null && selectedWindow.Nicklist != null)
                         {
-                            formWindow3.Nicklist.Focus();
+                            selectedWindow.Nicklist.Focus();
                         }
                         break;
                     }
@@ -538,17 +538,17 @@ namespace ZensaLix.EventHandlers
                         break;
                     case Shortcuts.GlobalShortcutsEnum.AltX:
                     {
-                        FormWindow formWindow4 = WindowControl.GetFormWindow(WindowControl.SelectedWindow);
-                        if (formWindow4 != null)
+                        FormWindow selectedWindow = WindowControl.GetFormWindow(WindowControl.SelectedWindow);
+                        if (selectedWindow != null)
                         {
                             // Normal and maximised swap. A minimised window is left unchanged.
-                            switch (formWindow4.WindowState)
+                            switch (selectedWindow.WindowState)
                             {
                                 case FormWindowState.Normal:
-                                    formWindow4.WindowState = FormWindowState.Maximized;
+                                    selectedWindow.WindowState = FormWindowState.Maximized;
                                     break;
                                 case FormWindowState.Maximized:
-                                    formWindow4.WindowState = FormWindowState.Normal;
+                                    selectedWindow.WindowState = FormWindowState.Normal;
                                     break;
                             }
                         }
