@@ -36,8 +36,7 @@ namespace ZensaLix.GUI.Controls {
             SetColors();
             string text = Tag != null ? Tag.ToString() : string.Empty;
             base.OnPaint(e);
-            var linearGradientBrush = new LinearGradientBrush(ClientRectangle, col1, col2, 10f, true);
-            e.Graphics.FillRectangle(linearGradientBrush, ClientRectangle);
+            e.Graphics.FillRectangle(new LinearGradientBrush(ClientRectangle, col1, col2, 10f, true), ClientRectangle);
             // On Win32 the text is drawn through a graphics object made from the window handle
             // instead of the one passed in.
             var graphics = MainForm.IsWin32 ? Graphics.FromHwnd(Handle) : e.Graphics;
