@@ -267,7 +267,7 @@ namespace ZensaLix.Options {
             string subjectCountryName = string.Empty;
 
             {
-                string[] options = certificate.Issuer.Split(',');
+                string[] nameParts = certificate.Issuer.Split(',');
                 string organizationName = string.Empty;
                 string hostName = string.Empty;
                 string countryName = string.Empty;
@@ -275,8 +275,8 @@ namespace ZensaLix.Options {
                 // Splitting on ',' and then '=' keeps only the text up to the next comma or equals
                 // sign in each value. Parts without '=' are ignored, and a repeated key keeps its
                 // last value.
-                for (var a = 0; a < options.Length; a++) {
-                    var fields = options[a].Split('=');
+                for (var a = 0; a < nameParts.Length; a++) {
+                    var fields = nameParts[a].Split('=');
                     if (fields.Length <= 1) continue;
                     switch (fields[0].ToLower().Trim()) {
                         case "cn":
@@ -299,9 +299,9 @@ namespace ZensaLix.Options {
                 issuerHostName = hostName;
                 issuerCountryName = countryName;
 
-                options = certificate.Subject.Split(',');
-                for (var a = 0; a < options.Length; a++) {
-                    var fields = options[a].Split('=');
+                nameParts = certificate.Subject.Split(',');
+                for (var a = 0; a < nameParts.Length; a++) {
+                    var fields = nameParts[a].Split('=');
                     if (fields.Length <= 1) continue;
                     switch (fields[0].ToLower().Trim()) {
                         case "cn":
