@@ -341,7 +341,7 @@ namespace ZensaLix.Plugins.InterfacesV2
             command = Parser.TrimSpecialCharacters(command, false);
             // Built-in commands are listed with a leading slash, so the name is prefixed before it
             // is checked against Options.Commands.
-            string special = "/" + command;
+            string commandAlias = "/" + command;
 
             string callingpath = System.Reflection.Assembly.GetCallingAssembly().Location;
             bool checkOptions = true;
@@ -366,7 +366,7 @@ namespace ZensaLix.Plugins.InterfacesV2
 
             // The built-in check is skipped once a plugin clash is found, since the result is
             // already false.
-            if (checkOptions && Options.Options.Commands.Contains(special))
+            if (checkOptions && Options.Options.Commands.Contains(commandAlias))
                 checkOptions = false;
 
             PluginCommand data = new PluginCommand
