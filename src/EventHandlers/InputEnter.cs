@@ -163,9 +163,8 @@ namespace ZensaLix.EventHandlers
 			{
 				// this is a pretty cool function - instead of having to type in /$eval($fname(text)) 
 				// you can make it so that only one / signifies it must pass through the parser
-				string linetoparse = line;
 				CoreScript script = new CoreScript(string.Empty);
-				Parser.Parse(script, linetoparse, 0, true);
+				Parser.Parse(script, line, 0, true);
 
 				Dictionary<string, string> localVariables = new Dictionary<string, string>(StringComparer.OrdinalIgnoreCase);
 				// In a Chat window, $nick is the other party's window name.
