@@ -736,23 +736,23 @@ namespace ZensaLix.GUI
             // bar to its left, using the same height.
             this.closeRectangle = new Rectangle(Width - 21, 10, 13, 13);
 
-            int burner;
+            int textTop;
 
             if (this.titleTokens.Count > 0)
             {
                 this.titleRectangle = new Rectangle(25, 12, titleSize.Width, titleSize.Height);
                 // Body text starts below whichever is lower: the title block plus 2 px, or the
                 // close button plus 5 px.
-                burner = Math.Max(titleSize.Height + this.titleRectangle.Top + 2, this.closeRectangle.Bottom + 5);
+                textTop = Math.Max(titleSize.Height + this.titleRectangle.Top + 2, this.closeRectangle.Bottom + 5);
             }
             else
             {
-                burner = this.closeRectangle.Bottom + 1;
+                textTop = this.closeRectangle.Bottom + 1;
                 // Without title runs, the title area is a 1 px box off the form, and the text
                 // starts just below the close button.
                 this.titleRectangle = new Rectangle(-1, -1, 1, 1);
             }
-            this.textRectangle = new Rectangle(Border, burner, Width - Border, actualHeight - 6);
+            this.textRectangle = new Rectangle(Border, textTop, Width - Border, actualHeight - 6);
             this.globalDisplay = this.displayRectangle;
             this.globalDisplay.Offset(this.Left, this.desktopLocation - this.actualHeight);
         }
@@ -919,12 +919,12 @@ namespace ZensaLix.GUI
             // TaskbarNotifiers lowest and a 4 px gap between notices. Example: a bottom of 1040
             // and a first notice 80 px tall put its bottom at 1035 and the next notice's bottom at
             // 951.
-            int burner = this.workingArea.Bottom - 5;
+            int bottom = this.workingArea.Bottom - 5;
 
             foreach (TaskbarNotifier notified in ZensaLix.Options.Options.MainForm.TaskbarNotifiers)
             {
-                notified.RealDesktopLocation = burner;
-                burner -= (notified.ActualHeight + 4);
+                notified.RealDesktopLocation = bottom;
+                bottom -= (notified.ActualHeight + 4);
             }
         }
         #endregion
