@@ -1320,7 +1320,7 @@ namespace ZensaLix.GUI
             }
         }
 
-        private void DrawText(IntPtr hdc, string text, string fontName, int fontSize, int endwidth, int width, int height, FontStyle fontStyle, Color backColor, Color frontColor, int lineHeight)
+        private void DrawText(IntPtr hdc, string text, string fontName, int fontSize, int right, int left, int top, FontStyle fontStyle, Color backColor, Color frontColor, int lineHeight)
         {
             // Major versions above 4 draw through GDI with ExtTextOut. The font handle is created
             // and deleted for each run.
@@ -1340,9 +1340,9 @@ namespace ZensaLix.GUI
                 // background, so plain runs do not paint over the form background.
                 uint drawingOptions = (uint)((backColor != BackColor) ? 2 : 0) | 4;
                 // The left edge of the clip rectangle is clamped to 0.
-                int optionY = (width < 0) ? 0 : width;
-                var myRect = new NativeMethods.Rect { Left = optionY, Right = endwidth, Top = height, Bottom = height + lineHeight };
-                NativeMethods.ExtTextOut(hdc, width, height, drawingOptions, ref myRect, text, (uint)text.Length, null);
+                int clipLeft = (left < 0) ? 0 : left;
+                var myRect = new NativeMethods.Rect { Left = clipLeft, Right = right, Top = top, Bottom = top + lineHeight };
+                NativeMethods.ExtTextOut(hdc, left, top, drawingOptions, ref myRect, text, (uint)text.Length, null);
 
                 NativeMethods.SelectObject(hdc, oldFont);
                 NativeMethods.DeleteObject(hFont);
@@ -1351,7 +1351,7 @@ namespace ZensaLix.GUI
             {
                 using (Graphics g = Graphics.FromHdc(hdc))
                 {
-                    TextRenderer.DrawText(g, text, new Font(fontName, fontSize, fontStyle), new Point(width, height), frontColor, backColor);
+                    TextRenderer.DrawText(g, text, new Font(fontName, fontSize, fontStyle), new Point(left, top), frontColor, backColor);
                 }
             }
         }
