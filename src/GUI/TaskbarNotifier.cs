@@ -1332,13 +1332,13 @@ namespace ZensaLix.GUI
 
 
                 int bk = -1;
-                NativeMethods.SetBkMode(hdc, 2);
+                NativeMethods.SetBkMode(hdc, NativeMethods.OPAQUE);
                 bk = ColorTranslator.ToWin32(backColor);
                 NativeMethods.SetBkColor(hdc, (uint)bk);
                 NativeMethods.SetTextColor(hdc, (uint)ColorTranslator.ToWin32(frontColor));
                 // 4 is ETO_CLIPPED. ETO_OPAQUE (2) is added only when the run has its own
                 // background, so plain runs do not paint over the form background.
-                uint drawingOptions = (uint)((backColor != BackColor) ? 2 : 0) | 4;
+                uint drawingOptions = (uint)((backColor != BackColor) ? NativeMethods.ETO_OPAQUE : 0) | NativeMethods.ETO_CLIPPED;
                 // The left edge of the clip rectangle is clamped to 0.
                 int clipLeft = (left < 0) ? 0 : left;
                 var myRect = new NativeMethods.Rect { Left = clipLeft, Right = right, Top = top, Bottom = top + lineHeight };
