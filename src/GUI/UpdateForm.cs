@@ -702,7 +702,7 @@ namespace ZensaLix.GUI
                     if (!ptrWa.Equals(IntPtr.Zero))
                     {
                         winampRunning = true;
-                        NativeMethods.SendMessage(ptrWa, 0x112, 0xF060, 0);
+                        NativeMethods.SendMessage(ptrWa, NativeMethods.WM_SYSCOMMAND, 0xF060, 0);
                     }
                 }
 
