@@ -620,9 +620,9 @@ namespace ZensaLix.GUI
                 if (editBox.Controls.Count >= 2)
                     editBox.Controls[1].Visible = Options.Options.LineNumbers;
             }
-            // The backdrop uses color option 117 while line numbers are on and a fixed light grey
-            // otherwise.
-            splitContainer1.BackColor = Options.Options.LineNumbers ? ColorOptions.GetColor(117) : Color.FromArgb(233, 233, 233);
+            // The backdrop uses the line-number background while line numbers are on and a fixed
+            // light grey otherwise.
+            splitContainer1.BackColor = Options.Options.LineNumbers ? ColorOptions.GetColor(ColorOptions.LineNumbers.Background) : Color.FromArgb(233, 233, 233);
         }
 
         private void ShowIndentLinesClick(object sender, EventArgs e)

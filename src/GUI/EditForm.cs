@@ -278,9 +278,9 @@ namespace ZensaLix.GUI
                                      this.editType == Utils.Enums.EditType.Command ||
                                      this.editType == Utils.Enums.EditType.Plugins);
             treeView1.ShowMode = Utils.Enums.TreebarShowMode.Flat;
-            // The colour indices 106 and 107 are passed to ColorOptions unchanged.
-            treeView1.BackColor = ColorOptions.GetColor(106);
-            treeView1.ForeColor = ColorOptions.GetColor(107);
+            // The list takes the script editor's text colours, ScriptsBackground and ScriptsText.
+            treeView1.BackColor = ColorOptions.GetColor(ColorOptions.BuiltIn.ScriptsBackground);
+            treeView1.ForeColor = ColorOptions.GetColor(ColorOptions.BuiltIn.ScriptsText);
             treeView1.AfterSelect += TreeView1OnAfterSelect;
             treeView1.ContextMenuStrip = new CustomContextMenu {};
             treeView1.ContextMenuStrip.Opening += ContextMenuStripOnOpening;
@@ -305,10 +305,10 @@ namespace ZensaLix.GUI
 
             topPanel.Visible = Options.Options.ShowEditFormTop;
             splitContainer1.Panel2.GotFocus += Panel2OnGotFocus;
-            // The splitter background follows the line-number option: colour index 117 when line
-            // numbers are on, otherwise a fixed light grey (233, 233, 233).
+            // The splitter background follows the line-number option: the line-number background
+            // when line numbers are on, otherwise a fixed light grey (233, 233, 233).
             splitContainer1.BackColor = Options.Options.LineNumbers
-                ? ColorOptions.GetColor(117)
+                ? ColorOptions.GetColor(ColorOptions.LineNumbers.Background)
                 : Color.FromArgb(233, 233, 233);
 
             if (this.editType == Utils.Enums.EditType.Script || 
