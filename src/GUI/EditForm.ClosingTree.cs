@@ -44,8 +44,8 @@ namespace ZensaLix.GUI
                                 var mcrtb = FindPage(s);
                                 if (mcrtb != null && !mcrtb.IsEdited)
                                 {
-                                    GetCheckBrackets(mcrtb, false, out _, out _, out bool @checked);
-                                    if (!@checked) SaveMenu(s);
+                                    GetCheckBrackets(mcrtb, false, out _, out _, out bool unchanged);
+                                    if (!unchanged) SaveMenu(s);
                                 }
                             }
 
@@ -59,8 +59,8 @@ namespace ZensaLix.GUI
                                 var rtb = GetRichTextBox(s);
                                 if (rtb != null && !rtb.IsEdited && File.Exists(s))
                                 {
-                                    GetCheckBrackets(rtb, false, out _, out _, out bool @checked);
-                                    if (!@checked) SaveScript(GetMetaCustomRichTextBox(s), true);
+                                    GetCheckBrackets(rtb, false, out _, out _, out bool unchanged);
+                                    if (!unchanged) SaveScript(GetMetaCustomRichTextBox(s), true);
                                 }
                             }
 
@@ -74,8 +74,8 @@ namespace ZensaLix.GUI
                                 var rtb = GetRichTextBox(s);
                                 if (rtb != null && !rtb.IsEdited && File.Exists(s))
                                 {
-                                    GetCheckBrackets(rtb, false, out _, out _, out bool @checked);
-                                    if (!@checked) SaveScript(GetMetaCustomRichTextBox(s), true);
+                                    GetCheckBrackets(rtb, false, out _, out _, out bool unchanged);
+                                    if (!unchanged) SaveScript(GetMetaCustomRichTextBox(s), true);
                                 }
                             }
 
@@ -85,8 +85,8 @@ namespace ZensaLix.GUI
                 }
                 else if (editType == EditType.NicklistButtons && CustomRichTextBox != null && !CustomRichTextBox.IsEdited && File.Exists(file))
                 {
-                    GetCheckBrackets(CustomRichTextBox, false, out _, out _, out bool @checked);
-                    if (!@checked) SaveFile(GetMetaCustomRichTextBox(file));
+                    GetCheckBrackets(CustomRichTextBox, false, out _, out _, out bool unchanged);
+                    if (!unchanged) SaveFile(GetMetaCustomRichTextBox(file));
                 }
 
                 // Runs the LOAD and START events of newly added scripts. This comes after the

@@ -14,7 +14,7 @@ using static ZensaLix.Utils.Enums;
 
 namespace ZensaLix.GUI {
     internal sealed partial class EditForm : SavedWindow {
-        private void GetCheckBrackets(MetaCustomRichTextBox customRichTextBox, bool repaint, out int brackets, out int lastunbalance, out bool compare) {
+        private void GetCheckBrackets(MetaCustomRichTextBox customRichTextBox, bool repaint, out int brackets, out int lastunbalance, out bool unchanged) {
 
             var lineindex = customRichTextBox.GetLineFromCharIndex(customRichTextBox.SelectionStart);
             var vertscroll = customRichTextBox.VerticalScrollPos;
@@ -165,11 +165,11 @@ namespace ZensaLix.GUI {
             }
 
             var s = FixEndings(sb.ToString(), true);
-            compare = Strings.Compare(customRichTextBox.RealText, s, false);
+            unchanged = Strings.Compare(customRichTextBox.RealText, s, false);
             customRichTextBox.StopRepaint();
             // The text is replaced only when its indentation differs, so unchanged text raises no
             // TextChanged.
-            if (!compare) {
+            if (!unchanged) {
                 customRichTextBox.Select(0, customRichTextBox.TextLength);
                 customRichTextBox.SelectedText = s;
                 customRichTextBox.TriggerTextChanged();
@@ -179,7 +179,7 @@ namespace ZensaLix.GUI {
                 brackets = -1;
             }
             // Balanced and unchanged: the caret and scroll position are left as they were.
-            if (brackets == 0 & compare) {
+            if (brackets == 0 & unchanged) {
                 if (repaint) {
                     customRichTextBox.StartRepaint();
                 }

@@ -660,7 +660,7 @@ namespace ZensaLix.GUI
             if (editType != EditType.Script && editType != EditType.Command && editType != EditType.Menu && editType != EditType.NicklistButtons) return;
             CustomRichTextBox.Focus();
 
-            GetCheckBrackets(CustomRichTextBox, true, out var errorCode, out var errorCount, out var isReversed);
+            GetCheckBrackets(CustomRichTextBox, true, out var errorCode, out var errorCount, out var unchanged);
 
             // An error code of zero means balanced brackets and shows no message.
             if (errorCode == 0)
