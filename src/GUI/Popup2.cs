@@ -279,45 +279,45 @@ namespace ZensaLix.GUI
         /// </summary>
         private Size MeasureString()
         {
-            var tmp = 0;
+            var height = 0;
             const int maxLength = 300;
             var longest = buttons * yesButton.Width + 15;
             using (var g = CreateGraphics())
             {
                 var fontSize = Utils.Fonts.FontSize((int)Font.Size, g);
-                foreach (var u in text.Split(new[] { "\r\n", "\r", "\n" }, StringSplitOptions.None))
+                foreach (var line in text.Split(new[] { "\r\n", "\r", "\n" }, StringSplitOptions.None))
                 {
-                    var str = u;
+                    var str = line;
                     if (string.IsNullOrEmpty(str))
                     {
                         var size2 = Utils.Fonts.MeasureString(IntPtr.Zero, g, "W", Font.Name, fontSize, FontStyle.Regular, maxLength, 50, out var b2, true);
-                        tmp += size2.Height;
+                        height += size2.Height;
                         continue;
                     }
 
                     while (str.Length > 0)
                     {
-                        var size = Utils.Fonts.MeasureString(IntPtr.Zero, g, str, Font.Name, fontSize, FontStyle.Regular, maxLength, 50, out var b, true);
-                        if (b == 0)
+                        var size = Utils.Fonts.MeasureString(IntPtr.Zero, g, str, Font.Name, fontSize, FontStyle.Regular, maxLength, 50, out var chars, true);
+                        if (chars == 0)
                         {
                             break;
                         }
 
-                        if (b < str.Length && b > 1)
+                        if (chars < str.Length && chars > 1)
                         {
-                            var i = b;
+                            var i = chars;
                             for (; i > 0 && str[i - 1] != ' '; i--)
                             {
                             }
                             if (i > 0)
                             {
-                                b = i;
+                                chars = i;
                             }
                         }
 
-                        str = str.Substring(b, str.Length - b);
+                        str = str.Substring(chars, str.Length - chars);
                         lineCount++;
-                        tmp = tmp + size.Height;
+                        height = height + size.Height;
                         if (size.Width > longest)
                         {
                             longest = size.Width;
@@ -332,7 +332,7 @@ namespace ZensaLix.GUI
                 longest = maxLength;
             }
 
-            return new Size(longest, tmp);
+            return new Size(longest, height);
         }
 
         private void Button1Click(object sender, EventArgs e)
