@@ -333,7 +333,7 @@ namespace ZensaLix.GUI
             Application.Exit();
         }
 
-        internal void RestartZensaLix2(string fileName, string version)
+        internal void RestartZensaLixForUpdate(string fileName, string version)
         {
             Tools.SDebug("UpdateRestart: " + fileName);
 

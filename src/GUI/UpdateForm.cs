@@ -846,7 +846,7 @@ namespace ZensaLix.GUI
                     string v = string.Empty;
                     string[] vs = version.Split(' ');
                     if (vs.Length > 0) v = vs[0];
-                    Options.Options.MainForm.RestartZensaLix2(path, v);
+                    Options.Options.MainForm.RestartZensaLixForUpdate(path, v);
                 }
                 else RtlAwareBox.Show(string.Format("There was an error starting the update program ({0})", "update file missing"), Language.Error, MessageBoxButtons.OK, MessageBoxIcon.Error);
             }
