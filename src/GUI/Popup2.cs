@@ -177,45 +177,45 @@ namespace ZensaLix.GUI
         protected override void OnPaint(PaintEventArgs e)
         {
             base.OnPaint(e);
-            var tmp = 20;
+            var y = 20;
             var fontSize = Utils.Fonts.FontSize((int)Font.Size, e.Graphics);
             const int maxLength = 300;
             var x = 30 + pictureBox1.Width + 15;
             using (var g = CreateGraphics())
             {
-                foreach (var u in text.Split(new[] { "\r\n", "\r", "\n" }, StringSplitOptions.None))
+                foreach (var line in text.Split(new[] { "\r\n", "\r", "\n" }, StringSplitOptions.None))
                 {
-                    var str = u;
+                    var str = line;
                     if (string.IsNullOrEmpty(str))
                     {
                         // An empty line still advances by the height of one "W".
                         var size2 = Utils.Fonts.MeasureString(IntPtr.Zero, g, "W", Font.Name, fontSize, FontStyle.Regular, maxLength, 50, out var b2, true);
-                        tmp += size2.Height;
+                        y += size2.Height;
                         continue;
                     }
 
                     while (str.Length > 0)
                     {
-                        var size = Utils.Fonts.MeasureString(IntPtr.Zero, g, str, Font.Name, fontSize, FontStyle.Regular, maxLength, 50, out var b, true);
+                        var size = Utils.Fonts.MeasureString(IntPtr.Zero, g, str, Font.Name, fontSize, FontStyle.Regular, maxLength, 50, out var chars, true);
                         // If no character fits, stop here, because the loop would otherwise never
                         // shorten the string.
-                        if (b == 0)
+                        if (chars == 0)
                         {
                             break;
                         }
 
                         // Backs up to just after the last space so words are not split. For "hello
-                        // world" with b = 8, b becomes 6 and "hello " is drawn first. If there is
-                        // no space, the line is cut mid-word.
-                        if (b < str.Length && b > 1)
+                        // world" with chars = 8, chars becomes 6 and "hello " is drawn first. If
+                        // there is no space, the line is cut mid-word.
+                        if (chars < str.Length && chars > 1)
                         {
-                            var i = b;
+                            var i = chars;
                             for (; i > 0 && str[i - 1] != ' '; i--)
                             {
                             }
                             if (i > 0)
                             {
-                                b = i;
+                                chars = i;
                             }
                         }
 
@@ -227,9 +227,9 @@ namespace ZensaLix.GUI
                             newX = ((ClientSize.Width + (pictureBox1.Visible ? pictureBox1.Width + 15 : 0)) - size.Width) / 2;
                         }
 
-                        Utils.Fonts.DrawString(IntPtr.Zero, e.Graphics, str.Substring(0, b), Font.Name, fontSize, FontStyle.Regular, ForeColor, Color.Empty, newX, tmp, true, true);
-                        str = str.Substring(b, str.Length - b);
-                        tmp += size.Height;
+                        Utils.Fonts.DrawString(IntPtr.Zero, e.Graphics, str.Substring(0, chars), Font.Name, fontSize, FontStyle.Regular, ForeColor, Color.Empty, newX, y, true, true);
+                        str = str.Substring(chars, str.Length - chars);
+                        y += size.Height;
                     }
                 }
             }
