@@ -35,18 +35,18 @@ namespace ZensaLix.GUI
                     args.StartsWith("irc6://", StringComparison.OrdinalIgnoreCase) || args.StartsWith("ircs6://", StringComparison.OrdinalIgnoreCase) ||
                     args.StartsWith("xdcc://", StringComparison.OrdinalIgnoreCase))
                 {
-                    var args2 = args;
+                    var link = args;
                     // Only the first space-separated token of each link is parsed; anything after
                     // a space is ignored.
-                    var args3 = args2.Split(new[] { ' ' });
-                    if (args3.Length >= 1)
+                    var tokens = link.Split(new[] { ' ' });
+                    if (tokens.Length >= 1)
                     {
-                        args2 = args3[0];
+                        link = tokens[0];
                     }
 
-                    String hostStr = args2.Substring(args2.IndexOf("//", StringComparison.Ordinal) + 2);
+                    String hostStr = link.Substring(link.IndexOf("//", StringComparison.Ordinal) + 2);
                     var xdccCommand = string.Empty;
-                    if (args2.StartsWith("xdcc://", StringComparison.OrdinalIgnoreCase))
+                    if (link.StartsWith("xdcc://", StringComparison.OrdinalIgnoreCase))
                     {
                         // An xdcc link needs at least six '/'-separated parts. For example
                         // "x/host:6667/chan/bot/5/y" gives the command "PRIVMSG bot :xdcc send 5"
@@ -244,7 +244,7 @@ namespace ZensaLix.GUI
                             {
                                 Hostname = host.ToLower().Trim(),
                                 Ports = port.ToString(Thread.CurrentThread.CurrentCulture),
-                                Ssl = (args2.StartsWith(@"ircs://", StringComparison.OrdinalIgnoreCase) || args2.StartsWith("ircs6://", StringComparison.OrdinalIgnoreCase)) | ssl,
+                                Ssl = (link.StartsWith(@"ircs://", StringComparison.OrdinalIgnoreCase) || link.StartsWith("ircs6://", StringComparison.OrdinalIgnoreCase)) | ssl,
                                 Tls = tls,
                                 NetworkName = networkName
                             };
