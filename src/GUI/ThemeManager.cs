@@ -3106,22 +3106,22 @@ namespace ZensaLix.GUI
             {
                 return;
             }
-            var default2 = "MyTheme.ini";
+            var fileName = "MyTheme.ini";
             if (treeView1.SelectedNode.Parent != null)
             {
                 if (treeView1.SelectedNode.Parent == treeView1.Nodes[Language.MTSThemes] ||
                     treeView1.SelectedNode.Parent == treeView1.Nodes[Language.ZensaLixThemes])
                 {
-                    default2 = treeView1.SelectedNode.Text;
+                    fileName = treeView1.SelectedNode.Text;
                 }
                 else if (treeView1.SelectedNode.Parent.Parent == treeView1.Nodes[Language.MTSThemes])
                 {
-                    default2 = treeView1.SelectedNode.Parent.Text;
+                    fileName = treeView1.SelectedNode.Parent.Text;
                 }
             }
 
             using (
-                var savetheme = new SaveTheme(default2, compressed, hasBackgrounds, hasIcons,
+                var savetheme = new SaveTheme(fileName, compressed, hasBackgrounds, hasIcons,
                                               hasNicklistIcons, hasNicklistColors, hasEmoticons, hasSounds,
                                               options.ContainsKey("name") ? options["name"] : string.Empty,
                                               options.ContainsKey("version") ? options["version"] : string.Empty,
