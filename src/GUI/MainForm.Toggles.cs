@@ -626,11 +626,11 @@ namespace ZensaLix.GUI
                         Visible = true;
                     // The state saved before hiding is restored, but a saved Minimized falls back
                     // to Normal, so showing always leaves the window un-minimized.
-                    var state2 = FormWindowState.Normal;
+                    var newState = FormWindowState.Normal;
                     if (lastFormState != FormWindowState.Minimized)
-                        state2 = lastFormState;
-                    if (WindowState != state2)
-                        WindowState = state2;
+                        newState = lastFormState;
+                    if (WindowState != newState)
+                        WindowState = newState;
                     foreach (var fw in WindowControl.Windows)
                     {
                         if (fw.TextView != null)
@@ -706,8 +706,8 @@ namespace ZensaLix.GUI
             {
                 // The DLL names are copied first, so unloading does not run over the live key
                 // collection.
-                var dlls2 = new List<string>(Dlls.LoadedDlls.Keys);
-                foreach (var dll in dlls2)
+                var dllNames = new List<string>(Dlls.LoadedDlls.Keys);
+                foreach (var dll in dllNames)
                     Dlls.SendUnloadDll(dll, (short)2);
                 ircCore.DisconnectAll(true, string.Empty);
                 // The main window is restored before SaveMainWindow runs, so it is not minimized
