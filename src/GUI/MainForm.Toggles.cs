@@ -708,7 +708,7 @@ namespace ZensaLix.GUI
                 // collection.
                 var dllNames = new List<string>(Dlls.LoadedDlls.Keys);
                 foreach (var dll in dllNames)
-                    Dlls.SendUnloadDll(dll, (short)2);
+                    Dlls.SendUnloadDll(dll, 2);
                 ircCore.DisconnectAll(true, string.Empty);
                 // The main window is restored before SaveMainWindow runs, so it is not minimized
                 // when saved.
