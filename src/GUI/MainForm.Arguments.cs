@@ -402,10 +402,10 @@ namespace ZensaLix.GUI
 
             if (delete > -1)
             {
-                // 0x1400 is MF_REMOVE | MF_BYPOSITION. The first call removes the entry and the
-                // separator slides into its position, so the second call removes the separator.
-                NativeMethods.RemoveMenu(hSysMenu, (uint) delete, 0x1400);
-                NativeMethods.RemoveMenu(hSysMenu, (uint) delete, 0x1400);
+                // The first call removes the entry and the separator slides into its position, so
+                // the second call removes the separator.
+                NativeMethods.RemoveMenu(hSysMenu, (uint) delete, (uint)(NativeMethods.MenuFlags.MF_BYPOSITION | NativeMethods.MenuFlags.MF_REMOVE));
+                NativeMethods.RemoveMenu(hSysMenu, (uint) delete, (uint)(NativeMethods.MenuFlags.MF_BYPOSITION | NativeMethods.MenuFlags.MF_REMOVE));
             }
         }
 
