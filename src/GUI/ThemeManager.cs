@@ -3636,20 +3636,19 @@ namespace ZensaLix.GUI
         {
             RemoveMenu();
             var hSysMenu = NativeMethods.GetSystemMenu(Handle, false);
-            const uint mfSeparator = 1024;
-            var mfSeparator1 = mfSeparator;
-            var mfSeparator2 = mfSeparator;
+            var menu1Flags = (uint)NativeMethods.MenuFlags.MF_BYPOSITION;
+            var menu2Flags = (uint)NativeMethods.MenuFlags.MF_BYPOSITION;
             if (Owner == null)
             {
-                mfSeparator1 |= 8;
+                menu1Flags |= (uint)NativeMethods.MenuFlags.MF_CHECKED;
             }
             if (Strings.CheckTopMost(this))
             {
-                mfSeparator2 |= 8;
+                menu2Flags |= (uint)NativeMethods.MenuFlags.MF_CHECKED;
             }
-            NativeMethods.InsertMenu(hSysMenu, 0, mfSeparator1, Mymenu1, Language.ShowOnDesktop + "\t" + Shortcuts.GetShortcut(GlobalShortcutsEnum.CtrlD));
-            NativeMethods.InsertMenu(hSysMenu, 1, mfSeparator2, Mymenu2, Language.OnTop);
-            NativeMethods.InsertMenu(hSysMenu, 2, 3072, 0, string.Empty);
+            NativeMethods.InsertMenu(hSysMenu, 0, menu1Flags, Mymenu1, Language.ShowOnDesktop + "\t" + Shortcuts.GetShortcut(GlobalShortcutsEnum.CtrlD));
+            NativeMethods.InsertMenu(hSysMenu, 1, menu2Flags, Mymenu2, Language.OnTop);
+            NativeMethods.InsertMenu(hSysMenu, 2, (uint)(NativeMethods.MenuFlags.MF_SEPARATOR | NativeMethods.MenuFlags.MF_BYPOSITION), 0, string.Empty);
         }
 
         private void RemoveMenu()
@@ -3674,9 +3673,9 @@ namespace ZensaLix.GUI
             {
                 return;
             }
-            NativeMethods.RemoveMenu(hSysMenu, 0, 0x1400);
-            NativeMethods.RemoveMenu(hSysMenu, 0, 0x1400);
-            NativeMethods.RemoveMenu(hSysMenu, 0, 0x1400);
+            NativeMethods.RemoveMenu(hSysMenu, 0, (uint)(NativeMethods.MenuFlags.MF_BYPOSITION | NativeMethods.MenuFlags.MF_REMOVE));
+            NativeMethods.RemoveMenu(hSysMenu, 0, (uint)(NativeMethods.MenuFlags.MF_BYPOSITION | NativeMethods.MenuFlags.MF_REMOVE));
+            NativeMethods.RemoveMenu(hSysMenu, 0, (uint)(NativeMethods.MenuFlags.MF_BYPOSITION | NativeMethods.MenuFlags.MF_REMOVE));
         }
 
         protected override void OnHandleCreated(EventArgs e)
