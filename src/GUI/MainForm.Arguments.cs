@@ -362,15 +362,13 @@ namespace ZensaLix.GUI
             RemoveMenu();
 
             IntPtr hSysMenu = NativeMethods.GetSystemMenu(Handle, false);
-            // 0x400 is MF_BYPOSITION, and 0x8 (MF_CHECKED) shows the tick when the window is
-            // topmost.
-            uint noOnTop = 0x400;
-            if (Strings.CheckTopMost(this)) noOnTop |= 0x8;
-            NativeMethods.InsertMenu(hSysMenu, 0, noOnTop, Mymenu2, Language.OnTop);
+            // MF_CHECKED shows the tick when the window is topmost.
+            uint onTopFlags = (uint)NativeMethods.MenuFlags.MF_BYPOSITION;
+            if (Strings.CheckTopMost(this)) onTopFlags |= (uint)NativeMethods.MenuFlags.MF_CHECKED;
+            NativeMethods.InsertMenu(hSysMenu, 0, onTopFlags, Mymenu2, Language.OnTop);
 
-            // 0xC00 is MF_SEPARATOR | MF_BYPOSITION. It puts a separator right after the entry at
-            // position 0.
-            NativeMethods.InsertMenu(hSysMenu, 1, 0xC00, 0, String.Empty);
+            // A separator right after the entry at position 0.
+            NativeMethods.InsertMenu(hSysMenu, 1, (uint)(NativeMethods.MenuFlags.MF_SEPARATOR | NativeMethods.MenuFlags.MF_BYPOSITION), 0, String.Empty);
         }
 
         private void RemoveMenu()
