@@ -186,19 +186,19 @@ namespace ZensaLix.GUI
                 ssl = true;
             else if (GUI.QuickConnect.ServerPort.StartsWith("*", StringComparison.Ordinal))
                 tls = true;
-            var cs = GUI.QuickConnect.ServerPort;
+            var ports = GUI.QuickConnect.ServerPort;
             var channels = IrcCore.FormatChannels(GUI.QuickConnect.AutoChannels, string.Empty);
             var networkServer = new NetworkServer
                         {
                             Hostname = GUI.QuickConnect.ServerHost.ToLower().Trim(),
-                            Ports = cs,
+                            Ports = ports,
                             Ssl = ssl,
                             Tls = tls
                         };
-            var sg = new List<NetworkServer> { networkServer };
+            var servers = new List<NetworkServer> { networkServer };
             var s = ConnectWrap(string.Empty, GUI.QuickConnect.Nick, GUI.QuickConnect.AlternateNick,
                              GUI.QuickConnect.UserNick, GUI.QuickConnect.RealName, GUI.QuickConnect.Password,
-                             sg, GUI.QuickConnect.QuickCommands, channels,
+                             servers, GUI.QuickConnect.QuickCommands, channels,
                              true, ServerOptions.DefaultEncoding.CodePage, string.Empty, false, false, string.Empty);
             WindowControl.RefreshAllWindowTitles();
             return s;
