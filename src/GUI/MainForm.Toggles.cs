@@ -469,9 +469,9 @@ namespace ZensaLix.GUI
             {
                 if (ircCore.Servers.ContainsKey(serversKeyArray[i]))
                 {
-                    var sg = ircCore.Servers[serversKeyArray[i]];
-                    if (sg == null) continue;
-                    ircCore.Reconnect(sg.Name);
+                    var server = ircCore.Servers[serversKeyArray[i]];
+                    if (server == null) continue;
+                    ircCore.Reconnect(server.Name);
                 }
             }
         }
