@@ -264,7 +264,7 @@ namespace ZensaLix.GUI
 
             var window = WindowControl.GetFormWindow(WindowControl.SelectedWindow);
 
-            var ti = new Dictionary<string, string>(StringComparer.OrdinalIgnoreCase) {
+            var variables = new Dictionary<string, string>(StringComparer.OrdinalIgnoreCase) {
                 { "$menu", section.ToLower() },
                 { "$menutype", "editor" },
                 { "$menucontext", "window" }
@@ -299,7 +299,7 @@ namespace ZensaLix.GUI
             else if (Strings.Compare(treeView1.SelectedNode.Text, "Link", true))
                 menutype = OnMenuType.Link;
 
-            Scripting.Scripting.OnMenu(reduceMenu, null, null, window?.Server, popupMenuItem.DropDownItems, new[] { string.Empty }, ti, WindowControl.SelectedWindow,
+            Scripting.Scripting.OnMenu(reduceMenu, null, null, window?.Server, popupMenuItem.DropDownItems, new[] { string.Empty }, variables, WindowControl.SelectedWindow,
                 menutype, OnMenuContext.Window, false);
 
         }
