@@ -337,9 +337,9 @@ namespace ZensaLix.GUI
             QuickConnect.MinUsers = (int)numericUpDown1.Value;
             QuickConnect.MaxUsers = (int)numericUpDown2.Value;
             QuickConnect.DelayBetweenJoins = (int)delayJoins.Value;
-            bool encrypted;
-            // The config file is read, updated and saved whole, keeping its encrypted state.
-            var file = Files.ReadFileInternal(Files.Combine(Program.ConfDir, "config.ini"), out encrypted);
+            bool readError;
+            // The config file is read, updated and saved whole, unless reading it failed.
+            var file = Files.ReadFileInternal(Files.Combine(Program.ConfDir, "config.ini"), out readError);
             if (channelType == 0)
             {
                 // The checkbox means "don't show again", so the stored show flag is its inverse.
@@ -363,7 +363,7 @@ namespace ZensaLix.GUI
             }
             Options.Options.ChannelListColumns = sb.ToString().TrimEnd(',');
             Ini.WriteIni(file, "Misc", "ChannellistColumns", Options.Options.ChannelListColumns);
-            Files.SaveConfig(string.Join(Environment.NewLine, file), encrypted);
+            Files.SaveConfig(string.Join(Environment.NewLine, file), readError);
 
             // Unregisters this window by server name. If a LIST reply is still arriving, the
             // server's BlockList flag is set.

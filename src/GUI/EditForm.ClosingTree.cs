@@ -96,7 +96,7 @@ namespace ZensaLix.GUI
                 // The config is read once and every setting below is written into this list. It is
                 // then saved in a single write at the end, so the order of the writes doesn't
                 // matter.
-                List<string> content = Files.ReadFileInternal(Files.Combine(Program.ConfDir, "config.ini"), out bool exists);
+                List<string> content = Files.ReadFileInternal(Files.Combine(Program.ConfDir, "config.ini"), out bool readError);
                 if (editType == EditType.Script)
                 {
                     for (int i = 0; i < treeView1.Nodes.Count; i++)
@@ -200,7 +200,7 @@ namespace ZensaLix.GUI
                     Options.Options.LastScriptSplit = splitContainer1.SplitterDistance;
                     Ini.WriteIni(content, "Misc", "LastScriptSplit", Options.Options.LastScriptSplit.ToString());
                 }
-                Files.SaveConfig(string.Join(Environment.NewLine, content), exists);
+                Files.SaveConfig(string.Join(Environment.NewLine, content), readError);
             }
 
             base.OnClosing(e);

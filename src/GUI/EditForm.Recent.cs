@@ -86,8 +86,8 @@ namespace ZensaLix.GUI
 
         private void UpdateRecent()
         {
-            bool use_cr;
-            var inidata = Files.ReadFileInternal(Files.Combine(Program.ConfDir, "config.ini"), out use_cr);
+            bool readError;
+            var inidata = Files.ReadFileInternal(Files.Combine(Program.ConfDir, "config.ini"), out readError);
             var lastscripts = "LastScripts";
 
             // Only aliases and plugin scripts have their own section. Every other edit type shares
@@ -115,7 +115,7 @@ namespace ZensaLix.GUI
                 itemnum++;
             }
 
-            Files.SaveConfig(string.Join(Environment.NewLine, inidata), use_cr);
+            Files.SaveConfig(string.Join(Environment.NewLine, inidata), readError);
             ResetRecent();
         }
 

@@ -204,8 +204,8 @@ namespace ZensaLix.GUI
             GlobalFavoriteList = CloneList(favoriteItems);
             GlobalFavoriteList.Sort(new FavoriteListSort());
 
-            bool encoded;
-            var list = Files.ReadFileInternal(Files.Combine(Program.ConfDir, "config.ini"), out encoded);
+            bool readError;
+            var list = Files.ReadFileInternal(Files.Combine(Program.ConfDir, "config.ini"), out readError);
             Ini.RemIni(list, "Favorites");
             // Keep a blank line before the section header when the file doesn't already end with
             // one.
@@ -246,7 +246,7 @@ namespace ZensaLix.GUI
             }
 
             //SaveConfig
-            Files.SaveConfig(string.Join(Environment.NewLine, list.ToArray()), encoded);
+            Files.SaveConfig(string.Join(Environment.NewLine, list.ToArray()), readError);
         }
 
         /// <summary>

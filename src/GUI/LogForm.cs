@@ -308,8 +308,8 @@ namespace ZensaLix.GUI
                 thread.Abort();
             }
 
-            bool hasBom;
-            List<string> lines = Files.ReadFileInternal(Files.Combine(Program.ConfDir, "config.ini"), out hasBom);
+            bool readError;
+            List<string> lines = Files.ReadFileInternal(Files.Combine(Program.ConfDir, "config.ini"), out readError);
             // The section is removed before it is rewritten. Otherwise keys n3, n4... from an
             // earlier, longer folder history would stay after the history shrank.
             Ini.RemIni(lines, "LastLogs");
@@ -335,7 +335,7 @@ namespace ZensaLix.GUI
             Options.Options.LogListColumns = sb.ToString().TrimEnd(',');
             Ini.WriteIni(lines, "Misc", "LoglistColumns", Options.Options.LogListColumns);
 
-        Files.SaveConfig(string.Join(Environment.NewLine, lines.ToArray()), hasBom);
+        Files.SaveConfig(string.Join(Environment.NewLine, lines.ToArray()), readError);
             // The main form's reference is cleared so the next open creates a new dialog.
             Options.Options.MainForm.LogForm = null;
         }

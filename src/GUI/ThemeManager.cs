@@ -408,9 +408,9 @@ namespace ZensaLix.GUI
                                  bool applyIcons, bool applyNicklistIcons, bool applyNicklistColors,
                                  bool applyEmoticons, bool applySounds, bool applyScripts)
         {
-            var compress = false;
+            var readError = false;
             var config = Files.ReadFileInternal(
-                Files.Combine(Program.ConfDir, "config.ini"), out compress);
+                Files.Combine(Program.ConfDir, "config.ini"), out readError);
 
             if (applyColors)
             {
@@ -634,7 +634,7 @@ namespace ZensaLix.GUI
             config = Ini.WriteIni(config, "Misc", "Theme", Files.ReplacePath(Options.Options.Theme));
             config = Ini.WriteIni(config, "Misc", "Scheme", Options.Options.ThemeScheme);
 
-            Files.SaveConfig(string.Join(Environment.NewLine, config.ToArray()), compress);
+            Files.SaveConfig(string.Join(Environment.NewLine, config.ToArray()), readError);
 
             MtsThemes.RemoveCache();
 
