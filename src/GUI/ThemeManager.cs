@@ -2269,8 +2269,8 @@ namespace ZensaLix.GUI
                     }
                     nickColorItems = NicklistColors.LoadNickColors(lines);
                     nicklistIconsList = new List<NickItem>();
-                    bool compress;
-                    List<string> nickIconsData = Ini.ReadIni(lines, "NickListIcons", true, out compress);
+                    bool found;
+                    List<string> nickIconsData = Ini.ReadIni(lines, "NickListIcons", true, out found);
                     for (int i = 0; i < nickIconsData.Count; i++)
                     {
                         var nickIconInfo = nickIconsData[i].Split('¦');
@@ -2350,7 +2350,7 @@ namespace ZensaLix.GUI
                     }
                     
                     emoticons = new List<ImageItem>();
-                    nickIconsData = Ini.ReadIni(lines, "Emoticons", false, out compress);
+                    nickIconsData = Ini.ReadIni(lines, "Emoticons", false, out found);
                     for (int i = 0; i < nickIconsData.Count; i++)
                     {
                         var command = nickIconsData[i];
@@ -2372,7 +2372,7 @@ namespace ZensaLix.GUI
                         }
                     }
 
-                    scripts = Ini.ReadIni(lines, "Scripts", true, out compress).ToArray();
+                    scripts = Ini.ReadIni(lines, "Scripts", true, out found).ToArray();
                 }
             }
             else if (treeView1.SelectedNode.Parent == treeView1.Nodes[Language.MTSThemes] ||
