@@ -405,8 +405,8 @@ namespace ZensaLix.GUI {
                     // selected node, with "*" removed, is read back.
                     var tmpMenu = Resources.DefaultMenu.Split(new[] { "\r\n" }, StringSplitOptions.None);
                     menudata.AddRange(tmpMenu);
-                    bool triggersChanged;
-                    ReadMenuSection(treeView1.SelectedNode.Text.Replace("*", string.Empty), menudata, out triggersChanged, false);
+                    bool sectionFound;
+                    ReadMenuSection(treeView1.SelectedNode.Text.Replace("*", string.Empty), menudata, out sectionFound, false);
                     // Reset content is marked as edited; it reaches disk only when saved.
                     if (CustomRichTextBox != null && !CustomRichTextBox.IsEdited) {
                         CustomRichTextBox.IsEdited = true;

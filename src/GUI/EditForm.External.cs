@@ -544,11 +544,11 @@ namespace ZensaLix.GUI
 
                     // Update the menu/editbox
                     var menuSection = splitContainer1.Panel2.Controls[filename].Text;
-                    bool isMenu;
+                    bool sectionFound;
                     // The open menu box is renamed to the new file name, then its section, taken
-                    // from the box's Text, is reread from the menu file. The isMenu result is not
-                    // used.
-                    ReadMenuSection(menuSection, Files.ReadFile(GetMenuFileFromNode(menuSection)), out isMenu, false);
+                    // from the box's Text, is reread from the menu file. The sectionFound result is
+                    // not used.
+                    ReadMenuSection(menuSection, Files.ReadFile(GetMenuFileFromNode(menuSection)), out sectionFound, false);
                 }
             }
             else
