@@ -123,9 +123,9 @@ namespace ZensaLix.GUI
         /// </summary>
         internal static bool MainFormActive()
         {
-            var foregroundPid = NativeMethods.GetForegroundWindow();
+            var foregroundWindow = NativeMethods.GetForegroundWindow();
             uint pid;
-            NativeMethods.GetWindowThreadProcessId(foregroundPid, out pid);
+            NativeMethods.GetWindowThreadProcessId(foregroundWindow, out pid);
             return pid == ProcessId;
         }
 
