@@ -1560,16 +1560,16 @@ namespace ZensaLix.GUI
             CustomMenuItem item = (CustomMenuItem)sender;
             if (sender == null)
                 return;
-            TreebarNode panel = item.Tag as TreebarNode;
-            if (panel == null)
+            TreebarNode node = item.Tag as TreebarNode;
+            if (node == null)
                 return;
 
-            if (RtlAwareBox.Show(this, string.Format(ZensaLix.Language.AreYouSureResetAllOptions0, panel.Text), ZensaLix.Language.Warning, MessageBoxButtons.OKCancel, MessageBoxIcon.Warning) != DialogResult.OK)
+            if (RtlAwareBox.Show(this, string.Format(ZensaLix.Language.AreYouSureResetAllOptions0, node.Text), ZensaLix.Language.Warning, MessageBoxButtons.OKCancel, MessageBoxIcon.Warning) != DialogResult.OK)
                 return;
 
             // Builds the page if needed, so Tag holds it when Reset runs.
-            LoadPanel(panel);
-            OptionsControl optionsControl = panel.Tag as OptionsControl;
+            LoadPanel(node);
+            OptionsControl optionsControl = node.Tag as OptionsControl;
             if (optionsControl != null)
                 optionsControl.Reset();
         }
