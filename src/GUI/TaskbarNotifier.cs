@@ -981,7 +981,7 @@ namespace ZensaLix.GUI
                             list.Add(new List<TagToken>());
                             width = this.MaxWidth;
                             break;
-                        case (char)22: // reverse
+                        case Constants.ReverseChar: // reverse
                             if (sbText.Length > 0)
                             {
                                 this.WrapToken(list, g, sbText.ToString(), fontName, fontSize, ref width, fontStyle, hasReverseColor ? (short)34 : frontColor, hasReverseColor ? (short)16 : backColor);
@@ -990,7 +990,7 @@ namespace ZensaLix.GUI
                             hasReverseColor = !hasReverseColor;
                             break;
                         // Reset also turns reverse off, unlike a line break.
-                        case (char)15: // endcontrols
+                        case Constants.StopTags: // endcontrols
                             if (sbText.Length > 0)
                             {
                                 this.WrapToken(list, g, sbText.ToString(), fontName, fontSize, ref width, fontStyle, hasReverseColor ? (short)34 : frontColor, hasReverseColor ? (short)16 : backColor);
@@ -1007,7 +1007,7 @@ namespace ZensaLix.GUI
                             backColor = -1;
                             hasReverseColor = false;
                             break;
-                        case (char)2: // bold
+                        case Constants.BoldChar: // bold
                             if (sbText.Length > 0)
                             {
                                 this.WrapToken(list, g, sbText.ToString(), fontName, fontSize, ref width, fontStyle, hasReverseColor ? (short)34 : frontColor, hasReverseColor ? (short)16 : backColor);
@@ -1029,7 +1029,7 @@ namespace ZensaLix.GUI
                                 hasBold = true;
                             }
                             break;
-                        case (char)31: // underline
+                        case Constants.UnderLineChar: // underline
                             if (sbText.Length > 0)
                             {
                                 this.WrapToken(list, g, sbText.ToString(), fontName, fontSize, ref width, fontStyle, hasReverseColor ? (short)34 : frontColor, hasReverseColor ? (short)16 : backColor);
@@ -1049,7 +1049,7 @@ namespace ZensaLix.GUI
                                 hasUnderline = true;
                             }
                             break;
-                        case (char)29: // italic
+                        case Constants.ItalicChar: // italic
                             if (sbText.Length > 0)
                             {
                                 this.WrapToken(list, g, sbText.ToString(), fontName, fontSize, ref width, fontStyle, hasReverseColor ? (short)34 : frontColor, hasReverseColor ? (short)16 : backColor);
@@ -1069,7 +1069,7 @@ namespace ZensaLix.GUI
                                 hasItalic = true;
                             }
                             break;
-                        case (char)30: // strikeout
+                        case Constants.StrikeChar: // strikeout
                             if (sbText.Length > 0)
                             {
                                 this.WrapToken(list, g, sbText.ToString(), fontName, fontSize, ref width, fontStyle, hasReverseColor ? (short)34 : frontColor, hasReverseColor ? (short)16 : backColor);
@@ -1092,8 +1092,8 @@ namespace ZensaLix.GUI
                         // Six hex digits follow the code, optionally with ",RRGGBB" for the
                         // background. Without them, only a colour set by an earlier colour code is
                         // ended. A -1 from CacheColor sets no new colour.
-                        case (char)61442:
-                        case (char)4: // HEX colors
+                        case Constants.ColorChar2:
+                        case Constants.ColorChar3: // HEX colors
                             if (sbText.Length > 0)
                             {
                                 this.WrapToken(list, g, sbText.ToString(), fontName, fontSize, ref width, fontStyle, hasReverseColor ? (short)34 : frontColor, hasReverseColor ? (short)16 : backColor);
@@ -1164,7 +1164,7 @@ namespace ZensaLix.GUI
                         // or two digits set the background. "\x0304,12" sets 4 on 12, while in
                         // "\x03123" the colour is 12 and "3" is text. A bare code ends the text
                         // colour and any background.
-                        case (char)3: // color
+                        case Constants.ColorChar: // color
                             if (sbText.Length > 0)
                             {
                                 this.WrapToken(list, g, sbText.ToString(), fontName, fontSize, ref width, fontStyle, hasReverseColor ? (short)34 : frontColor, hasReverseColor ? (short)16 : backColor);
