@@ -141,9 +141,9 @@ namespace ZensaLix.GUI.OptionPanels
             messagesPrefixTab.PrefixSys.Text = Resources.Star;
             // Character 2 is the IRC bold control code. Wrapping the user and emote prefixes in it
             // shows them in bold.
-            messagesPrefixTab.PrefixUser.Text = ((char)2) + "<$pnick>" + ((char)2);
+            messagesPrefixTab.PrefixUser.Text = Constants.BoldChar + "<$pnick>" + Constants.BoldChar;
             messagesPrefixTab.PrefixCtcp.Text = Resources.ArrowForward;
-            messagesPrefixTab.PrefixEmote.Text = ((char)2) + "* $pnick" + ((char)2);
+            messagesPrefixTab.PrefixEmote.Text = Constants.BoldChar + "* $pnick" + Constants.BoldChar;
 
             messagesEventsTab.ShowRecentEvents.Checked = false;
             messagesEventsTab.ShowRecentEventsMin.Value = 10;
