@@ -86,8 +86,8 @@ namespace ZensaLix.GUI.OptionPanels
             // Neither autohide list has a control on this page. Each list is joined into one line
             // with character code 166 between entries and carried to Save unchanged, and an empty
             // list gives an empty value.
-            excludeAutohide = string.Join(((char)166).ToString(), NicklistBox.ExcludeAutohide.ToArray());
-            includeAutohide = string.Join(((char)166).ToString(), NicklistBox.IncludeAutohide.ToArray());
+            excludeAutohide = string.Join(Constants.SepChar.ToString(), NicklistBox.ExcludeAutohide.ToArray());
+            includeAutohide = string.Join(Constants.SepChar.ToString(), NicklistBox.IncludeAutohide.ToArray());
             nicklistTab.NicklistSize.Value = WindowOptions.NicklistSize;
             // The combo order is Right, Left, Off (indexes 0, 1, 2), and Save writes that index,
             // not the enum name. Any other position leaves the current selection as it was.
