@@ -1176,8 +1176,8 @@ namespace ZensaLix.IRC.Scripting.Classes
                             if (ch == 13)
                             {
                                 if (fsItem.FileStream.Position >= fsItem.FileStream.Length) break;
-                                int go = fsItem.FileStream.ReadByte();
-                                if (go > -1 && go != 10)
+                                int next = fsItem.FileStream.ReadByte();
+                                if (next > -1 && next != 10)
                                 {
                                     fsItem.FileStream.Seek(-1, SeekOrigin.Current);
                                 }
