@@ -59,9 +59,9 @@ namespace ZensaLix.IRC.Scripting.Classes
             {
                 // Integers at or beyond the long limits are handled as BigInteger so no digits are
                 // lost, for example -9223372036854775808.
-                var fits = parameters[0].ToBigInteger();
-                if (fits <= long.MinValue || fits >= long.MaxValue)
-                    return BigInteger.Abs(fits).ToString();
+                var number = parameters[0].ToBigInteger();
+                if (number <= long.MinValue || number >= long.MaxValue)
+                    return BigInteger.Abs(number).ToString();
             }
             // Values that are not integers beyond long range go through double.
             // Convert.ToDecimal(double) keeps at most 15 significant digits.
