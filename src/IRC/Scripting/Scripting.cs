@@ -742,8 +742,8 @@ namespace ZensaLix.IRC.Scripting
                             continue;
 
                         string value = EvalParameter(cs.TriggerParams[3], cs.FullPath, channel, user, servern, formWindow.Name, text, string.Empty, string.Empty);
-                        string semi;
-                        if (!Classes.Tokens.IsWindowTok(formWindow.WindowType, formWindow.WindowName, value, out semi))
+                        string matchedWindow;
+                        if (!Classes.Tokens.IsWindowTok(formWindow.WindowType, formWindow.WindowName, value, out matchedWindow))
                             continue;
 
                         lastAlias = cs.FullPath;
@@ -794,8 +794,8 @@ namespace ZensaLix.IRC.Scripting
                         continue;
 
                     string value = EvalParameter(cs.TriggerParams[3], cs.FullPath, channel, user, servern, formWindow.Name, text, string.Empty, string.Empty);
-                    string semi;
-                    if (!Classes.Tokens.IsWindowTok(formWindow.WindowType, formWindow.WindowName, value, out semi))
+                    string matchedWindow;
+                    if (!Classes.Tokens.IsWindowTok(formWindow.WindowType, formWindow.WindowName, value, out matchedWindow))
                         continue;
 
                     lastAlias = cs.FullPath;
