@@ -655,32 +655,32 @@ namespace ZensaLix.IRC.Scripting.Dialogs
           Scripting.ShowScriptError(script, string.Format("/dialog: '{0}' duplicate id '{1}'", form.Table, comss[0].Trim()), line);
           return;
         }
-        var baditem = new DialogPictureBox();
-        baditem.Name = comss[0].Trim();
-        baditem.TabIndex = Num.ToInt(Num.ExtractNumber(comss[0].Trim()), 0);
-        baditem.MouseDown += delegate (object sender, MouseEventArgs args)
+        var icon = new DialogPictureBox();
+        icon.Name = comss[0].Trim();
+        icon.TabIndex = Num.ToInt(Num.ExtractNumber(comss[0].Trim()), 0);
+        icon.MouseDown += delegate (object sender, MouseEventArgs args)
         {
           if (args.Clicks < 2)
           {
-            if (args.Button == MouseButtons.Left) SendEvent(baditem.Name, form.Name, "sclick");
-            else if (args.Button == MouseButtons.Right) SendEvent(baditem.Name, form.Name, "rclick");
+            if (args.Button == MouseButtons.Left) SendEvent(icon.Name, form.Name, "sclick");
+            else if (args.Button == MouseButtons.Right) SendEvent(icon.Name, form.Name, "rclick");
           }
-          else SendEvent(baditem.Name, form.Name, "dclick");
+          else SendEvent(icon.Name, form.Name, "dclick");
         };
-        baditem.MouseUp += delegate (object sender, MouseEventArgs args)
+        icon.MouseUp += delegate (object sender, MouseEventArgs args)
         {
-          if (args.Button == MouseButtons.Left) SendEvent(baditem.Name, form.Name, "uclick");
+          if (args.Button == MouseButtons.Left) SendEvent(icon.Name, form.Name, "uclick");
         };
-        baditem.MouseMove += ControlMouseMove;
-        form.Controls.Add(baditem);
+        icon.MouseMove += ControlMouseMove;
+        form.Controls.Add(icon);
         i++;
         // Unlike the other controls, the icon's position goes through identifier evaluation first.
         param = ParseText(comss[i].Trim(), script, line).Split(new string[] { " " }, StringSplitOptions.RemoveEmptyEntries);
         if (param.Length > 3)
         {
           //move to position and get idea of how big you need to be
-          baditem.Location = new Point(Num.ToInt(Num.ExtractNumber(param[0]), 0), Num.ToInt(Num.ExtractNumber(param[1]), 0));
-          baditem.ClientSize = new Size(Num.ToInt(Num.ExtractNumber(param[2]), 0), Num.ToInt(Num.ExtractNumber(param[3]), 0));
+          icon.Location = new Point(Num.ToInt(Num.ExtractNumber(param[0]), 0), Num.ToInt(Num.ExtractNumber(param[1]), 0));
+          icon.ClientSize = new Size(Num.ToInt(Num.ExtractNumber(param[2]), 0), Num.ToInt(Num.ExtractNumber(param[3]), 0));
         }
         i++;
         if (comss.Count > i)
@@ -718,15 +718,15 @@ namespace ZensaLix.IRC.Scripting.Dialogs
             switch (item)
             {
               case "center":
-                baditem.Align = DialogPictureBox.AlignStyle.Center;
+                icon.Align = DialogPictureBox.AlignStyle.Center;
                 continue;
 
               case "left":
-                baditem.Align = DialogPictureBox.AlignStyle.Left;
+                icon.Align = DialogPictureBox.AlignStyle.Left;
                 continue;
 
               case "right":
-                baditem.Align = DialogPictureBox.AlignStyle.Right;
+                icon.Align = DialogPictureBox.AlignStyle.Right;
                 continue;
 
               case "noborder":
@@ -746,35 +746,35 @@ namespace ZensaLix.IRC.Scripting.Dialogs
                 continue;
 
               case "aleft":
-                AddAnchorStyle(form, baditem.Name, AnchorStyles.Left);
+                AddAnchorStyle(form, icon.Name, AnchorStyles.Left);
                 continue;
 
               case "aright":
-                AddAnchorStyle(form, baditem.Name, AnchorStyles.Right);
+                AddAnchorStyle(form, icon.Name, AnchorStyles.Right);
                 continue;
 
               case "atop":
-                AddAnchorStyle(form, baditem.Name, AnchorStyles.Top);
+                AddAnchorStyle(form, icon.Name, AnchorStyles.Top);
                 continue;
 
               case "abottom":
-                AddAnchorStyle(form, baditem.Name, AnchorStyles.Bottom);
+                AddAnchorStyle(form, icon.Name, AnchorStyles.Bottom);
                 continue;
 
               case "result":
-                form.ResultControl = baditem;
+                form.ResultControl = icon;
                 continue;
 
               case "hide":
-                AddHidden(form, baditem.Name);
-                baditem.Visible = false;
+                AddHidden(form, icon.Name);
+                icon.Visible = false;
                 continue;
 
               case "tab":
                 if (i + 1 < param.Length && Num.IsNumeric(param[i + 1]))
                 {
                   i++;
-                  AddTab(form, script, param[i], line, baditem.Name, "icon");
+                  AddTab(form, script, param[i], line, icon.Name, "icon");
                 }
                 continue;
             }
@@ -782,33 +782,33 @@ namespace ZensaLix.IRC.Scripting.Dialogs
             {
               var temp = item.Replace("tab", string.Empty);
               if (Num.IsNumeric(temp))
-                AddTab(form, script, temp, line, baditem.Name, "icon");
+                AddTab(form, script, temp, line, icon.Name, "icon");
             }
             else if (item.StartsWith("%", StringComparison.Ordinal))
             {
-              if (!form.Variables.ContainsKey(baditem.Name))
-                form.Variables.Add(baditem.Name, item);
+              if (!form.Variables.ContainsKey(icon.Name))
+                form.Variables.Add(icon.Name, item);
             }
             else if (item.StartsWith("disable", StringComparison.OrdinalIgnoreCase))
             {
-              baditem.Enabled = false;
+              icon.Enabled = false;
             }
           }
 
-          baditem.Tag = path;
-          var convert = Files.ImageFromFile(path, flags, index);
-          if (convert == null)
+          icon.Tag = path;
+          var image = Files.ImageFromFile(path, flags, index);
+          if (image == null)
           {
             Scripting.ShowScriptError(script, string.Format("/dialog: '{0}' error loading icon '{1}'", form.Table, path), line);
             return;
           }
           // Files ending in .dll, .exe or .ico count as icons and never get a border; other images
           // get one unless "noborder" is given.
-          baditem.IsIcon = path.EndsWith(".dll", StringComparison.OrdinalIgnoreCase) ||
+          icon.IsIcon = path.EndsWith(".dll", StringComparison.OrdinalIgnoreCase) ||
             path.EndsWith(".exe", StringComparison.OrdinalIgnoreCase) ||
             path.EndsWith(".ico", StringComparison.OrdinalIgnoreCase);
-          baditem.Border = (!noBorder && !baditem.IsIcon);
-          baditem.Image = convert;
+          icon.Border = (!noBorder && !icon.IsIcon);
+          icon.Image = image;
         }
       }
       else
