@@ -1004,8 +1004,8 @@ namespace ZensaLix.IRC.Scripting.Dialogs
       bool rich = false;
       bool res = false;
       // The option range includes the position part, but plain numbers match no option.
-      var baditemi = Num.IsNumeric(comss[0]) ? 1 : 2;
-      param = string.Join(",", comss.ToArray(), baditemi, comss.Count - baditemi).Split(new[] { " ", "," },
+      var optionStart = Num.IsNumeric(comss[0]) ? 1 : 2;
+      param = string.Join(",", comss.ToArray(), optionStart, comss.Count - optionStart).Split(new[] { " ", "," },
         StringSplitOptions.RemoveEmptyEntries);
       for (var i = 0; i < param.Length; i++)
       {
