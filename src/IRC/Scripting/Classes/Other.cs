@@ -2118,11 +2118,11 @@ namespace ZensaLix.IRC.Scripting.Classes
                 next++;
             }
 
-            var help = Language.InputRequest;
+            var title = Language.InputRequest;
             var s = string.Empty;
             if (next < parameters.Count)
             {
-                help = parameters[next];
+                title = parameters[next];
                 next++;
             }
 
@@ -2154,7 +2154,7 @@ namespace ZensaLix.IRC.Scripting.Classes
                 owner = System.Windows.Forms.Form.ActiveForm;
             else if (!string.IsNullOrEmpty(t))
                 owner = WindowControl.FindWindow(t, script != null ? script.Server : null) as System.Windows.Forms.Form;
-            var inputbox = new GUI.Popup(owner, help, message, s, options, items);
+            var inputbox = new GUI.Popup(owner, title, message, s, options, items);
             // The dialog is published on MainForm.Popup before it is shown, and its result is read
             // before using disposes it.
             MainForm.Popup = inputbox;
