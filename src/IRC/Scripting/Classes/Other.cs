@@ -222,7 +222,7 @@ namespace ZensaLix.IRC.Scripting.Classes
             var hashMode = Otp.OtpHashMode.Sha1;
             var digits = 6;
             var step = (ulong)30;
-            var secret = -1; // auto
+            var secretFormat = -1; // auto
 
             if (parameters.Count > 1)
                 time = Utils.Num.CastUlong(Utils.Num.ExtractNumber(parameters[1]));
@@ -270,13 +270,13 @@ namespace ZensaLix.IRC.Scripting.Classes
                 switch (parameters[5])
                 {
                     case "x":
-                        secret = 1;
+                        secretFormat = 1;
                         break; // hex
                     case "a":
-                        secret = 2;
+                        secretFormat = 2;
                         break; // base32
                     case "t":
-                        secret = 0;
+                        secretFormat = 0;
                         break; // text
                 }
             }
@@ -287,7 +287,7 @@ namespace ZensaLix.IRC.Scripting.Classes
                 var text = parameters[0];
                 string cleanText = text.Replace(" ", string.Empty);
                 // An explicit hex secret must have an even length once spaces are removed.
-                if (secret == 1)
+                if (secretFormat == 1)
                 {
                     // is valid hex, or it's invalid
                     if (cleanText.Length % 2 == 0 && Regex.IsMatch(cleanText, "^[a-fA-F0-9]+$"))
@@ -303,7 +303,7 @@ namespace ZensaLix.IRC.Scripting.Classes
                     }
 
                 }
-                else if (secret == 2)
+                else if (secretFormat == 2)
                 {
                     // is valid base32, or it's invalid
                     if (cleanText.Length > 1 && Regex.IsMatch(cleanText, "^[a-zA-Z2-7]+$"))
@@ -325,7 +325,7 @@ namespace ZensaLix.IRC.Scripting.Classes
                     // so it always uses the text bytes.
                     Otp.Totp totp2;
                     // try to guess the secret format
-                    if (secret == -1 && (cleanText.Length == 40 || cleanText.Length == 64 || cleanText.Length == 128 || cleanText.Length == 256))
+                    if (secretFormat == -1 && (cleanText.Length == 40 || cleanText.Length == 64 || cleanText.Length == 128 || cleanText.Length == 256))
                     {
                         // could be hex
                         if (Regex.IsMatch(cleanText, "^[a-fA-F0-9]+$"))
@@ -342,7 +342,7 @@ namespace ZensaLix.IRC.Scripting.Classes
                             totp2 = new Otp.Totp(Strings.Encode32(text), step: step, mode: hashMode, totpSize: digits);
                         }
                     }
-                    else if (secret == -1 && (cleanText.Length == 16 || cleanText.Length == 26 || cleanText.Length == 32))
+                    else if (secretFormat == -1 && (cleanText.Length == 16 || cleanText.Length == 26 || cleanText.Length == 32))
                     {
                         // could be base32
                         if (Regex.IsMatch(cleanText, "^[a-zA-Z2-7]+$"))
@@ -381,7 +381,7 @@ namespace ZensaLix.IRC.Scripting.Classes
         {
             var hashMode = Otp.OtpHashMode.Sha1;
             var digits = 6;
-            var secret = -1; // auto
+            var secretFormat = -1; // auto
 
             for (var i = 0; i < parameters.Count; i++)
             {
@@ -440,13 +440,13 @@ namespace ZensaLix.IRC.Scripting.Classes
                 switch (parameters[4])
                 {
                     case "x":
-                        secret = 1;
+                        secretFormat = 1;
                         break; // hex
                     case "a":
-                        secret = 2;
+                        secretFormat = 2;
                         break; // base32
                     case "t":
-                        secret = 0;
+                        secretFormat = 0;
                         break; // text
                 }
             }
@@ -456,7 +456,7 @@ namespace ZensaLix.IRC.Scripting.Classes
                 string hotp;
                 var text = parameters[0];
                 string cleanText = text.Replace(" ", string.Empty);
-                if (secret == 1)
+                if (secretFormat == 1)
                 {
                     // is valid hex, or it's invalid
                     if (cleanText.Length % 2 == 0 && Regex.IsMatch(cleanText, "^[a-fA-F0-9]+$"))
@@ -471,7 +471,7 @@ namespace ZensaLix.IRC.Scripting.Classes
                     }
 
                 }
-                else if (secret == 2)
+                else if (secretFormat == 2)
                 {
                     // is valid base32, or it's invalid
                     if (cleanText.Length > 1 && Regex.IsMatch(cleanText, "^[a-zA-Z2-7]+$"))
@@ -489,7 +489,7 @@ namespace ZensaLix.IRC.Scripting.Classes
                 {
                     Otp.Hotp hotp2;
                     // try to guess the secret format
-                    if (secret == -1 && (cleanText.Length == 40 || cleanText.Length == 64 || cleanText.Length == 128 || cleanText.Length == 256))
+                    if (secretFormat == -1 && (cleanText.Length == 40 || cleanText.Length == 64 || cleanText.Length == 128 || cleanText.Length == 256))
                     {
                         // could be hex
                         if (Regex.IsMatch(cleanText, "^[a-fA-F0-9]+$"))
@@ -501,7 +501,7 @@ namespace ZensaLix.IRC.Scripting.Classes
                             hotp2 = new Otp.Hotp(Strings.Encode32(text), mode: hashMode, totpSize: digits);
                         }
                     }
-                    else if (secret == -1 && (cleanText.Length == 16 || cleanText.Length == 26 || cleanText.Length == 32))
+                    else if (secretFormat == -1 && (cleanText.Length == 16 || cleanText.Length == 26 || cleanText.Length == 32))
                     {
                         // could be base32
                         if (Regex.IsMatch(cleanText, "^[a-zA-Z2-7]+$"))
