@@ -1525,7 +1525,7 @@ namespace ZensaLix.IRC.Scripting.Classes
                     {
                         switch (text[i])
                         {
-                            case (char)0x16: // mirc reverse color
+                            case Constants.ReverseChar: // mirc reverse color
                                 {
                                     if (bText.Length > 0)
                                     {
@@ -1546,7 +1546,7 @@ namespace ZensaLix.IRC.Scripting.Classes
                                     reverse = !reverse;
                                     break;
                                 }
-                            case (char)15: //mIRC normal (reset all)
+                            case Constants.StopTags: //mIRC normal (reset all)
                                 {
                                     if (bText.Length > 0)
                                     {
@@ -1573,7 +1573,7 @@ namespace ZensaLix.IRC.Scripting.Classes
                                     reverse = false;
                                     break;
                                 }
-                            case (char)2: //mIRC bold toggle
+                            case Constants.BoldChar: //mIRC bold toggle
                                 {
                                     if (bText.Length > 0)
                                     {
@@ -1597,7 +1597,7 @@ namespace ZensaLix.IRC.Scripting.Classes
                                     }
                                     break;
                                 }
-                            case (char)31: //mIRC underline toggle
+                            case Constants.UnderLineChar: //mIRC underline toggle
                                 {
                                     if (bText.Length > 0)
                                     {
@@ -1621,7 +1621,7 @@ namespace ZensaLix.IRC.Scripting.Classes
                                     }
                                     break;
                                 }
-                            case (char)29: //mIRC italic toggle
+                            case Constants.ItalicChar: //mIRC italic toggle
                                 {
                                     if (bText.Length > 0)
                                     {
@@ -1645,7 +1645,7 @@ namespace ZensaLix.IRC.Scripting.Classes
                                     }
                                     break;
                                 }
-                            case (char)30: //mIRC strikethrough toggle
+                            case Constants.StrikeChar: //mIRC strikethrough toggle
                                 {
                                     if (bText.Length > 0)
                                     {
@@ -1669,8 +1669,8 @@ namespace ZensaLix.IRC.Scripting.Classes
                                     }
                                     break;
                                 }
-                            case (char)61442: //extended color parsing
-                            case (char)4: //extended mIRC color parsing
+                            case Constants.ColorChar2: //extended color parsing
+                            case Constants.ColorChar3: //extended mIRC color parsing
                                 {
                                     if (bText.Length > 0)
                                     {
@@ -1746,7 +1746,7 @@ namespace ZensaLix.IRC.Scripting.Classes
 
                                     break;
                                 }
-                            case (char)3: //mIRC color parsing
+                            case Constants.ColorChar: //mIRC color parsing
                                 {
                                     if (bText.Length > 0)
                                     {
