@@ -567,8 +567,8 @@ namespace ZensaLix.Utils
 
 			for (int i = 0; i < length; i++) {
 				switch (text[i]) {
-					case (char)4:
-					case (char)0xF002:
+					case Constants.ColorChar3:
+					case Constants.ColorChar2:
 						fcolor = -1;
 						bcolor = -1;
 						short hfcolor = -1; //Hex foreground color
@@ -598,7 +598,7 @@ namespace ZensaLix.Utils
 							}
 						}
 						break;
-					case (char)3:
+					case Constants.ColorChar:
 						if (i + 1 < text.Length && char.IsNumber(text[i + 1])) {
 							i++;
 							if (i + 1 < text.Length && char.IsNumber(text[i + 1])) {
@@ -632,7 +632,7 @@ namespace ZensaLix.Utils
 							bcolor = -1;
 						}
 						break;
-					case (char)15:
+					case Constants.StopTags:
 						fcolor = -1;
 						bcolor = -1;
 						bold = false;
@@ -640,16 +640,16 @@ namespace ZensaLix.Utils
 						underline = false;
 						strikeOut = false;
 						break;
-					case (char)2: //Bold
+					case Constants.BoldChar: //Bold
 						bold = !bold;
 						break;
-					case (char)0x1D: //Italic
+					case Constants.ItalicChar: //Italic
 						italic = !italic;
 						break;
-					case (char)0x1F: //Underline
+					case Constants.UnderLineChar: //Underline
 						underline = !underline;
 						break;
-					case (char)0x1E: //Strike-out
+					case Constants.StrikeChar: //Strike-out
 						strikeOut = !strikeOut;
 						break;
 				}
