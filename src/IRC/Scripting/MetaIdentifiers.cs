@@ -414,10 +414,10 @@ namespace ZensaLix.IRC.Scripting
 
                         var code = variableTokens[i].Code;
                         noSpaceAfterIdent = false;
-                        bool loop = false;
+                        bool chatPrefix = false;
 
                         // '#' and '=' are mutually exclusive here. '=' is only produced for
-                        // "=$nick" and sets the loop flag passed to Identifiers.Replace.
+                        // "=$nick" and sets the chat prefix flag passed to Identifiers.Replace.
                         if (code.StartsWith("#", StringComparison.Ordinal))
                         {
                             code = code.Substring(1);
@@ -426,7 +426,7 @@ namespace ZensaLix.IRC.Scripting
                         else if (code.StartsWith("=", StringComparison.Ordinal))
                         {
                             code = code.Substring(1);
-                            loop = true;
+                            chatPrefix = true;
                         }
 
                         // Check identifier commands
@@ -455,7 +455,7 @@ namespace ZensaLix.IRC.Scripting
                         }
                         else
                         {
-                            identResult = Identifiers.Replace(script, code, line, noSpaceAfterIdent, loop, out isMeta);
+                            identResult = Identifiers.Replace(script, code, line, noSpaceAfterIdent, chatPrefix, out isMeta);
                         }
 
                         if (idplussingle)
