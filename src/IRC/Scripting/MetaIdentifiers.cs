@@ -684,7 +684,7 @@ namespace ZensaLix.IRC.Scripting
                 if (c == '\uF003') // remove noparse character
                 {   
                     parser.MoveAhead(1);
-                    if (IsInIdentifier2(list)) { continue; } // Strip char if parameter to identifier
+                    if (IsInAnyIdentifier(list)) { continue; } // Strip char if parameter to identifier
                     int pp = parser.Position;
                     while (!parser.EndOfText && parser.Peek(0) != '\uF003') { parser.MoveAhead(1); }
                     parser.MoveAhead(1);
@@ -794,7 +794,7 @@ namespace ZensaLix.IRC.Scripting
                                 ParseUserVariables(sb.ToString(), tLast.SubTokens, calc);
                                 sb.Length = 0;
                             }
-                            var inIdent = IsInIdentifier2(list);
+                            var inIdent = IsInAnyIdentifier(list);
                             // The number of plain '(' opened since the innermost call. A comma
                             // ends the name only at depth 0, and a ')' that takes the depth below
                             // 0 belongs to the enclosing call.
@@ -1126,7 +1126,7 @@ namespace ZensaLix.IRC.Scripting
                         // Outside a call, in expression or calc mode, '(' opens a nested group.
                         // Otherwise it is kept as text but still pushed on the bracket stack, so a
                         // later ')' or ',' is matched correctly.
-                        if (expression | calc && !IsInIdentifier2(list))
+                        if (expression | calc && !IsInAnyIdentifier(list))
                         {
                             if (sb.Length > 0)
                             {   // Handle user variables
@@ -1186,7 +1186,7 @@ namespace ZensaLix.IRC.Scripting
                             // Recomputed after the pop, so it now refers to the call that encloses
                             // the one just closed.
                             wasInIdent = list.Count > 0 && list[list.Count - 1].TokenIdent == Parser.TokenIdent.Function && IsInIdentifier(tLast.SubTokens); // Find nested idents ($numeric($community(.member_count)))
-                            var inIdent = IsInIdentifier2(list);
+                            var inIdent = IsInAnyIdentifier(list);
                             // After a call nested in $calc, $calcint, $findfile or $finddir, in
                             // calc mode, or after a .property, nothing is skipped, so "$a()+1"
                             // inside $calc keeps "+1".
@@ -1214,7 +1214,7 @@ namespace ZensaLix.IRC.Scripting
                         // with an empty stack is just text.
                         if (list.Count > 0) { list.RemoveAt(list.Count - 1); }
 
-                        if (expression | calc && !IsInIdentifier2(list))
+                        if (expression | calc && !IsInAnyIdentifier(list))
                         {
                             if (sb.Length > 0)
                             {   // Handle user variables
@@ -1316,7 +1316,7 @@ namespace ZensaLix.IRC.Scripting
         /// <summary>
         /// True when any call is open anywhere on the bracket stack, not only the innermost entry.
         /// </summary>
-        private static bool IsInIdentifier2(IList<StringToken> list)
+        private static bool IsInAnyIdentifier(IList<StringToken> list)
         {
             for (int i = 0; i < list.Count; i++)
             {
@@ -1366,7 +1366,7 @@ namespace ZensaLix.IRC.Scripting
             return false;
         }
 
-        private static bool IsInIdentifier3(IList<StringToken> list)
+        private static bool IsInIifOrCalc(IList<StringToken> list)
         {
             for (int i = 0; i < list.Count; i++)
             {
@@ -1410,7 +1410,7 @@ namespace ZensaLix.IRC.Scripting
                     {
                         return true;
                     }
-                    else if (IsInIdentifier2(tokens))
+                    else if (IsInAnyIdentifier(tokens))
                     {   // Inside identifier, is for logic stopping drop off char
                         if (peek == "," || peek == ")")
                         {
