@@ -29,7 +29,7 @@ namespace ZensaLix.IRC.Scripting.Classes
 
             try
             {
-                NativeMethods.DdeInitialize(ref ddeInstance, _pfnCallback2, 0x00000010, 0);
+                NativeMethods.DdeInitialize(ref ddeInstance, _pfnClientCallback, 0x00000010, 0);
             }
             catch (Exception ex)
             {
@@ -84,7 +84,7 @@ namespace ZensaLix.IRC.Scripting.Classes
 
             try
             {
-                NativeMethods.DdeInitialize(ref ddeInstance, _pfnCallback2, 0x00000010, 0);
+                NativeMethods.DdeInitialize(ref ddeInstance, _pfnClientCallback, 0x00000010, 0);
             }
             catch (Exception ex)
             {
@@ -246,7 +246,7 @@ namespace ZensaLix.IRC.Scripting.Classes
             int ddeInstance = 0;
             try
             {
-                NativeMethods.DdeInitialize(ref ddeInstance, _pfnCallback2, 0x00000010, 0);
+                NativeMethods.DdeInitialize(ref ddeInstance, _pfnClientCallback, 0x00000010, 0);
             }
             catch (Exception ex)
             {
@@ -396,7 +396,7 @@ namespace ZensaLix.IRC.Scripting.Classes
         }
 
         private static readonly NativeMethods.DdeDelegate _pfnCallback = new NativeMethods.DdeDelegate(OnDdeCallback);
-        private static readonly NativeMethods.DdeDelegate _pfnCallback2 = new NativeMethods.DdeDelegate(OnDdeCallback2);
+        private static readonly NativeMethods.DdeDelegate _pfnClientCallback = new NativeMethods.DdeDelegate(OnDdeClientCallback);
 
         internal static void RestartDde()
         {
@@ -669,7 +669,7 @@ namespace ZensaLix.IRC.Scripting.Classes
             return ddeReturn;
         }
 
-        private static IntPtr OnDdeCallback2(int type, int fmt, IntPtr conv, IntPtr sz1, IntPtr sz2, IntPtr data, IntPtr data1, IntPtr data2)
+        private static IntPtr OnDdeClientCallback(int type, int fmt, IntPtr conv, IntPtr sz1, IntPtr sz2, IntPtr data, IntPtr data1, IntPtr data2)
         {
             return IntPtr.Zero;
         }
