@@ -372,7 +372,7 @@ namespace ZensaLix.IRC.Scripting.Dialogs
         /// shifts only the entries before it, so each control is visited once. Non-group-box
         /// controls finish above group boxes.
         /// </summary>
-        internal void ToggleVisibleTabItems2()
+        internal void OrderItemsWithoutTabs()
         {
             for (int x = 0; x < Controls.Count; x++)
             {
@@ -417,7 +417,7 @@ namespace ZensaLix.IRC.Scripting.Dialogs
             // Without tabs the z-order is fixed before the init event is dispatched. With tabs,
             // visibility is applied after it, in case init changed items or pages.
             if (CustomTabControl == null)
-                ToggleVisibleTabItems2();
+                OrderItemsWithoutTabs();
             // Input is blocked for 1000 ms. Closing is cancelled while Enabled is false. The timer
             // stops after its first tick and focus returns to the default button.
             if (disable)
