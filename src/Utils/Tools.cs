@@ -240,8 +240,7 @@ namespace ZensaLix.Utils
         {
             // Each call builds a new script context to evaluate the identifiers in.
             var s = new Script(new CoreScript(string.Empty));
-            var tokens = MetaIdentifiers.ParseIdentifiers(text, false, false, s, 1, true);
-            return Scripting.ExecuteIdentifiersWrapper(s, 1, tokens);
+            return Scripting.ExecuteIdentifiersWrapper(s, 1, MetaIdentifiers.ParseIdentifiers(text, false, false, s, 1, true));
         }
 
         /// <summary>
