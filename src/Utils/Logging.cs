@@ -662,8 +662,7 @@ namespace ZensaLix.Utils
                 }
             }
 
-            string[] result = filename.Split(Path.GetInvalidFileNameChars(), StringSplitOptions.None);
-            return String.Join("_", result);
+            return String.Join("_", filename.Split(Path.GetInvalidFileNameChars(), StringSplitOptions.None));
         }
 
         internal static string GetLineColor(String line, out short linecolor, out short rgbColor)
