@@ -674,8 +674,7 @@ namespace ZensaLix.IRC.Scripting {
                         return code.Replace("$logdir", Files.TrailingSlash(Logging.LogFolder));
                     }
                     if (code.StartsWith("$scriptdir", StringComparison.OrdinalIgnoreCase)) {
-                        string dir = Files.FindPath(script.Dir);
-                        return code.Replace("$scriptdir", Files.TrailingSlash(dir));
+                        return code.Replace("$scriptdir", Files.TrailingSlash(Files.FindPath(script.Dir)));
                     }
                     if (code.StartsWith("$mp3dir", StringComparison.OrdinalIgnoreCase)) {
                         return code.Replace("$mp3dir", Files.TrailingSlash(SoundOptions.Folders["Mp3"]));
