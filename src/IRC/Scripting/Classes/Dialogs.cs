@@ -3183,8 +3183,8 @@ namespace ZensaLix.IRC.Scripting.Classes
             {
                 // An entry that contains a period is passed through Num.ExtractNumber before the
                 // numeric test. Entries without one are tested as written.
-                var period = idsubstring.IndexOf('.') < 0;
-                var substring = period ? idsubstring : Num.ExtractNumber(idsubstring);
+                var noPeriod = idsubstring.IndexOf('.') < 0;
+                var substring = noPeriod ? idsubstring : Num.ExtractNumber(idsubstring);
                 if (Num.IsNumeric(substring))
                 {
                     ret.Add(substring);
