@@ -1200,39 +1200,39 @@ namespace ZensaLix.IRC.Scripting.Classes
 
                     foreach (NetworkInterface adapter in adapters)
                     {
-                        foreach (var test in adapter.GetIPProperties().UnicastAddresses)
+                        foreach (var unicastAddress in adapter.GetIPProperties().UnicastAddresses)
                         {
-                            if (!Strings.Compare(test.Address.ToString(), ip, true))
+                            if (!Strings.Compare(unicastAddress.Address.ToString(), ip, true))
                                 continue;
                             switch (property)
                             {
                                 case ".name":
                                     return adapter.Name;
                                 case ".ip":
-                                    return test.Address.ToString();
+                                    return unicastAddress.Address.ToString();
                                 case ".loopback":
-                                    return (IPAddress.IsLoopback(test.Address)) ? "$true" : "$false";
+                                    return (IPAddress.IsLoopback(unicastAddress.Address)) ? "$true" : "$false";
                                 case "":
-                                    return test.Address.ToString();
+                                    return unicastAddress.Address.ToString();
                             }
                         }
                     }
                     foreach (NetworkInterface adapter in adapters)
                     {
-                        foreach (var test in adapter.GetIPProperties().UnicastAddresses)
+                        foreach (var unicastAddress in adapter.GetIPProperties().UnicastAddresses)
                         {
-                            if (!Strings.Compare(test.Address.ToString(), Utils.Sysinfo.BindIp, true))
+                            if (!Strings.Compare(unicastAddress.Address.ToString(), Utils.Sysinfo.BindIp, true))
                                 continue;
                             switch (property)
                             {
                                 case ".name":
                                     return adapter.Name;
                                 case ".ip":
-                                    return test.Address.ToString();
+                                    return unicastAddress.Address.ToString();
                                 case ".loopback":
-                                    return (IPAddress.IsLoopback(test.Address)) ? "$true" : "$false";
+                                    return (IPAddress.IsLoopback(unicastAddress.Address)) ? "$true" : "$false";
                                 case "":
-                                    return test.Address.ToString();
+                                    return unicastAddress.Address.ToString();
                             }
                         }
                     }
