@@ -529,7 +529,7 @@ namespace ZensaLix.Utils
         /// </summary>
         internal static void Save()
         {
-            var lines = Files.ReadFileInternal(Files.Combine(Program.ConfDir, "config.ini"), out bool bom);
+            var lines = Files.ReadFileInternal(Files.Combine(Program.ConfDir, "config.ini"), out bool readError);
             Ini.RemIni(lines, "Notify");
             int i = 0;
             foreach (string snick in Notify.NotifyList.Keys)
@@ -537,7 +537,7 @@ namespace ZensaLix.Utils
                 Ini.WriteIni(lines, "Notify", "n" + i.ToString(), snick + "¦" + Notify.NotifyList[snick].Network + "¦" + Notify.NotifyList[snick].Note + "¦" + Notify.NotifyList[snick].OnlineSoundType.ToString() + "¦" + Files.ReplacePath(Notify.NotifyList[snick].OnlineSound) + "¦" + Notify.NotifyList[snick].OfflineSoundType.ToString() + "¦" + Files.ReplacePath(Notify.NotifyList[snick].OfflineSound) + "¦" + Notify.NotifyList[snick].UseGlobalSound.ToString() + "¦" + Notify.NotifyList[snick].Whois.ToString());
                 i += 1;
             }
-            Files.SaveConfig(string.Join(Environment.NewLine, lines.ToArray()), bom);
+            Files.SaveConfig(string.Join(Environment.NewLine, lines.ToArray()), readError);
         }
 
         /// <summary>
