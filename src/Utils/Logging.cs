@@ -295,8 +295,8 @@ namespace ZensaLix.Utils
 
         internal static void SaveLogFiles()
         {
-            bool utf8;
-            List<String> config = Files.ReadFileInternal(Files.Combine(Program.ConfDir,"config.ini"), out utf8);
+            bool readError;
+            List<String> config = Files.ReadFileInternal(Files.Combine(Program.ConfDir,"config.ini"), out readError);
             // The section is rebuilt from scratch with keys n0, n1, and so on. The config is
             // written back in the encoding it was read with.
             Ini.RemIni(config, "LogFiles");
@@ -306,7 +306,7 @@ namespace ZensaLix.Utils
                 Ini.WriteIni(config, "LogFiles", "n" + index, f + "¦" + Files.ReplacePath(LogFiles[f]));
                 index++;
             }
-            Files.SaveConfig(string.Join(Environment.NewLine, config.ToArray()), utf8);
+            Files.SaveConfig(string.Join(Environment.NewLine, config.ToArray()), readError);
         }
 
         internal static string FindLogFolder(string network)
