@@ -659,8 +659,8 @@ namespace ZensaLix.IRC.Scripting.Classes
         /// </summary>
         internal static void Save()
         {
-            bool exists;
-            var lines = Files.ReadFileInternal(Files.Combine(Program.ConfDir, "config.ini"), out exists);
+            bool readError;
+            var lines = Files.ReadFileInternal(Files.Combine(Program.ConfDir, "config.ini"), out readError);
             Ini.RemIni(lines, "Play");
             var pos = 0;
             foreach(var playFilePreset in PlayFilePresets.Values)
@@ -668,7 +668,7 @@ namespace ZensaLix.IRC.Scripting.Classes
                 Ini.WriteIni(lines, "Play", "n" + pos, BuildItem(playFilePreset));
                 pos++;
             }
-            Files.SaveConfig(String.Join(Environment.NewLine, lines.ToArray()), exists);
+            Files.SaveConfig(String.Join(Environment.NewLine, lines.ToArray()), readError);
         }
 
         internal static string BuildItem(PlayFilePreset playFilePreset)
