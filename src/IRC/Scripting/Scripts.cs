@@ -18,8 +18,8 @@ namespace ZensaLix.IRC.Scripting
         /// </summary>
         internal static void Save()
         {
-            bool dummy;
-            var iniData = Files.ReadFileInternal(Files.Combine(Program.ConfDir, "config.ini"), out dummy);
+            bool readError;
+            var iniData = Files.ReadFileInternal(Files.Combine(Program.ConfDir, "config.ini"), out readError);
 
             // Removed first so entries for scripts no longer loaded do not remain. Keys are
             // renumbered n0, n1, and so on.
@@ -36,7 +36,7 @@ namespace ZensaLix.IRC.Scripting
             }
             // Written together with the list so both follow LoadedScripts order.
             Ini.WriteIni(iniData, "Misc", "LastScriptScrollPos", SaveScriptsScrollPos());
-            Files.SaveConfig(string.Join(Environment.NewLine, iniData.ToArray()), dummy);
+            Files.SaveConfig(string.Join(Environment.NewLine, iniData.ToArray()), readError);
         }
 
         internal static void LoadScriptScrollPos()
@@ -132,8 +132,8 @@ namespace ZensaLix.IRC.Scripting
         /// </summary>
         internal static void SaveCommands()
         {
-            bool dummy;
-            var iniData = Files.ReadFileInternal(Files.Combine(Program.ConfDir, "config.ini"), out dummy);
+            bool readError;
+            var iniData = Files.ReadFileInternal(Files.Combine(Program.ConfDir, "config.ini"), out readError);
 
             Ini.RemIni(iniData, "Aliases");
 
@@ -144,7 +144,7 @@ namespace ZensaLix.IRC.Scripting
                 aliasnum++;
             }
             Ini.WriteIni(iniData, "Misc", "LastAliasScrollPos", SaveAliasScrollPos());
-            Files.SaveConfig(string.Join(Environment.NewLine, iniData.ToArray()), dummy);
+            Files.SaveConfig(string.Join(Environment.NewLine, iniData.ToArray()), readError);
         }
 
         #endregion
