@@ -257,10 +257,10 @@ namespace ZensaLix.IRC.Scripting.Classes
         /// </summary>
         internal static void LoadUsers()
         {
-            bool missing;
-            List<string> adrBook = Files.ReadFileInternal(Files.Combine(Program.ConfDir, "addrbk.ini"), out missing);
-            // A missing file returns before Users is cleared, so contacts already loaded stay.
-            if (missing)
+            bool readError;
+            List<string> adrBook = Files.ReadFileInternal(Files.Combine(Program.ConfDir, "addrbk.ini"), out readError);
+            // An unreadable file returns before Users is cleared, so contacts already loaded stay.
+            if (readError)
                 return;
 
             // Clear out the users
