@@ -76,11 +76,10 @@ namespace ZensaLix.IRC.Scripting.Classes {
                 }
             }
             else {
-                bool fileNotFound;
-                lines = Files.ReadFileInternal(file, out fileNotFound);
-                // If the read reports the file as not found, the current variables are kept rather
-                // than cleared.
-                if (fileNotFound) return;
+                bool readError;
+                lines = Files.ReadFileInternal(file, out readError);
+                // If the read fails, the current variables are kept rather than cleared.
+                if (readError) return;
                 Scripting.LoadedOtherBytes.Add(file, Strings.CompressString(String.Join(Environment.NewLine, lines.ToArray())));
             }
 
