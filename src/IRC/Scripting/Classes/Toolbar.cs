@@ -519,10 +519,10 @@ namespace ZensaLix.IRC.Scripting.Classes {
                     isIconFile = (tf.EndsWith(".ico", StringComparison.Ordinal) || tf.EndsWith(".exe", StringComparison.Ordinal) || tf.EndsWith(".dll", StringComparison.Ordinal));
                     i++;
                 }
-                var wx = 0;
-                var wy = 0;
-                var wi = -1;
-                var wo = -1;
+                var cropX = 0;
+                var cropY = 0;
+                var cropWidth = -1;
+                var cropHeight = -1;
                 // Numbers are read only while the entries are numeric, so trailing ones can be
                 // left out. x and y default to 0; width and height stay -1 and are filled from the
                 // image.
@@ -534,22 +534,22 @@ namespace ZensaLix.IRC.Scripting.Classes {
                         return;
                     }
 
-                    wx = Num.ToInt(split[i], -1);
+                    cropX = Num.ToInt(split[i], -1);
                     i++;
                 }
                 if ((i < split.Count) && Num.IsNumeric(split[i]))
                 {
-                    wy = Num.ToInt(split[i], -1);
+                    cropY = Num.ToInt(split[i], -1);
                     i++;
                 }
                 if ((i < split.Count) && Num.IsNumeric(split[i]))
                 {
-                    wi = Num.ToInt(split[i], -1);
+                    cropWidth = Num.ToInt(split[i], -1);
                     i++;
                 }
                 if ((i < split.Count) && Num.IsNumeric(split[i]))
                 {
-                    wo = Num.ToInt(split[i], -1);
+                    cropHeight = Num.ToInt(split[i], -1);
                     i++;
                 }
                 if (i < split.Count)
@@ -605,14 +605,14 @@ namespace ZensaLix.IRC.Scripting.Classes {
 
                         if (ffw != null && ffw.PictureWindow == true)
                         {
-                            wi = (wi == -1) ? ffw.BitmapSize.Width : wi;
-                            wo = (wo == -1) ? ffw.BitmapSize.Height : wo;
+                            cropWidth = (cropWidth == -1) ? ffw.BitmapSize.Width : cropWidth;
+                            cropHeight = (cropHeight == -1) ? ffw.BitmapSize.Height : cropHeight;
 
-                            tmpBitmap = ffw.GetBitmap(wx, wy, wi, wo);
+                            tmpBitmap = ffw.GetBitmap(cropX, cropY, cropWidth, cropHeight);
 
                             // This check runs after cropping. Each side must be at least 16 pixels
                             // and no larger than the bitmap that GetBitmap returned.
-                            if (wi < 16 || wo < 16 || wi > tmpBitmap.Width || wo > tmpBitmap.Height)
+                            if (cropWidth < 16 || cropHeight < 16 || cropWidth > tmpBitmap.Width || cropHeight > tmpBitmap.Height)
                             {
                                 Scripting.ShowScriptError(script, "/toolbar: " + Language.InvalidImageSize, line);
                                 return;
@@ -638,7 +638,7 @@ namespace ZensaLix.IRC.Scripting.Classes {
 
                         if (!isIconFile)
                         {
-                            if (wi == -1)
+                            if (cropWidth == -1)
                             {
                                 // When no width or height is given, an image over 440 pixels on
                                 // that side is refused. An explicit size skips this limit and only
@@ -648,29 +648,30 @@ namespace ZensaLix.IRC.Scripting.Classes {
                                     Scripting.ShowScriptError(script, "/toolbar: " + Language.InvalidImageSize, line);
                                     return;
                                 }
-                                wi = tmpBitmap.Width;
+                                cropWidth = tmpBitmap.Width;
                             }
 
-                            if (wo == -1)
+                            if (cropHeight == -1)
                             {
                                 if (tmpBitmap.Height > 440)
                                 {
                                     Scripting.ShowScriptError(script, "/toolbar: " + Language.InvalidImageSize, line);
                                     return;
                                 }
-                                wo = tmpBitmap.Height;
+                                cropHeight = tmpBitmap.Height;
                             }
 
-                            if (wi < 16 || wo < 16 || wi > tmpBitmap.Width || wo > tmpBitmap.Height) {
+                            if (cropWidth < 16 || cropHeight < 16 || cropWidth > tmpBitmap.Width || cropHeight > tmpBitmap.Height) {
                                 Scripting.ShowScriptError(script, "/toolbar: " + Language.InvalidImageSize, line);
                                 return;
                             }
 
-                            // Copies the wi by wo region starting at wx,wy into a new bitmap of
-                            // exactly that size, so the button shows the crop, not the whole file.
-                            var tmp = new Bitmap(wi, wo);
+                            // Copies the cropWidth by cropHeight region starting at cropX,cropY into a
+                            // new bitmap of exactly that size, so the button shows the crop, not the
+                            // whole file.
+                            var tmp = new Bitmap(cropWidth, cropHeight);
                             using (var graphics = Graphics.FromImage(tmp)) {
-                                graphics.DrawImage(tmpBitmap, new Rectangle(0, 0, wi, wo), new Rectangle(wx, wy, wi, wo), GraphicsUnit.Pixel);
+                                graphics.DrawImage(tmpBitmap, new Rectangle(0, 0, cropWidth, cropHeight), new Rectangle(cropX, cropY, cropWidth, cropHeight), GraphicsUnit.Pixel);
                             }
                             tmpBitmap = tmp;
                         }
@@ -785,10 +786,10 @@ namespace ZensaLix.IRC.Scripting.Classes {
                 co = split[i];
                 i++;
 
-                var wx = 0;
-                var wy = 0;
-                var wi = -1;
-                var wo = -1;
+                var cropX = 0;
+                var cropY = 0;
+                var cropWidth = -1;
+                var cropHeight = -1;
 
                 if ((i < split.Count) && Num.IsNumeric(split[i]))
                 {
@@ -798,25 +799,25 @@ namespace ZensaLix.IRC.Scripting.Classes {
                         return;
                     }
 
-                    wx = Num.ToInt(split[i], -1);
+                    cropX = Num.ToInt(split[i], -1);
                     i++;
                 }
 
                 if ((i < split.Count) && Num.IsNumeric(split[i]))
                 {
-                    wy = Num.ToInt(split[i], -1);
+                    cropY = Num.ToInt(split[i], -1);
                     i++;
                 }
 
                 if ((i < split.Count) && Num.IsNumeric(split[i]))
                 {
-                    wi = Num.ToInt(split[i], -1);
+                    cropWidth = Num.ToInt(split[i], -1);
                     i++;
                 }
 
                 if ((i < split.Count) && Num.IsNumeric(split[i]))
                 {
-                    wo = Num.ToInt(split[i], -1);
+                    cropHeight = Num.ToInt(split[i], -1);
                     i++;
                 }
 
@@ -832,12 +833,12 @@ namespace ZensaLix.IRC.Scripting.Classes {
 
                     if (ffw != null && ffw.PictureWindow == true)
                     {
-                        wi = (wi == -1) ? ffw.BitmapSize.Width : wi;
-                        wo = (wo == -1) ? ffw.BitmapSize.Height : wo;
+                        cropWidth = (cropWidth == -1) ? ffw.BitmapSize.Width : cropWidth;
+                        cropHeight = (cropHeight == -1) ? ffw.BitmapSize.Height : cropHeight;
 
-                        tmpBitmap = ffw.GetBitmap(wx, wy, wi, wo);
+                        tmpBitmap = ffw.GetBitmap(cropX, cropY, cropWidth, cropHeight);
 
-                        if (wi < 16 || wo < 16 || wi > tmpBitmap.Width || wo > tmpBitmap.Height)
+                        if (cropWidth < 16 || cropHeight < 16 || cropWidth > tmpBitmap.Width || cropHeight > tmpBitmap.Height)
                         {
                             Scripting.ShowScriptError(script, "/toolbar: " + Language.InvalidImageSize, line);
                             return;
@@ -868,35 +869,35 @@ namespace ZensaLix.IRC.Scripting.Classes {
 
                     if (!isIconFile)
                     {
-                        if (wi == -1)
+                        if (cropWidth == -1)
                         {
                             if (tmpBitmap.Width > 440)
                             {
                                 Scripting.ShowScriptError(script, "/toolbar: " + Language.InvalidImageSize, line);
                                 return;
                             }
-                            wi = tmpBitmap.Width;
+                            cropWidth = tmpBitmap.Width;
                         }
 
-                        if (wo == -1)
+                        if (cropHeight == -1)
                         {
                             if (tmpBitmap.Height > 440)
                             {
                                 Scripting.ShowScriptError(script, "/toolbar: " + Language.InvalidImageSize, line);
                                 return;
                             }
-                            wo = tmpBitmap.Height;
+                            cropHeight = tmpBitmap.Height;
                         }
 
-                        if (wi < 16 || wo < 16 || wi > tmpBitmap.Width || wo > tmpBitmap.Height)
+                        if (cropWidth < 16 || cropHeight < 16 || cropWidth > tmpBitmap.Width || cropHeight > tmpBitmap.Height)
                         {
                             Scripting.ShowScriptError(script, "/toolbar: " + Language.InvalidImageSize, line);
                             return;
                         }
 
-                        var tmp = new Bitmap(wi, wo);
+                        var tmp = new Bitmap(cropWidth, cropHeight);
                         using (var graphics = Graphics.FromImage(tmp)) {
-                            graphics.DrawImage(tmpBitmap, new Rectangle(0, 0, wi, wo), new Rectangle(wx, wy, wi, wo), GraphicsUnit.Pixel);
+                            graphics.DrawImage(tmpBitmap, new Rectangle(0, 0, cropWidth, cropHeight), new Rectangle(cropX, cropY, cropWidth, cropHeight), GraphicsUnit.Pixel);
                         }
                         tmpBitmap = tmp;
                     }
@@ -905,16 +906,16 @@ namespace ZensaLix.IRC.Scripting.Classes {
                 if (tmpBitmap == null) {
                     tmpBitmap = new Bitmap(22, 22);
                 } else {
-                    // After loading, wi and wo take the size of the bitmap actually set. This way
-                    // the new width and height also fit icon files and picture-window images that
-                    // were not cropped.
-                    wi = tmpBitmap.Width;
-                    wo = tmpBitmap.Height;
+                    // After loading, cropWidth and cropHeight take the size of the bitmap actually
+                    // set. This way the new width and height also fit icon files and picture-window
+                    // images that were not cropped.
+                    cropWidth = tmpBitmap.Width;
+                    cropHeight = tmpBitmap.Height;
                 }
 
                 try {
-                    item.Width = (wi + 4 + (isOpen ? 2 : 0));
-                    item.Height = (wo + 4 + (isOpen ? 2 : 0));
+                    item.Width = (cropWidth + 4 + (isOpen ? 2 : 0));
+                    item.Height = (cropHeight + 4 + (isOpen ? 2 : 0));
                 } catch (Exception) {
                     
                 }
