@@ -175,7 +175,7 @@ namespace ZensaLix.Utils
             // only ones whose windows need rechecking.
             var additionsIncludeList = IncludeList.Except(newIncludeList, new IRC.Core.MyComparer<string>());
             var removalsIncludeList = newIncludeList.Except(IncludeList, new IRC.Core.MyComparer<string>());
-            var iwl = additionsIncludeList.Concat(removalsIncludeList).ToList();
+            var changedIncludes = additionsIncludeList.Concat(removalsIncludeList).ToList();
 
             var newExcludeList = new CsList();
             foreach (var item in exclude.Split('¦', ','))
@@ -187,7 +187,7 @@ namespace ZensaLix.Utils
             }
             var additionsExcludeList = ExcludeList.Except(newExcludeList, new IRC.Core.MyComparer<string>());
             var removalsExcludeList = newExcludeList.Except(ExcludeList, new IRC.Core.MyComparer<string>());
-            var iwh = additionsExcludeList.Concat(removalsExcludeList).ToList();
+            var changedExcludes = additionsExcludeList.Concat(removalsExcludeList).ToList();
 
             // The lists are swapped in before the recheck so that InlineImagesInWindow sees the
             // new ones. Previews are only removed here, never added.
@@ -197,8 +197,8 @@ namespace ZensaLix.Utils
             foreach (var window in IRC.Client.WindowControl.Windows)
             {
                 if (window.TextView == null) continue;
-                if (iwl.Contains(window.WindowName) || (window.Server != null && iwl.Contains(window.Server.Network + ":" + window.WindowName)) ||
-                    iwh.Contains(window.WindowName) || (window.Server != null && iwh.Contains(window.Server.Network + ":" + window.WindowName)))
+                if (changedIncludes.Contains(window.WindowName) || (window.Server != null && changedIncludes.Contains(window.Server.Network + ":" + window.WindowName)) ||
+                    changedExcludes.Contains(window.WindowName) || (window.Server != null && changedExcludes.Contains(window.Server.Network + ":" + window.WindowName)))
                 {
                     if (!InlineImagesInWindow(window))
                         window.TextView.RemoveAllPreviews();
