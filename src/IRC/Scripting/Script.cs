@@ -645,12 +645,12 @@ namespace ZensaLix.IRC.Scripting
             get { return keep; }
             set { keep = value; }
         }
-        internal bool Pv4
+        internal bool Ipv4
         {
             get { return ipv4; }
             set { ipv4 = value; }
         }
-        internal bool Pv6
+        internal bool Ipv6
         {
             get { return ipv6; }
             set { ipv6 = value; }

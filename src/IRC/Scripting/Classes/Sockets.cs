@@ -993,8 +993,8 @@ namespace ZensaLix.IRC.Scripting.Classes
             Socket.Ssl = SSL;
             Socket.Host = host;
             Socket.RemotePort = port;
-            Socket.Pv4 = useIpv4;
-            Socket.Pv6 = useIpv6;
+            Socket.Ipv4 = useIpv4;
+            Socket.Ipv6 = useIpv6;
             Socket.DisableNagle = disableNagle;
 
             Socket.AcceptInvalidCert = AcceptInvalidCert;
@@ -1644,7 +1644,7 @@ namespace ZensaLix.IRC.Scripting.Classes
                         {
                             IPHostEntry iPHostEntry = Dns.GetHostEntry(Socket.Host);
                             hostentry = iPHostEntry.HostName;
-                            List<IPAddress> addresses = DnsUtils.SortAddresses(iPHostEntry, false, Socket.Pv6, Socket.Pv4);
+                            List<IPAddress> addresses = DnsUtils.SortAddresses(iPHostEntry, false, Socket.Ipv6, Socket.Ipv4);
                             for (int i = 0; i < addresses.Count; i++)
                             {
                                 if (addresses[i].AddressFamily == AddressFamily.InterNetwork || addresses[i].AddressFamily == AddressFamily.InterNetworkV6)
