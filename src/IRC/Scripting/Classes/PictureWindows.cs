@@ -3014,11 +3014,11 @@ namespace ZensaLix.IRC.Scripting.Classes
                 i++;
             }
 
-            var f6 = 0;
+            var index = 0;
             // -o takes one number, which goes to the loader and is part of the cache key.
             if (alpha && (i < m.Count))
             {
-                f6 = Num.ToInt(Num.ExtractNumber(m[i]), 0);
+                index = Num.ToInt(Num.ExtractNumber(m[i]), 0);
                 i++;
             }
             if (i >= m.Count)
@@ -3026,29 +3026,29 @@ namespace ZensaLix.IRC.Scripting.Classes
                 Scripting.ShowScriptError(script, "/drawpic: " + Language.InvalidParameters, line);
                 return;
             }
-            var f8 = Strings.NoQt(Files.FindPath(m[i]));
+            var file = Strings.NoQt(Files.FindPath(m[i]));
 
             Bitmap image;
 
             // The key is the resolved path with the -o number appended: pic.png and 0 give
             // "pic.png0". Opaque and transparent versions are kept apart because they are prepared
             // differently.
-            if (cache && !trans && ImageCache.ContainsKey(f8 + f6))
+            if (cache && !trans && ImageCache.ContainsKey(file + index))
             {
-                image = ImageCache[f8 + f6];
+                image = ImageCache[file + index];
             }
-            else if (cache && trans && TransImageCache.ContainsKey(f8 + f6))
+            else if (cache && trans && TransImageCache.ContainsKey(file + index))
             {
-                image = TransImageCache[f8 + f6];
+                image = TransImageCache[file + index];
             }
             else
             {
           
-                image = Files.ImageIconFromFile(f8, f6, icon);
+                image = Files.ImageIconFromFile(file, index, icon);
     
                 if (image == null)
                 {
-                    Scripting.ShowScriptError(script, "/drawpic: error loading '" + f8 + "'", line);
+                    Scripting.ShowScriptError(script, "/drawpic: error loading '" + file + "'", line);
                     return;
                 }
 
@@ -3064,19 +3064,19 @@ namespace ZensaLix.IRC.Scripting.Classes
                     image.MakeTransparent(GetColor(colour, true));
                 }
 
-                if (cache && !trans && !ImageCache.ContainsKey(f8 + f6))
+                if (cache && !trans && !ImageCache.ContainsKey(file + index))
                 {
-                    ImageCache.Add(f8 + f6, image);
+                    ImageCache.Add(file + index, image);
                 }
-                else if (cache && trans && !TransImageCache.ContainsKey(f8 + f6))
+                else if (cache && trans && !TransImageCache.ContainsKey(file + index))
                 {
-                    TransImageCache.Add(f8 + f6, image);
+                    TransImageCache.Add(file + index, image);
                 }
             }
 
             if (image == null)
             {
-                Scripting.ShowScriptError(script, "/drawpic: error loading '" + f8 + "'", line);
+                Scripting.ShowScriptError(script, "/drawpic: error loading '" + file + "'", line);
                 return;
             }
 
