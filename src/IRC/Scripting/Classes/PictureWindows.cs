@@ -2861,7 +2861,7 @@ namespace ZensaLix.IRC.Scripting.Classes
             var trans = false;
             var pause = false;
             var strk = false;
-            var alpha = false;
+            var hasIndex = false;
             var cache = false;
             var highlight = false;
             var composite = false;
@@ -2893,7 +2893,7 @@ namespace ZensaLix.IRC.Scripting.Classes
                                 }
                             case 'o':
                                 {
-                                    alpha = true;
+                                    hasIndex = true;
                                     break;
                                 }
                             case 'n':
@@ -3016,7 +3016,7 @@ namespace ZensaLix.IRC.Scripting.Classes
 
             var index = 0;
             // -o takes one number, which goes to the loader and is part of the cache key.
-            if (alpha && (i < m.Count))
+            if (hasIndex && (i < m.Count))
             {
                 index = Num.ToInt(Num.ExtractNumber(m[i]), 0);
                 i++;
