@@ -119,7 +119,7 @@ namespace ZensaLix.Utils
             get
             {
                 // VK_RMENU
-                var state = NativeMethods.GetAsyncKeyState(165);
+                var state = NativeMethods.GetAsyncKeyState((int)Keys.RMenu);
                 // 32768 is the high bit of GetAsyncKeyState, which is set while the key is down.
                 if (((state & 32768) != 0) && ((Control.ModifierKeys & Keys.Control) == Keys.Control))
                 {
