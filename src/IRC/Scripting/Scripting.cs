@@ -345,7 +345,7 @@ namespace ZensaLix.IRC.Scripting
         internal static bool DoBreak(Script script, int line)
         {
             // Virtual key 3 is Ctrl+Break, and bit 0x8000 is set while it is held.
-            int keyState = NativeMethods.GetAsyncKeyState(3);
+            int keyState = NativeMethods.GetAsyncKeyState((int)Keys.Cancel);
             if ((keyState & 0x8000) != 0) // ctrl-break is pressed?
             {
                 Utils.Tools.SDebug("Break: " + keyState + " & 0x8000 = " + (keyState & 0x8000));
