@@ -2912,42 +2912,42 @@ namespace ZensaLix.IRC.Scripting.Classes
 				remove = true;
 			}
 
-			int lineO = -1;
-			int lineI = -1;
+			int firstLine = -1;
+			int lastLine = -1;
 			string[] set = param[i].Split(new[] { '-' });
 			switch(set.Length)
 			{
 				case 1:
-					lineO = set[0].ToInt(-1);
-					lineI = lineO;
+					firstLine = set[0].ToInt(-1);
+					lastLine = firstLine;
 					break;
 				case 2:
-					lineO = set[0].ToInt(-1);
-					lineI = set[1].ToInt(-1);
+					firstLine = set[0].ToInt(-1);
+					lastLine = set[1].ToInt(-1);
 					if (String.IsNullOrEmpty(set[1]))
 					{
-						lineI = -1;
+						lastLine = -1;
 					}
 					break;
 			}
 			// A reversed range such as "7-3" does nothing.
-			if (lineI > -1 && lineI < lineO)
+			if (lastLine > -1 && lastLine < firstLine)
 				return;
 			if( remove )
 			{
-				if (formWindow.Nicklist != null && formWindow.Nicklist.Items.Count > 0 && lineO > 0)
+				if (formWindow.Nicklist != null && formWindow.Nicklist.Items.Count > 0 && firstLine > 0)
 				{
-					lineO--;
+					firstLine--;
 
-					if( lineI < 1 )
+					if( lastLine < 1 )
 					{
-						lineI = formWindow.Nicklist.Items.Count;
+						lastLine = formWindow.Nicklist.Items.Count;
 					}
-					if (lineI > formWindow.Nicklist.Items.Count)
+					if (lastLine > formWindow.Nicklist.Items.Count)
 					{
-						lineI = formWindow.Nicklist.Items.Count;
+						lastLine = formWindow.Nicklist.Items.Count;
 					}
-					formWindow.Nicklist.RemoveItems(lineO, lineI);
+					formWindow.Nicklist.RemoveItems(firstLine, lastLine);
 
 					formWindow.Nicklist.NicklistChanged();
 
@@ -2960,19 +2960,19 @@ namespace ZensaLix.IRC.Scripting.Classes
 			else
 			{
 				formWindow.TextView.ForcePaintTimerTick();
-				if (formWindow.TextView.FormattedLines.Count > 0 && lineO > 0)
+				if (formWindow.TextView.FormattedLines.Count > 0 && firstLine > 0)
 				{
-					lineO--;
+					firstLine--;
 
-					if (lineI < 1)
+					if (lastLine < 1)
 					{
-						lineI = formWindow.TextView.FormattedLines.Count;
+						lastLine = formWindow.TextView.FormattedLines.Count;
 					}
-					if (lineI > formWindow.TextView.FormattedLines.Count)
+					if (lastLine > formWindow.TextView.FormattedLines.Count)
 					{
-						lineI = formWindow.TextView.FormattedLines.Count;
+						lastLine = formWindow.TextView.FormattedLines.Count;
 					}
-					formWindow.TextView.RemoveLines(lineO, lineI - lineO, false);
+					formWindow.TextView.RemoveLines(firstLine, lastLine - firstLine, false);
 					formWindow.TextView.ResizeMessages();
 					if (activity)
 					{
