@@ -26,7 +26,7 @@ namespace ZensaLix.IRC.Scripting
             string curIdent = string.Empty;
             bool plusIdent = false;
             int pc = 0;
-            bool noSpaceAfterIdent = false;
+            bool channelPrefix = false;
             bool ref1 = true;
             bool nullToken = false;
             bool prevTokenWasPlus = false;
@@ -76,7 +76,7 @@ namespace ZensaLix.IRC.Scripting
                             Scripting.ShowScriptError(script, string.Format("Unexpected function \"{0}\"", variableTokens[i].Code), line);
                             return string.Empty;
                         }
-                        noSpaceAfterIdent = false;
+                        channelPrefix = false;
                         ref1 = true;
                         plusIdent = false;
                         pc = line;
@@ -85,11 +85,11 @@ namespace ZensaLix.IRC.Scripting
                         // Check identifier commands
                         if (curIdent.StartsWith("#", StringComparison.Ordinal))
                         {
-                            noSpaceAfterIdent = true;
+                            channelPrefix = true;
                             curIdent = curIdent.Substring(1);
                         }
                         // The prefixes are peeled in a fixed order: '#', then "$$", then "$~". So
-                        // "#$$~foo" ends as "$foo" with noSpaceAfterIdent set, plusIdent set and
+                        // "#$$~foo" ends as "$foo" with channelPrefix set, plusIdent set and
                         // ref1 cleared. Reordering these checks changes which combinations are
                         // recognised.
                         if (curIdent.StartsWith("$$", StringComparison.Ordinal))
@@ -344,7 +344,7 @@ namespace ZensaLix.IRC.Scripting
                         }
                         else
                         {
-                            var parsed = IdentifierFunctions.Parse(curIdent, meta, parameters, script, line, ref1, noSpaceAfterIdent);
+                            var parsed = IdentifierFunctions.Parse(curIdent, meta, parameters, script, line, ref1, channelPrefix);
                             // A "$$" call that returns nothing stops the rest of the line.
                             // FakeHalt makes the abort check below return an empty string.
                             if (plusIdent && string.IsNullOrEmpty(parsed))
@@ -413,7 +413,7 @@ namespace ZensaLix.IRC.Scripting
                         }
 
                         var code = variableTokens[i].Code;
-                        noSpaceAfterIdent = false;
+                        channelPrefix = false;
                         bool chatPrefix = false;
 
                         // '#' and '=' are mutually exclusive here. '=' is only produced for
@@ -421,7 +421,7 @@ namespace ZensaLix.IRC.Scripting
                         if (code.StartsWith("#", StringComparison.Ordinal))
                         {
                             code = code.Substring(1);
-                            noSpaceAfterIdent = true;
+                            channelPrefix = true;
                         }
                         else if (code.StartsWith("=", StringComparison.Ordinal))
                         {
@@ -455,7 +455,7 @@ namespace ZensaLix.IRC.Scripting
                         }
                         else
                         {
-                            identResult = Identifiers.Replace(script, code, line, noSpaceAfterIdent, chatPrefix, out isMeta);
+                            identResult = Identifiers.Replace(script, code, line, channelPrefix, chatPrefix, out isMeta);
                         }
 
                         if (idplussingle)
