@@ -105,7 +105,7 @@ namespace ZensaLix.GUI.Controls {
                 var hdc = e.Graphics.GetHdc();
                 // 2 is the GDI TA_RIGHT flag, so each number ends at its x position, 5 px from the
                 // gutter's right edge.
-                NativeMethods.SetTextAlign(hdc, (uint) 2u);
+                NativeMethods.SetTextAlign(hdc, 2u);
 
                 // The visible range runs from the character at the top-left to the one at the
                 // bottom-right of the box.

@@ -737,7 +737,7 @@ namespace ZensaLix.GUI.Controls {
 					}
 					var item = items[index];
 					var p = new Point(index - row, ItemToRow(row));
-					var maxWidth = (int)(ClientSize.Width / 3) - 2;
+					var maxWidth = ClientSize.Width / 3 - 2;
 					var textRect = new Rectangle(left + 16, top, maxWidth - 16, RowHeight);
 					if (selectedItems.Contains(p)) {
 						var size2 = TextRenderer.MeasureText(item.Text, this.Font, textRect.Size, TextFormatFlags.EndEllipsis);
@@ -765,7 +765,7 @@ namespace ZensaLix.GUI.Controls {
 						}
 						TextRenderer.DrawText(e.Graphics, item.Text, this.Font, textRect, Options.ThemeColors.ControlText, TextFormatFlags.EndEllipsis);
 					}
-					left += ((int)(this.ClientSize.Width / 3));
+					left += this.ClientSize.Width / 3;
 				}
 				row += 2;
 				top += BorderSize;

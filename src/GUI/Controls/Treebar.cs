@@ -556,7 +556,7 @@ namespace ZensaLix.GUI.Controls
           {
             ImageList.Remove(key);
           }
-          img = GetIcon((Icon)(Icons.FavIconList[key]));
+          img = GetIcon(Icons.FavIconList[key]);
           if (img != null)
           {
             ImageList.Add(key, img);
@@ -568,7 +568,7 @@ namespace ZensaLix.GUI.Controls
           {
             ImageList.Remove(key);
           }
-          img = GetIcon((Icon)(Icons.CustomIconList[key]));
+          img = GetIcon(Icons.CustomIconList[key]);
           if (img != null)
           {
             ImageList.Add(key, img);
@@ -661,7 +661,7 @@ namespace ZensaLix.GUI.Controls
     /// </summary>
     internal void Add(FormWindow formWindow, bool readd)
     {
-      if (formWindow == null || (int)formWindow.HideMdi == 0 || (int)formWindow.HideMdi == 1 || FindNode(formWindow.Name, formWindow.Server) != null)
+      if (formWindow == null || formWindow.HideMdi == 0 || formWindow.HideMdi == 1 || FindNode(formWindow.Name, formWindow.Server) != null)
       {
         return;
       }
