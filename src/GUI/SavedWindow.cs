@@ -219,9 +219,9 @@ namespace ZensaLix.GUI {
 
         protected override void WndProc(ref Message m) {
 
-            // Our two menu IDs are matched on the raw wParam before the
-            // 0xFFF0 mask below, because masking would change them: 1000 & 0xFFF0 = 992. A handled
-            // custom command returns without calling base.
+            // Our two menu IDs are matched on the raw wParam before the 0xFFF0 mask below, because
+            // masking would change them: 1000 & 0xFFF0 = 992. A handled custom command returns
+            // without calling base.
             if (m.Msg == NativeMethods.WM_SYSCOMMAND) {
                 try {
                     switch (m.WParam.ToInt32()) {

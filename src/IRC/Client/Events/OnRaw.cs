@@ -240,9 +240,10 @@ namespace ZensaLix.IRC.Client.Events
                     // ON CONNECT SCRIPT EVENT
                     if (Scripting.Scripting.Events && server.TriggerOnConnect)
                     {
-                        // lastScript remembers the script file of the last CONNECT handler that fired, and
-                        // further consecutive entries from that file are skipped. An entry from
-                        // that file that comes after another file's handler can fire again.
+                        // lastScript remembers the script file of the last CONNECT handler that
+                        // fired, and further consecutive entries from that file are skipped. An
+                        // entry from that file that comes after another file's handler can fire
+                        // again.
                         var lastScript = string.Empty;
                         for (var i = 0; i < Scripting.Scripting.OnEvents.Count; i++)
                         {
