@@ -277,7 +277,7 @@ namespace ZensaLix.GUI
                 Invoke(new MethodInvoker(() => progressBar1.Value = 0));
 
                 // Download the file
-                var request = (HttpWebRequest) WebRequest.Create(@"http://www.updates.example/" + fileName);
+                var request = (HttpWebRequest) WebRequest.Create(@"https://www.updates.example/" + fileName);
                 response = (HttpWebResponse) request.GetResponse();
                 stream = response.GetResponseStream();
 
