@@ -189,7 +189,7 @@ namespace ZensaLix {
 						filesize = (long)0,
 						totalbytes = (long)0
 					};
-					objHttpWebRequest = (HttpWebRequest)WebRequest.Create("http://downloads.example/" + this._FileName);
+					objHttpWebRequest = (HttpWebRequest)WebRequest.Create("https://downloads.example/" + this._FileName);
 					objHttpWebResponse = (HttpWebResponse)objHttpWebRequest.GetResponse();
 					objStream = objHttpWebResponse.GetResponseStream();
 					x = new {
