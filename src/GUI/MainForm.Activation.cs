@@ -597,24 +597,22 @@ namespace ZensaLix.GUI
                     Away.CheckAway(server);
                 }
 
-                if (!this.toolbar.Visible)
+                if (this.toolbar.Visible)
                 {
-                    return;
-                }
-
-                // Each reading is updated only when its button is on the toolbar.
-                if (this.toolbar.Items.Contains(this.toolbar.Tsb21))
-                {
-                    var memory = new NativeMethods.Memorystatusex();
-                    if (NativeMethods.GlobalMemoryStatusEx(memory))
+                    // Each reading is updated only when its button is on the toolbar.
+                    if (this.toolbar.Items.Contains(this.toolbar.Tsb21))
                     {
-                        this.toolbar.Tsb21.Text = $"Mem: {memory.dwMemoryLoad}%";
+                        var memory = new NativeMethods.Memorystatusex();
+                        if (NativeMethods.GlobalMemoryStatusEx(memory))
+                        {
+                            this.toolbar.Tsb21.Text = $"Mem: {memory.dwMemoryLoad}%";
+                        }
                     }
-                }
 
-                if (this.toolbar.Items.Contains(this.toolbar.Tsb22))
-                {
-                    this.toolbar.Tsb22.Text = $"Cpu: {Sysinfo.CpuLoad("_Total", false)}%";
+                    if (this.toolbar.Items.Contains(this.toolbar.Tsb22))
+                    {
+                        this.toolbar.Tsb22.Text = $"Cpu: {Sysinfo.CpuLoad("_Total", false)}%";
+                    }
                 }
             }
             catch (Exception ex)

@@ -828,5 +828,33 @@ namespace ZensaLix.Tests
                 Options.General.UseRecentNicks = useRecentNicks;
             }
         }
+
+        /// <summary>
+        /// The housekeeping tick with the toolbar hidden still writes a /disable'd group's new
+        /// status into its script.
+        /// </summary>
+        [Fact]
+        public void HousekeepingTickWithTheToolbarHiddenSavesGroupChanges()
+        {
+            var file = Path.Combine(Program.ConfDir, "tickgroup.zs");
+            File.WriteAllText(file, "#tickgroup on\r\nalias tickgroup { }\r\n#tickgroup end\r\n");
+            ProgramHost.Ui(() =>
+            {
+                var visible = Main.Toolbar.Visible;
+                Command("/load -rs " + file);
+                try
+                {
+                    Main.Toolbar.Visible = false;
+                    Command("/disable #tickgroup");
+                    Handler(typeof(MainForm), Main, "CheckPeriodically");
+                }
+                finally
+                {
+                    Main.Toolbar.Visible = visible;
+                    Command("/unload -rs " + file);
+                }
+            });
+            Assert.Equal("#tickgroup off", File.ReadAllLines(file)[0]);
+        }
     }
 }
