@@ -359,7 +359,7 @@ namespace ZensaLix
                 case 2: //wmp 
                     var wnd = NativeMethods.FindWindow("WMPlayerApp", "Windows Media Player");
                     if (wnd != IntPtr.Zero)
-                        NativeMethods.SendMessage(wnd, 0x0111, 18816, 0);
+                        NativeMethods.SendMessage(wnd, 0x0111, 18815, 0);
                     break;
                 case 4: //itunes
                     if (File.Exists(MainForm.RunDir + @"\Interop.iTunesLib.dll"))
@@ -382,7 +382,7 @@ namespace ZensaLix
                 case 2: //wmp 
                     var wnd = NativeMethods.FindWindow("WMPlayerApp", "Windows Media Player");
                     if (wnd != IntPtr.Zero)
-                        NativeMethods.SendMessage(wnd, 0x0111, 18815, 0);
+                        NativeMethods.SendMessage(wnd, 0x0111, 18816, 0);
                     break;
                 case 4: //itunes
                     if (File.Exists(MainForm.RunDir + @"\Interop.iTunesLib.dll"))

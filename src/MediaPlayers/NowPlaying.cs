@@ -687,7 +687,7 @@ namespace ZensaLix.MediaPlayers
                 case 2: //Tidal
                     temphWnd = NativeMethods.FindWindow("WMPlayerApp", "Windows Media Player");
                     if (temphWnd != IntPtr.Zero)
-                        NativeMethods.SendMessage(temphWnd, 0x0111, 18816, 0);
+                        NativeMethods.SendMessage(temphWnd, 0x0111, 18815, 0);
                     break;
                 case 4: //iTunes
                     if (File.Exists(MainForm.RunDir + "\\Interop.iTunesLib.dll") && IsRunning && itunes != null)
@@ -721,7 +721,7 @@ namespace ZensaLix.MediaPlayers
                 case 2: //Tidal
                     temphWnd = NativeMethods.FindWindow("WMPlayerApp", "Windows Media Player");
                     if (temphWnd != IntPtr.Zero)
-                        NativeMethods.SendMessage(temphWnd, 0x0111, 18815, 0);
+                        NativeMethods.SendMessage(temphWnd, 0x0111, 18816, 0);
                     break;
                 case 4: //iTunes
                     if (File.Exists(MainForm.RunDir + "\\Interop.iTunesLib.dll") && IsRunning && itunes != null)
