@@ -862,5 +862,29 @@ namespace ZensaLix.Tests
                 Disconnect(server);
             }
         }
+
+        /// <summary>
+        /// /lock with a flag group before the password hashes the password, so /lock -r with it
+        /// removes the lock.
+        /// </summary>
+        [Fact]
+        public void LockSetWithAFlagGroupIsRemovedByItsPassword()
+        {
+            try
+            {
+                ProgramHost.Ui(() => IRC.Scripting.Scripting.ExecuteAlias("/lock -q secret", string.Empty));
+                Assert.True(ProgramHost.Ui(() => Options.Options.MainForm.Locked));
+                ProgramHost.Ui(() => IRC.Scripting.Scripting.ExecuteAlias("/lock -r secret", string.Empty));
+                Assert.False(ProgramHost.Ui(() => Options.Options.MainForm.Locked));
+            }
+            finally
+            {
+                ProgramHost.Ui(() =>
+                {
+                    Options.Options.MainForm.Locked = false;
+                    Options.Options.MainForm.RealMainFormToggleDisplay(true, false);
+                });
+            }
+        }
     }
 }

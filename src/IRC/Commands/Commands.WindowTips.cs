@@ -378,7 +378,7 @@ namespace ZensaLix.IRC.Commands
                 return;
             }
 
-            Options.Options.MainForm.PasswordHash = Other.Md5(new List<string> { param[1] }, null, 0);
+            Options.Options.MainForm.PasswordHash = Other.Md5(new List<string> { param[i] }, null, 0);
             Options.Options.MainForm.Locked = true;
             // Locking also hides the main window.
             Options.Options.MainForm.RealMainFormToggleDisplay(false, false);
