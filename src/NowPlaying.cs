@@ -1422,8 +1422,8 @@ namespace ZensaLix
         }
 
         /// <summary>
-        /// Only ids 0, 2 and 9 select a window. Every other value, including the Winamp ids 1 and 3
-        /// and AIMP 12 that call this, leaves wnd at zero and returns an empty string.
+        /// Only ids 0, 2, 3 and 9 select a window. Every other value, including the Winamp id 1 and
+        /// AIMP 12 that call this, leaves wnd at zero and returns an empty string.
         /// </summary>
         public static string WinampFromTitle()
         {
@@ -1432,6 +1432,7 @@ namespace ZensaLix
             switch (Options.MyMediaPlayer)
             {
                 case 0:
+                case 3:
                     wnd = NativeMethods.FindWindow(Options.WinampName, null);
                     break;
                 case 2:

@@ -1261,12 +1261,13 @@ namespace ZensaLix.MediaPlayers
         {
             string takeout;
             IntPtr temphWnd2 = IntPtr.Zero;
-            // The window class is chosen by player id: ids 0, 9 and 15 look for the Winamp class
-            // and id 2 looks for PlayerCanvas. Any other id leaves the handle zero, and the method
-            // returns an empty string.
+            // The window class is chosen by player id: ids 0, 3, 9 and 15 look for the Winamp
+            // class and id 2 looks for PlayerCanvas. Any other id leaves the handle zero, and the
+            // method returns an empty string.
             switch (MyMediaPlayer)
             {
                 case 0:
+                case 3:
                 case 9:
                 case 15:
                     temphWnd2 = NativeMethods.FindWindow("Winamp v1.x", null);
