@@ -886,5 +886,22 @@ namespace ZensaLix.Tests
                 });
             }
         }
+
+        /// <summary>
+        /// /options -t with no tab name after it opens the options without failing.
+        /// </summary>
+        [Fact]
+        public void OptionsWithTheTabFlagAndNoTabNameOpensTheOptions()
+        {
+            try
+            {
+                ProgramHost.Ui(() => IRC.Scripting.Scripting.ExecuteAlias("/options -t", string.Empty));
+                Assert.True(ProgramHost.Ui(() => Options.Options.MainForm.OptionsForm != null));
+            }
+            finally
+            {
+                ProgramHost.Ui(() => Options.Options.MainForm.OptionsForm?.Close());
+            }
+        }
     }
 }

@@ -577,8 +577,8 @@ namespace ZensaLix.IRC.Commands
             }
 
             var tempTab = string.Empty;
-            // -t takes the next token as the tab name, with its quotes stripped.
-            if (tab)
+            // -t takes the next token, if any, as the tab name, with its quotes stripped.
+            if (tab && i < sParam.Count)
             {
                 tempTab = Strings.NoQt(sParam[i]);
                 i++;
