@@ -1422,8 +1422,8 @@ namespace ZensaLix
         }
 
         /// <summary>
-        /// Only ids 0, 2, 3 and 9 select a window. Every other value, including the Winamp id 1 and
-        /// AIMP 12 that call this, leaves wnd at zero and returns an empty string.
+        /// Only ids 0, 1, 2, 3, 9 and 12 select a window. Every other value leaves wnd at zero and
+        /// returns an empty string.
         /// </summary>
         public static string WinampFromTitle()
         {
@@ -1432,7 +1432,9 @@ namespace ZensaLix
             switch (Options.MyMediaPlayer)
             {
                 case 0:
+                case 1:
                 case 3:
+                case 12:
                     wnd = NativeMethods.FindWindow(Options.WinampName, null);
                     break;
                 case 2:
