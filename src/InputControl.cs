@@ -700,9 +700,10 @@ namespace ZensaLix
                                                                               {
                                                                                   Tools.SDebug(string.Format("Parse dcc: {0}", currText));
                                                                                   MessageBox.Show(string.Format("Possibly malformed DCC request, please take a screenshot and report this at http://dev.ircclient.example{0}{1}", Environment.NewLine, currText));
+                                                                                  break;
                                                                               }
                                                                               var port = Tools.ToInt(ctcps[4], 0);
-                                                                              long size = Tools.ToInt(ctcps[5], 0);
+                                                                              long size = ctcps.Length > 5 ? Tools.ToInt(ctcps[5], 0) : 0;
                                                                               var dccFileName = GetDccFileName(ctcps[2]);
 
                                                                               if (plugIRCdata != EatData.EatText)
