@@ -2935,7 +2935,7 @@ namespace ZensaLix
                                                                   if (
                                                                       string.Compare(lex[3], myserv.PrefNick) == 0 &&
                                                                       string.Compare(myserv.PrefNick, myserv.PrefNick2,
-                                                                                     true) == 0)
+                                                                                     true) != 0)
                                                                   {
                                                                       mainForm.Messages.Insert(null,
                                                                                                string.Format(
