@@ -1231,7 +1231,7 @@ namespace ZensaLix.IRC.Scripting {
                 case "$batteryp":
                     PowerStatus powerStatus = SystemInformation.PowerStatus;
                     // On line power this always reports "100", whatever the battery level.
-                    return powerStatus.PowerLineStatus != PowerLineStatus.Online ? powerStatus.BatteryLifePercent.ToString() : "100";
+                    return powerStatus.PowerLineStatus != PowerLineStatus.Online ? (powerStatus.BatteryLifePercent * 100).ToString() : "100";
                 case "$isadmin":
                     return Tools.IsAdmin() ? "$true" : "$false";
                 case "$iswine":
