@@ -1191,7 +1191,7 @@ namespace ZensaLix
 
                                                                                           case 'b':
                                                                                               i++;
-                                                                                              if (i > lex.Length ||
+                                                                                              if (i >= lex.Length ||
                                                                                                   mainForm.BanList == null)
                                                                                                   break;
                                                                                               if (isModeOn)
@@ -1205,7 +1205,7 @@ namespace ZensaLix
                                                                                                   mainForm.BanList.
                                                                                                       AddItem(currServ,
                                                                                                               lex[2],
-                                                                                                              lex[4],
+                                                                                                              lex[i],
                                                                                                               ignore,
                                                                                                               adddate);
                                                                                               }
@@ -1214,18 +1214,20 @@ namespace ZensaLix
                                                                                                   mainForm.BanList.
                                                                                                       RemoveItem(currServ,
                                                                                                                  lex[2],
-                                                                                                                 lex[4]);
+                                                                                                                 lex[i]);
                                                                                               }
                                                                                               break;
 
                                                                                           case 'l':
+                                                                                              if (isModeOn && ++i >= lex.Length)
+                                                                                                  break;
                                                                                               targchan.ToggleFlag(
                                                                                                   modes[y].ToString(),
                                                                                                   isModeOn);
                                                                                               targchan.ChannelLimit =
                                                                                                   !isModeOn
                                                                                                       ? 0
-                                                                                                      : Tools.ToInt(lex[4],
+                                                                                                      : Tools.ToInt(lex[i],
                                                                                                                     targchan
                                                                                                                         .
                                                                                                                         ChannelLimit
@@ -1233,6 +1235,8 @@ namespace ZensaLix
                                                                                               break;
 
                                                                                           case 'k':
+                                                                                              if (++i >= lex.Length)
+                                                                                                  break;
                                                                                               targchan.ToggleFlag(
                                                                                                   modes[y].ToString(),
                                                                                                   isModeOn);
@@ -1263,10 +1267,10 @@ namespace ZensaLix
                                                                                                           '¦' +
                                                                                                           targchan.Name.
                                                                                                               ToLower(),
-                                                                                                          lex[4]);
+                                                                                                          lex[i]);
                                                                                                   targchan.
                                                                                                       ChannelPassword =
-                                                                                                      lex[4];
+                                                                                                      lex[i];
                                                                                               }
                                                                                               else
                                                                                               {
