@@ -1956,7 +1956,7 @@ namespace ZensaLix
                         if (Options.AutoBetaUpdate)
                         {
                             int appBit = IntPtr.Size * 8;
-                            string url = "http://updates.example/NEWBETA.php?b=" + appBit;
+                            string url = "https://updates.example/NEWBETA.php?b=" + appBit;
                             HttpWebRequest httpWebRequest = (HttpWebRequest)WebRequest.Create(url);
                             HttpWebResponse httpWebResponse = (HttpWebResponse)httpWebRequest.GetResponse();
                             StreamReader strReader = new StreamReader(httpWebResponse.GetResponseStream(), Encoding.ASCII);
@@ -2005,7 +2005,7 @@ namespace ZensaLix
                         if (Options.AutoUpdate && !Options.AutoBetaUpdate && !ok)
                         {
                             int appBit = IntPtr.Size*8;
-                            string url = "http://updates.example/NEW.php?b=" + appBit;
+                            string url = "https://updates.example/NEW.php?b=" + appBit;
                             HttpWebRequest httpWebRequest = (HttpWebRequest) WebRequest.Create(url);
                             HttpWebResponse httpWebResponse = (HttpWebResponse) httpWebRequest.GetResponse();
                             StreamReader strReader = new StreamReader(httpWebResponse.GetResponseStream(),Encoding.ASCII);
