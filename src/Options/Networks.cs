@@ -158,10 +158,10 @@ namespace ZensaLix.Options
             // the port falls back to 6667.
             ircserver.Port = svr.PortRange.Count > 0 ? svr.PortRange[0] : 6667;
 
-            // A '*' prefix in the ports text selects TLS, in addition to the Tls flag.
-            ircserver.IsUsingTls = !ircserver.IsUsingSsl && (svr.Tls || svr.Ports.StartsWith("*", StringComparison.Ordinal));
             // A '+' prefix in the ports text selects SSL, in addition to the Ssl flag.
             ircserver.IsUsingSsl = svr.Ssl || svr.Ports.StartsWith("+", StringComparison.Ordinal);
+            // A '*' prefix in the ports text selects TLS, in addition to the Tls flag.
+            ircserver.IsUsingTls = !ircserver.IsUsingSsl && (svr.Tls || svr.Ports.StartsWith("*", StringComparison.Ordinal));
 
             ircserver.SkipJoin = !network.AutoJoinChannels;
             ircserver.TriggerOnConnect = network.TriggerOnConnect;

@@ -280,6 +280,24 @@ namespace ZensaLix.Tests
             }
         }
 
+        /// <summary>
+        /// A profile whose server is set to TLS, applied to a window that used SSL, gives TLS and
+        /// not SSL.
+        /// </summary>
+        [Fact]
+        public void ProfileWithTlsOnAnSslWindowTurnsTlsOn()
+        {
+            var network = new Options.Networks.Network("zltls") { Nick = "tlsme", Username = "zluser", Fullname = "Zl Test" };
+            network.Servers.Add(new Options.Networks.NetworkServer { Hostname = "127.0.0.1", Ports = "6697", Ssl = true });
+            var server = ProgramHost.Ui(() => Options.Networks.Connect(network, string.Empty, false));
+            Assert.True(server.IsUsingSsl);
+            network.Servers[0].Ssl = false;
+            network.Servers[0].Tls = true;
+            ProgramHost.Ui(() => Options.Networks.Connect(network, server.Name, false));
+            Assert.False(server.IsUsingSsl);
+            Assert.True(server.IsUsingTls);
+        }
+
         private static string ReadShared(string file)
         {
             using (var stream = new FileStream(file, FileMode.Open, FileAccess.Read, FileShare.ReadWrite))
