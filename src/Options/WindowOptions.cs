@@ -471,7 +471,7 @@ namespace ZensaLix.Options
                             Options.MainForm.CurrentCulture = new System.Globalization.CultureInfo(split[1]);
                             Tools.ChangeCulture(Options.MainForm.CurrentCulture);
                         }
-                        catch (ArgumentNullException)
+                        catch (ArgumentException)
                         {
                         }
                         break;

@@ -298,6 +298,27 @@ namespace ZensaLix.Tests
             Assert.True(server.IsUsingTls);
         }
 
+        /// <summary>
+        /// A config whose language name is no known culture still loads the main window settings.
+        /// </summary>
+        [Fact]
+        public void UnknownLanguageInTheConfigDoesNotStopTheMainWindowLoad()
+        {
+            var config = Path.Combine(Program.ConfDir, "config.ini");
+            var saved = File.ReadAllText(config);
+            try
+            {
+                File.WriteAllText(config, saved + "\r\n[Misc]\r\nLang=notaculture\r\n");
+                ProgramHost.Ui(() => Options.WindowOptions.LoadMainWindow());
+            }
+            finally
+            {
+                File.WriteAllText(config, saved);
+                // LoadMainWindow leaves the lines it read for the next LoadConfig.
+                ProgramHost.Ui(() => Options.Options.FirstRunOptions.Clear());
+            }
+        }
+
         private static string ReadShared(string file)
         {
             using (var stream = new FileStream(file, FileMode.Open, FileAccess.Read, FileShare.ReadWrite))
