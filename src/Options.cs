@@ -2664,8 +2664,8 @@ namespace ZensaLix {
         /// <summary>
         /// This rewrites config.ini with name (and name2 if given) moved to the end with new
         /// values. Every other line keeps its order. Matching is on the exact text before the first
-        /// '='. Only read errors are logged and ignored, so a failed read can rewrite the file with
-        /// just the new keys.
+        /// '='. A read error is logged and the file is left as it is, so it cannot be rewritten
+        /// with just the new keys.
         /// </summary>
         public static void ToggleOption(string name, string value, string name2,
             string value2) {
@@ -2692,6 +2692,7 @@ namespace ZensaLix {
                     }
                     catch(IOException ex) {
                         Tools.SDebug(String.Format("ToggleOptions: {0}", ex.Message));
+                        return;
                     }
                 }
                 sBuilder.Append(name);
@@ -2754,6 +2755,7 @@ namespace ZensaLix {
                     }
                     catch(IOException ex) {
                         Tools.SDebug(String.Format("ToggleOption: {0}", ex.Message));
+                        return;
                     }
                 }
                 foreach(var key in keys.Keys) {
