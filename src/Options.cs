@@ -2777,11 +2777,11 @@ namespace ZensaLix {
                         String.Format(Language.CouldNotSaveToConfigFileFileInUse, ex.Message),
                         Language.Error, MessageBoxButtons.OK, MessageBoxIcon.Error);
                 }
-                finally {
-                    if(reload) {
-                        mainForm.Invoke(new MethodInvoker(LoadConfig));
-                    }
-                }
+            }
+            // The reload waits for the UI thread, whose LoadConfig takes LockObject, so it runs
+            // only once the lock is released.
+            if(reload) {
+                mainForm.Invoke(new MethodInvoker(LoadConfig));
             }
         }
         #endregion
