@@ -2478,17 +2478,17 @@ namespace ZensaLix {
                         inMsg += inEx.Message;
                         inEx = inEx.InnerException;
                     }
-                    // When the crash report is closed with anything other than Cancel, loading
-                    // stops here. Cancel marks the form as closing and exits the application.
+                    // When the crash report is closed with Continue (OK), loading carries on with
+                    // what was parsed. Cancel marks the form as closing and exits the application.
                     var bug = new GUI.BugReports(ex.TargetSite.ToString(), ex.Message,
                         ex.StackTrace + " " + (sArray[0] == null ? String.Empty : "p = " + sArray[0]),
                         String.Empty + inMsg,
                         String.Empty + ex.Data);
-                    if(bug.ShowDialog() != DialogResult.Cancel) {
+                    if(bug.ShowDialog() == DialogResult.Cancel) {
+                        MainForm.Isclosing = true;
+                        Application.Exit();
                         return;
                     }
-                    MainForm.Isclosing = true;
-                    Application.Exit();
                 }
                 // Clearing the buffer makes the next LoadConfig read config.ini from disk again.
                 FirstRunOptions.Clear();
