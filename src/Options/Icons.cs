@@ -240,24 +240,25 @@ namespace ZensaLix.Options
                         ? Files.ToIcon(cached)
                         : Web.Favicon("http://" + host);
 
-                    // Dictionary.Add throws on a duplicate key, so any earlier entry for this
-                    // window is removed first.
-                    if (FavIconList.ContainsKey(name))
-                    {
-                        FavIconList.Remove(name);
-                    }
-
-                    // When neither the cache nor the web gives an icon, the window is left with no
-                    // entry and GetIcon falls back to the type default.
-                    if (icon != null)
-                    {
-                        FavIconList.Add(name, icon);
-                    }
-
-                    // SetIcon touches form controls, so it is marshalled to the UI thread instead
-                    // of running on this worker thread.
+                    // The UI thread reads and edits the list, and SetIcon touches form controls,
+                    // so both are marshalled to the UI thread instead of running on this worker
+                    // thread.
                     Options.MainForm.Invoke(new MethodInvoker(() =>
                     {
+                        // Dictionary.Add throws on a duplicate key, so any earlier entry for this
+                        // window is removed first.
+                        if (FavIconList.ContainsKey(name))
+                        {
+                            FavIconList.Remove(name);
+                        }
+
+                        // When neither the cache nor the web gives an icon, the window is left
+                        // with no entry and GetIcon falls back to the type default.
+                        if (icon != null)
+                        {
+                            FavIconList.Add(name, icon);
+                        }
+
                         SetIcon(WindowControl.GetFormWindow(name));
                     }));
                 }
