@@ -903,5 +903,32 @@ namespace ZensaLix.Tests
                 ProgramHost.Ui(() => Options.Options.MainForm.OptionsForm?.Close());
             }
         }
+
+        /// <summary>
+        /// With ParseLine set, as a loaded PARSELINE script sets it, and script events off, an
+        /// incoming UTF-8 line is still shown decoded.
+        /// </summary>
+        [Fact]
+        public void ParsedLineIsShownDecodedWithEventsOff()
+        {
+            var parseLine = ProgramHost.Ui(() => IRC.Scripting.Scripting.ParseLine);
+            ProgramHost.Ui(() => { IRC.Scripting.Scripting.ParseLine = true; IRC.Scripting.Scripting.Events = false; });
+            try
+            {
+                using (var fake = IrcPeer.Listen())
+                {
+                    var server = Register(fake, out var nick);
+                    Join(fake, server, nick, "#pl");
+                    fake.Send(":bob!b@bob.host PRIVMSG #pl :caf\u00e9 word");
+                    ProgramHost.WaitFor(() => ProgramHost.WindowText("#pl¦" + server.Name).Contains(" word"), "bob's text");
+                    Assert.Contains("caf\u00e9 word", ProgramHost.WindowText("#pl¦" + server.Name));
+                    Disconnect(server);
+                }
+            }
+            finally
+            {
+                ProgramHost.Ui(() => { IRC.Scripting.Scripting.ParseLine = parseLine; IRC.Scripting.Scripting.Events = true; });
+            }
+        }
     }
 }

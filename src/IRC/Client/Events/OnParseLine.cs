@@ -14,8 +14,8 @@ namespace ZensaLix.IRC.Client.Events
             // User event will only be called once
             if (!Scripting.Scripting.Events)
             {
-                // With scripting off, the raw bytes are returned rather than data.
-                return rawBytes;
+                // With scripting off, data is returned unchanged.
+                return data;
             }
             var halt = Utils.Enums.EatData.EatNone;
             // The line has no sender here, so access levels are matched against our own nick.
