@@ -423,5 +423,15 @@ namespace ZensaLix.Tests
 
             Assert.Equal("0", Var("%zjobs"));
         }
+
+        [Fact]
+        public void HdecOfAMissingItemCountsDownFromZero()
+        {
+            Type("/hmake down 10");
+            Type("/hdec down n 2");
+
+            Assert.Equal("-2", Evaluate("$hget(down,n)"));
+            Type("/hfree down");
+        }
     }
 }

@@ -627,8 +627,8 @@ namespace ZensaLix.IRC.Scripting.Classes
             UserVariable uv;
             if (!table.ContainsKey(item))
             {
-                // A new item starts at amount, as in /hinc.
-                uv = new UserVariable(item, amount.ToString());
+                // A new item starts at minus amount, as though it had counted down from zero.
+                uv = new UserVariable(item, (-amount).ToString());
                 table.Add(item, uv);
             }
             else
