@@ -425,12 +425,16 @@ namespace ZensaLix.Tests
         }
 
         [Fact]
-        public void HdecOfAMissingItemCountsDownFromZero()
+        public void HdecCountsDownFromZeroAndHfindTakesTheNthTable()
         {
             Type("/hmake down 10");
             Type("/hdec down n 2");
 
             Assert.Equal("-2", Evaluate("$hget(down,n)"));
+            // A numeric table is the N-th table, as in $hget(N).
+            var table = 1;
+            while (table < 100 && Evaluate("$hget(" + table + ")") != "down") table++;
+            Assert.Equal("n", Evaluate("$hfind(" + table + ",n)"));
             Type("/hfree down");
         }
     }

@@ -1448,9 +1448,8 @@ namespace ZensaLix.IRC.Scripting.Classes
                 sIndex = Num.ToInt(parameters[0], -1);
                 if (sIndex == 0 && parameters.Count == 1)
                     return Dictionarys.Count.ToString();
-                // After this increment the table index is zero-based: with tables a, b, c
-                // enumerated in that order, 1 selects b.
-                sIndex++;
+                // The table index is 1-based, as in $hget: with tables a, b, c enumerated in that
+                // order, 1 selects a.
                 foreach (var key in Dictionarys.Keys)
                 {
                     count++;
